@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class ContinueButtonManager : MonoBehaviour {
+	public FinishLevelDialog	finishLevelDialog;
+	
+	private void OnClick() {
+	}
+}

@@ -1,0 +1,10 @@
+/// <summary>
+/// Picture size variants, from square up to large.
+/// </summary>
+public enum PicSize
+{
+    Square,
+    Small,
+    Normal,
+    Large
+}
