@@ -86,7 +86,7 @@ public class FacebookController:MonoBehaviour
 		List<string> l = new List<string>( fbUserId.Split( ',' ) );
 		
 		FacebookGameRequestContent content = new FacebookGameRequestContent();
-		content.requestActionType = FacebookGameRequestActionType.SEND;
+		content.requestActionType = FacebookGameRequestActionType.Send;
 		content.recipients        = l;
 		content.title             = "Send Gift to Friend!";
 		content.message           = message;
