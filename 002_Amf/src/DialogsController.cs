@@ -81,6 +81,52 @@ public class DialogsController : MonoBehaviour
 		return null;
 	}
 
+	public LevelDialog GetLevelDialog()
+	{
+		return GetDialogOf<LevelDialog>();
+	}
+
+	public BuyCoinsDialog GetBuyExtraDialog()
+	{
+		return GetDialogOf<BuyCoinsDialog>();
+	}
+
+	public BuyLivesDialog GetBuyExtraLivesDialog()
+	{
+		return GetDialogOf<BuyLivesDialog>();
+	}
+
+	public GiftsDialog GetGiftsDialog()
+	{
+		return GetDialogOf<GiftsDialog>();
+	}
+
+	public SimpleMessageDialog GetSimpleMessageDialog()
+	{
+		return GetDialogOf<SimpleMessageDialog>();
+	}
+
+	public SelectFriendsDialog GetSelectFriendsDialog()
+	{
+		return GetDialogOf<SelectFriendsDialog>();
+	}
+
+	private T GetDialogOf<T>() where T : DialogsParent
+	{
+		if (dialogs != null && dialogs.dialogsWindows != null)
+		{
+			foreach (GameObject window in dialogs.dialogsWindows)
+			{
+				if (window != null && window.GetComponent<T>() != null)
+				{
+					return GetDialog(window.name) as T;
+				}
+			}
+		}
+		UDebug.LogWarning("[DialogsController] no window carries " + typeof(T).Name);
+		return null;
+	}
+
 	public void Show(GameObject dialog, bool overOther = false, bool now = false)
 	{
 		if (openedDialogs.Contains(dialog.name))

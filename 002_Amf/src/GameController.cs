@@ -159,7 +159,7 @@ public class GameController : MonoBehaviour
     public int levelPartsToSave = 0;
     public int levelPartsSaved = 0;
     
-    public string levelFinishedStatus = "fail";
+    public string levelFinishedStatus = string.Empty;
     public bool addMovesBoost = false;
     public bool colorBoxBoost = false;
     public bool starBombBoost = false;
