@@ -1,0 +1,6 @@
+/// <summary>
+/// End-of-level dialog (only referenced by its continue button).
+/// </summary>
+public class FinishLevelDialog : DialogsParent
+{
+}
