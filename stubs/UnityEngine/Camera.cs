@@ -1,0 +1,7 @@
+// Stand-in for UnityEngine.Camera (nothing is rendered).
+namespace UnityEngine
+{
+	public class Camera : Behaviour
+	{
+	}
+}

@@ -1,0 +1,48 @@
+// Stand-in for UnityEngine.Color.
+namespace UnityEngine
+{
+	public struct Color
+	{
+		public float r;
+		public float g;
+		public float b;
+		public float a;
+
+		public Color(float r, float g, float b, float a)
+		{
+			this.r = r;
+			this.g = g;
+			this.b = b;
+			this.a = a;
+		}
+
+		public Color(float r, float g, float b) : this(r, g, b, 1f)
+		{
+		}
+
+		public static Color white
+		{
+			get { return new Color(1f, 1f, 1f); }
+		}
+
+		public static Color red
+		{
+			get { return new Color(1f, 0f, 0f); }
+		}
+
+		public static Color gray
+		{
+			get { return new Color(0.5f, 0.5f, 0.5f); }
+		}
+
+		public static Color grey
+		{
+			get { return gray; }
+		}
+
+		public static implicit operator Color(Color32 c)
+		{
+			return new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f);
+		}
+	}
+}

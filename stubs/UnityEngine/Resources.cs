@@ -1,0 +1,126 @@
+// Stand-in for UnityEngine.Resources: files under 002_Amf/Resources (or GAME_RESOURCES_DIR);
+// art the project does not ship comes back as blank placeholder objects.
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+namespace UnityEngine
+{
+	public static class Resources
+	{
+		// The map slices are bundled art in the game (its level backdrops are downloaded instead,
+		// so Load gives null for them and the caller reads the disk).
+		private static readonly string[] bundledArt = { "map_backgrounds/" };
+		private const int BundledArtWidth = 1400;
+		private const int BundledArtHeight = 1050;
+
+		private static string Folder
+		{
+			get
+			{
+				string dir = Environment.GetEnvironmentVariable("GAME_RESOURCES_DIR");
+				if (!string.IsNullOrEmpty(dir))
+				{
+					return dir;
+				}
+				foreach (string start in new string[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory })
+				{
+					for (DirectoryInfo d = new DirectoryInfo(start); d != null; d = d.Parent)
+					{
+						string candidate = Path.Combine(d.FullName, "002_Amf", "Resources");
+						if (Directory.Exists(candidate))
+						{
+							return candidate;
+						}
+					}
+				}
+				return null;
+			}
+		}
+
+		private static string FindFile(string path)
+		{
+			string folder = Folder;
+			if (folder == null)
+			{
+				return null;
+			}
+			string full = Path.Combine(folder, path);
+			string dir = Path.GetDirectoryName(full);
+			if (!Directory.Exists(dir))
+			{
+				return null;
+			}
+			foreach (string file in Directory.GetFiles(dir, Path.GetFileName(full) + ".*"))
+			{
+				if (Path.GetFileNameWithoutExtension(file) == Path.GetFileName(full))
+				{
+					return file;
+				}
+			}
+			return null;
+		}
+
+		private static Object FromFile(string file, string path)
+		{
+			byte[] bytes = File.ReadAllBytes(file);
+			int w, h;
+			Object result;
+			if (Texture2D.ImageSize(bytes, out w, out h))
+			{
+				result = new Texture2D(w, h);
+			}
+			else
+			{
+				TextAsset asset = new TextAsset();
+				asset.text = File.ReadAllText(file);
+				result = asset;
+			}
+			result.name = Path.GetFileName(path);
+			return result;
+		}
+
+		public static Object Load(string path)
+		{
+			string file = FindFile(path);
+			if (file != null)
+			{
+				return FromFile(file, path);
+			}
+			foreach (string prefix in bundledArt)
+			{
+				if (path.StartsWith(prefix, StringComparison.Ordinal))
+				{
+					Texture2D art = new Texture2D(BundledArtWidth, BundledArtHeight);
+					art.name = Path.GetFileName(path);
+					return art;
+				}
+			}
+			return null;
+		}
+
+		public static T Load<T>(string path) where T : Object
+		{
+			string file = FindFile(path);
+			T found = file == null ? null : FromFile(file, path) as T;
+			if (found != null || typeof(T) == typeof(TextAsset))
+			{
+				return found;
+			}
+			Object placeholder = typeof(T) == typeof(Texture) || typeof(T) == typeof(Texture2D) ? new Texture2D(8, 8) : (Object)Activator.CreateInstance(typeof(T), true);
+			placeholder.name = Path.GetFileName(path);
+			return (T)placeholder;
+		}
+
+		public static Object[] FindObjectsOfTypeAll(Type type)
+		{
+			List<Object> found = new List<Object>(Engine.FindAll(type, true));
+			Array array = Array.CreateInstance(type, found.Count);
+			for (int i = 0; i < found.Count; i++)
+			{
+				array.SetValue(found[i], i);
+			}
+			return (Object[])array;
+		}
+	}
+}
