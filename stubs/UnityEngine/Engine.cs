@@ -847,7 +847,7 @@ namespace UnityEngine
 			{
 				foreach (FieldInfo f in t.GetFields(Members))
 				{
-					if (f.IsNotSerialized || typeof(Delegate).IsAssignableFrom(f.FieldType))
+					if (f.IsDefined(typeof(NonSerializedAttribute), false) || typeof(Delegate).IsAssignableFrom(f.FieldType))
 					{
 						continue;
 					}

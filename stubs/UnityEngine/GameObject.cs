@@ -108,6 +108,12 @@ namespace UnityEngine
 			return found.ToArray();
 		}
 
+		public T GetComponentInChildren<T>() where T : Component
+		{
+			T[] found = GetComponentsInChildren<T>(false);
+			return found.Length > 0 ? found[0] : null;
+		}
+
 		public T[] GetComponentsInChildren<T>() where T : Component
 		{
 			return GetComponentsInChildren<T>(false);
