@@ -1,0 +1,8 @@
+// Stand-in for NGUI's UILabel: a widget showing a text.
+using UnityEngine;
+
+public class UILabel : UIWidget
+{
+	public string text = "";
+	public int fontSize;
+}

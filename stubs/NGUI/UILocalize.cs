@@ -1,0 +1,36 @@
+// Stand-in for the game's copy of NGUI's UILocalize: puts a key's text on the sibling label. No localisation
+// text is shipped, so a key shows as itself; with no key the raw value shows. postFixValue is appended.
+using UnityEngine;
+
+public class UILocalize : MonoBehaviour
+{
+	public string key;
+	public string value = "";
+	public string[] values = new string[0];
+	public string postFixValue = "";
+
+	private bool started;
+
+	void OnEnable()
+	{
+		if (started)
+		{
+			Localize();
+		}
+	}
+
+	void Start()
+	{
+		started = true;
+		Localize();
+	}
+
+	public void Localize()
+	{
+		UILabel label = GetComponent<UILabel>();
+		if (label != null)
+		{
+			label.text = (string.IsNullOrEmpty(key) ? value : key) + postFixValue;
+		}
+	}
+}
