@@ -1,0 +1,134 @@
+// Stand-in for the Ucss asset's HTTP service: each transaction is a WWW (HttpClient underneath, on the
+// engine's clock); a hidden object polls them every frame and calls back on the game thread. A request that has
+// not answered, or has failed, by its time-out (at most the engine's wait for an answer) is reported as timed out.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Ucss
+{
+	public class HttpService : MonoBehaviour
+	{
+		private sealed class Transaction
+		{
+			public string id;
+			public WWW www;
+			public DateTime deadline;
+			public EventHandlerHTTPBytes bytesCallback;
+			public EventHandlerHTTPString stringCallback;
+			public EventHandlerWWW wwwCallback;
+			public EventHandlerServiceError onError;
+			public EventHandlerServiceTimeOut onTimeOut;
+		}
+
+		private static HttpService instance;
+		internal static HttpService Instance
+		{
+			get
+			{
+				if( instance == null )
+				{
+					GameObject gameObject = new GameObject( "HttpService" );
+					DontDestroyOnLoad( gameObject );
+					instance = gameObject.AddComponent<HttpService>();
+				}
+				return instance;
+			}
+		}
+
+		private readonly List<Transaction> transactions = new List<Transaction>();
+		private int count;
+
+		public string GetBytes( string url, EventHandlerHTTPBytes onOk, EventHandlerServiceError onError, EventHandlerServiceTimeOut onTimeOut, int timeOut )
+		{
+			Transaction t = Begin( new WWW( url ), timeOut, onError, onTimeOut );
+			t.bytesCallback = onOk;
+			return t.id;
+		}
+
+		public string GetString( HTTPRequest request )
+		{
+			return Begin( new WWW( request.url ), request );
+		}
+
+		public string PostForm( HTTPRequest request )
+		{
+			return Begin( new WWW( request.url, request.formData ), request );
+		}
+
+		public void RemoveTransaction( string transactionId )
+		{
+			transactions.RemoveAll( t => t.id == transactionId );
+		}
+
+		private string Begin( WWW www, HTTPRequest request )
+		{
+			Transaction t = Begin( www, request.timeOut, request.onError, request.onTimeOut );
+			t.stringCallback = request.stringCallback;
+			t.wwwCallback = request.wwwCallback;
+			return t.id;
+		}
+
+		private Transaction Begin( WWW www, int timeOut, EventHandlerServiceError onError, EventHandlerServiceTimeOut onTimeOut )
+		{
+			Transaction t = new Transaction();
+			t.id = ( ++count ).ToString();
+			t.www = www;
+			float seconds = timeOut > 0 ? Math.Min( timeOut, Engine.RequestTimeoutSeconds ) : Engine.RequestTimeoutSeconds;
+			t.deadline = DateTime.UtcNow.AddSeconds( seconds );
+			t.onError = onError;
+			t.onTimeOut = onTimeOut;
+			transactions.Add( t );
+			return t;
+		}
+
+		private void Update()
+		{
+			foreach( Transaction t in transactions.ToArray() )
+			{
+				if( !transactions.Contains( t ) )
+				{
+					continue;
+				}
+				bool failed = t.www.isDone && !string.IsNullOrEmpty( t.www.error );
+				if( ( !t.www.isDone || failed ) && DateTime.UtcNow >= t.deadline )
+				{
+					transactions.Remove( t );
+					if( t.onTimeOut != null )
+					{
+						t.onTimeOut( t.id );
+					}
+				}
+				else if( failed )
+				{
+					transactions.Remove( t );
+					if( t.onError != null )
+					{
+						t.onError( t.www.error, t.id );
+					}
+				}
+				else if( t.www.isDone )
+				{
+					transactions.Remove( t );
+					Deliver( t );
+				}
+			}
+		}
+
+		private void Deliver( Transaction t )
+		{
+			if( t.bytesCallback != null )
+			{
+				t.bytesCallback( t.www.bytes, t.id );
+			}
+			if( t.stringCallback != null )
+			{
+				t.stringCallback( t.www.text, t.id );
+			}
+			if( t.wwwCallback != null )
+			{
+				t.wwwCallback( t.www, t.id );
+			}
+		}
+	}
+}
