@@ -65,18 +65,16 @@ public static class Config
 		score_starGem = Int(c, "score_starGem", score_starGem);
 		score_hiperGem = Int(c, "score_hiperGem", score_hiperGem);
 
-		// "id:price,id:price", e.g. "2:4.99,3:9.99"
-		string slashed = Str(c, "coinsSlashedPrices", null);
-		if (slashed != null)
+		object slashed;
+		if (c.TryGetValue("coinsSlashedPrices", out slashed) && slashed is Amf3Array)
 		{
 			coinsSlashedPrices = new Dictionary<int, string>();
-			foreach (string part in slashed.Split(','))
+			foreach (KeyValuePair<string, object> price in ((Amf3Array)slashed).AssociativeArray)
 			{
-				string[] pair = part.Split(':');
 				int id;
-				if (pair.Length == 2 && int.TryParse(pair[0], out id))
+				if (int.TryParse(price.Key, out id) && price.Value != null)
 				{
-					coinsSlashedPrices[id] = pair[1];
+					coinsSlashedPrices[id] = price.Value.ToString();
 				}
 			}
 		}

@@ -208,6 +208,17 @@ public class DialogsController : MonoBehaviour
 	{
 		yield return new WaitForSeconds(0.5f);
 		GameController gc = GameController.Instance;
+		if (gc.levelFinished > 0)
+		{
+			LevelDialog result = GetLevelDialog();
+			if (result != null)
+			{
+				result.levelID = gc.levelFinished;
+				result.mode = "result";
+				AddToQueue(result.gameObject);
+			}
+			gc.levelFinished = 0;
+		}
 		if (gc.levelFinishedStatus == "firstload" && gc.dailyBonus != null && gc.dailyBonus.isBonus)
 		{
 			gc.dailyBonus.isBonus = false;

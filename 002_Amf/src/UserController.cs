@@ -121,9 +121,9 @@ public class UserController : MonoBehaviour
 		{
 			FillScores(userData["highScores"].ToString());
 		}
-		if (userData["areas"] != null && GameController.Instance.locations != null)
+		if (userData["maps"] != null && GameController.Instance.locations != null)
 		{
-			GameController.Instance.InitZonesProgress(userData["areas"].ToString());
+			GameController.Instance.InitZonesProgress(userData["maps"].ToString());
 		}
 	}
 
@@ -199,7 +199,7 @@ public class UserController : MonoBehaviour
 		maxLives = ToInt(Get(data, "lifeSlots"), maxLives);
 		lifeTimeDelta = ToInt(Get(data, "lifeTimeDelta"), (int)lifeTimeDelta);
 		lifeTimeLeft = ToInt(Get(data, "lifeTimeLeft"), (int)lifeTimeLeft);
-		unlimTimeLeft = ToInt(Get(data, "freeLives"), (int)unlimTimeLeft);
+		unlimTimeLeft = ToInt(Get(data, "unlimTimeLeft"), (int)unlimTimeLeft);
 		if (GameController.Instance.lives != null)
 		{
 			GameController.Instance.lives.Init();
