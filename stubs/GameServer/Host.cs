@@ -1,0 +1,69 @@
+// Stand-in game server: starts and stops the server on https://127.0.0.1:<port>/ with a
+// self-signed certificate made at start. Tests start it in-process through Start.
+using System;
+using System.Linq;
+using System.Net;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Hosting.Server;
+using Microsoft.AspNetCore.Hosting.Server.Features;
+using Microsoft.Extensions.Logging;
+
+namespace GameServer
+{
+	public static class Host
+	{
+		private static WebApplication app;
+
+		public static string BaseUrl { get; private set; }
+
+		public static string Start(int port)
+		{
+			Stop();
+			X509Certificate2 cert = MakeCertificate();
+			WebApplicationBuilder builder = WebApplication.CreateSlimBuilder();
+			builder.Logging.ClearProviders();
+			builder.WebHost.UseKestrelHttpsConfiguration();
+			builder.WebHost.ConfigureKestrel(k => k.Listen(IPAddress.Loopback, port, l => l.UseHttps(cert)));
+			app = builder.Build();
+			JsonApi.Map(app);
+			AmfGateway.Map(app);
+			Analytics.Map(app);
+			Assets.Map(app);
+			app.StartAsync().GetAwaiter().GetResult();
+			string address = app.Services.GetService(typeof(IServer)) is IServer server
+				? server.Features.Get<IServerAddressesFeature>().Addresses.First()
+				: "https://127.0.0.1:" + port;
+			BaseUrl = "https://127.0.0.1:" + new Uri(address).Port + "/";
+			return BaseUrl;
+		}
+
+		public static void Stop()
+		{
+			if (app != null)
+			{
+				app.StopAsync().GetAwaiter().GetResult();
+				((IDisposable)app).Dispose();
+				app = null;
+			}
+		}
+
+		private static X509Certificate2 MakeCertificate()
+		{
+			using (ECDsa key = ECDsa.Create(ECCurve.NamedCurves.nistP256))
+			{
+				CertificateRequest req = new CertificateRequest("CN=127.0.0.1", key, HashAlgorithmName.SHA256);
+				SubjectAlternativeNameBuilder san = new SubjectAlternativeNameBuilder();
+				san.AddIpAddress(IPAddress.Loopback);
+				san.AddDnsName("localhost");
+				req.CertificateExtensions.Add(san.Build());
+				using (X509Certificate2 cert = req.CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddYears(1)))
+				{
+					return X509CertificateLoader.LoadPkcs12(cert.Export(X509ContentType.Pfx), null);
+				}
+			}
+		}
+	}
+}
