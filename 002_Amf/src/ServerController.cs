@@ -53,7 +53,7 @@ public class ServerController : MonoBehaviour
 	
 	public void Initialize()
 	{
-		serverAPIURL = "https://api.crystal.example/api/game/";
+		serverAPIURL = Environment.GetEnvironmentVariable("GAME_API_URL") ?? "https://api.crystal.example/api/game/";
 		serverAPIFORMAT = "/format/json";
 		
 		gameSecret = "GAME_SECRET_PLACEHOLDER";
