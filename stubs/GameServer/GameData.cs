@@ -1,5 +1,5 @@
-// Stand-in game server: the game's data (areas, levels, boosters, config, payment packages), read
-// from the JSON files under Data/ at start.
+// Stand-in game server: the game's data (areas, levels, boosters, config, payment packages, the
+// players who are already there to be friends), read from the JSON files under Data/ at start.
 using System.IO;
 using System.Reflection;
 using System.Text.Json.Nodes;
@@ -13,6 +13,7 @@ namespace GameServer
 		public static readonly JsonArray Boosters = (JsonArray)Load("boosters.json");
 		public static readonly JsonObject Config = (JsonObject)Load("config.json");
 		public static readonly JsonArray Packages = (JsonArray)Load("packages.json");
+		public static readonly JsonArray Friends = (JsonArray)Load("friends.json");
 
 		private static JsonNode Load(string name)
 		{

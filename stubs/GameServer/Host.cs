@@ -9,6 +9,7 @@ using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Hosting.Server;
 using Microsoft.AspNetCore.Hosting.Server.Features;
+using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging;
 
 namespace GameServer
@@ -38,6 +39,12 @@ namespace GameServer
 				: "https://127.0.0.1:" + port;
 			BaseUrl = "https://127.0.0.1:" + new Uri(address).Port + "/";
 			return BaseUrl;
+		}
+
+		public static void WaitForShutdown()
+		{
+			app.WaitForShutdown();
+			Stop();
 		}
 
 		public static void Stop()

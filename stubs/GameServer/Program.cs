@@ -1,7 +1,6 @@
 // Stand-in game server: the command line start. The port comes from --port, else the environment
 // variable GAME_SERVER_PORT, else 5443.
 using System;
-using System.Threading;
 
 namespace GameServer
 {
@@ -17,7 +16,7 @@ namespace GameServer
 			}
 			string url = Host.Start(string.IsNullOrEmpty(port) ? 5443 : int.Parse(port));
 			Console.WriteLine("Game server on " + url + "  (GAME_API_URL=" + url + "api/game/)");
-			Thread.Sleep(Timeout.Infinite);
+			Host.WaitForShutdown();
 		}
 	}
 }

@@ -20,6 +20,11 @@ namespace GameServer
 		public static TimeSpan ClockOffset;
 		private static int nextMobileId = 1000;
 
+		static ServerState()
+		{
+			Seed();
+		}
+
 		public static DateTime Now
 		{
 			get { return DateTime.UtcNow + ClockOffset; }
@@ -39,6 +44,21 @@ namespace GameServer
 				Devices.Clear();
 				Records.Clear();
 				ClockOffset = TimeSpan.Zero;
+				Seed();
+			}
+		}
+
+		private static void Seed()
+		{
+			foreach (JsonNode f in GameData.Friends)
+			{
+				User u = FbUser(f["fbId"].ToString());
+				foreach (JsonNode s in (JsonArray)f["scores"])
+				{
+					u.Scores[u.MaxLevel] = (int)s[0];
+					u.Stars[u.MaxLevel] = (int)s[1];
+					u.MaxLevel++;
+				}
 			}
 		}
 
