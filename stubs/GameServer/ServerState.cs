@@ -86,7 +86,6 @@ namespace GameServer
 			}
 			User u = NewUser();
 			u.UserId = (++nextMobileId).ToString();
-			u.DeviceId = deviceId;
 			MobileUsers[u.UserId] = u;
 			Devices[deviceId] = u.UserId;
 			return u;

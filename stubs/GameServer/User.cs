@@ -11,7 +11,6 @@ namespace GameServer
 
 		public string UserId;
 		public string FbId;
-		public string DeviceId;
 		public string Locale = "en_US";
 		public int Coins = 500;
 		public int Cash = 10;
