@@ -7,8 +7,6 @@ using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
-using Microsoft.AspNetCore.Hosting.Server;
-using Microsoft.AspNetCore.Hosting.Server.Features;
 using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging;
 
@@ -34,10 +32,7 @@ namespace GameServer
 			Analytics.Map(app);
 			Assets.Map(app);
 			app.StartAsync().GetAwaiter().GetResult();
-			string address = app.Services.GetService(typeof(IServer)) is IServer server
-				? server.Features.Get<IServerAddressesFeature>().Addresses.First()
-				: "https://127.0.0.1:" + port;
-			BaseUrl = "https://127.0.0.1:" + new Uri(address).Port + "/";
+			BaseUrl = "https://127.0.0.1:" + new Uri(app.Urls.First()).Port + "/";
 			return BaseUrl;
 		}
 
