@@ -70,7 +70,7 @@ public class LevelDialog : DialogsParent
 	public override void DialogOpened()
 	{
 		base.DialogOpened();
-		if (mode != "prelevel" || levelID != UserController.Instance.maxLevel)
+		if (mode != "prelevel" || levelID != UserController.Instance.maxLevel || (levelID != 8 && levelID != 17 && levelID != 26))
 		{
 			return;
 		}
@@ -80,11 +80,11 @@ public class LevelDialog : DialogsParent
 		{
 			StartCoroutine(tutorial.StartTutorial8());
 		}
-		if (levelID == 17)
+		else if (levelID == 17)
 		{
 			StartCoroutine(tutorial.StartTutorial17());
 		}
-		if (levelID == 26)
+		else
 		{
 			StartCoroutine(tutorial.StartTutorial26());
 		}
