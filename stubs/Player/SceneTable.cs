@@ -1,0 +1,285 @@
+// Part of the stand-in for the Unity player: the scene table. Engine scenes are not written; for each
+// scene the game loads this lists the root objects, their names, children and components (by type name,
+// resolved at run time, so a class that does not exist yet is skipped with a warning), as the scene
+// files would have held them. Inspector fields left out are filled by SceneMaker.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace PlayerStandIn
+{
+	public static class SceneTable
+	{
+		private static List<GameObject> lastBuilt = new List<GameObject>();
+
+		private static readonly string[] languages = { "English", "German", "French", "Portuguese", "Italian", "Greek", "Spanish", "Turkish", "Swedish", "Dutch", "Norwegian" };
+		private static readonly string[] languageCodes = { "en", "de", "fr", "pt", "it", "el", "es", "tr", "sv", "nl", "nb" };
+
+		/// <summary>Makes scene loads build from this table and send "MakePixelPerfect" once to a loaded
+		/// scene's objects (the UI kit's start-up pass, which the Loader waits for).</summary>
+		public static void Install()
+		{
+			Engine.SceneBuilder = Build;
+			Engine.SceneLoaded = delegate(string scene)
+			{
+				foreach (GameObject root in lastBuilt)
+				{
+					if (root && root.activeInHierarchy)
+					{
+						root.BroadcastMessage("MakePixelPerfect");
+					}
+				}
+			};
+		}
+
+		public static void Build(string scene)
+		{
+			List<SceneNode> roots = Roots(scene);
+			if (roots == null)
+			{
+				Engine.Log("[Player] no scene " + scene + " in the scene table");
+				roots = new List<SceneNode>();
+			}
+			lastBuilt = SceneMaker.BuildAll(roots);
+		}
+
+		private static SceneNode N(string name, params string[] components)
+		{
+			return new SceneNode(name, components);
+		}
+
+		private static SceneNode Button(string name, string action)
+		{
+			return N(name, "DialogActionButtonManager", "BoxCollider", "UISprite").Set("actionName", action);
+		}
+
+		public static List<SceneNode> Roots(string scene)
+		{
+			switch (scene)
+			{
+				case "StartScene":
+					return Common(scene, StartScene());
+				case "MapScene":
+					return Common(scene, MapScene());
+				case "LevelScene":
+					return Common(scene, LevelScene());
+				case "PromoScene":
+				case "PromoNoLives":
+					return Common(scene, new List<SceneNode> { N("PromoScene", "Loader").Set("topPanel", N("TopPanel").Off()) });
+			}
+			return null;
+		}
+
+		private static List<SceneNode> Common(string scene, List<SceneNode> own)
+		{
+			List<SceneNode> roots = new List<SceneNode>();
+			roots.Add(N("Controllers").Once());
+			roots.Add(N("UI Root", "UIRoot"));
+			roots.Add(N("Root", "RootManager").Set("currentSceneName", scene).Set("mainCamera", N("Camera", "Camera").Set("enabled", false)));
+			roots.AddRange(own);
+			roots.Add(DialogsPanel(scene));
+			return roots;
+		}
+
+		#region Scenes
+
+		private static List<SceneNode> StartScene()
+		{
+			SceneNode capsule = N("LoadingCapsule", "LoaderCapsuleManager");
+			return new List<SceneNode>
+			{
+				N("StartScene", "Loader").Set("topPanel", N("TopPanel").Off()),
+				N("FirstLoader", "FirstLoaderManager").Set("loadingCapsule", capsule),
+				N("MusicManager", "MusicManager", "AudioSource")
+			};
+		}
+
+		private static List<SceneNode> MapScene()
+		{
+			SceneNode friendPrefab = N("LeveliconFriend", "LeveliconFriendManager")
+				.Set("button", N("Button", "FriendIconButtonManager", "BoxCollider", "UISprite")).AsPrefab();
+			SceneNode iconPrefab = N("Levelicon", "LevelIconManager", "BoxCollider").Set("leveliconFriendPrefab", friendPrefab).AsPrefab();
+			SceneNode settings = N("SettingsButton", "SettingsPanelSwitcher", "BoxCollider", "UISprite");
+			SceneNode settingsPanel = N("SettingsPanel").Off().Add(
+				N("LanguageButton", "LanguageButtonManager", "BoxCollider").Set("settingsButton", "@SettingsButton").Set("flagMaterials", languages),
+				N("ContactUsButton", "ContactUsButtonManager", "BoxCollider").Set("settingsButton", "@SettingsButton"),
+				N("ConsoleButton", "ConsoleButtonManager", "BoxCollider").Set("settingsButton", "@SettingsButton"));
+			settings.Set("panel", settingsPanel);
+			SceneNode tooltips = N("CampTooltips", "CampStoryTrophiesTooltips");
+			SceneNode camp = N("Camp", "CampManager").Off().Set("items", 10);
+			SceneNode topPanel = N("TopPanel").Off().Add(
+				N("CoinsButton", "CoinsButtonManager", "BoxCollider"),
+				N("LivesButton", "LivesManager", "BoxCollider"),
+				N("GiftsButton", "GiftsIconManager", "BoxCollider"),
+				N("FreeCoins", "FreeCoinsManager", "BoxCollider"),
+				N("FacebookButton", "FacebookButtonManager", "BoxCollider", "UISprite"),
+				N("FacebookLogout", "FacebookLogoutManager", "BoxCollider"),
+				N("LikeButton", "LikeButtonManager", "BoxCollider"),
+				settings,
+				N("CampButton", "CampIconManager", "BoxCollider").Set("map", "@Map").Set("camp", camp).Set("tooltipManager", tooltips),
+				N("StoryButton", "StoryIconManager", "BoxCollider").Set("story", N("Story", "StoryManager").Off()).Set("tooltipManager", "@CampTooltips"),
+				N("TrophiesButton", "TrophiesIconManager", "BoxCollider").Set("tooltipManager", "@CampTooltips"),
+				N("ConsoleDebugButton", "DebugConsoleButton", "BoxCollider"),
+				N("LogoutDebugButton", "DebugFBlogoutButton", "BoxCollider"));
+			return new List<SceneNode>
+			{
+				N("MapScene", "Loader", "Console").Set("topPanel", topPanel),
+				N("Map", "MapBackgroundInit", "UIDragObject").Set("levelsAreas", 90).Set("levelIconPrefab", iconPrefab)
+					.Set("mapBackgroundUIDrag", "@Map"),
+				camp,
+				tooltips,
+				N("MusicManager", "MusicManager", "AudioSource")
+			};
+		}
+
+		private static List<SceneNode> LevelScene()
+		{
+			SceneNode jewel = N("Jewel", "JewelManager", "BoxCollider", "UISprite")
+				.Set("overHolder", N("OverHolder").Add(N("SpriteOver", "UISprite", "UISpriteAnimation")))
+				.Set("spriteOver", "@OverHolder/SpriteOver").Set("spriteOverAnim", "@OverHolder/SpriteOver")
+				.Set("spriteOver2", N("SpriteOver2", "UISprite", "UISpriteAnimation")).Set("spriteOverAnim2", "@Jewel/SpriteOver2").AsPrefab();
+			string[] boosterNames = { "bomb", "breakice", "steal", "swap", "unlock" };
+			SceneNode[] boosters = new SceneNode[boosterNames.Length];
+			for (int i = 0; i < boosters.Length; i++)
+			{
+				boosters[i] = N("Booster_" + boosterNames[i], "BoosterIngameIconManager", "BoxCollider").Set("boosterName", boosterNames[i]);
+			}
+			return new List<SceneNode>
+			{
+				N("LevelScene", "Loader").Set("topPanel", N("TopPanel").Off().Add(
+					N("EndLevelButton", "EndLevelButtonManager", "BoxCollider").Set("settingsButton", N("SettingsButton", "SettingsPanelSwitcher", "BoxCollider")))),
+				N("PlayArea", "PlayArea")
+					.Set("jewelPrefab", jewel)
+					.Set("fieldPrefab", N("Field", "FieldManager", "UISprite").AsPrefab())
+					.Set("weaponBombPrefab", N("WeaponBomb", "WeaponBombManager", "UISprite").AsPrefab())
+					.Set("starBombPartManager", N("StarBombPart", "StarBombPartManager", "UISprite").AsPrefab())
+					.Set("flyScorePrefab", N("FlyScore", "FlyScoreManager").AsPrefab())
+					.Set("tutorialsManager", N("Tutorials", "TutorialPanelManager", "BoxCollider").Off())
+					.Set("amuletManager", N("Amulet", "AmuletManager").Set("amuletParts", 3)),
+				N("MovesCounter", "MovesCounter"),
+				N("PointsCounter", "PointsCounter"),
+				N("OnDemandBoosters", "OnDemandBoosters").Set("boosters", boosters),
+				N("LevelBackground", "LevelBackgroundInit").Set("backgroundSprite", N("BackgroundSprite", "UITexture")),
+				N("MusicManager", "MusicManager", "AudioSource")
+			};
+		}
+
+		#endregion
+
+		#region Dialogs
+
+		/// <summary>"DialogsPanel" with its Dialogs: one inactive window per dialog class of the game,
+		/// named after the class, with the buttons the class acts on.</summary>
+		private static SceneNode DialogsPanel(string scene)
+		{
+			List<SceneNode> windows = new List<SceneNode>();
+			Type dialogBase = SceneMaker.Resolve("DialogsParent");
+			if (dialogBase != null)
+			{
+				foreach (Type t in dialogBase.Assembly.GetTypes())
+				{
+					if (t.IsSubclassOf(dialogBase) && !t.IsAbstract)
+					{
+						windows.Add(Window(t.Name));
+					}
+				}
+			}
+			SceneNode panel = N("DialogsPanel", "Dialogs", "UIPanel")
+				.Set("dialogsWindows", windows.ToArray())
+				.Set("dialogsBackground", N("DialogsBackground", "UIPanel").Off())
+				.Set("loader", N("Loader", "LoaderManager").Off())
+				.Set("prelevelTutorial", N("PrelevelTutorial", "PreLevelTutorialPanelManager", "BoxCollider").Off()
+					.Set("arrowBoxBooster", N("ArrowBoxBooster", "ArrowPointerAnimator"))
+					.Set("tutorialCircle", N("TutorialCircle", "TutorialPrelevelCircleManager", "BoxCollider")))
+				.Set("audioListener", N("AudioListener", "AudioListener"));
+			if (scene == "StartScene")
+			{
+				panel.Set("firstLoader", "@FirstLoader");
+			}
+			if (scene == "LevelScene")
+			{
+				panel.Set("finishLevelAnimationManager", N("FinishLevelAnimation", "FinishLevelAnimationManager")
+					.Set("finishSuccess", N("FinishSuccess", "FinishSuccessManager", "BoxCollider"))
+					.Set("gameOver", N("GameOver", "GameOverManager", "BoxCollider")));
+			}
+			return panel;
+		}
+
+		private static SceneNode Window(string dialogClass)
+		{
+			SceneNode w = N(dialogClass == "LevelDialog" ? "LevelDialogPhone" : dialogClass, dialogClass).Off();
+			w.Add(Button("CloseButton", "close"));
+			switch (dialogClass)
+			{
+				case "GametypeDialog":
+					w.Add(Button("GuestButton", "guest"), Button("FacebookButton", "facebook"));
+					break;
+				case "ConnectionProblemDialog":
+					w.Add(Button("RetryButton", "retry"));
+					break;
+				case "BuyBoosterDialog":
+					w.Add(Button("PurchaseButton", "purchase"), Button("CancelButton", "cancel"));
+					break;
+				case "BuyMovesDialog":
+					w.Add(Button("PurchaseButton", "purchase"), Button("FinishButton", "finish"));
+					break;
+				case "DailyBonusDialog":
+					w.Add(Button("OkButton", "ok"), Button("ShareButton", "share"))
+						.Set("daysBackgrounds", 5).Set("daysTitles", 5).Set("daysNums", 5).Set("daysValues", 5);
+					break;
+				case "ExitDialog":
+					w.Add(Button("ExitButton", "exit"));
+					break;
+				case "FBloginDialog":
+					w.Add(Button("LoginButton", "login"));
+					break;
+				case "NeedCoinsDialog":
+					w.Add(Button("BuyButton", "buy"));
+					break;
+				case "SelectFriendsDialog":
+					w.Add(Button("SendButton", "send"), Button("InviteButton", "invite"))
+						.Set("boxPrefab", N("FriendBox", "FriendBoxManager").Off());
+					break;
+				case "SettingsDialogNew":
+					w.Add(Button("SoundButton", "sound"), Button("MusicButton", "music"));
+					foreach (string code in languageCodes)
+					{
+						w.Add(Button("Lang_" + code, code));
+					}
+					break;
+				case "LevelDialog":
+					SceneNode[] players = new SceneNode[4];
+					for (int i = 0; i < players.Length; i++)
+					{
+						players[i] = N("Player" + (i + 1), "Player").Set("button", N("Button", "PlayerLineButtonManager", "BoxCollider"));
+					}
+					w.Add(Button("PlayButton", "play")).Set("isForPhone", true).Set("players", players)
+						.Set("colorBoxBooster", N("ColorBoxBooster", "PreLevelBoosterManager", "BoxCollider"))
+						.Set("addMovesBooster", N("AddMovesBooster", "PreLevelBoosterManager", "BoxCollider"))
+						.Set("starBombBooster", N("StarBombBooster", "PreLevelBoosterManager", "BoxCollider"));
+					break;
+				case "GiftsDialog":
+					w.Set("linePrefab", N("GiftLine", "GiftLineManager").Off().Add(N("AcceptButton", "GiftLineButtonManager", "BoxCollider")));
+					break;
+				case "TrophiesDialog":
+					w.Set("holders", 8);
+					break;
+				case "BuyCoinsDialog":
+					w.Set("extraBoxes", 13);
+					break;
+				case "BuyLivesDialog":
+					w.Set("extraBoxes", 4);
+					break;
+				case "BuyExtraDialog":
+					w.Set("extraBoxes", 16).Set("checkBoxes", 16);
+					break;
+				default:
+					w.Add(Button("OkButton", "ok"));
+					break;
+			}
+			return w;
+		}
+
+		#endregion
+	}
+}
