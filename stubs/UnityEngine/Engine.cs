@@ -620,7 +620,7 @@ namespace UnityEngine
 			}
 		}
 
-		private static void StopCoroutines(MonoBehaviour owner)
+		internal static void StopCoroutines(MonoBehaviour owner)
 		{
 			foreach (Coroutine c in coroutines)
 			{
