@@ -35,8 +35,6 @@ public static class NGUITools
 		}
 		Vector3 p = t.localPosition;
 		t.localPosition = new Vector3(Mathf.Round(p.x), Mathf.Round(p.y), p.z);
-		Vector3 s = t.localScale;
-		t.localScale = new Vector3(Mathf.Round(s.x), Mathf.Round(s.y), 1f);
 	}
 
 	private static void Attach(GameObject parent, Transform t)
