@@ -399,6 +399,7 @@ public class JewelManager : MonoBehaviour
 		jc.hintJewelIds = null;
 		jc.hintAllowed = false;
 		jc.lastActionTime = Time.realtimeSinceStartup;
+		jc.lastActionCheckTime = Time.realtimeSinceStartup;
 		SoundEffectsController.Instance.PlayEffect(soundEffectsTypes.game_swap);
 		jc.SwapJewelWithAnim(jewelId, to.id);
 		jc.SwapJewelWithAnim(to.JewelId(), from.id);
