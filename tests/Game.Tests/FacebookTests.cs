@@ -61,15 +61,15 @@ namespace Game.Tests
 			FacebookMeResult me = null;
 			Facebook.instance.getMe( ( error, result ) => me = result );
 			Engine.Step();
-			Assert.Equal( "100000000000001", me.id );
+			Assert.Equal( "100000", me.id );
 			Assert.Equal( "Local Player", me.name );
 
 			IList friends = Data( Graph( "/me/friends?fields=id,name,picture" ) );
-			Assert.Equal( new[] { "Anna Berg", "Boris Lund" }, new[] { Field( friends[ 0 ], "name" ), Field( friends[ 1 ], "name" ) } );
+			Assert.Equal( new[] { "Anna Berg", "Boris Lund", "Clara Moss" }, new[] { Field( friends[ 0 ], "name" ), Field( friends[ 1 ], "name" ), Field( friends[ 2 ], "name" ) } );
 			string picture = Field( ( (Dictionary<string, object>)friends[ 0 ] )[ "picture" ], "data", "url" );
 			Assert.True( File.Exists( picture.Substring( "file://".Length ) ) );
 			IList invitable = Data( Graph( "/me/invitable_friends?fields=id,name,picture" ) );
-			Assert.Equal( "100000000000004", Field( invitable[ 0 ], "id" ) );
+			Assert.Equal( "100004", Field( invitable[ 0 ], "id" ) );
 
 			IList inbox = Data( Graph( "me/apprequests?access_token=" + token ) );
 			Assert.Single( inbox );
@@ -79,10 +79,10 @@ namespace Game.Tests
 
 			FacebookGameRequestContent content = new FacebookGameRequestContent();
 			content.requestActionType = FacebookGameRequestActionType.Send;
-			content.recipients = new List<string> { "100000000000002", "100000000000001" };
+			content.recipients = new List<string> { "100001", "100000" };
 			content.data = "{\"data\": {\"gift\": \"moves\", \"qty\": 1} }";
 			FacebookAndroid.showGameRequestDialog( content );
-			IList annasInbox = Data( Graph( "100000000000002/apprequests" ) );
+			IList annasInbox = Data( Graph( "100001/apprequests" ) );
 			Assert.Equal( "Local Player", Field( annasInbox[ 0 ], "from", "name" ) );
 			inbox = Data( Graph( "me/apprequests?access_token=" + token ) );
 			Assert.Equal( 2, inbox.Count );
