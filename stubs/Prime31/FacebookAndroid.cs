@@ -6,7 +6,7 @@ namespace Prime31
 {
 	public static class FacebookAndroid
 	{
-		public static void init( bool printKeyHash )
+		public static void init( bool flag )
 		{
 			Debug.Log( "[FacebookAndroid] init" );
 		}
