@@ -40,13 +40,13 @@ namespace Game.Tests
 			Srv.Host.Stop();
 		}
 
-		private MapBackgroundInit BootToMap()
+		private MapBackgroundInit BootToMap(string loginButton = "GuestButton")
 		{
 			SceneTable.Install();
 			Application.LoadLevel("StartScene");
 			Engine.Step();
-			Assert.True(Engine.RunUntil(() => GameObject.Find("GuestButton") != null, 20));
-			Assert.Null(PlayerInput.Tap("GuestButton"));
+			Assert.True(Engine.RunUntil(() => GameObject.Find(loginButton) != null, 20));
+			Assert.Null(PlayerInput.Tap(loginButton));
 			Assert.True(Engine.RunUntil(() => GameController.Instance.mapBackground != null && GameController.Instance.mapBackground.inited, 30));
 			Engine.Run(2f);
 			return GameController.Instance.mapBackground;
@@ -117,6 +117,43 @@ namespace Game.Tests
 			Assert.Null(PlayerInput.Tap("DialogsPanel/LevelDialogPhone(Clone)/PlayButton"));
 			Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "LevelScene", 5));
 			Assert.Equal(3, GameController.Instance.startLevel);
+		}
+
+		[Fact]
+		public void BackOnTheMapAfterALevelTheLevelDialogShowsTheResult()
+		{
+			BootToMap();
+			GameController gc = GameController.Instance;
+			gc.levelFinished = 3;
+			gc.levelFinishedStatus = "success";
+			gc.levelFinishedStars = 2;
+			gc.levelFinishedPoints = 2500;
+			gc.LoadLevel("MapScene");
+			Assert.True(Engine.RunUntil(() => Opened("LevelDialogPhone"), 10));
+
+			LevelDialog dialog = DialogsController.Instance.GetLevelDialog();
+			Assert.Equal("3", dialog.levelNumber.text);
+			Assert.False(dialog.prelevelPanel.activeSelf);
+			Assert.True(dialog.characters_win.enabled);
+			Assert.Equal("checkbox_mark", dialog.results.starsCheckpoint.spriteName);
+			Assert.Equal(new[] { "2500" }, dialog.results.scores.values);
+		}
+
+		[Fact]
+		public void ALevelDialogRanksTheFacebookFriendsScoresOnThatLevel()
+		{
+			Srv.User me = Srv.ServerState.FbUser("100000");
+			me.MaxLevel = 4;
+			me.Scores[1] = 1500;
+			me.Stars[1] = 1;
+			me.LastLoginDay = Srv.ServerState.Now.Date;
+			MapBackgroundInit map = BootToMap("FacebookButton");
+
+			Assert.True(Tap(map.iconsManagers[1]));
+			Engine.Run(0.5f);
+			Player[] rows = DialogsController.Instance.GetLevelDialog().players;
+			Assert.Equal(new[] { "#1 Boris 4,200", "#2 Anna 1,800", "#3 Local 1,500", "#4 Clara 1,100" },
+				rows.Select(r => r.number.text + " " + r.nameText.text + " " + r.score.text).ToArray());
 		}
 
 		[Fact]
