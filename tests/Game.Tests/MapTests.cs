@@ -157,6 +157,23 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AfterLevelOneTheMapLessonCirclesLevelTwoAndOpensIt()
+		{
+			user.MaxLevel = 2;
+			user.Stars.Remove(2);
+			user.Scores.Remove(2);
+			BootToMap();
+			Assert.True(Engine.RunUntil(() => GameObject.Find("TutorialCircle") != null, 5));
+			Engine.Run(1f);
+
+			Assert.Null(PlayerInput.Tap("TutorialCircle"));
+			Engine.Step();
+			Assert.True(Opened("LevelDialogPhone"));
+			Assert.Equal("2", DialogsController.Instance.GetLevelDialog().levelNumber.text);
+			Assert.False(DialogsController.Instance.dialogs.prelevelTutorial.gameObject.activeSelf);
+		}
+
+		[Fact]
 		public void APrelevelBoosterIsPaidInCoinsShownOnTheHudAndArmedForTheLevel()
 		{
 			user.Boosters["colorbox"] = 0;
