@@ -18,6 +18,7 @@ namespace PlayerStandIn
 		{
 			public readonly Dictionary<SceneNode, GameObject> made = new Dictionary<SceneNode, GameObject>();
 			public readonly List<SceneNode> order = new List<SceneNode>();
+			public readonly HashSet<KeyValuePair<Component, string>> set = new HashSet<KeyValuePair<Component, string>>();
 		}
 
 		public static Type Resolve(string typeName)
@@ -61,7 +62,7 @@ namespace PlayerStandIn
 			}
 			foreach (SceneNode node in b.order)
 			{
-				Fill(b.made[node], 0);
+				Fill(b, b.made[node], 0);
 			}
 			foreach (SceneNode node in b.order)
 			{
@@ -157,6 +158,7 @@ namespace PlayerStandIn
 				{
 					p.SetValue(c, converted);
 				}
+				b.set.Add(new KeyValuePair<Component, string>(c, member));
 				return;
 			}
 			foreach (string component in node.Components)
@@ -171,6 +173,10 @@ namespace PlayerStandIn
 
 		private static object Convert(Build b, GameObject owner, string member, Type type, object value)
 		{
+			if (value == null)
+			{
+				return null;
+			}
 			SceneNode node = value as SceneNode;
 			if (node != null)
 			{
@@ -192,7 +198,7 @@ namespace PlayerStandIn
 				Array array = Array.CreateInstance(element, (int)value);
 				for (int i = 0; i < array.Length; i++)
 				{
-					array.SetValue(Make(owner, member + i, element, 0), i);
+					array.SetValue(Make(b, owner, member + i, element, 0), i);
 				}
 				return array;
 			}
@@ -202,7 +208,7 @@ namespace PlayerStandIn
 				Array array = Array.CreateInstance(element, names.Length);
 				for (int i = 0; i < names.Length; i++)
 				{
-					array.SetValue(Make(owner, names[i], element, 0), i);
+					array.SetValue(Make(b, owner, names[i], element, 0), i);
 				}
 				return array;
 			}
@@ -273,7 +279,7 @@ namespace PlayerStandIn
 
 		/// <summary>A child object named after the member carrying the component (filled in turn), an empty
 		/// child for a GameObject, or a blank placeholder for art.</summary>
-		private static object Make(GameObject owner, string name, Type type, int depth)
+		private static object Make(Build b, GameObject owner, string name, Type type, int depth)
 		{
 			if (type == typeof(GameObject) || type == typeof(Transform))
 			{
@@ -296,7 +302,7 @@ namespace PlayerStandIn
 						child.AddComponent(label);
 					}
 				}
-				Fill(child, depth + 1);
+				Fill(b, child, depth + 1);
 				return c;
 			}
 			UnityEngine.Object art;
@@ -343,7 +349,7 @@ namespace PlayerStandIn
 			return !f.IsInitOnly;
 		}
 
-		private static void Fill(GameObject go, int depth)
+		private static void Fill(Build b, GameObject go, int depth)
 		{
 			foreach (Component c in go.GetComponents(typeof(Component)))
 			{
@@ -358,14 +364,14 @@ namespace PlayerStandIn
 					{
 						continue;
 					}
-					if ((UnityEngine.Object)f.GetValue(c))
+					if ((UnityEngine.Object)f.GetValue(c) || b.set.Contains(new KeyValuePair<Component, string>(c, f.Name)))
 					{
 						continue;
 					}
 					object value = Existing(c, type);
 					if (value == null && depth < MaxDepth)
 					{
-						value = Make(go, f.Name, type, depth);
+						value = Make(b, go, f.Name, type, depth);
 					}
 					if (value != null)
 					{
@@ -375,8 +381,8 @@ namespace PlayerStandIn
 			}
 		}
 
-		/// <summary>A component the scene would have wired instead of a new child: a collider or another
-		/// component of the object itself, or a controller (not a widget) on an ancestor.</summary>
+		/// <summary>A component the scene would have wired instead of a new child: one of the object itself
+		/// (its collider, say), or a controller (not a widget) on an ancestor.</summary>
 		private static object Existing(Component owner, Type type)
 		{
 			if (!typeof(Component).IsAssignableFrom(type) || type == typeof(Transform))
@@ -387,10 +393,6 @@ namespace PlayerStandIn
 			if (own != null && own != owner)
 			{
 				return own;
-			}
-			if (typeof(Collider).IsAssignableFrom(type))
-			{
-				return owner.gameObject.AddComponent(ConcreteType(type));
 			}
 			if (type.Namespace == "UnityEngine" || type.Name.StartsWith("UI", StringComparison.Ordinal))
 			{

@@ -196,12 +196,9 @@ namespace PlayerStandIn
 			{
 				panel.Set("firstLoader", "@FirstLoader");
 			}
-			if (scene == "LevelScene")
-			{
-				panel.Set("finishLevelAnimationManager", N("FinishLevelAnimation", "FinishLevelAnimationManager")
-					.Set("finishSuccess", N("FinishSuccess", "FinishSuccessManager", "BoxCollider"))
-					.Set("gameOver", N("GameOver", "GameOverManager", "BoxCollider")));
-			}
+			panel.Set("finishLevelAnimationManager", scene != "LevelScene" ? null : N("FinishLevelAnimation", "FinishLevelAnimationManager")
+				.Set("finishSuccess", N("FinishSuccess", "FinishSuccessManager", "BoxCollider"))
+				.Set("gameOver", N("GameOver", "GameOverManager", "BoxCollider")));
 			return panel;
 		}
 
@@ -218,13 +215,14 @@ namespace PlayerStandIn
 					w.Add(Button("RetryButton", "retry"));
 					break;
 				case "BuyBoosterDialog":
-					w.Add(Button("PurchaseButton", "purchase"), Button("CancelButton", "cancel"));
+					w.Add(Button("PurchaseButton", "purchase"), Button("CancelButton", "cancel")).Set("buyButtonCollider", "@BuyBoosterDialog/PurchaseButton");
 					break;
 				case "BuyMovesDialog":
-					w.Add(Button("PurchaseButton", "purchase"), Button("FinishButton", "finish"));
+					w.Add(Button("PurchaseButton", "purchase"), Button("FinishButton", "finish")).Set("movesButtonCollider", "@BuyMovesDialog/PurchaseButton");
 					break;
 				case "DailyBonusDialog":
 					w.Add(Button("OkButton", "ok"), Button("ShareButton", "share"))
+						.Set("okButtonCollider", "@DailyBonusDialog/OkButton").Set("okButtonBackground", "@DailyBonusDialog/OkButton")
 						.Set("daysBackgrounds", 5).Set("daysTitles", 5).Set("daysNums", 5).Set("daysValues", 5);
 					break;
 				case "ExitDialog":
