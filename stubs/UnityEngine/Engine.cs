@@ -726,6 +726,11 @@ namespace UnityEngine
 						Call(mb, "OnDestroy");
 					}
 				}
+				Transform parent = go.transform.parentTransform;
+				if (parent != null)
+				{
+					parent.children.Remove(go.transform);
+				}
 				foreach (GameObject g in tree)
 				{
 					g.destroyed = true;
@@ -733,11 +738,6 @@ namespace UnityEngine
 					{
 						c.destroyed = true;
 					}
-				}
-				Transform parent = go.transform.parentTransform;
-				if (parent != null)
-				{
-					parent.children.Remove(go.transform);
 				}
 				return;
 			}
@@ -759,8 +759,8 @@ namespace UnityEngine
 				{
 					Call(mb, "OnDestroy");
 				}
-				component.destroyed = true;
 				component.owner.components.Remove(component);
+				component.destroyed = true;
 				return;
 			}
 			obj.destroyed = true;
