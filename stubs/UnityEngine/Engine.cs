@@ -620,7 +620,7 @@ namespace UnityEngine
 			}
 		}
 
-		private static void StopCoroutines(MonoBehaviour owner)
+		internal static void StopCoroutines(MonoBehaviour owner)
 		{
 			foreach (Coroutine c in coroutines)
 			{
@@ -847,7 +847,7 @@ namespace UnityEngine
 			{
 				foreach (FieldInfo f in t.GetFields(Members))
 				{
-					if (f.IsNotSerialized || typeof(Delegate).IsAssignableFrom(f.FieldType))
+					if (f.IsDefined(typeof(NonSerializedAttribute), false) || typeof(Delegate).IsAssignableFrom(f.FieldType))
 					{
 						continue;
 					}
