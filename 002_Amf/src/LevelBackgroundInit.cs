@@ -114,11 +114,15 @@ public class LevelBackgroundInit : MonoBehaviour
             }
         }
 
-        // Retries with the next fallback group; after the third attempt r may still be null and is
-        // assigned anyway.
+        // Retries with the next fallback group; after the third attempt without a texture the board
+        // shows with no backdrop.
         if( r == null && c < 3 ) {
             c ++;
             InitPositionsToScreen( c );
+            return;
+        }
+        if( r == null ) {
+            GameLevelController.Instance.backgroundInited = true;
             return;
         }
 

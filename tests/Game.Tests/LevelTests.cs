@@ -1,0 +1,218 @@
+extern alias server;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using PlayerStandIn;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// Playing a level: a guest boots against the stand-in server and lands in level 1; other boards are
+	/// then loaded as the client's copy of a level, with the colours fixed by a tutor layout.
+	/// </summary>
+	[Collection("Engine")]
+	public class LevelTests : IDisposable
+	{
+		private const string Grid5 = "o o o o o,o o o o o,o o o o o,o o o o o,o o o o o";
+		private const string Colours = "1 2 3 1 2,3 4 5 3 4,1 1 2 1 5,4 5 3 4 3,2 3 4 5 1";
+		private readonly string dataDir = Path.Combine(Path.GetTempPath(), "level-tests-" + Guid.NewGuid().ToString("N"));
+
+		public LevelTests()
+		{
+			Environment.SetEnvironmentVariable("GAME_API_URL", server::GameServer.Host.Start(0) + "api/game/");
+			Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
+			Engine.Reset();
+			SceneTable.Install();
+			Application.LoadLevel("StartScene");
+			Assert.True(Engine.RunUntil(() => LevelReady() || GameObject.Find("GuestButton") != null, 60f));
+			PlayerInput.Tap("GuestButton");
+			Assert.True(Engine.RunUntil(LevelReady, 60f));
+		}
+
+		public void Dispose()
+		{
+			Engine.Reset();
+			server::GameServer.Host.Stop();
+			Environment.SetEnvironmentVariable("GAME_API_URL", null);
+			Environment.SetEnvironmentVariable("GAME_DATA_DIR", null);
+			Directory.Delete(dataDir, true);
+		}
+
+		private static bool LevelReady()
+		{
+			return Application.loadedLevelName == "LevelScene" && GameObject.Find("GameLevelController") != null
+				&& GameLevelController.Instance.inited && JewelsController.Instance.allowPlayerSwap;
+		}
+
+		private static LevelMap Board
+		{
+			get { return JewelsController.Instance.levelMap; }
+		}
+
+		/// <summary>Plays the given board as level <paramref name="id"/> (the client's copy of it).</summary>
+		private static void Play(string layout, string colours, int moves = 20, int id = 90)
+		{
+			Level level = new Level();
+			level.id = id;
+			level.gemsNo = 5;
+			level.moves = moves;
+			level.stars = new int[] { 100, 200, 300 };
+			level.key = "1";
+			level.layout = layout;
+			level.layoutTutor = colours;
+			GameController.Instance.levels[id] = level;
+			GameController.Instance.startLevel = id;
+			GameController.Instance.LoadLevel("LevelScene");
+			Engine.Run(0.5f);
+			Assert.True(Engine.RunUntil(LevelReady, 30f));
+		}
+
+		private static Jewel At(int x, int y)
+		{
+			Field f = Board.GetFieldByCoordinates(x, y);
+			return f.JewelId() < 0 ? null : Board.jewels[f.JewelId()];
+		}
+
+		private static void Drag(int x, int y, float dx, float dy)
+		{
+			Assert.Null(PlayerInput.Drag("Jewel" + Board.GetFieldByCoordinates(x, y).JewelId(), dx, dy));
+		}
+
+		private static string Label(string path)
+		{
+			return GameObject.Find(path).GetComponent<UILabel>().text;
+		}
+
+		[Fact]
+		public void FirstLevelShowsTheBoardMovesAndScore()
+		{
+			Assert.Equal(1, GameLevelController.Instance.levelId);
+			Assert.Equal(81, Board.jewels.Count);
+			Assert.Equal("key1_p1", At(4, 0).jManager.sprite.spriteName);
+			Assert.Equal("20", Label("MovesCounter/label"));
+			Assert.Equal("0", Label("PointsCounter/label"));
+			Assert.Equal("key1_background", GameObject.Find("PlayArea/Amulet/amuletBack").GetComponent<UISprite>().spriteName);
+			Assert.True(GameLevelController.Instance.touchAllowed);
+		}
+
+		[Fact]
+		public void LayoutGivesHolesLocksIceBlocksAndKeyParts()
+		{
+			Play("- o / k,o x * o,# o k o", "- 1 2 k,3 4 5 1,# 2 k 3");
+			Assert.Null(Board.GetFieldByCoordinates(0, 0));
+			Assert.True(Board.GetFieldByCoordinates(0, 2).blocked);
+			Assert.Equal(1, At(2, 0).locks);
+			Assert.Equal(2, At(1, 1).locks);
+			Assert.True(At(2, 1).frozen);
+			Assert.Equal("jewel2_lock1", At(2, 0).jManager.sprite.spriteName);
+			Assert.Equal("jewel5_ice", At(2, 1).jManager.sprite.spriteName);
+			Assert.Equal(2, GameLevelController.Instance.keyParts);
+			Assert.Equal(2, At(2, 2).visualType);
+			Assert.True(Board.GetFieldByCoordinates(2, 2).finisher);
+			Assert.False(Board.GetFieldByCoordinates(3, 0).finisher);
+		}
+
+		[Fact]
+		public void SwapWithoutMatchGoesBack()
+		{
+			Play(Grid5, Colours);
+			int a = At(0, 0).jManager.jewelId, b = At(1, 0).jManager.jewelId;
+			Drag(0, 0, 10f, 0f);
+			Engine.Run(1f);
+			Assert.Equal(a, At(0, 0).jManager.jewelId);
+			Assert.Equal(b, At(1, 0).jManager.jewelId);
+			Assert.Equal("20", Label("MovesCounter/label"));
+			Assert.True(JewelsController.Instance.allowPlayerSwap);
+		}
+
+		[Fact]
+		public void SwapMakingThreeSpendsAMoveScoresAndRefills()
+		{
+			Play(Grid5, Colours);
+			Drag(2, 2, 10f, 0f);
+			Assert.True(Engine.RunUntil(() => JewelsController.Instance.allowPlayerSwap, 10f));
+			Assert.Equal("19", Label("MovesCounter/label"));
+			Assert.True(GameLevelController.Instance.levelScores >= Config.score_threeGems);
+			Assert.Equal(GameLevelController.Instance.levelScores.ToString(), Label("PointsCounter/label"));
+			Assert.All(Board.fields, f => Assert.True(f.JewelId() >= 0));
+		}
+
+		[Fact]
+		public void MatchPeelsALockInsteadOfRemovingTheJewel()
+		{
+			Play("o o o o o,o o o o o,o / o o o,o o o o o,o o o o o", Colours);
+			Jewel locked = At(1, 2);
+			Drag(2, 2, 10f, 0f);
+			Engine.Run(0.3f);
+			Assert.Equal(0, locked.locks);
+			Assert.Same(locked, At(1, 2));
+		}
+
+		[Fact]
+		public void FourInARowMakesABombOnTheSwappedCell()
+		{
+			Play(Grid5, "1 2 3 1 2,3 4 5 3 4,1 1 2 1 5,4 5 1 4 3,2 3 4 5 1");
+			Drag(2, 2, 0f, -10f);
+			Engine.Run(0.3f);
+			Assert.True(At(2, 2).bomb);
+			Assert.Equal("jewel1_bomb", At(2, 2).jManager.sprite.spriteName);
+		}
+
+		[Fact]
+		public void StraightFiveMakesAColourBoxAndAnLMakesAStarBomb()
+		{
+			Play(Grid5, "1 2 3 1 2,3 4 5 3 4,1 1 2 1 1,4 5 1 4 3,2 3 4 5 2");
+			Drag(2, 2, 0f, -10f);
+			Engine.Run(0.3f);
+			Assert.Equal(JewelTypes.colorbox, At(2, 2).jewelType);
+			Play(Grid5, "1 2 3 1 2,3 4 5 3 4,1 1 2 1 5,4 5 1 4 3,2 3 1 5 1");
+			Drag(3, 2, -10f, 0f);
+			Engine.Run(0.3f);
+			Assert.Contains(Board.jewels.Values, j => j.fiery);
+		}
+
+		[Fact]
+		public void ColourBoxSwappedClearsThatColour()
+		{
+			Play(Grid5, Colours);
+			JewelsController.Instance.ConvertJewelToColorbox(At(2, 2));
+			Drag(2, 2, 0f, 10f);
+			Engine.Run(0.25f);
+			Assert.Equal("19", Label("MovesCounter/label"));
+			Engine.Run(1f);
+			Assert.DoesNotContain(Board.jewels.Values, j => j.jewelType == JewelTypes.colorbox);
+			Assert.True(Engine.RunUntil(() => JewelsController.Instance.allowPlayerSwap, 10f));
+		}
+
+		[Fact]
+		public void IdleBoardShowsAHintAndABoardWithoutMovesIsReshuffled()
+		{
+			Play(Grid5, Colours);
+			Engine.Run(7f);
+			Assert.NotNull(JewelsController.Instance.hintJewelIds);
+			Assert.Equal(3, JewelsController.Instance.hintJewelIds.Count);
+			Play("o o o,o o o,o o o", "1 2 1,3 4 3,1 2 1");
+			string colours = "";
+			foreach (Field f in Board.fields)
+			{
+				colours += Board.jewels[f.JewelId()].visualType;
+			}
+			Assert.NotEqual("121343121", colours);
+		}
+
+		[Fact]
+		public void KeyPartAtTheBottomFinishesTheLevelAndSavesIt()
+		{
+			Play("o o o o o,o o o o o,o o o o o,o o o o o,o o k o o", "1 2 3 1 2,3 4 5 3 4,1 1 2 1 5,4 5 3 4 3,2 3 k 5 1", 5, 1);
+			Drag(2, 2, 10f, 0f);
+			Assert.True(Engine.RunUntil(() => GameController.Instance.levelFinished == 1, 30f));
+			Assert.Equal(1, GameLevelController.Instance.keyPartsCollected);
+			Assert.Equal("success", GameController.Instance.levelFinishedStatus);
+			Assert.Equal(3, GameController.Instance.levelFinishedStars);
+			Assert.True(GameObject.Find("FinishSuccess") != null);
+			Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "MapScene", 20f));
+		}
+	}
+}
