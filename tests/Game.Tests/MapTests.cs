@@ -87,6 +87,20 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void EachBlockOfTwentyLevelsIsPlacedOnItsOwnSlice()
+		{
+			user.MaxLevel = 21;
+			MapBackgroundInit map = BootToMap();
+
+			LevelIconManager first = map.iconsManagers[1];
+			LevelIconManager next = map.iconsManagers[21];
+			Assert.Same(map.levelsAreas[1].transform, next.transform.parent);
+			Assert.Equal(map.map_tex_width, next.transform.localPosition.x - first.transform.localPosition.x, 1);
+			Assert.Equal(first.transform.localPosition.y, next.transform.localPosition.y, 1);
+			Assert.False(map.iconsManagers[7].gameObject.activeSelf);
+		}
+
+		[Fact]
 		public void ScrollingOntoASliceNotDownloadedShowsMapLoadingDialog()
 		{
 			MapBackgroundInit map = BootToMap();
