@@ -6,8 +6,8 @@ using UnityEngine;
 public class ArrowPointerAnimator : MonoBehaviour
 {
 	public Vector3 objBasePosition;
-	public float amplitude = 10f;
-	public float speed = 6f;
+	private const float amplitude = 10f;
+	private const float speed = 6f;
 
 	private Vector3 lastPosition;
 

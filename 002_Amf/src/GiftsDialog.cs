@@ -8,10 +8,11 @@ public class GiftsDialog : DialogsParent
 {
 	public GiftLineManager linePrefab;
 	public Transform linesHolder;
-	public float lineHeight = 90f;
 
 	public int tabMode;
 	public bool clickAllowed = true;
+
+	private const float lineHeight = 90f;
 
 	private List<GameObject> lines = new List<GameObject>();
 

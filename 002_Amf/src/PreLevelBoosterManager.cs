@@ -12,10 +12,9 @@ public class PreLevelBoosterManager : MonoBehaviour
 	public UISprite lockSprite;
 
 	[HideInInspector]
-	public Boosters boosterName;
-	[HideInInspector]
 	public bool selected;
 
+	private Boosters boosterName;
 	private bool free;
 	private LevelDialog dialog;
 

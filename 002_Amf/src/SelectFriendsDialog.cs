@@ -9,10 +9,11 @@ public class SelectFriendsDialog : DialogsParent
 {
 	public FriendBoxManager boxPrefab;
 	public UIScrollView scrollView;
-	public float boxHeight = 80f;
 
 	public string forGift;
 	public bool autoselectAll;
+
+	private const float boxHeight = 80f;
 
 	private List<FriendBoxManager> boxes = new List<FriendBoxManager>();
 

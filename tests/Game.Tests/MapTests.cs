@@ -258,6 +258,28 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AFacebookUsersGiftsOpenAsRowsAndAcceptingALifeCreditsIt()
+		{
+			Srv.User me = Srv.ServerState.FbUser("100000");
+			me.MaxLevel = 4;
+			me.Lives = 3;
+			me.LastLoginDay = Srv.ServerState.Now.Date;
+			BootToMap("FacebookButton");
+			GiftsIconManager gifts = GameController.Instance.giftsIcon;
+			Assert.Equal("1", gifts.num.text);
+
+			Assert.True(Tap(gifts));
+			Engine.Run(0.5f);
+			Assert.True(Opened("GiftsDialog"));
+			GiftLineManager row = GameObject.Find("GiftLine(Clone)").GetComponent<GiftLineManager>();
+			Assert.Equal("btn_accept", row.buttonTitle.key);
+			Assert.True(Tap(row.gameObject.GetComponentInChildren<GiftLineButtonManager>()));
+			Engine.Run(1f);
+			Assert.Equal(4, me.Lives);
+			Assert.Equal("btn_sendback", row.buttonTitle.key);
+		}
+
+		[Fact]
 		public void FreeCoinsArePaidThroughTheServerWhenTheTimerRunsOut()
 		{
 			BootToMap();
