@@ -10,7 +10,7 @@ namespace UnityEngine
 		internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
 		internal bool done;
 		internal object waitingFor;
-		internal float resumeTime;
+		internal double resumeTime;
 		internal int waitFrame;
 
 		internal Coroutine(MonoBehaviour owner, IEnumerator routine)

@@ -18,9 +18,9 @@ namespace UnityEngine
 		public static Action<string> Log = delegate(string text) { System.Console.WriteLine(text); };
 		public static float RequestTimeoutSeconds = 10f;
 
-		internal static float time;
+		internal static double time;
 		internal static float deltaTime;
-		internal static float realtime;
+		internal static double realtime;
 		internal static float timeScale = 1f;
 		internal static int frameCount;
 		internal static string loadedLevelName = "";
@@ -39,7 +39,7 @@ namespace UnityEngine
 		{
 			public MonoBehaviour target;
 			public string method;
-			public float time;
+			public double time;
 			public float repeat;
 			public int frame;
 		}
@@ -84,9 +84,9 @@ namespace UnityEngine
 			{
 				tracked.Clear();
 			}
-			time = 0f;
+			time = 0;
 			deltaTime = 0f;
-			realtime = 0f;
+			realtime = 0;
 			frameCount = 0;
 			timeScale = 1f;
 			loadedLevelName = "";
@@ -99,7 +99,7 @@ namespace UnityEngine
 		{
 			WaitForTracked();
 			frameCount++;
-			realtime += FrameTime;
+			realtime = frameCount / 30.0;
 			deltaTime = FrameTime * timeScale;
 			time += deltaTime;
 
@@ -139,8 +139,8 @@ namespace UnityEngine
 
 		public static void Run(float seconds)
 		{
-			float end = realtime + seconds;
-			while (realtime < end - 0.0001f)
+			double end = realtime + seconds;
+			while (realtime < end - 0.0001)
 			{
 				Step();
 			}
@@ -148,10 +148,10 @@ namespace UnityEngine
 
 		public static bool RunUntil(Func<bool> done, float maxSeconds)
 		{
-			float end = realtime + maxSeconds;
+			double end = realtime + maxSeconds;
 			while (!done())
 			{
-				if (realtime >= end - 0.0001f)
+				if (realtime >= end - 0.0001)
 				{
 					return false;
 				}

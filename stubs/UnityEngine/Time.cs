@@ -5,7 +5,7 @@ namespace UnityEngine
 	{
 		public static float time
 		{
-			get { return Engine.time; }
+			get { return (float)Engine.time; }
 		}
 
 		public static float deltaTime
@@ -15,7 +15,7 @@ namespace UnityEngine
 
 		public static float realtimeSinceStartup
 		{
-			get { return Engine.realtime; }
+			get { return (float)Engine.realtime; }
 		}
 
 		public static float timeScale
