@@ -124,8 +124,8 @@ namespace PlayerStandIn
 			return new List<SceneNode>
 			{
 				N("MapScene", "Loader", "Console").Set("topPanel", topPanel),
-				N("Map", "MapBackgroundInit", "UIDragObject").Set("levelsAreas", 90).Set("levelIconPrefab", iconPrefab)
-					.Set("mapBackgroundUIDrag", "@Map"),
+				N("Map", "MapBackgroundInit", "UIDragObject", "BoxCollider").Set("levelsAreas", 90).Set("levelIconPrefab", iconPrefab)
+					.Set("mapBackgroundUIDrag", "@Map").Set("UIDragObject.target", "@Map"),
 				camp,
 				tooltips,
 				N("MusicManager", "MusicManager", "AudioSource")
