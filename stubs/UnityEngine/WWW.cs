@@ -6,6 +6,7 @@ using System.IO;
 using System.Net;
 using System.Net.Http;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 
 namespace UnityEngine
@@ -110,7 +111,7 @@ namespace UnityEngine
 					SocketsHttpHandler handler = new SocketsHttpHandler();
 					handler.SslOptions.RemoteCertificateValidationCallback = delegate { return true; };
 					client = new HttpClient(handler);
-					client.Timeout = TimeSpan.FromSeconds(Engine.RequestTimeoutSeconds);
+					client.Timeout = Timeout.InfiniteTimeSpan;
 				}
 				return client;
 			}
@@ -118,13 +119,15 @@ namespace UnityEngine
 
 		private Task Send(HttpRequestMessage request)
 		{
+			TimeSpan limit = TimeSpan.FromSeconds(Engine.RequestTimeoutSeconds);
 			Task t = Task.Run(async delegate
 			{
 				try
 				{
-					using (HttpResponseMessage response = await Client.SendAsync(request))
+					using (CancellationTokenSource cts = new CancellationTokenSource(limit))
+					using (HttpResponseMessage response = await Client.SendAsync(request, cts.Token))
 					{
-						byte[] body = await response.Content.ReadAsByteArrayAsync();
+						byte[] body = await response.Content.ReadAsByteArrayAsync(cts.Token);
 						if (!response.IsSuccessStatusCode)
 						{
 							failure = (int)response.StatusCode + " " + response.ReasonPhrase;
