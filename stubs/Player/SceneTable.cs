@@ -242,7 +242,7 @@ namespace PlayerStandIn
 					w.Add(Button("SoundButton", "sound"), Button("MusicButton", "music"));
 					foreach (string code in languageCodes)
 					{
-						w.Add(Button("Lang_" + code, code));
+						w.Add(Button("Lang" + char.ToUpperInvariant(code[0]) + code.Substring(1), code));
 					}
 					break;
 				case "LevelDialog":
@@ -260,7 +260,15 @@ namespace PlayerStandIn
 					w.Set("linePrefab", N("GiftLine", "GiftLineManager").Off().Add(N("AcceptButton", "GiftLineButtonManager", "BoxCollider")));
 					break;
 				case "TrophiesDialog":
-					w.Set("holders", 8);
+					SceneNode[] holders = new SceneNode[8];
+					for (int i = 0; i < holders.Length; i++)
+					{
+						holders[i] = N("Holder" + (i + 1), "TrophiesHolder", "BoxCollider");
+					}
+					w.Set("holders", holders);
+					break;
+				case "FreeCoinsDialog":
+					w.Add(Button("CollectButton", "collect"));
 					break;
 				case "BuyCoinsDialog":
 					w.Set("extraBoxes", 13);
