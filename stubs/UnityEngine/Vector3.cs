@@ -17,13 +17,6 @@ namespace UnityEngine
 			this.z = z;
 		}
 
-		public Vector3(float x, float y)
-		{
-			this.x = x;
-			this.y = y;
-			z = 0f;
-		}
-
 		public static Vector3 zero
 		{
 			get { return new Vector3(0f, 0f, 0f); }
@@ -59,17 +52,7 @@ namespace UnityEngine
 			return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
 		}
 
-		public static Vector3 operator -(Vector3 a)
-		{
-			return new Vector3(-a.x, -a.y, -a.z);
-		}
-
 		public static Vector3 operator *(Vector3 a, float d)
-		{
-			return new Vector3(a.x * d, a.y * d, a.z * d);
-		}
-
-		public static Vector3 operator *(float d, Vector3 a)
 		{
 			return new Vector3(a.x * d, a.y * d, a.z * d);
 		}
@@ -88,16 +71,6 @@ namespace UnityEngine
 		public static bool operator !=(Vector3 a, Vector3 b)
 		{
 			return !(a == b);
-		}
-
-		public static implicit operator Vector3(Vector2 v)
-		{
-			return new Vector3(v.x, v.y, 0f);
-		}
-
-		public static implicit operator Vector2(Vector3 v)
-		{
-			return new Vector2(v.x, v.y);
 		}
 
 		public override bool Equals(object other)
