@@ -35,7 +35,7 @@ namespace UnityEngine
 			return new Quaternion(ax * s, ay * s, az * s, (float)Math.Cos(half));
 		}
 
-		public static Quaternion Inverse(Quaternion q)
+		internal static Quaternion Inverse(Quaternion q)
 		{
 			return new Quaternion(-q.x, -q.y, -q.z, q.w);
 		}

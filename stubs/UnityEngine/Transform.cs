@@ -57,16 +57,6 @@ namespace UnityEngine
 			set { localPosition = parentTransform == null ? value : parentTransform.InverseTransformPoint(value); }
 		}
 
-		public int childCount
-		{
-			get { return children.Count; }
-		}
-
-		public Transform GetChild(int index)
-		{
-			return children[index];
-		}
-
 		public void Rotate(Vector3 eulerAngles)
 		{
 			localRotation = localRotation * Quaternion.Euler(eulerAngles.x, eulerAngles.y, eulerAngles.z);
