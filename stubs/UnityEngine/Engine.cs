@@ -930,6 +930,10 @@ namespace UnityEngine
 					SceneBuilder(name);
 				}
 			}
+			catch (Exception e)
+			{
+				Log("Exception while building scene " + name + ": " + e);
+			}
 			finally
 			{
 				building--;
