@@ -106,7 +106,13 @@ namespace PlayerStandIn
 				N("ConsoleButton", "ConsoleButtonManager", "BoxCollider").Set("settingsButton", "@SettingsButton"));
 			settings.Set("panel", settingsPanel);
 			SceneNode tooltips = N("CampTooltips", "CampStoryTrophiesTooltips");
-			SceneNode camp = N("Camp", "CampManager").Off().Set("items", 10);
+			SceneNode[] campItems = new SceneNode[10];
+			for (int i = 0; i < campItems.Length; i++)
+			{
+				campItems[i] = N("Item" + (i + 1), "CampItemManager", "BoxCollider").Set("manager", "@Camp").Set("collider", "@Camp/Item" + (i + 1));
+			}
+			SceneNode camp = N("Camp", "CampManager").Off().Set("items", campItems)
+				.Set("background1", N("Background1", "UITexture", "BoxCollider")).Set("background2", N("Background2", "UITexture", "BoxCollider"));
 			SceneNode topPanel = N("TopPanel").Off().Add(
 				N("CoinsButton", "CoinsButtonManager", "BoxCollider"),
 				N("LivesButton", "LivesManager", "BoxCollider"),
@@ -125,7 +131,9 @@ namespace PlayerStandIn
 			{
 				N("MapScene", "Loader", "Console").Set("topPanel", topPanel),
 				N("Map", "MapBackgroundInit", "UIDragObject", "BoxCollider").Set("levelsAreas", 90).Set("levelIconPrefab", iconPrefab)
-					.Set("mapBackgroundUIDrag", "@Map").Set("UIDragObject.target", "@Map"),
+					.Set("mapBackgroundUIDrag", "@Map").Set("UIDragObject.target", "@Map")
+					.Set("moreLevels", N("MoreLevels", "UISprite").Set("enabled", false))
+					.Set("panel", N("MapPanel", "UIPanel").Set("clipRange", new Vector4(Screen.width * 0.5f, 0f, Screen.width, Screen.height))),
 				camp,
 				tooltips,
 				N("MusicManager", "MusicManager", "AudioSource")

@@ -71,7 +71,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void MapShowsTheLevelsUpToMaxLevelWithStarsAndScrollsToTheCurrentOne()
+		public void MapShowsTheLevelsUpToMaxLevelWithStarsAndTheCurrentOneOnScreen()
 		{
 			MapBackgroundInit map = BootToMap();
 
@@ -83,11 +83,11 @@ namespace Game.Tests
 			Assert.Equal("level_placeholder_active", map.iconsManagers[4].iconSprite.spriteName);
 			Assert.Equal("4", map.iconsManagers[4].num.text);
 			float iconOnScreen = map.iconsManagers[4].transform.localPosition.x + map.transform.localPosition.x;
-			Assert.Equal(GameController.Instance.screenWidth * GameController.Instance.pixelSize * 0.5f, iconOnScreen, 1);
+			Assert.InRange(iconOnScreen, 0f, Screen.width);
 		}
 
 		[Fact]
-		public void EachBlockOfTwentyLevelsIsPlacedOnItsOwnSlice()
+		public void EachBlockOfTwentyLevelsIsOnItsOwnSliceAndTheMapCentresTheCurrentLevel()
 		{
 			user.MaxLevel = 21;
 			MapBackgroundInit map = BootToMap();
@@ -98,6 +98,7 @@ namespace Game.Tests
 			Assert.Equal(map.map_tex_width, next.transform.localPosition.x - first.transform.localPosition.x, 1);
 			Assert.Equal(first.transform.localPosition.y, next.transform.localPosition.y, 1);
 			Assert.False(map.iconsManagers[7].gameObject.activeSelf);
+			Assert.Equal(Screen.width * 0.5f, next.transform.localPosition.x + map.transform.localPosition.x, 1);
 		}
 
 		[Fact]
@@ -280,6 +281,35 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheTrophiesDialogPagesBySwipe()
+		{
+			BootToMap();
+			Assert.Null(PlayerInput.Tap("TrophiesButton"));
+			Engine.Run(1f);
+			TrophiesDialog trophies = DialogsController.Instance.GetDialog("TrophiesDialog") as TrophiesDialog;
+			Assert.Equal(1, trophies.currentScreen);
+
+			Assert.Null(PlayerInput.Drag(PlayerInput.Path(trophies.holders[0].gameObject), -200f, 0f));
+			Assert.Equal(2, trophies.currentScreen);
+			Assert.Equal("trophy_9_pre", trophies.holders[0].backgroundDescription.key);
+		}
+
+		[Fact]
+		public void SettingsChangeTheLanguageAndSwitchSoundOff()
+		{
+			BootToMap();
+			Assert.Null(PlayerInput.Tap("SettingsButton"));
+			Assert.Null(PlayerInput.Tap("LanguageButton"));
+			Assert.True(Opened("SettingsDialogNew"));
+
+			Assert.Null(PlayerInput.Tap("LangDe"));
+			Assert.Null(PlayerInput.Tap("SoundButton"));
+			Assert.Equal("German", Localization.language);
+			Assert.Equal("de", PlayerPrefs.GetString("language"));
+			Assert.Equal(0, PlayerPrefs.GetInt("sound"));
+		}
+
+		[Fact]
 		public void FreeCoinsArePaidThroughTheServerWhenTheTimerRunsOut()
 		{
 			BootToMap();
@@ -287,7 +317,7 @@ namespace Game.Tests
 			Engine.Run(1.5f);
 			Assert.True(Opened("FreeCoinsDialog"));
 
-			Assert.Null(PlayerInput.Tap("DialogsPanel/FreeCoinsDialog(Clone)/OkButton"));
+			Assert.Null(PlayerInput.Tap("DialogsPanel/FreeCoinsDialog(Clone)/CollectButton"));
 			Engine.Run(0.5f);
 			Assert.Equal(500 + Config.free_coins_amount, user.Coins);
 			Assert.Equal((500 + Config.free_coins_amount).ToString(), GameController.Instance.coinsButton.label.text);
