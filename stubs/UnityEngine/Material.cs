@@ -9,7 +9,6 @@ namespace UnityEngine
 		public Material(Shader shader)
 		{
 			this.shader = shader;
-			name = shader == null ? "" : shader.name;
 		}
 	}
 }
