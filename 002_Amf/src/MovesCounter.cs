@@ -39,7 +39,7 @@ public class MovesCounter : MonoBehaviour
 	public void CheckMovesLeft()
 	{
 		GameLevelController glc = GameLevelController.Instance;
-		if (glc.movesLeft > 0 || glc.keyPartsCollected == glc.keyParts || !glc.touchAllowed)
+		if (glc.movesLeft > 0 || (glc.keyParts > 0 && glc.keyPartsCollected == glc.keyParts) || !glc.touchAllowed)
 			return;
 		glc.touchAllowed = false;
 		DialogsController.Instance.Show(DialogsController.Instance.GetDialog("BuyMovesDialog").gameObject, false);

@@ -214,5 +214,28 @@ namespace Game.Tests
 			Assert.True(GameObject.Find("FinishSuccess") != null);
 			Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "MapScene", 20f));
 		}
+
+		[Fact]
+		public void OutOfMovesOffersMovesAndGivingUpFailsTheLevel()
+		{
+			Play(Grid5, Colours, 1);
+			Drag(2, 2, 10f, 0f);
+			Assert.True(Engine.RunUntil(() => DialogsController.Instance.IsDialogOpened("BuyMovesDialog(Clone)"), 10f));
+			Assert.False(GameLevelController.Instance.touchAllowed);
+			Assert.Null(PlayerInput.Tap("FinishButton"));
+			Assert.Equal("fail", GameController.Instance.levelFinishedStatus);
+			Assert.Equal(0, GameController.Instance.levelFinishedStars);
+			Assert.True(Engine.RunUntil(() => GameObject.Find("GameOver") != null, 2f));
+		}
+
+		[Fact]
+		public void ExitButtonAsksAndLeavingGoesToTheMap()
+		{
+			Assert.Null(PlayerInput.Tap("EndLevelButton"));
+			Assert.True(DialogsController.Instance.IsDialogOpened("ExitDialog(Clone)"));
+			Assert.Null(PlayerInput.Tap("ExitButton"));
+			Assert.Equal("fail", GameController.Instance.levelFinishedStatus);
+			Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "MapScene", 20f));
+		}
 	}
 }
