@@ -1,4 +1,6 @@
 // Stand-in for the Prime31 plug-ins' error object, built from the JSON the plug-in reports.
+using System.Collections.Generic;
+
 namespace Prime31
 {
 	public class P31Error
@@ -8,7 +10,7 @@ namespace Prime31
 		public static P31Error errorFromJson( string json )
 		{
 			P31Error error = new P31Error();
-			var fields = Json.decode( json ) as System.Collections.Generic.Dictionary<string, object>;
+			Dictionary<string, object> fields = Json.decode( json ) as Dictionary<string, object>;
 			error.message = fields != null && fields.ContainsKey( "message" ) ? fields[ "message" ].ToString() : json;
 			return error;
 		}
