@@ -1,0 +1,285 @@
+extern alias server;
+using System;
+using System.IO;
+using System.Linq;
+using PlayerStandIn;
+using UnityEngine;
+using Xunit;
+using Srv = server::GameServer;
+
+namespace Game.Tests
+{
+	/// <summary>World map and HUD (jobs M1, M2, H1-H4): a returning guest boots against the stand-in
+	/// server into MapScene, built from the player's scene table.</summary>
+	[Collection("Engine")]
+	public class MapTests : IDisposable
+	{
+		private Srv.User user;
+
+		public MapTests()
+		{
+			string url = Srv.Host.Start(0);
+			Srv.ServerState.Reset();
+			Environment.SetEnvironmentVariable("GAME_API_URL", url + "api/game/");
+			Environment.SetEnvironmentVariable("GAME_DATA_DIR", Path.Combine(Path.GetTempPath(), "maptests-" + Guid.NewGuid().ToString("N")));
+			Engine.Log = delegate(string text) { };
+			Engine.Reset();
+			user = Srv.ServerState.MobileUserForDevice(SystemInfo.deviceUniqueIdentifier);
+			user.MaxLevel = 4;
+			user.Stars[1] = 3;
+			user.Stars[2] = 1;
+			user.Scores[1] = 5000;
+			user.Scores[2] = 3000;
+			user.LastLoginDay = Srv.ServerState.Now.Date;
+		}
+
+		public void Dispose()
+		{
+			Engine.SceneBuilder = null;
+			Engine.Reset();
+			Srv.Host.Stop();
+		}
+
+		private MapBackgroundInit BootToMap(string loginButton = "GuestButton")
+		{
+			SceneTable.Install();
+			Application.LoadLevel("StartScene");
+			Engine.Step();
+			Assert.True(Engine.RunUntil(() => GameObject.Find(loginButton) != null, 20));
+			Assert.Null(PlayerInput.Tap(loginButton));
+			Assert.True(Engine.RunUntil(() => GameController.Instance.mapBackground != null && GameController.Instance.mapBackground.inited, 30));
+			Engine.Run(2f);
+			return GameController.Instance.mapBackground;
+		}
+
+		private static bool Tap(Component c)
+		{
+			Collider collider = c.GetComponent<Collider>();
+			if (!c.gameObject.activeInHierarchy || (collider != null && !collider.enabled))
+			{
+				return false;
+			}
+			c.gameObject.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+			c.gameObject.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+			c.gameObject.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
+			return true;
+		}
+
+		private static bool Opened(string dialog)
+		{
+			return DialogsController.Instance.IsDialogOpened(dialog + "(Clone)");
+		}
+
+		[Fact]
+		public void MapShowsTheLevelsUpToMaxLevelWithStarsAndScrollsToTheCurrentOne()
+		{
+			MapBackgroundInit map = BootToMap();
+
+			Assert.Equal(new[] { 1, 2, 3, 4 }, map.iconsManagers.Keys.OrderBy(k => k).ToArray());
+			Assert.Equal("stars_3", map.iconsManagers[1].starsSprite.spriteName);
+			Assert.Equal("stars_1", map.iconsManagers[2].starsSprite.spriteName);
+			Assert.False(map.iconsManagers[3].starsSprite.enabled);
+			Assert.Equal("level_placeholder_normal", map.iconsManagers[3].iconSprite.spriteName);
+			Assert.Equal("level_placeholder_active", map.iconsManagers[4].iconSprite.spriteName);
+			Assert.Equal("4", map.iconsManagers[4].num.text);
+			float iconOnScreen = map.iconsManagers[4].transform.localPosition.x + map.transform.localPosition.x;
+			Assert.Equal(GameController.Instance.screenWidth * GameController.Instance.pixelSize * 0.5f, iconOnScreen, 1);
+		}
+
+		[Fact]
+		public void EachBlockOfTwentyLevelsIsPlacedOnItsOwnSlice()
+		{
+			user.MaxLevel = 21;
+			MapBackgroundInit map = BootToMap();
+
+			LevelIconManager first = map.iconsManagers[1];
+			LevelIconManager next = map.iconsManagers[21];
+			Assert.Same(map.levelsAreas[1].transform, next.transform.parent);
+			Assert.Equal(map.map_tex_width, next.transform.localPosition.x - first.transform.localPosition.x, 1);
+			Assert.Equal(first.transform.localPosition.y, next.transform.localPosition.y, 1);
+			Assert.False(map.iconsManagers[7].gameObject.activeSelf);
+		}
+
+		[Fact]
+		public void ScrollingOntoASliceNotDownloadedShowsMapLoadingDialog()
+		{
+			MapBackgroundInit map = BootToMap();
+			string slices = Path.Combine(Application.persistentDataPath, "MapBackgrounds", retinaProAtlasController.realDeviceName);
+			foreach (string file in Directory.GetFiles(slices))
+			{
+				File.Delete(file);
+			}
+
+			map.transform.localPosition -= new Vector3(map.map_tex_width * 4f, 0f, 0f);
+			Engine.Step();
+
+			Assert.True(Opened("MapLoadingDialog"));
+		}
+
+		[Fact]
+		public void TappingALevelOpensItsPrelevelDialogAndPlayStartsIt()
+		{
+			MapBackgroundInit map = BootToMap();
+
+			Assert.True(Tap(map.iconsManagers[3]));
+			Engine.Step();
+			LevelDialog dialog = DialogsController.Instance.GetLevelDialog();
+			Assert.True(Opened("LevelDialogPhone"));
+			Assert.Equal("prelevel", dialog.mode);
+			Assert.Equal("3", dialog.levelNumber.text);
+
+			Assert.Null(PlayerInput.Tap("DialogsPanel/LevelDialogPhone(Clone)/PlayButton"));
+			Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "LevelScene", 5));
+			Assert.Equal(3, GameController.Instance.startLevel);
+		}
+
+		[Fact]
+		public void BackOnTheMapAfterALevelTheLevelDialogShowsTheResult()
+		{
+			BootToMap();
+			GameController gc = GameController.Instance;
+			gc.levelFinished = 3;
+			gc.levelFinishedStatus = "success";
+			gc.levelFinishedStars = 2;
+			gc.levelFinishedPoints = 2500;
+			gc.LoadLevel("MapScene");
+			Assert.True(Engine.RunUntil(() => Opened("LevelDialogPhone"), 10));
+
+			LevelDialog dialog = DialogsController.Instance.GetLevelDialog();
+			Assert.Equal("3", dialog.levelNumber.text);
+			Assert.False(dialog.prelevelPanel.activeSelf);
+			Assert.True(dialog.characters_win.enabled);
+			Assert.Equal("checkbox_mark", dialog.results.starsCheckpoint.spriteName);
+			Assert.Equal(new[] { "2500" }, dialog.results.scores.values);
+		}
+
+		[Fact]
+		public void ALevelDialogRanksTheFacebookFriendsScoresOnThatLevel()
+		{
+			Srv.User me = Srv.ServerState.FbUser("100000");
+			me.MaxLevel = 4;
+			me.Scores[1] = 1500;
+			me.Stars[1] = 1;
+			me.LastLoginDay = Srv.ServerState.Now.Date;
+			MapBackgroundInit map = BootToMap("FacebookButton");
+
+			Assert.True(Tap(map.iconsManagers[1]));
+			Engine.Run(0.5f);
+			Player[] rows = DialogsController.Instance.GetLevelDialog().players;
+			Assert.Equal(new[] { "#1 Boris 4,200", "#2 Anna 1,800", "#3 Local 1,500", "#4 Clara 1,100" },
+				rows.Select(r => r.number.text + " " + r.nameText.text + " " + r.score.text).ToArray());
+		}
+
+		[Fact]
+		public void AfterLevelOneTheMapLessonCirclesLevelTwoAndOpensIt()
+		{
+			user.MaxLevel = 2;
+			user.Stars.Remove(2);
+			user.Scores.Remove(2);
+			BootToMap();
+			Assert.True(Engine.RunUntil(() => GameObject.Find("TutorialCircle") != null, 5));
+			Engine.Run(1f);
+
+			Assert.Null(PlayerInput.Tap("TutorialCircle"));
+			Engine.Step();
+			Assert.True(Opened("LevelDialogPhone"));
+			Assert.Equal("2", DialogsController.Instance.GetLevelDialog().levelNumber.text);
+			Assert.False(DialogsController.Instance.dialogs.prelevelTutorial.gameObject.activeSelf);
+		}
+
+		[Fact]
+		public void APrelevelBoosterIsPaidInCoinsShownOnTheHudAndArmedForTheLevel()
+		{
+			user.Boosters["colorbox"] = 0;
+			MapBackgroundInit map = BootToMap();
+			GameController.Instance.boosters["colorbox"].level = 3;
+			Tap(map.iconsManagers[3]);
+			Engine.Step();
+			LevelDialog dialog = DialogsController.Instance.GetLevelDialog();
+			Assert.False(Tap(dialog.starBombBooster));
+
+			Assert.True(Tap(dialog.colorBoxBooster));
+			Engine.Run(0.5f);
+			Assert.Equal("300", GameController.Instance.coinsButton.label.text);
+
+			PlayerInput.Tap("DialogsPanel/LevelDialogPhone(Clone)/PlayButton");
+			Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "LevelScene", 5));
+			Assert.Equal(300, user.Coins);
+			Assert.Equal(300, UserController.Instance.Coins);
+		}
+
+		[Fact]
+		public void CoinsShowTheBalanceATooltipOnALongPressAndTheShopOnATap()
+		{
+			BootToMap();
+			CoinsButtonManager coins = GameController.Instance.coinsButton;
+			Assert.Equal("500", coins.label.text);
+
+			coins.gameObject.SendMessage("OnPress", true);
+			Engine.Run(0.5f);
+			Assert.True(coins.tooltip.panel.enabled);
+			Assert.Equal("coin_icon", coins.tooltip.text.key);
+			coins.gameObject.SendMessage("OnPress", false);
+			coins.gameObject.SendMessage("OnClick");
+			Assert.False(Opened("BuyCoinsDialog"));
+
+			Assert.True(Tap(coins));
+			Assert.True(Opened("BuyCoinsDialog"));
+		}
+
+		[Fact]
+		public void LivesCountDownToTheNextLifeAndRefreshFromTheServer()
+		{
+			user.Lives = 3;
+			user.NextLifeAt = Srv.ServerState.Seconds + 5;
+			BootToMap();
+			LivesManager lives = GameController.Instance.lives;
+			Assert.Equal("3", lives.counter.text);
+			Assert.Matches("^0:0[0-5]$", lives.timerCounterText.text);
+
+			Srv.ServerState.ClockOffset = TimeSpan.FromSeconds(10);
+			Engine.Run(6f);
+			Assert.Equal("4", lives.counter.text);
+
+			Assert.True(Tap(lives));
+			Assert.True(Opened("BuyLivesDialog"));
+		}
+
+		[Fact]
+		public void GiftsBadgeIsHiddenWithoutGiftsAndAGuestIsAskedToLogIn()
+		{
+			BootToMap();
+			GiftsIconManager gifts = GameController.Instance.giftsIcon;
+			Assert.Empty(GiftsController.Instance.gifts);
+			Assert.False(gifts.num.gameObject.activeSelf);
+
+			Assert.True(Tap(gifts));
+			Assert.True(Opened("FBloginDialog"));
+		}
+
+		[Fact]
+		public void FreeCoinsArePaidThroughTheServerWhenTheTimerRunsOut()
+		{
+			BootToMap();
+			GameController.Instance.currentFreeCoinsTimer = 1f;
+			Engine.Run(1.5f);
+			Assert.True(Opened("FreeCoinsDialog"));
+
+			Assert.Null(PlayerInput.Tap("DialogsPanel/FreeCoinsDialog(Clone)/OkButton"));
+			Engine.Run(0.5f);
+			Assert.Equal(500 + Config.free_coins_amount, user.Coins);
+			Assert.Equal((500 + Config.free_coins_amount).ToString(), GameController.Instance.coinsButton.label.text);
+		}
+
+		[Fact]
+		public void FreeCoinsTimerStopsAfterThreeMinutesIdle()
+		{
+			BootToMap();
+			Engine.Run(181f);
+			float stopped = GameController.Instance.currentFreeCoinsTimer;
+			Engine.Run(5f);
+			Assert.False(GameController.Instance.isFreeCoinsTimerActive);
+			Assert.Equal(stopped, GameController.Instance.currentFreeCoinsTimer);
+		}
+	}
+}
