@@ -691,6 +691,7 @@ public class ServerController : MonoBehaviour
 		{
 			GameController.Instance.startLevel = PlayerPrefs.GetInt("levelSaved");
 			GameController.Instance.LoadLevel("LevelScene");
+			StatsController.Instance.Init(config);
 			yield break; // interrupt! load saved level directly
 		} else 
 		{
@@ -714,6 +715,7 @@ public class ServerController : MonoBehaviour
 			UserController.Instance.currentLevel = 1;
 			UserController.Instance.attemptsPerSession++;
 			GameController.Instance.LoadLevel("LevelScene");
+			StatsController.Instance.Init(config);
 			yield break; // interrupt! It's the first loading
 		}
         
