@@ -1,0 +1,175 @@
+extern alias server;
+using System;
+using System.IO;
+using PlayerStandIn;
+using UnityEngine;
+using Xunit;
+using Srv = server::GameServer;
+
+namespace Game.Tests
+{
+	/// <summary>Boot and scenes (jobs B1-B6): StartScene from the player's scene table against the
+	/// stand-in server.</summary>
+	[Collection("Engine")]
+	public class BootTests : IDisposable
+	{
+		private readonly string dataDir = Path.Combine(Path.GetTempPath(), "boot-tests-" + Guid.NewGuid().ToString("N"));
+		private readonly string apiUrl;
+
+		public BootTests()
+		{
+			apiUrl = Srv.Host.Start(0) + "api/game/";
+			Srv.ServerState.Reset();
+			Environment.SetEnvironmentVariable("GAME_API_URL", apiUrl);
+			Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
+			Engine.Log = delegate(string text) { };
+			Engine.Reset();
+			SceneTable.Install();
+		}
+
+		public void Dispose()
+		{
+			Engine.Reset();
+			Srv.Host.Stop();
+			Environment.SetEnvironmentVariable("GAME_API_URL", null);
+			Environment.SetEnvironmentVariable("GAME_DATA_DIR", null);
+			Directory.Delete(dataDir, true);
+		}
+
+		private static Srv.User ServerUser()
+		{
+			return Srv.ServerState.MobileUserForDevice(SystemInfo.deviceUniqueIdentifier);
+		}
+
+		private static bool Opened(string dialog)
+		{
+			return DialogsController.Instance.IsDialogOpened(dialog + "(Clone)");
+		}
+
+		private static void StartAsGuest()
+		{
+			Application.LoadLevel("StartScene");
+			Assert.True(Engine.RunUntil(() => Opened("GametypeDialog"), 20));
+			Assert.Null(PlayerInput.Tap("GuestButton"));
+		}
+
+		[Fact]
+		public void NewGuestChoosesGuestAndIsTakenIntoLevelOne()
+		{
+			Application.LoadLevel("StartScene");
+			Assert.True(Engine.RunUntil(() => Opened("GametypeDialog"), 20));
+			LoaderCapsuleManager capsule = GameController.Instance.firstLoader.loadingCapsule;
+			Assert.Null(PlayerInput.Tap("GuestButton"));
+			Assert.False(Opened("GametypeDialog"));
+
+			Assert.True(Engine.RunUntil(() => GameController.Instance.loadLevelName == "LevelScene", 20));
+			Assert.Equal(100, capsule.currentScore);
+			Assert.False(DialogsController.Instance.dialogs.firstLoader.activeInHierarchy);
+			Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "LevelScene" && GameLevelController.Instance.inited, 30));
+			Assert.Equal(1, GameLevelController.Instance.levelId);
+			Srv.User user = ServerUser();
+			Assert.Equal(user.UserId, UserController.Instance.mobileID);
+			Assert.Equal(user.Coins, UserController.Instance.Coins);
+			Assert.Equal(user.Lives, UserController.Instance.lives);
+			Assert.NotNull(GameObject.Find("Controllers/GameController"));
+		}
+
+		[Fact]
+		public void ReturningGuestIsTakenToTheMapWithTheLoaderShown()
+		{
+			ServerUser().MaxLevel = 3;
+			StartAsGuest();
+
+			Assert.True(Engine.RunUntil(() => GameController.Instance.loadLevelName == "MapScene", 20));
+			Assert.True(DialogsController.Instance.dialogs.loader.activeInHierarchy);
+			Assert.False(DialogsController.Instance.dialogs.firstLoader.activeInHierarchy);
+			Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "MapScene" && GameController.Instance.mapBackground != null, 20));
+			Assert.Equal(3, UserController.Instance.maxLevel);
+			Assert.Equal("map", GameController.Instance.sceneName);
+		}
+
+		[Fact]
+		public void WithoutTheServerTheConnectionDialogRetriesUntilTheBootSucceeds()
+		{
+			Environment.SetEnvironmentVariable("GAME_API_URL", "https://127.0.0.1:1/api/game/");
+			Application.LoadLevel("StartScene");
+			Assert.True(Engine.RunUntil(() => Opened("ConnectionProblemDialog"), 20));
+			Assert.False(Opened("GametypeDialog"));
+			Assert.Null(PlayerInput.Tap("RetryButton"));
+			Assert.True(Engine.RunUntil(() => Opened("ConnectionProblemDialog"), 20));
+
+			Environment.SetEnvironmentVariable("GAME_API_URL", apiUrl);
+			Assert.Null(PlayerInput.Tap("RetryButton"));
+			Assert.True(Engine.RunUntil(() => Opened("GametypeDialog"), 20));
+			Assert.False(Opened("ConnectionProblemDialog"));
+			Assert.Null(PlayerInput.Tap("GuestButton"));
+			Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "LevelScene", 30));
+		}
+
+		[Fact]
+		public void AnAmfFailureOnTheMapRestartsTheBootFromStartScene()
+		{
+			ServerUser().MaxLevel = 2;
+			StartAsGuest();
+			Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "MapScene" && GameController.Instance.mapBackground != null, 30));
+
+			ServerController.Instance.serverAMFURL = "https://127.0.0.1:1/amf";
+			ServerController.Instance.RefreshLives();
+			Assert.True(Engine.RunUntil(() => Opened("ConnectionProblemDialog"), 20));
+			Assert.Null(PlayerInput.Tap("RetryButton"));
+			Assert.True(Engine.RunUntil(() => Opened("GametypeDialog"), 20));
+			Assert.Equal("StartScene", Application.loadedLevelName);
+		}
+
+		[Fact]
+		public void ALevelLeftOpenIsResumedAtBoot()
+		{
+			PlayerPrefs.SetInt("levelSaved", 2);
+			ServerUser().MaxLevel = 3;
+			StartAsGuest();
+
+			Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "LevelScene" && GameLevelController.Instance.inited, 30));
+			Assert.Equal(2, GameLevelController.Instance.levelId);
+		}
+
+		[Fact]
+		public void TheSavedLanguageIsUsedElseEnglish()
+		{
+			Application.LoadLevel("StartScene");
+			Engine.Step();
+			Assert.Equal("English", Localization.language);
+
+			Engine.Reset();
+			PlayerPrefs.SetString("language", "de");
+			Application.LoadLevel("StartScene");
+			Engine.Step();
+			Assert.Equal("German", Localization.language);
+		}
+
+		[Fact]
+		public void PauseSchedulesTheLivesNotificationAndResumeCancelsItAndRefreshesLives()
+		{
+			Srv.User user = ServerUser();
+			user.MaxLevel = 2;
+			user.Lives = 2;
+			user.NextLifeAt = Srv.ServerState.Seconds + 600;
+			StartAsGuest();
+			Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "MapScene" && GameController.Instance.lives != null, 30));
+			Engine.Run(1f);
+			GameController.Instance.currentFreeCoinsTimer = 42f;
+
+			Engine.Pause(true);
+			Assert.Equal(1, PlayerPrefs.GetInt("SetNotifications"));
+			Assert.Equal(42, PlayerPrefs.GetInt("freeCoinsTimer"));
+			Assert.False(GameController.Instance.isFreeCoinsTimerActive);
+
+			user.Lives = 4;
+			GameController.Instance.currentFreeCoinsTimer = 0f;
+			Engine.Pause(false);
+			Assert.Equal(0, PlayerPrefs.GetInt("SetNotifications"));
+			Assert.Equal(42f, GameController.Instance.currentFreeCoinsTimer);
+			Assert.True(Engine.RunUntil(() => UserController.Instance.lives == 4, 5));
+			Assert.Equal("4", GameController.Instance.lives.counter.text);
+		}
+	}
+}
