@@ -124,8 +124,8 @@ namespace PlayerStandIn
 			return new List<SceneNode>
 			{
 				N("MapScene", "Loader", "Console").Set("topPanel", topPanel),
-				N("Map", "MapBackgroundInit", "UIDragObject").Set("levelsAreas", 90).Set("levelIconPrefab", iconPrefab)
-					.Set("mapBackgroundUIDrag", "@Map"),
+				N("Map", "MapBackgroundInit", "UIDragObject", "BoxCollider").Set("levelsAreas", 90).Set("levelIconPrefab", iconPrefab)
+					.Set("mapBackgroundUIDrag", "@Map").Set("UIDragObject.target", "@Map"),
 				camp,
 				tooltips,
 				N("MusicManager", "MusicManager", "AudioSource")
@@ -196,12 +196,9 @@ namespace PlayerStandIn
 			{
 				panel.Set("firstLoader", "@FirstLoader");
 			}
-			if (scene == "LevelScene")
-			{
-				panel.Set("finishLevelAnimationManager", N("FinishLevelAnimation", "FinishLevelAnimationManager")
-					.Set("finishSuccess", N("FinishSuccess", "FinishSuccessManager", "BoxCollider"))
-					.Set("gameOver", N("GameOver", "GameOverManager", "BoxCollider")));
-			}
+			panel.Set("finishLevelAnimationManager", scene != "LevelScene" ? null : N("FinishLevelAnimation", "FinishLevelAnimationManager")
+				.Set("finishSuccess", N("FinishSuccess", "FinishSuccessManager", "BoxCollider"))
+				.Set("gameOver", N("GameOver", "GameOverManager", "BoxCollider")));
 			return panel;
 		}
 
@@ -218,13 +215,14 @@ namespace PlayerStandIn
 					w.Add(Button("RetryButton", "retry"));
 					break;
 				case "BuyBoosterDialog":
-					w.Add(Button("PurchaseButton", "purchase"), Button("CancelButton", "cancel"));
+					w.Add(Button("PurchaseButton", "purchase"), Button("CancelButton", "cancel")).Set("buyButtonCollider", "@BuyBoosterDialog/PurchaseButton");
 					break;
 				case "BuyMovesDialog":
-					w.Add(Button("PurchaseButton", "purchase"), Button("FinishButton", "finish"));
+					w.Add(Button("PurchaseButton", "purchase"), Button("FinishButton", "finish")).Set("movesButtonCollider", "@BuyMovesDialog/PurchaseButton");
 					break;
 				case "DailyBonusDialog":
 					w.Add(Button("OkButton", "ok"), Button("ShareButton", "share"))
+						.Set("okButtonCollider", "@DailyBonusDialog/OkButton").Set("okButtonBackground", "@DailyBonusDialog/OkButton")
 						.Set("daysBackgrounds", 5).Set("daysTitles", 5).Set("daysNums", 5).Set("daysValues", 5);
 					break;
 				case "ExitDialog":
@@ -244,7 +242,7 @@ namespace PlayerStandIn
 					w.Add(Button("SoundButton", "sound"), Button("MusicButton", "music"));
 					foreach (string code in languageCodes)
 					{
-						w.Add(Button("Lang_" + code, code));
+						w.Add(Button("Lang" + char.ToUpperInvariant(code[0]) + code.Substring(1), code));
 					}
 					break;
 				case "LevelDialog":
@@ -262,7 +260,15 @@ namespace PlayerStandIn
 					w.Set("linePrefab", N("GiftLine", "GiftLineManager").Off().Add(N("AcceptButton", "GiftLineButtonManager", "BoxCollider")));
 					break;
 				case "TrophiesDialog":
-					w.Set("holders", 8);
+					SceneNode[] holders = new SceneNode[8];
+					for (int i = 0; i < holders.Length; i++)
+					{
+						holders[i] = N("Holder" + (i + 1), "TrophiesHolder", "BoxCollider");
+					}
+					w.Set("holders", holders);
+					break;
+				case "FreeCoinsDialog":
+					w.Add(Button("CollectButton", "collect"));
 					break;
 				case "BuyCoinsDialog":
 					w.Set("extraBoxes", 13);
