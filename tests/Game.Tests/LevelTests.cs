@@ -237,5 +237,41 @@ namespace Game.Tests
 			Assert.Equal("fail", GameController.Instance.levelFinishedStatus);
 			Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "MapScene", 20f));
 		}
+
+		[Fact]
+		public void BoughtMovesLetThePlayGoOn()
+		{
+			Play(Grid5, Colours, 1);
+			Drag(2, 2, 10f, 0f);
+			Assert.True(Engine.RunUntil(() => DialogsController.Instance.IsDialogOpened("BuyMovesDialog(Clone)"), 10f));
+			Assert.Equal(1, GameController.Instance.boosters["addmoves"].userCount);
+			Assert.Null(PlayerInput.Tap("PurchaseButton"));
+			Assert.True(Engine.RunUntil(() => GameLevelController.Instance.touchAllowed, 5f));
+			Assert.Equal(Config.extra_moves.ToString(), Label("MovesCounter/label"));
+			Assert.Equal(0, GameController.Instance.boosters["addmoves"].userCount);
+		}
+
+		[Fact]
+		public void BombBoosterFromStockTappedOnAJewelRemovesIt()
+		{
+			Play(Grid5, Colours);
+			Engine.Run(2f);
+			Assert.Equal(1, GameController.Instance.boosters["bomb"].userCount);
+			Assert.Null(PlayerInput.Tap("Booster_bomb"));
+			Assert.True(JewelsController.Instance.boosterBombMode);
+			Assert.Equal(0, GameController.Instance.boosters["bomb"].userCount);
+			Jewel target = At(0, 4);
+			Assert.Null(PlayerInput.Tap("Jewel" + Board.GetFieldByCoordinates(0, 4).JewelId()));
+			Assert.False(JewelsController.Instance.boosterBombMode);
+			Assert.DoesNotContain(target, Board.jewels.Values);
+			Assert.True(Engine.RunUntil(() => JewelsController.Instance.allowPlayerSwap, 10f));
+			Engine.Run(1f);
+			int coins = UserController.Instance.Coins;
+			Assert.Null(PlayerInput.Tap("Booster_bomb"));
+			Assert.True(DialogsController.Instance.IsDialogOpened("BuyBoosterDialog(Clone)"));
+			Assert.Null(PlayerInput.Tap("PurchaseButton"));
+			Assert.True(Engine.RunUntil(() => JewelsController.Instance.boosterBombMode, 5f));
+			Assert.Equal(coins - GameController.Instance.boosters["bomb"].coinsPrice, UserController.Instance.Coins);
+		}
 	}
 }
