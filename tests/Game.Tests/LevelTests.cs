@@ -273,5 +273,18 @@ namespace Game.Tests
 			Assert.True(Engine.RunUntil(() => JewelsController.Instance.boosterBombMode, 5f));
 			Assert.Equal(coins - GameController.Instance.boosters["bomb"].coinsPrice, UserController.Instance.Coins);
 		}
+
+		[Fact]
+		public void PreLevelBoostersLandOnTheBoard()
+		{
+			GameController.Instance.colorBoxBoost = true;
+			GameController.Instance.starBombBoost = true;
+			GameController.Instance.addMovesBoost = true;
+			Play(Grid5, Colours);
+			Assert.Equal((20 + Config.extra_moves).ToString(), Label("MovesCounter/label"));
+			Engine.Run(3f);
+			Assert.Single(Board.jewels.Values, j => j.jewelType == JewelTypes.colorbox);
+			Assert.Equal(3, new List<Jewel>(Board.jewels.Values).FindAll(j => j.bomb).Count);
+		}
 	}
 }
