@@ -298,5 +298,41 @@ namespace Game.Tests
 			Assert.True(Engine.RunUntil(() => JewelsController.Instance.allowPlayerSwap, 10f));
 			Assert.Equal("19", Label("MovesCounter/label"));
 		}
+
+		[Fact]
+		public void MatchedBombClearsAroundItAndMatchedStarBombClearsItsRowAndColumn()
+		{
+			Play(Grid5, Colours);
+			JewelsController.Instance.ConvertJewelToBomb(At(0, 2));
+			Board.ResetJewelsList();
+			Jewel above = At(1, 1), below = At(1, 3), far = At(4, 0);
+			Drag(2, 2, 10f, 0f);
+			Assert.True(Engine.RunUntil(() => JewelsController.Instance.allowPlayerSwap, 10f));
+			Assert.DoesNotContain(above, Board.jewels.Values);
+			Assert.DoesNotContain(below, Board.jewels.Values);
+			Assert.Contains(far, Board.jewels.Values);
+
+			Play(Grid5, Colours);
+			JewelsController.Instance.ConvertJewelToFiery(At(0, 2));
+			List<Jewel> crossed = new List<Jewel> { At(0, 0), At(0, 4), At(4, 2) };
+			far = At(4, 0);
+			Drag(2, 2, 10f, 0f);
+			Assert.True(Engine.RunUntil(() => JewelsController.Instance.allowPlayerSwap, 10f));
+			Assert.All(crossed, j => Assert.DoesNotContain(j, Board.jewels.Values));
+			Assert.Contains(far, Board.jewels.Values);
+		}
+
+		[Fact]
+		public void ThreeSpecialsChargeTheWeaponWhichHitsRandomJewels()
+		{
+			Play(Grid5, Colours);
+			int lastId = JewelsController.Instance.lastIdAdded;
+			for (int i = 0; i < 3; i++)
+			{
+				GameLevelController.Instance.playArea.weaponManager.Charge(Board.fields[0]);
+			}
+			Assert.True(Engine.RunUntil(() => JewelsController.Instance.lastIdAdded >= lastId + Board.fieldsForWeapon, 10f));
+			Assert.True(Engine.RunUntil(() => JewelsController.Instance.allowPlayerSwap, 10f));
+		}
 	}
 }
