@@ -147,6 +147,20 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void WithoutASavedLanguageTheFacebookLocaleIsTaken()
+		{
+			Srv.ServerState.FbUser("100000").Locale = "de_DE";
+			Application.LoadLevel("StartScene");
+			Assert.True(Engine.RunUntil(() => Opened("GametypeDialog"), 20));
+			Assert.Null(PlayerInput.Tap("FacebookButton"));
+
+			Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "LevelScene", 30));
+			Assert.Equal("German", Localization.language);
+			Assert.Equal("de", PlayerPrefs.GetString("language"));
+			Assert.Equal("100000", UserController.Instance.fbID);
+		}
+
+		[Fact]
 		public void PauseSchedulesTheLivesNotificationAndResumeCancelsItAndRefreshesLives()
 		{
 			Srv.User user = ServerUser();
