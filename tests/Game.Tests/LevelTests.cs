@@ -214,5 +214,125 @@ namespace Game.Tests
 			Assert.True(GameObject.Find("FinishSuccess") != null);
 			Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "MapScene", 20f));
 		}
+
+		[Fact]
+		public void OutOfMovesOffersMovesAndGivingUpFailsTheLevel()
+		{
+			Play(Grid5, Colours, 1);
+			Drag(2, 2, 10f, 0f);
+			Assert.True(Engine.RunUntil(() => DialogsController.Instance.IsDialogOpened("BuyMovesDialog(Clone)"), 10f));
+			Assert.False(GameLevelController.Instance.touchAllowed);
+			Assert.Null(PlayerInput.Tap("FinishButton"));
+			Assert.Equal("fail", GameController.Instance.levelFinishedStatus);
+			Assert.Equal(0, GameController.Instance.levelFinishedStars);
+			Assert.True(Engine.RunUntil(() => GameObject.Find("GameOver") != null, 2f));
+		}
+
+		[Fact]
+		public void ExitButtonAsksAndLeavingGoesToTheMap()
+		{
+			Assert.Null(PlayerInput.Tap("EndLevelButton"));
+			Assert.True(DialogsController.Instance.IsDialogOpened("ExitDialog(Clone)"));
+			Assert.Null(PlayerInput.Tap("ExitButton"));
+			Assert.Equal("fail", GameController.Instance.levelFinishedStatus);
+			Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "MapScene", 20f));
+		}
+
+		[Fact]
+		public void BoughtMovesLetThePlayGoOn()
+		{
+			Play(Grid5, Colours, 1);
+			Drag(2, 2, 10f, 0f);
+			Assert.True(Engine.RunUntil(() => DialogsController.Instance.IsDialogOpened("BuyMovesDialog(Clone)"), 10f));
+			Assert.Equal(1, GameController.Instance.boosters["addmoves"].userCount);
+			Assert.Null(PlayerInput.Tap("PurchaseButton"));
+			Assert.True(Engine.RunUntil(() => GameLevelController.Instance.touchAllowed, 5f));
+			Assert.Equal(Config.extra_moves.ToString(), Label("MovesCounter/label"));
+			Assert.Equal(0, GameController.Instance.boosters["addmoves"].userCount);
+		}
+
+		[Fact]
+		public void BombBoosterFromStockTappedOnAJewelRemovesIt()
+		{
+			Play(Grid5, Colours);
+			Engine.Run(2f);
+			Assert.Equal(1, GameController.Instance.boosters["bomb"].userCount);
+			Assert.Null(PlayerInput.Tap("Booster_bomb"));
+			Assert.True(JewelsController.Instance.boosterBombMode);
+			Assert.Equal(0, GameController.Instance.boosters["bomb"].userCount);
+			Jewel target = At(0, 4);
+			Assert.Null(PlayerInput.Tap("Jewel" + Board.GetFieldByCoordinates(0, 4).JewelId()));
+			Assert.False(JewelsController.Instance.boosterBombMode);
+			Assert.DoesNotContain(target, Board.jewels.Values);
+			Assert.True(Engine.RunUntil(() => JewelsController.Instance.allowPlayerSwap, 10f));
+			Engine.Run(1f);
+			int coins = UserController.Instance.Coins;
+			Assert.Null(PlayerInput.Tap("Booster_bomb"));
+			Assert.True(DialogsController.Instance.IsDialogOpened("BuyBoosterDialog(Clone)"));
+			Assert.Null(PlayerInput.Tap("PurchaseButton"));
+			Assert.True(Engine.RunUntil(() => JewelsController.Instance.boosterBombMode, 5f));
+			Assert.Equal(coins - GameController.Instance.boosters["bomb"].coinsPrice, UserController.Instance.Coins);
+		}
+
+		[Fact]
+		public void PreLevelBoostersLandOnTheBoard()
+		{
+			GameController.Instance.colorBoxBoost = true;
+			GameController.Instance.starBombBoost = true;
+			GameController.Instance.addMovesBoost = true;
+			Play(Grid5, Colours);
+			Assert.Equal((20 + Config.extra_moves).ToString(), Label("MovesCounter/label"));
+			Engine.Run(3f);
+			Assert.Single(Board.jewels.Values, j => j.jewelType == JewelTypes.colorbox);
+			Assert.Equal(3, new List<Jewel>(Board.jewels.Values).FindAll(j => j.bomb).Count);
+		}
+
+		[Fact]
+		public void FirstLessonDragOnItsBoxSwapsTheJewels()
+		{
+			Engine.Run(0.5f);
+			Assert.Null(PlayerInput.Drag("tutorial1Boxes", -10f, 0f));
+			Assert.Equal(0, GameLevelController.Instance.levelScores);
+			Engine.Run(0.25f);
+			Assert.True(GameLevelController.Instance.levelScores > 0);
+			Assert.True(Engine.RunUntil(() => JewelsController.Instance.allowPlayerSwap, 10f));
+			Assert.Equal("19", Label("MovesCounter/label"));
+		}
+
+		[Fact]
+		public void MatchedBombClearsAroundItAndMatchedStarBombClearsItsRowAndColumn()
+		{
+			Play(Grid5, Colours);
+			JewelsController.Instance.ConvertJewelToBomb(At(0, 2));
+			Board.ResetJewelsList();
+			Jewel above = At(1, 1), below = At(1, 3), far = At(4, 0);
+			Drag(2, 2, 10f, 0f);
+			Assert.True(Engine.RunUntil(() => JewelsController.Instance.allowPlayerSwap, 10f));
+			Assert.DoesNotContain(above, Board.jewels.Values);
+			Assert.DoesNotContain(below, Board.jewels.Values);
+			Assert.Contains(far, Board.jewels.Values);
+
+			Play(Grid5, Colours);
+			JewelsController.Instance.ConvertJewelToFiery(At(0, 2));
+			List<Jewel> crossed = new List<Jewel> { At(0, 0), At(0, 4), At(4, 2) };
+			far = At(4, 0);
+			Drag(2, 2, 10f, 0f);
+			Assert.True(Engine.RunUntil(() => JewelsController.Instance.allowPlayerSwap, 10f));
+			Assert.All(crossed, j => Assert.DoesNotContain(j, Board.jewels.Values));
+			Assert.Contains(far, Board.jewels.Values);
+		}
+
+		[Fact]
+		public void ThreeSpecialsChargeTheWeaponWhichHitsRandomJewels()
+		{
+			Play(Grid5, Colours);
+			int lastId = JewelsController.Instance.lastIdAdded;
+			for (int i = 0; i < 3; i++)
+			{
+				GameLevelController.Instance.playArea.weaponManager.Charge(Board.fields[0]);
+			}
+			Assert.True(Engine.RunUntil(() => JewelsController.Instance.lastIdAdded >= lastId + Board.fieldsForWeapon, 10f));
+			Assert.True(Engine.RunUntil(() => JewelsController.Instance.allowPlayerSwap, 10f));
+		}
 	}
 }
