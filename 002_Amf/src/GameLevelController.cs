@@ -33,6 +33,7 @@ public class GameLevelController : MonoBehaviour
 	public TutorialPanelManager tutorialsManager;
 
 	private bool finished;
+	private GameObject closableTutorial;
 
 	public static GameLevelController Instance
 	{
@@ -101,8 +102,22 @@ public class GameLevelController : MonoBehaviour
 		tutorialsManager.StartCoroutine((IEnumerator)lesson.Invoke(tutorialsManager, null));
 	}
 
+	/// <summary>
+	/// The lesson panel can now be tapped away; once it is gone the game runs at normal speed again
+	/// (a lesson may have stopped the clock).
+	/// </summary>
 	public void ResetTutorial(GameObject tutorialPanel)
 	{
+		closableTutorial = tutorialPanel;
+	}
+
+	private void Update()
+	{
+		if (!ReferenceEquals(closableTutorial, null) && !closableTutorial)
+		{
+			closableTutorial = null;
+			Time.timeScale = 1f;
+		}
 	}
 
 	/// <summary>

@@ -154,7 +154,8 @@ namespace PlayerStandIn
 					.Set("weaponBombPrefab", N("WeaponBomb", "WeaponBombManager", "UISprite").AsPrefab())
 					.Set("starBombPartManager", N("StarBombPart", "StarBombPartManager", "UISprite").AsPrefab())
 					.Set("flyScorePrefab", N("FlyScore", "FlyScoreManager").AsPrefab())
-					.Set("tutorialsManager", N("Tutorials", "TutorialPanelManager", "BoxCollider").Off())
+					.Set("tutorialsManager", N("Tutorials", "TutorialPanelManager", "BoxCollider").Off()
+						.Set("background", N("Background", "UISprite", "BoxCollider")))
 					.Set("amuletManager", N("Amulet", "AmuletManager").Set("amuletParts", 3)),
 				N("MovesCounter", "MovesCounter"),
 				N("PointsCounter", "PointsCounter"),

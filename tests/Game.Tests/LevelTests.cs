@@ -334,5 +334,19 @@ namespace Game.Tests
 			Assert.True(Engine.RunUntil(() => JewelsController.Instance.lastIdAdded >= lastId + Board.fieldsForWeapon, 10f));
 			Assert.True(Engine.RunUntil(() => JewelsController.Instance.allowPlayerSwap, 10f));
 		}
+
+		[Fact]
+		public void ClosingTheLessonThatStopsTheClockStartsItAgain()
+		{
+			Play(Grid5, Colours, 20, 91);
+			Engine.Run(0.5f);
+			Assert.Null(PlayerInput.Tap("Tutorials"));
+			Engine.Run(3f);
+			Assert.Equal(0f, Time.timeScale);
+			Assert.Null(PlayerInput.Tap("Tutorials"));
+			Engine.Step();
+			Engine.Step();
+			Assert.Equal(1f, Time.timeScale);
+		}
 	}
 }
