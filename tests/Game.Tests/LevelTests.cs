@@ -101,6 +101,7 @@ namespace Game.Tests
 		public void LayoutGivesHolesLocksIceBlocksAndKeyParts()
 		{
 			Play("- o / k,o x * o,# o k o", "- 1 2 k,3 4 5 1,# 2 k 3");
+			Assert.NotNull(GameObject.Find("LevelBackground/BackgroundSprite").GetComponent<UITexture>().mainTexture);
 			Assert.Null(Board.GetFieldByCoordinates(0, 0));
 			Assert.True(Board.GetFieldByCoordinates(0, 2).blocked);
 			Assert.Equal(1, At(2, 0).locks);
