@@ -247,6 +247,19 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void UnlimitedLivesShowTheTimeLeft()
+		{
+			user.UnlimitedUntil = Srv.ServerState.Seconds + 3725;
+			BootToMap();
+			LivesManager lives = GameController.Instance.lives;
+
+			Assert.Equal("text_timeLeft", lives.unlimLocalize.key);
+			Assert.Matches("^1:0[12]:[0-5][0-9]$", lives.unlimLocalize.values[0]);
+			Engine.Run(70f);
+			Assert.Matches("^1:0[01]:[0-5][0-9]$", lives.unlimLocalize.values[0]);
+		}
+
+		[Fact]
 		public void GiftsBadgeIsHiddenWithoutGiftsAndAGuestIsAskedToLogIn()
 		{
 			BootToMap();
@@ -321,6 +334,19 @@ namespace Game.Tests
 			Engine.Run(0.5f);
 			Assert.Equal(500 + Config.free_coins_amount, user.Coins);
 			Assert.Equal((500 + Config.free_coins_amount).ToString(), GameController.Instance.coinsButton.label.text);
+		}
+
+		[Fact]
+		public void FromTheThresholdLevelFreeCoinsFlyInWithoutAPopup()
+		{
+			user.MaxLevel = Config.free_coins_levels_panel;
+			BootToMap();
+			int coins = user.Coins;
+			GameController.Instance.currentFreeCoinsTimer = 1f;
+			Engine.Run(2f);
+
+			Assert.False(Opened("FreeCoinsDialog"));
+			Assert.Equal(coins + Config.free_coins_amount, user.Coins);
 		}
 
 		[Fact]
