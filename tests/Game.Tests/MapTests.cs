@@ -207,6 +207,9 @@ namespace Game.Tests
 			Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "LevelScene", 5));
 			Assert.Equal(300, user.Coins);
 			Assert.Equal(300, UserController.Instance.Coins);
+			Assert.True(Engine.RunUntil(() => GameLevelController.Instance.inited, 10));
+			Engine.Run(4f);
+			Assert.NotEqual(-1, JewelsController.Instance.levelMap.GetFieldIdWithColorBox());
 		}
 
 		[Fact]
