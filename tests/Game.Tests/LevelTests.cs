@@ -349,5 +349,20 @@ namespace Game.Tests
 			Engine.Step();
 			Assert.Equal(1f, Time.timeScale);
 		}
+
+		[Fact]
+		public void SwapBoosterKeepsASwapThatMakesNoMatchAndSpendsNoMove()
+		{
+			Play(Grid5, Colours);
+			Engine.Run(2f);
+			Assert.Null(PlayerInput.Tap("Booster_swap"));
+			Assert.True(JewelsController.Instance.boosterSwapMode);
+			int a = At(0, 0).jManager.jewelId;
+			Drag(0, 0, 10f, 0f);
+			Assert.True(Engine.RunUntil(() => JewelsController.Instance.allowPlayerSwap, 10f));
+			Assert.Equal(a, At(1, 0).jManager.jewelId);
+			Assert.False(JewelsController.Instance.boosterSwapMode);
+			Assert.Equal("20", Label("MovesCounter/label"));
+		}
 	}
 }
