@@ -189,6 +189,29 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheLevelEightLessonPicksTheColourBoxAndPlays()
+		{
+			user.MaxLevel = 8;
+			BootToMap();
+			Level eight = GameController.Instance.GetLevel(1);
+			eight.id = 8;
+			GameController.Instance.levels[8] = eight;
+			LevelDialog dialog = DialogsController.Instance.GetLevelDialog();
+			dialog.levelID = 8;
+			dialog.mode = "prelevel";
+			DialogsController.Instance.Show(dialog.gameObject);
+			Engine.Run(1f);
+
+			Assert.Null(PlayerInput.Tap("PrelevelTutorial/tutorial1Boxes"));
+			Engine.Run(1f);
+			Assert.True(dialog.colorBoxBooster.selected);
+			Assert.Null(PlayerInput.Tap("PrelevelTutorial/tutorial1Boxes"));
+			Assert.True(GameController.Instance.colorBoxBoost);
+			Assert.Equal(8, GameController.Instance.startLevel);
+			Assert.Equal(500, UserController.Instance.Coins);
+		}
+
+		[Fact]
 		public void APrelevelBoosterIsPaidInCoinsShownOnTheHudAndArmedForTheLevel()
 		{
 			user.Boosters["colorbox"] = 0;
