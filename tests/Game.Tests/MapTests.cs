@@ -15,6 +15,7 @@ namespace Game.Tests
 	public class MapTests : IDisposable
 	{
 		private Srv.User user;
+		private System.Collections.Generic.List<string> log = new System.Collections.Generic.List<string>();
 
 		public MapTests()
 		{
@@ -22,7 +23,7 @@ namespace Game.Tests
 			Srv.ServerState.Reset();
 			Environment.SetEnvironmentVariable("GAME_API_URL", url + "api/game/");
 			Environment.SetEnvironmentVariable("GAME_DATA_DIR", Path.Combine(Path.GetTempPath(), "maptests-" + Guid.NewGuid().ToString("N")));
-			Engine.Log = delegate(string text) { };
+			Engine.Log = log.Add;
 			Engine.Reset();
 			user = Srv.ServerState.MobileUserForDevice(SystemInfo.deviceUniqueIdentifier);
 			user.MaxLevel = 4;
@@ -152,6 +153,26 @@ namespace Game.Tests
 			Assert.True(dialog.characters_win.enabled);
 			Assert.Equal("checkbox_mark", dialog.results.starsCheckpoint.spriteName);
 			Assert.Equal(new[] { "2500" }, dialog.results.scores.values);
+		}
+
+		[Fact]
+		public void FriendsStandOnTheLevelTheyReachedAndATapSendsThemALife()
+		{
+			Srv.User me = Srv.ServerState.FbUser("100000");
+			me.MaxLevel = 4;
+			me.LastLoginDay = Srv.ServerState.Now.Date;
+			BootToMap("FacebookButton");
+
+			LeveliconFriendManager[] avatars = Engine.Objects.Where(o => o.activeInHierarchy)
+				.Select(o => o.GetComponent<LeveliconFriendManager>()).Where(a => a != null).ToArray();
+			Assert.Equal(new[] { "100000", "100002", "100003" }, avatars.Select(a => a.friendData.fid).OrderBy(f => f).ToArray());
+			LeveliconFriendManager boris = avatars.Single(a => a.friendData.fid == "100002");
+			Assert.False(avatars.Single(a => a.friendData.fid == "100000").button.gameObject.activeSelf);
+
+			Assert.True(Tap(boris.button));
+			Engine.Step();
+			Assert.Contains(log, l => l.StartsWith("[FacebookAndroid] game request") && l.Contains("to 100002"));
+			Assert.False(boris.button.sprite.gameObject.activeSelf);
 		}
 
 		[Fact]
