@@ -341,6 +341,21 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheCampLightsOneItemPerTenLevelsAndNamesATappedItem()
+		{
+			user.MaxLevel = 25;
+			BootToMap();
+			Assert.Null(PlayerInput.Tap("CampButton"));
+			CampManager camp = GameObject.Find("Camp").GetComponent<CampManager>();
+			Assert.False(GameController.Instance.mapBackground.gameObject.activeSelf);
+			Assert.Equal(new[] { 1f, 1f, 0.5f, 0.5f }, camp.items.Take(4).Select(i => i.sprite.alpha).ToArray());
+
+			Assert.Null(PlayerInput.Tap("Camp/Item2"));
+			Assert.Equal("item_2_name", camp.tooltip.text.key);
+			Assert.True(camp.tooltip.panel.enabled);
+		}
+
+		[Fact]
 		public void TheTrophiesDialogPagesBySwipe()
 		{
 			BootToMap();
