@@ -385,6 +385,28 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ContactUsOpensTheMailComposerWithTheGuestsDetails()
+		{
+			BootToMap();
+			Assert.Null(PlayerInput.Tap("SettingsButton"));
+			Assert.Null(PlayerInput.Tap("ContactUsButton"));
+			Assert.Contains(log, l => l.StartsWith("[EtceteraAndroid] e-mail to " + Config.SUPPORT_EMAIL)
+				&& l.Contains("Guest (" + UserController.Instance.mobileID + ")"));
+		}
+
+		[Fact]
+		public void TheDebugButtonTogglesTheConsole()
+		{
+			BootToMap();
+			Console console = GameObject.Find("MapScene").GetComponent<Console>();
+			bool before = console.enabled;
+			Assert.Null(PlayerInput.Tap("ConsoleDebugButton"));
+			Assert.NotEqual(before, console.enabled);
+			Assert.Null(PlayerInput.Tap("ConsoleDebugButton"));
+			Assert.Equal(before, console.enabled);
+		}
+
+		[Fact]
 		public void FreeCoinsArePaidThroughTheServerWhenTheTimerRunsOut()
 		{
 			BootToMap();
