@@ -139,10 +139,10 @@ public class SoundEffectsController : MonoBehaviour
 					audioSource.loop = loop ;
 				}
 
-				// The "soundVol" volume is used only when the "sound" key exists; otherwise volume
-				// is 1. Either way it replaces any per-effect volume set at creation.
+				// The saved "soundVol" volume, 1 when none is saved. Either way it replaces any
+				// per-effect volume set at creation.
 				float effVol = 1f ;
-				if (PlayerPrefs.HasKey("sound"))
+				if (PlayerPrefs.HasKey("soundVol"))
 				{
 					effVol = PlayerPrefs.GetFloat("soundVol");
 				}

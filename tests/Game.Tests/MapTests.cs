@@ -407,6 +407,21 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void EffectsPlayAtTheSavedVolumeAndNotWhenSoundIsOff()
+		{
+			BootToMap();
+			Assert.Null(PlayerInput.Tap("CoinsButton"));
+			AudioSource select = GameObject.Find("SoundEffectsContainer/ui_select").GetComponent<AudioSource>();
+			Assert.True(select.isPlaying);
+			Assert.Equal(0.7f, select.volume);
+
+			PlayerPrefs.SetInt("sound", 0);
+			Engine.Run(1.5f);
+			Assert.Null(PlayerInput.Tap("DialogsPanel/BuyCoinsDialog(Clone)/CloseButton"));
+			Assert.False(select.isPlaying);
+		}
+
+		[Fact]
 		public void FreeCoinsArePaidThroughTheServerWhenTheTimerRunsOut()
 		{
 			BootToMap();
