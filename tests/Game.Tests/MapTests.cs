@@ -422,6 +422,23 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void MusicFadesInToTheSavedVolumeAndOutWhenSwitchedOff()
+		{
+			BootToMap();
+			AudioSource music = GameController.Instance.currentMusic.musicSource;
+			Assert.Equal(PlayerPrefs.GetFloat("musicVol"), music.volume);
+
+			Assert.Null(PlayerInput.Tap("SettingsButton"));
+			Assert.Null(PlayerInput.Tap("LanguageButton"));
+			Assert.Null(PlayerInput.Tap("MusicButton"));
+			Engine.Run(0.5f);
+			Assert.Equal(0f, music.volume);
+			Assert.Null(PlayerInput.Tap("MusicButton"));
+			Engine.Run(0.5f);
+			Assert.Equal(PlayerPrefs.GetFloat("musicVol"), music.volume);
+		}
+
+		[Fact]
 		public void FreeCoinsArePaidThroughTheServerWhenTheTimerRunsOut()
 		{
 			BootToMap();
