@@ -176,6 +176,27 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AnInviteRowSendsTheGameRequestToTheCheckedFriends()
+		{
+			Srv.User me = Srv.ServerState.FbUser("100000");
+			me.MaxLevel = 4;
+			me.LastLoginDay = Srv.ServerState.Now.Date;
+			MapBackgroundInit map = BootToMap("FacebookButton");
+			Assert.True(Tap(map.iconsManagers[3]));
+			Engine.Run(0.5f);
+			Player invite = DialogsController.Instance.GetLevelDialog().players.First(p => p.inviteIt);
+
+			Assert.True(Tap(invite.button));
+			Engine.Step();
+			Assert.True(Opened("SelectFriendsDialog"));
+			FriendBoxManager[] boxes = Engine.Objects.Where(o => o.activeInHierarchy).Select(o => o.GetComponent<FriendBoxManager>()).Where(b => b != null).ToArray();
+			Assert.True(Tap(boxes[0].checkbox));
+			Assert.Null(PlayerInput.Tap("DialogsPanel/SelectFriendsDialog(Clone)/SendButton"));
+			Engine.Step();
+			Assert.Contains(log, l => l.StartsWith("[FacebookAndroid] game request") && l.Contains("to " + boxes[0].friendData.fid + ":"));
+		}
+
+		[Fact]
 		public void ALevelDialogRanksTheFacebookFriendsScoresOnThatLevel()
 		{
 			Srv.User me = Srv.ServerState.FbUser("100000");
