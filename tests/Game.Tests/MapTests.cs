@@ -197,6 +197,28 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AfterAdvancingThePassedFriendAndTheUnlockedBoosterComeInTurn()
+		{
+			Srv.User me = Srv.ServerState.FbUser("100000");
+			me.MaxLevel = 3;
+			me.LastLoginDay = Srv.ServerState.Now.Date;
+			BootToMap("FacebookButton");
+			GameController.Instance.boosters["colorbox"].level = 3;
+			GameController.Instance.levelFinishedAdvansed = 1;
+			GameController.Instance.LoadLevel("MapScene");
+
+			Assert.True(Engine.RunUntil(() => Opened("PassFriendDialog"), 10));
+			PassFriendDialog passed = DialogsController.Instance.GetDialog("PassFriendDialog") as PassFriendDialog;
+			Assert.Equal("Clara", passed.name2.text);
+			Assert.Equal(new[] { "2", "Clara" }, passed.description.values);
+			Assert.False(Opened("UnlockedItemDialog"));
+
+			Assert.Null(PlayerInput.Tap("DialogsPanel/PassFriendDialog(Clone)/OkButton"));
+			Assert.True(Opened("UnlockedItemDialog"));
+			Assert.Equal("booster_colorbox", (DialogsController.Instance.GetDialog("UnlockedItemDialog") as UnlockedItemDialog).icon.spriteName);
+		}
+
+		[Fact]
 		public void ALevelDialogRanksTheFacebookFriendsScoresOnThatLevel()
 		{
 			Srv.User me = Srv.ServerState.FbUser("100000");
