@@ -384,7 +384,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void TheCampLightsOneItemPerTenLevelsAndNamesATappedItem()
+		public void TheCampLightsOneItemPerTenLevelsNamesATappedItemAndTheStoryOpens()
 		{
 			user.MaxLevel = 25;
 			BootToMap();
@@ -396,6 +396,11 @@ namespace Game.Tests
 			Assert.Null(PlayerInput.Tap("Camp/Item2"));
 			Assert.Equal("item_2_name", camp.tooltip.text.key);
 			Assert.True(camp.tooltip.panel.enabled);
+
+			Assert.Null(PlayerInput.Tap("StoryButton"));
+			Assert.NotNull(GameObject.Find("Story"));
+			Assert.Null(PlayerInput.Tap("Story"));
+			Assert.Null(GameObject.Find("Story"));
 		}
 
 		[Fact]
