@@ -404,6 +404,20 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ALongPressOnTheTrophiesButtonShowsItsTooltipInsteadOfOpening()
+		{
+			BootToMap();
+			GameObject button = GameObject.Find("TrophiesButton");
+			CampStoryTrophiesTooltips tooltips = GameObject.Find("CampTooltips").GetComponent<CampStoryTrophiesTooltips>();
+			button.SendMessage("OnPress", true);
+			Engine.Run(0.5f);
+			Assert.True(tooltips.tooltip.panel.enabled);
+			button.SendMessage("OnPress", false);
+			button.SendMessage("OnClick");
+			Assert.False(Opened("TrophiesDialog"));
+		}
+
+		[Fact]
 		public void TheTrophiesDialogPagesBySwipe()
 		{
 			BootToMap();
