@@ -501,6 +501,23 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheDailyBonusPaysTheDaysAmountOnceHoweverOftenOkIsTapped()
+		{
+			user.LastLoginDay = Srv.ServerState.Now.Date.AddDays(-1);
+			user.Consecutive = 1;
+			BootToMap();
+			Assert.True(Opened("DailyBonusDialog"));
+			Assert.Null(PlayerInput.Tap("DialogsPanel/FBloginDialog(Clone)/CloseButton"));
+			int bonus = int.Parse(Config.dailyBonus_returnDays.Split(',')[2]);
+
+			Assert.Null(PlayerInput.Tap("DialogsPanel/DailyBonusDialog(Clone)/OkButton"));
+			Assert.Null(PlayerInput.Tap("DialogsPanel/DailyBonusDialog(Clone)/OkButton"));
+			Engine.Run(1.5f);
+			Assert.False(Opened("DailyBonusDialog"));
+			Assert.Equal(500 + bonus, user.Coins);
+		}
+
+		[Fact]
 		public void FreeCoinsArePaidThroughTheServerWhenTheTimerRunsOut()
 		{
 			BootToMap();
