@@ -101,6 +101,7 @@ namespace Game.Tests
 		public void LayoutGivesHolesLocksIceBlocksAndKeyParts()
 		{
 			Play("- o / k,o x * o,# o k o", "- 1 2 k,3 4 5 1,# 2 k 3");
+			Assert.NotNull(GameObject.Find("LevelBackground/BackgroundSprite").GetComponent<UITexture>().mainTexture);
 			Assert.Null(Board.GetFieldByCoordinates(0, 0));
 			Assert.True(Board.GetFieldByCoordinates(0, 2).blocked);
 			Assert.Equal(1, At(2, 0).locks);
@@ -333,6 +334,35 @@ namespace Game.Tests
 			}
 			Assert.True(Engine.RunUntil(() => JewelsController.Instance.lastIdAdded >= lastId + Board.fieldsForWeapon, 10f));
 			Assert.True(Engine.RunUntil(() => JewelsController.Instance.allowPlayerSwap, 10f));
+		}
+
+		[Fact]
+		public void ClosingTheLessonThatStopsTheClockStartsItAgain()
+		{
+			Play(Grid5, Colours, 20, 91);
+			Engine.Run(0.5f);
+			Assert.Null(PlayerInput.Tap("Tutorials"));
+			Engine.Run(3f);
+			Assert.Equal(0f, Time.timeScale);
+			Assert.Null(PlayerInput.Tap("Tutorials"));
+			Engine.Step();
+			Engine.Step();
+			Assert.Equal(1f, Time.timeScale);
+		}
+
+		[Fact]
+		public void SwapBoosterKeepsASwapThatMakesNoMatchAndSpendsNoMove()
+		{
+			Play(Grid5, Colours);
+			Engine.Run(2f);
+			Assert.Null(PlayerInput.Tap("Booster_swap"));
+			Assert.True(JewelsController.Instance.boosterSwapMode);
+			int a = At(0, 0).jManager.jewelId;
+			Drag(0, 0, 10f, 0f);
+			Assert.True(Engine.RunUntil(() => JewelsController.Instance.allowPlayerSwap, 10f));
+			Assert.Equal(a, At(1, 0).jManager.jewelId);
+			Assert.False(JewelsController.Instance.boosterSwapMode);
+			Assert.Equal("20", Label("MovesCounter/label"));
 		}
 	}
 }
