@@ -103,6 +103,22 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ScrollingLoadsTheDownloadedSlicesFromDisk()
+		{
+			MapBackgroundInit map = BootToMap();
+			UITexture slice = GameObject.Find("Background6").GetComponent<UITexture>();
+			Assert.Null(slice.mainTexture);
+			Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "MapBackgrounds", retinaProAtlasController.realDeviceName, "map_6.jpg")));
+
+			map.transform.localPosition -= new Vector3(map.map_tex_width * 4f, 0f, 0f);
+			Engine.Step();
+
+			Assert.NotNull(slice.mainTexture);
+			Assert.True(slice.enabled);
+			Assert.False(Opened("MapLoadingDialog"));
+		}
+
+		[Fact]
 		public void ScrollingOntoASliceNotDownloadedShowsMapLoadingDialog()
 		{
 			MapBackgroundInit map = BootToMap();
