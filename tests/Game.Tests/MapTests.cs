@@ -119,6 +119,24 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void DraggingAcrossTheMapFreesTheSlicesLeftFarBehind()
+		{
+			MapBackgroundInit map = BootToMap();
+			Engine.Run(3f);
+			for (int i = 0; i < 30; i++)
+			{
+				Assert.Null(PlayerInput.Drag("Map", -map.map_tex_width * 0.5f, 0f));
+				Engine.Run(0.5f);
+			}
+
+			UITexture[] slices = Enumerable.Range(1, 90).Select(n => GameObject.Find("Map/mapBackgroundHolder/Background" + n).GetComponent<UITexture>()).ToArray();
+			Assert.NotNull(slices[16].mainTexture);
+			Assert.False(slices[9].enabled);
+			Assert.All(slices.Skip(2).Take(6), t => Assert.Null(t.mainTexture));
+			Assert.NotNull(slices[0].mainTexture);
+		}
+
+		[Fact]
 		public void ScrollingOntoASliceNotDownloadedShowsMapLoadingDialog()
 		{
 			MapBackgroundInit map = BootToMap();
