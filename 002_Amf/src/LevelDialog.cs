@@ -10,7 +10,6 @@ public class LevelDialog : DialogsParent
 {
 	public UILabel levelNumber;
 	public UILabel target;
-	public UILabel moves;
 	public GameObject prelevelPanel;
 	public LevelResultsManager results;
 	public Player[] players;
@@ -45,7 +44,6 @@ public class LevelDialog : DialogsParent
 		Level level = GameController.Instance.GetLevel(levelID);
 		levelNumber.text = levelID.ToString();
 		target.text = level.gemsNo.ToString();
-		moves.text = level.moves.ToString();
 
 		colorBoxBooster.Init(this, Boosters.colorbox);
 		addMovesBooster.Init(this, Boosters.addmoves);
