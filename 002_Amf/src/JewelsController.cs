@@ -564,9 +564,8 @@ public class JewelsController : MonoBehaviour
 	
 	/// <summary>
 	/// Waits until the player could swap, then takes that right away for the whole volley. The
-	/// selection loop only ends once enough distinct plain-jewel fields are found, so the board
-	/// must hold at least totalJewelsToKill such jewels. The finishing weapon uses the remaining
-	/// moves as its count.
+	/// selection loop ends once enough distinct plain-jewel fields are found; the count is capped at
+	/// the plain jewels on the board. The finishing weapon uses the remaining moves as its count.
 	/// </summary>
 	public IEnumerator WeaponKillJewels(bool doRepositionAfter, bool finishWeapon)
 	{
@@ -584,10 +583,11 @@ public class JewelsController : MonoBehaviour
 			GameLevelController.Instance.movesLeftForStats = GameLevelController.Instance.movesLeft;
 		}
 		
+		totalJewelsToKill = Math.Min(totalJewelsToKill, levelMap.fields.FindAll(pf => pf.exists && levelMap.GetJewelById(pf.JewelId(), true) != null && levelMap.GetJewelById(pf.JewelId(), true).jewelType == JewelTypes.none).Count);
 		List<int> selectedFields = new List<int>();
 		while(selectedFields.Count < totalJewelsToKill)
 		{
-			Field f = levelMap.GetFieldById(UnityEngine.Random.Range(0, levelMap.fields.Count - 1));
+			Field f = levelMap.GetFieldById(UnityEngine.Random.Range(0, levelMap.fields.Count));
 			if (f != null && f.exists && (f.JewelId() > -1))
 			{
 				Jewel j = levelMap.GetJewelById(f.JewelId());

@@ -133,6 +133,8 @@ namespace Game.Tests
 		{
 			Play(Grid5, Colours);
 			Drag(2, 2, 10f, 0f);
+			Engine.Run(0.25f);
+			Assert.Equal(Config.score_threeGems.ToString(), Label("PlayArea/FlyScore(Clone)/label"));
 			Assert.True(Engine.RunUntil(() => JewelsController.Instance.allowPlayerSwap, 10f));
 			Assert.Equal("19", Label("MovesCounter/label"));
 			Assert.True(GameLevelController.Instance.levelScores >= Config.score_threeGems);
@@ -188,25 +190,28 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void IdleBoardShowsAHintAndABoardWithoutMovesIsReshuffled()
+		public void IdleBoardShowsAHintABoardWithoutMovesIsReshuffledAndKeyPartsGlow()
 		{
 			Play(Grid5, Colours);
 			Engine.Run(7f);
 			Assert.NotNull(JewelsController.Instance.hintJewelIds);
 			Assert.Equal(3, JewelsController.Instance.hintJewelIds.Count);
-			Play("o o o,o o o,o o o", "1 2 1,3 4 3,1 2 1");
+			Play("o o k,o o o,o o #", "1 2 k,3 4 3,1 2 #");
 			string colours = "";
 			foreach (Field f in Board.fields)
 			{
-				colours += Board.jewels[f.JewelId()].visualType;
+				Jewel j = Board.GetJewelById(f.JewelId(), true);
+				colours += j != null && j.jewelType == JewelTypes.standart ? j.visualType.ToString() : "";
 			}
-			Assert.NotEqual("121343121", colours);
+			Assert.NotEqual("1234312", colours);
+			Jewel key = At(2, 0);
+			Assert.True(Engine.RunUntil(() => key.jManager.GetComponent<iTween>() != null, 20f));
 		}
 
 		[Fact]
-		public void KeyPartAtTheBottomFinishesTheLevelAndSavesIt()
+		public void KeyPartAtTheBottomFinishesTheLevelEvenWithMoreMovesThanJewels()
 		{
-			Play("o o o o o,o o o o o,o o o o o,o o o o o,o o k o o", "1 2 3 1 2,3 4 5 3 4,1 1 2 1 5,4 5 3 4 3,2 3 k 5 1", 5, 1);
+			Play("o o o o o,o o o o o,o o o o o,o o o o o,o o k o o", "1 2 3 1 2,3 4 5 3 4,1 1 2 1 5,4 5 3 4 3,2 3 k 5 1", 30, 1);
 			Drag(2, 2, 10f, 0f);
 			Assert.True(Engine.RunUntil(() => GameController.Instance.levelFinished == 1, 30f));
 			Assert.Equal(1, GameLevelController.Instance.keyPartsCollected);
