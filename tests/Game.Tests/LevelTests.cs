@@ -218,6 +218,7 @@ namespace Game.Tests
 			Assert.Equal("success", GameController.Instance.levelFinishedStatus);
 			Assert.Equal(3, GameController.Instance.levelFinishedStars);
 			Assert.True(GameObject.Find("FinishSuccess") != null);
+			Assert.True(Engine.RunUntil(() => GameController.Instance.levelFinishedAdvansed == 1, 5f));
 			Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "MapScene", 20f));
 		}
 
