@@ -15,6 +15,7 @@ namespace Game.Tests
 	public class MapTests : IDisposable
 	{
 		private Srv.User user;
+		private System.Collections.Generic.List<string> log = new System.Collections.Generic.List<string>();
 
 		public MapTests()
 		{
@@ -22,7 +23,7 @@ namespace Game.Tests
 			Srv.ServerState.Reset();
 			Environment.SetEnvironmentVariable("GAME_API_URL", url + "api/game/");
 			Environment.SetEnvironmentVariable("GAME_DATA_DIR", Path.Combine(Path.GetTempPath(), "maptests-" + Guid.NewGuid().ToString("N")));
-			Engine.Log = delegate(string text) { };
+			Engine.Log = log.Add;
 			Engine.Reset();
 			user = Srv.ServerState.MobileUserForDevice(SystemInfo.deviceUniqueIdentifier);
 			user.MaxLevel = 4;
@@ -155,6 +156,69 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void FriendsStandOnTheLevelTheyReachedAndATapSendsThemALife()
+		{
+			Srv.User me = Srv.ServerState.FbUser("100000");
+			me.MaxLevel = 4;
+			me.LastLoginDay = Srv.ServerState.Now.Date;
+			BootToMap("FacebookButton");
+
+			LeveliconFriendManager[] avatars = Engine.Objects.Where(o => o.activeInHierarchy)
+				.Select(o => o.GetComponent<LeveliconFriendManager>()).Where(a => a != null).ToArray();
+			Assert.Equal(new[] { "100000", "100002", "100003" }, avatars.Select(a => a.friendData.fid).OrderBy(f => f).ToArray());
+			LeveliconFriendManager boris = avatars.Single(a => a.friendData.fid == "100002");
+			Assert.False(avatars.Single(a => a.friendData.fid == "100000").button.gameObject.activeSelf);
+
+			Assert.True(Tap(boris.button));
+			Engine.Step();
+			Assert.Contains(log, l => l.StartsWith("[FacebookAndroid] game request") && l.Contains("to 100002"));
+			Assert.False(boris.button.sprite.gameObject.activeSelf);
+		}
+
+		[Fact]
+		public void AnInviteRowSendsTheGameRequestToTheCheckedFriends()
+		{
+			Srv.User me = Srv.ServerState.FbUser("100000");
+			me.MaxLevel = 4;
+			me.LastLoginDay = Srv.ServerState.Now.Date;
+			MapBackgroundInit map = BootToMap("FacebookButton");
+			Assert.True(Tap(map.iconsManagers[3]));
+			Engine.Run(0.5f);
+			Player invite = DialogsController.Instance.GetLevelDialog().players.First(p => p.inviteIt);
+
+			Assert.True(Tap(invite.button));
+			Engine.Step();
+			Assert.True(Opened("SelectFriendsDialog"));
+			FriendBoxManager[] boxes = Engine.Objects.Where(o => o.activeInHierarchy).Select(o => o.GetComponent<FriendBoxManager>()).Where(b => b != null).ToArray();
+			Assert.True(Tap(boxes[0].checkbox));
+			Assert.Null(PlayerInput.Tap("DialogsPanel/SelectFriendsDialog(Clone)/SendButton"));
+			Engine.Step();
+			Assert.Contains(log, l => l.StartsWith("[FacebookAndroid] game request") && l.Contains("to " + boxes[0].friendData.fid + ":"));
+		}
+
+		[Fact]
+		public void AfterAdvancingThePassedFriendAndTheUnlockedBoosterComeInTurn()
+		{
+			Srv.User me = Srv.ServerState.FbUser("100000");
+			me.MaxLevel = 3;
+			me.LastLoginDay = Srv.ServerState.Now.Date;
+			BootToMap("FacebookButton");
+			GameController.Instance.boosters["colorbox"].level = 3;
+			GameController.Instance.levelFinishedAdvansed = 1;
+			GameController.Instance.LoadLevel("MapScene");
+
+			Assert.True(Engine.RunUntil(() => Opened("PassFriendDialog"), 10));
+			PassFriendDialog passed = DialogsController.Instance.GetDialog("PassFriendDialog") as PassFriendDialog;
+			Assert.Equal("Clara", passed.name2.text);
+			Assert.Equal(new[] { "2", "Clara" }, passed.description.values);
+			Assert.False(Opened("UnlockedItemDialog"));
+
+			Assert.Null(PlayerInput.Tap("DialogsPanel/PassFriendDialog(Clone)/OkButton"));
+			Assert.True(Opened("UnlockedItemDialog"));
+			Assert.Equal("booster_colorbox", (DialogsController.Instance.GetDialog("UnlockedItemDialog") as UnlockedItemDialog).icon.spriteName);
+		}
+
+		[Fact]
 		public void ALevelDialogRanksTheFacebookFriendsScoresOnThatLevel()
 		{
 			Srv.User me = Srv.ServerState.FbUser("100000");
@@ -189,6 +253,29 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheLevelEightLessonPicksTheColourBoxAndPlays()
+		{
+			user.MaxLevel = 8;
+			BootToMap();
+			Level eight = GameController.Instance.GetLevel(1);
+			eight.id = 8;
+			GameController.Instance.levels[8] = eight;
+			LevelDialog dialog = DialogsController.Instance.GetLevelDialog();
+			dialog.levelID = 8;
+			dialog.mode = "prelevel";
+			DialogsController.Instance.Show(dialog.gameObject);
+			Engine.Run(1f);
+
+			Assert.Null(PlayerInput.Tap("PrelevelTutorial/tutorial1Boxes"));
+			Engine.Run(1f);
+			Assert.True(dialog.colorBoxBooster.selected);
+			Assert.Null(PlayerInput.Tap("PrelevelTutorial/tutorial1Boxes"));
+			Assert.True(GameController.Instance.colorBoxBoost);
+			Assert.Equal(8, GameController.Instance.startLevel);
+			Assert.Equal(500, UserController.Instance.Coins);
+		}
+
+		[Fact]
 		public void APrelevelBoosterIsPaidInCoinsShownOnTheHudAndArmedForTheLevel()
 		{
 			user.Boosters["colorbox"] = 0;
@@ -207,6 +294,9 @@ namespace Game.Tests
 			Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "LevelScene", 5));
 			Assert.Equal(300, user.Coins);
 			Assert.Equal(300, UserController.Instance.Coins);
+			Assert.True(Engine.RunUntil(() => GameLevelController.Instance.inited, 10));
+			Engine.Run(4f);
+			Assert.NotEqual(-1, JewelsController.Instance.levelMap.GetFieldIdWithColorBox());
 		}
 
 		[Fact]
@@ -247,6 +337,19 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void UnlimitedLivesShowTheTimeLeft()
+		{
+			user.UnlimitedUntil = Srv.ServerState.Seconds + 3725;
+			BootToMap();
+			LivesManager lives = GameController.Instance.lives;
+
+			Assert.Equal("text_timeLeft", lives.unlimLocalize.key);
+			Assert.Matches("^1:0[12]:[0-5][0-9]$", lives.unlimLocalize.values[0]);
+			Engine.Run(70f);
+			Assert.Matches("^1:0[01]:[0-5][0-9]$", lives.unlimLocalize.values[0]);
+		}
+
+		[Fact]
 		public void GiftsBadgeIsHiddenWithoutGiftsAndAGuestIsAskedToLogIn()
 		{
 			BootToMap();
@@ -281,6 +384,40 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheCampLightsOneItemPerTenLevelsNamesATappedItemAndTheStoryOpens()
+		{
+			user.MaxLevel = 25;
+			BootToMap();
+			Assert.Null(PlayerInput.Tap("CampButton"));
+			CampManager camp = GameObject.Find("Camp").GetComponent<CampManager>();
+			Assert.False(GameController.Instance.mapBackground.gameObject.activeSelf);
+			Assert.Equal(new[] { 1f, 1f, 0.5f, 0.5f }, camp.items.Take(4).Select(i => i.sprite.alpha).ToArray());
+
+			Assert.Null(PlayerInput.Tap("Camp/Item2"));
+			Assert.Equal("item_2_name", camp.tooltip.text.key);
+			Assert.True(camp.tooltip.panel.enabled);
+
+			Assert.Null(PlayerInput.Tap("StoryButton"));
+			Assert.NotNull(GameObject.Find("Story"));
+			Assert.Null(PlayerInput.Tap("Story"));
+			Assert.Null(GameObject.Find("Story"));
+		}
+
+		[Fact]
+		public void ALongPressOnTheTrophiesButtonShowsItsTooltipInsteadOfOpening()
+		{
+			BootToMap();
+			GameObject button = GameObject.Find("TrophiesButton");
+			CampStoryTrophiesTooltips tooltips = GameObject.Find("CampTooltips").GetComponent<CampStoryTrophiesTooltips>();
+			button.SendMessage("OnPress", true);
+			Engine.Run(0.5f);
+			Assert.True(tooltips.tooltip.panel.enabled);
+			button.SendMessage("OnPress", false);
+			button.SendMessage("OnClick");
+			Assert.False(Opened("TrophiesDialog"));
+		}
+
+		[Fact]
 		public void TheTrophiesDialogPagesBySwipe()
 		{
 			BootToMap();
@@ -310,6 +447,60 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ContactUsOpensTheMailComposerWithTheGuestsDetails()
+		{
+			BootToMap();
+			Assert.Null(PlayerInput.Tap("SettingsButton"));
+			Assert.Null(PlayerInput.Tap("ContactUsButton"));
+			Assert.Contains(log, l => l.StartsWith("[EtceteraAndroid] e-mail to " + Config.SUPPORT_EMAIL)
+				&& l.Contains("Guest (" + UserController.Instance.mobileID + ")"));
+		}
+
+		[Fact]
+		public void TheDebugButtonTogglesTheConsole()
+		{
+			BootToMap();
+			Console console = GameObject.Find("MapScene").GetComponent<Console>();
+			bool before = console.enabled;
+			Assert.Null(PlayerInput.Tap("ConsoleDebugButton"));
+			Assert.NotEqual(before, console.enabled);
+			Assert.Null(PlayerInput.Tap("ConsoleDebugButton"));
+			Assert.Equal(before, console.enabled);
+		}
+
+		[Fact]
+		public void EffectsPlayAtTheSavedVolumeAndNotWhenSoundIsOff()
+		{
+			BootToMap();
+			Assert.Null(PlayerInput.Tap("CoinsButton"));
+			AudioSource select = GameObject.Find("SoundEffectsContainer/ui_select").GetComponent<AudioSource>();
+			Assert.True(select.isPlaying);
+			Assert.Equal(0.7f, select.volume);
+
+			PlayerPrefs.SetInt("sound", 0);
+			Engine.Run(1.5f);
+			Assert.Null(PlayerInput.Tap("DialogsPanel/BuyCoinsDialog(Clone)/CloseButton"));
+			Assert.False(select.isPlaying);
+		}
+
+		[Fact]
+		public void MusicFadesInToTheSavedVolumeAndOutWhenSwitchedOff()
+		{
+			BootToMap();
+			AudioSource music = GameController.Instance.currentMusic.musicSource;
+			Assert.Equal(PlayerPrefs.GetFloat("musicVol"), music.volume);
+
+			Assert.Null(PlayerInput.Tap("SettingsButton"));
+			Assert.Null(PlayerInput.Tap("LanguageButton"));
+			Assert.Null(PlayerInput.Tap("MusicButton"));
+			Engine.Run(0.5f);
+			Assert.Equal(0f, music.volume);
+			Assert.Null(PlayerInput.Tap("MusicButton"));
+			Engine.Run(0.5f);
+			Assert.Equal(PlayerPrefs.GetFloat("musicVol"), music.volume);
+		}
+
+		[Fact]
 		public void FreeCoinsArePaidThroughTheServerWhenTheTimerRunsOut()
 		{
 			BootToMap();
@@ -321,6 +512,19 @@ namespace Game.Tests
 			Engine.Run(0.5f);
 			Assert.Equal(500 + Config.free_coins_amount, user.Coins);
 			Assert.Equal((500 + Config.free_coins_amount).ToString(), GameController.Instance.coinsButton.label.text);
+		}
+
+		[Fact]
+		public void FromTheThresholdLevelFreeCoinsFlyInWithoutAPopup()
+		{
+			user.MaxLevel = Config.free_coins_levels_panel;
+			BootToMap();
+			int coins = user.Coins;
+			GameController.Instance.currentFreeCoinsTimer = 1f;
+			Engine.Run(2f);
+
+			Assert.False(Opened("FreeCoinsDialog"));
+			Assert.Equal(coins + Config.free_coins_amount, user.Coins);
 		}
 
 		[Fact]
