@@ -103,6 +103,40 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ScrollingLoadsTheDownloadedSlicesFromDisk()
+		{
+			MapBackgroundInit map = BootToMap();
+			UITexture slice = GameObject.Find("Background6").GetComponent<UITexture>();
+			Assert.Null(slice.mainTexture);
+			Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "MapBackgrounds", retinaProAtlasController.realDeviceName, "map_6.jpg")));
+
+			map.transform.localPosition -= new Vector3(map.map_tex_width * 4f, 0f, 0f);
+			Engine.Step();
+
+			Assert.NotNull(slice.mainTexture);
+			Assert.True(slice.enabled);
+			Assert.False(Opened("MapLoadingDialog"));
+		}
+
+		[Fact]
+		public void DraggingAcrossTheMapFreesTheSlicesLeftFarBehind()
+		{
+			MapBackgroundInit map = BootToMap();
+			Engine.Run(3f);
+			for (int i = 0; i < 30; i++)
+			{
+				Assert.Null(PlayerInput.Drag("Map", -map.map_tex_width * 0.5f, 0f));
+				Engine.Run(0.5f);
+			}
+
+			UITexture[] slices = Enumerable.Range(1, 90).Select(n => GameObject.Find("Map/mapBackgroundHolder/Background" + n).GetComponent<UITexture>()).ToArray();
+			Assert.NotNull(slices[16].mainTexture);
+			Assert.False(slices[9].enabled);
+			Assert.All(slices.Skip(2).Take(6), t => Assert.Null(t.mainTexture));
+			Assert.NotNull(slices[0].mainTexture);
+		}
+
+		[Fact]
 		public void ScrollingOntoASliceNotDownloadedShowsMapLoadingDialog()
 		{
 			MapBackgroundInit map = BootToMap();
@@ -498,6 +532,23 @@ namespace Game.Tests
 			Assert.Null(PlayerInput.Tap("MusicButton"));
 			Engine.Run(0.5f);
 			Assert.Equal(PlayerPrefs.GetFloat("musicVol"), music.volume);
+		}
+
+		[Fact]
+		public void TheDailyBonusPaysTheDaysAmountOnceHoweverOftenOkIsTapped()
+		{
+			user.LastLoginDay = Srv.ServerState.Now.Date.AddDays(-1);
+			user.Consecutive = 1;
+			BootToMap();
+			Assert.True(Opened("DailyBonusDialog"));
+			Assert.Null(PlayerInput.Tap("DialogsPanel/FBloginDialog(Clone)/CloseButton"));
+			int bonus = int.Parse(Config.dailyBonus_returnDays.Split(',')[2]);
+
+			Assert.Null(PlayerInput.Tap("DialogsPanel/DailyBonusDialog(Clone)/OkButton"));
+			Assert.Null(PlayerInput.Tap("DialogsPanel/DailyBonusDialog(Clone)/OkButton"));
+			Engine.Run(1.5f);
+			Assert.False(Opened("DailyBonusDialog"));
+			Assert.Equal(500 + bonus, user.Coins);
 		}
 
 		[Fact]
