@@ -1085,7 +1085,7 @@ public class ServerController : MonoBehaviour
             }
         }
 
-        if(startId == 3 && endId == mapBackroundCount) {
+        if(startId == 2 && endId == mapBackroundCount) {
             PlayerPrefs.SetInt("map_backgrounds_ready", 1);
         }
 
