@@ -675,7 +675,7 @@ public class Friend : MyNullable
 		{
 			this.firstName = this.name;
 		}
-		pictureURL = "https://graph.facebook.com/" + fid + "/picture?g&width=128&height=128";
+		pictureURL = (System.Environment.GetEnvironmentVariable("FACEBOOK_GRAPH_URL") ?? "https://graph.facebook.com/") + fid + "/picture?g&width=128&height=128";
 		pictureNormalURL = pictureURL;
 		
 		this.isGetPicture = false;

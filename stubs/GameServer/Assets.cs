@@ -27,6 +27,7 @@ namespace GameServer
 				}
 				return Results.Bytes(Blank(size[0], size[1]), "image/png");
 			});
+			app.MapGet("/graph/{fid}/picture", (string fid) => Results.Bytes(Blank(128, 128), "image/png"));
 		}
 
 		private static int[] Size(string kind, string file)
