@@ -176,6 +176,49 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AnInviteRowSendsTheGameRequestToTheCheckedFriends()
+		{
+			Srv.User me = Srv.ServerState.FbUser("100000");
+			me.MaxLevel = 4;
+			me.LastLoginDay = Srv.ServerState.Now.Date;
+			MapBackgroundInit map = BootToMap("FacebookButton");
+			Assert.True(Tap(map.iconsManagers[3]));
+			Engine.Run(0.5f);
+			Player invite = DialogsController.Instance.GetLevelDialog().players.First(p => p.inviteIt);
+
+			Assert.True(Tap(invite.button));
+			Engine.Step();
+			Assert.True(Opened("SelectFriendsDialog"));
+			FriendBoxManager[] boxes = Engine.Objects.Where(o => o.activeInHierarchy).Select(o => o.GetComponent<FriendBoxManager>()).Where(b => b != null).ToArray();
+			Assert.True(Tap(boxes[0].checkbox));
+			Assert.Null(PlayerInput.Tap("DialogsPanel/SelectFriendsDialog(Clone)/SendButton"));
+			Engine.Step();
+			Assert.Contains(log, l => l.StartsWith("[FacebookAndroid] game request") && l.Contains("to " + boxes[0].friendData.fid + ":"));
+		}
+
+		[Fact]
+		public void AfterAdvancingThePassedFriendAndTheUnlockedBoosterComeInTurn()
+		{
+			Srv.User me = Srv.ServerState.FbUser("100000");
+			me.MaxLevel = 3;
+			me.LastLoginDay = Srv.ServerState.Now.Date;
+			BootToMap("FacebookButton");
+			GameController.Instance.boosters["colorbox"].level = 3;
+			GameController.Instance.levelFinishedAdvansed = 1;
+			GameController.Instance.LoadLevel("MapScene");
+
+			Assert.True(Engine.RunUntil(() => Opened("PassFriendDialog"), 10));
+			PassFriendDialog passed = DialogsController.Instance.GetDialog("PassFriendDialog") as PassFriendDialog;
+			Assert.Equal("Clara", passed.name2.text);
+			Assert.Equal(new[] { "2", "Clara" }, passed.description.values);
+			Assert.False(Opened("UnlockedItemDialog"));
+
+			Assert.Null(PlayerInput.Tap("DialogsPanel/PassFriendDialog(Clone)/OkButton"));
+			Assert.True(Opened("UnlockedItemDialog"));
+			Assert.Equal("booster_colorbox", (DialogsController.Instance.GetDialog("UnlockedItemDialog") as UnlockedItemDialog).icon.spriteName);
+		}
+
+		[Fact]
 		public void ALevelDialogRanksTheFacebookFriendsScoresOnThatLevel()
 		{
 			Srv.User me = Srv.ServerState.FbUser("100000");
