@@ -141,33 +141,8 @@ public class BuyExtraDialog : DialogsParent {
 			return;
 		}
 	
-		// For coins and cash, buyId is recomputed from selected below, so only the lives result of
-		// this block is kept. For lives, selected 1 gives id 14.
-		buyId = selected;
-		if(buyType == "coins") {
-			buyId = 6 - buyId;
-		}
-		if(buyType == "cash") {
-			buyId = 11 - buyId;
-		}
-		if(buyType == "lives") {
-			buyId = 15 - buyId;
-		}
-		
-		if(buyType == "coins") {
-			// Selected 1 gives 6, which becomes 15. Selected 2 gives 5.
-			buyId = 7 - selected;
-			if(buyId > 5) {
-				buyId = 15;
-			}
-		}
-		if(buyType == "cash") {
-			// Selected 1 gives 11, which becomes 16. Selected 3 gives 9.
-			buyId = 12 - selected;
-			if(buyId > 10) {
-				buyId = 16;
-			}
-		}
+		// The checked box's own pack is bought.
+		buyId = extraBoxes[selected - 1].Extra.id;
 		
 		if(GameController.Instance.sceneName == "level") {
 		}

@@ -107,6 +107,9 @@ public class DailyBonusDialog : DialogsParent
 	{
 		// Any action claims the bonus and closes the dialog after one second; "share" also posts
 		// to Facebook or asks for login.
+		if(!dialogClickAllowed)
+			return;
+		dialogClickAllowed = false;
 		StartCoroutine(AnimateBonus());
 		
 		if(actionType == "share") {

@@ -30,6 +30,7 @@ public class ExtraBoxManager : MonoBehaviour {
 		value.alpha = alpha;
 		extraIcon.alpha = alpha;
 		background.alpha = alpha;
+		GetComponent<BoxCollider>().enabled = false;
 	}
 	
 	private void OnClick() {
@@ -56,7 +57,7 @@ public class ExtraBoxManager : MonoBehaviour {
 				id--;
 
 			Debug.Log("[ExtraBoxManager] [OnClick] boosters - checkbox id = " + (4 - id));
-			tog = dialog.checkBoxes[id];	
+			tog = dialog.checkBoxes[System.Array.IndexOf(dialog.extraBoxes, this)];	
 		}
 
 		dialog.ResetCheckboxes();

@@ -280,19 +280,31 @@ namespace PlayerStandIn
 					w.Add(Button("CollectButton", "collect"));
 					break;
 				case "BuyCoinsDialog":
-					w.Set("extraBoxes", 13);
+					w.Set("extraBoxes", Boxes("CoinsExtraBoxManager", 13));
 					break;
 				case "BuyLivesDialog":
-					w.Set("extraBoxes", 4);
+					w.Set("extraBoxes", Boxes("LivesExtraBoxManager", 4));
 					break;
 				case "BuyExtraDialog":
-					w.Set("extraBoxes", 16).Set("checkBoxes", 16);
+					w.Set("extraBoxes", Boxes("ExtraBoxManager", 16)).Set("checkBoxes", 16)
+						.Set("button", N("BuyButton", "BuyExtraButtonManager", "BoxCollider"));
 					break;
 				default:
 					w.Add(Button("OkButton", "ok"));
 					break;
 			}
 			return w;
+		}
+
+		/// <summary>Shop offers "extraBoxes0".., each taking taps.</summary>
+		private static SceneNode[] Boxes(string component, int count)
+		{
+			SceneNode[] boxes = new SceneNode[count];
+			for (int i = 0; i < count; i++)
+			{
+				boxes[i] = N("extraBoxes" + i, component, "BoxCollider");
+			}
+			return boxes;
 		}
 
 		#endregion

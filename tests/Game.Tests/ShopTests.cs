@@ -1,0 +1,220 @@
+extern alias server;
+using System;
+using System.IO;
+using System.Linq;
+using PlayerStandIn;
+using UnityEngine;
+using Xunit;
+using Srv = server::GameServer;
+
+namespace Game.Tests
+{
+	/// <summary>Coin, lives and combined shops and the daily bonus (jobs S1-S4) for a returning guest on
+	/// the map; the billing stand-in answers unpaid unless a test makes it pay.</summary>
+	[Collection("Engine")]
+	public class ShopTests : IDisposable
+	{
+		private readonly string dataDir = Path.Combine(Path.GetTempPath(), "shop-tests-" + Guid.NewGuid().ToString("N"));
+		private Srv.User user;
+
+		public ShopTests()
+		{
+			Environment.SetEnvironmentVariable("GAME_API_URL", Srv.Host.Start(0) + "api/game/");
+			Srv.ServerState.Reset();
+			Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
+			Engine.Log = delegate(string text) { };
+			Engine.Reset();
+			SceneTable.Install();
+			user = Srv.ServerState.MobileUserForDevice(SystemInfo.deviceUniqueIdentifier);
+			user.MaxLevel = 3;
+			user.LastLoginDay = Srv.ServerState.Now.Date;
+		}
+
+		public void Dispose()
+		{
+			BillingStore.SetPaying(false);
+			Engine.Reset();
+			Srv.Host.Stop();
+			Environment.SetEnvironmentVariable("GAME_API_URL", null);
+			Environment.SetEnvironmentVariable("GAME_DATA_DIR", null);
+			Directory.Delete(dataDir, true);
+		}
+
+		private static void BootToMap()
+		{
+			Application.LoadLevel("StartScene");
+			Assert.True(Engine.RunUntil(() => Opened("GametypeDialog"), 20));
+			Assert.Null(PlayerInput.Tap("GuestButton"));
+			Assert.True(Engine.RunUntil(() => GameController.Instance.mapBackground != null && GameController.Instance.mapBackground.inited, 30));
+			Engine.Run(2f);
+		}
+
+		private static bool Opened(string dialog)
+		{
+			return DialogsController.Instance.IsDialogOpened(dialog + "(Clone)");
+		}
+
+		private static bool Tap(Component c)
+		{
+			return PlayerInput.Tap(PlayerInput.Path(c.gameObject)) == null;
+		}
+
+		/// <summary>Taps a buying control and waits until the store's answer has taken the loader away.</summary>
+		private static void Buy(Component c)
+		{
+			Assert.True(Tap(c));
+			Assert.True(DialogsController.Instance.dialogs.loader.activeInHierarchy);
+			Assert.True(Engine.RunUntil(() => !DialogsController.Instance.dialogs.loader.activeInHierarchy, 10));
+			Engine.Run(1f);
+		}
+
+		private static BuyLivesDialog OpenLivesShop()
+		{
+			Assert.True(Tap(GameController.Instance.lives));
+			Assert.True(Opened("BuyLivesDialog"));
+			return DialogsController.Instance.GetBuyExtraLivesDialog();
+		}
+
+		private static BuyExtraDialog OpenCombinedShop(string buyType)
+		{
+			BuyExtraDialog shop = DialogsController.Instance.GetDialog("BuyExtraDialog") as BuyExtraDialog;
+			shop.buyType = buyType;
+			DialogsController.Instance.Show(shop.gameObject);
+			return shop;
+		}
+
+		private double UnlimitedLeft()
+		{
+			return user.UnlimTimeLeft(Srv.ServerState.Seconds);
+		}
+
+		[Fact]
+		public void TheCoinShopShowsTheServersPacksAndCreditsTheTappedOneOnceTheServerHasTheReceipt()
+		{
+			BootToMap();
+			Assert.True(Tap(GameController.Instance.coinsButton));
+			BuyCoinsDialog shop = DialogsController.Instance.GetBuyExtraDialog();
+			CoinsExtraBoxManager[] packs = shop.extraBoxes.Take(5).ToArray();
+			Assert.Equal(new[] { "1,200", "2,600", "7,000", "15,000", "40,000" }, packs.Select(b => b.value.text).ToArray());
+			Assert.Equal(new[] { "buy_coins_1", "buy_coins_2", "buy_coins_3", "buy_coins_4", "buy_coins_5" }, packs.Select(b => b.extraIcon.spriteName).ToArray());
+			Assert.All(packs, b => Assert.StartsWith("$", b.price.text));
+
+			BillingStore.SetPaying(true);
+			Buy(packs[2]);
+			Assert.EndsWith("/4", Assert.Single(user.Purchases));
+			Assert.Equal(7500, user.Coins);
+			Assert.Equal("7500", GameController.Instance.coinsButton.label.text);
+		}
+
+		[Fact]
+		public void TheLivesShopSellsEachBoxsOwnOfferAndClosingUnboughtOpensThePromo()
+		{
+			user.Lives = 2;
+			BootToMap();
+			BuyLivesDialog shop = OpenLivesShop();
+			Assert.Equal(new[] { "info_livesForWeek", "info_livesForDay", "info_additionalSlot", "info_refill" },
+				shop.extraBoxes.Select(b => b.value.GetComponent<UILocalize>().key).ToArray());
+			Buy(shop.extraBoxes[3]);
+			Assert.Equal(2, user.Lives);
+			Assert.Empty(user.Purchases);
+			Assert.Equal("MapScene", Application.loadedLevelName);
+
+			BillingStore.SetPaying(true);
+			Buy(OpenLivesShop().extraBoxes[3]);
+			Assert.Equal(5, user.Lives);
+			Assert.Equal("5", GameController.Instance.lives.counter.text);
+			Buy(OpenLivesShop().extraBoxes[0]);
+			Assert.InRange(UnlimitedLeft(), 7 * 86400 - 60, 7 * 86400);
+
+			OpenLivesShop();
+			Assert.Null(PlayerInput.Tap("DialogsPanel/BuyLivesDialog(Clone)/CloseButton"));
+			Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "PromoNoLives", 5));
+			Engine.Step();
+			Assert.Equal("promo", GameController.Instance.sceneName);
+		}
+
+		[Fact]
+		public void LivesOffersFollowTheLivesTheSlotsAndUnlimitedTime()
+		{
+			user.LifeSlots = 8;
+			user.Lives = 8;
+			BootToMap();
+			BuyLivesDialog shop = OpenLivesShop();
+			Assert.False(Tap(shop.extraBoxes[3]));
+			Assert.False(Tap(shop.extraBoxes[2]));
+			BillingStore.SetPaying(true);
+			Buy(shop.extraBoxes[1]);
+			Assert.InRange(UnlimitedLeft(), 86400 - 60, 86400);
+			shop = OpenLivesShop();
+			Assert.All(shop.extraBoxes, b => Assert.False(b.gameObject.activeSelf));
+			Assert.Equal("lives_unlimited", shop.description.key);
+		}
+
+		[Fact]
+		public void TheCombinedShopBuysThePackOfTheCheckedBox()
+		{
+			BootToMap();
+			BuyExtraDialog shop = OpenCombinedShop("coins");
+			Assert.True(shop.checkBoxes[0].value);
+			Assert.True(Tap(shop.extraBoxes[2]));
+			Assert.Equal(new[] { 2 }, Enumerable.Range(0, shop.checkBoxes.Length).Where(i => shop.checkBoxes[i].value).ToArray());
+			Buy(shop.button);
+			Assert.Equal(500, user.Coins);
+
+			BillingStore.SetPaying(true);
+			shop = OpenCombinedShop("coins");
+			Assert.True(Tap(shop.extraBoxes[2]));
+			Buy(shop.button);
+			Assert.Equal(500 + 2600, user.Coins);
+			shop = OpenCombinedShop("cash");
+			Assert.True(Tap(shop.extraBoxes[4]));
+			Buy(shop.button);
+			Assert.Equal(10 + 150, user.Cash);
+
+			shop = OpenCombinedShop("lives");
+			Assert.False(Tap(shop.extraBoxes[3]));
+			Assert.True(Tap(shop.extraBoxes[1]));
+			Buy(shop.button);
+			Assert.InRange(UnlimitedLeft(), 86400 - 60, 86400);
+		}
+
+		[Fact]
+		public void TheDailyBonusPaysTheDaysAmountOnceThroughTheServer()
+		{
+			user.LastLoginDay = Srv.ServerState.Now.Date.AddDays(-1);
+			user.Consecutive = 1;
+			BootToMap();
+			Assert.True(Opened("DailyBonusDialog"));
+			Assert.True(Opened("FBloginDialog"));
+			DailyBonusDialog bonus = DialogsController.Instance.GetDialog("DailyBonusDialog") as DailyBonusDialog;
+			Assert.Equal(new[] { "100", "150", "200", "250", "300" }, bonus.daysValues.Select(l => l.text).ToArray());
+			Assert.Equal("buy_coins_holder_active", bonus.daysBackgrounds[2].spriteName);
+			Assert.Equal("200", bonus.totalBonusCoins.text);
+
+			Assert.Null(PlayerInput.Tap("DialogsPanel/FBloginDialog(Clone)/CloseButton"));
+			Assert.Null(PlayerInput.Tap("DialogsPanel/DailyBonusDialog(Clone)/OkButton"));
+			PlayerInput.Tap("DialogsPanel/DailyBonusDialog(Clone)/OkButton");
+			Engine.Run(2f);
+			Assert.False(Opened("DailyBonusDialog"));
+			Assert.Equal(700, user.Coins);
+			Assert.Equal("700", GameController.Instance.coinsButton.label.text);
+		}
+
+		[Fact]
+		public void ALongStreakPaysTheLastDaysAmountAndAGuestsShareAsksForALogin()
+		{
+			user.LastLoginDay = Srv.ServerState.Now.Date.AddDays(-1);
+			user.Consecutive = 6;
+			BootToMap();
+			DailyBonusDialog bonus = DialogsController.Instance.GetDialog("DailyBonusDialog") as DailyBonusDialog;
+			Assert.Equal("300", bonus.totalBonusCoins.text);
+			Assert.Equal("buy_coins_holder_active", bonus.daysBackgrounds[4].spriteName);
+
+			Assert.Null(PlayerInput.Tap("DialogsPanel/FBloginDialog(Clone)/CloseButton"));
+			Assert.Null(PlayerInput.Tap("DialogsPanel/DailyBonusDialog(Clone)/ShareButton"));
+			Assert.True(Opened("FBloginDialog"));
+			Engine.Run(2f);
+			Assert.Equal(800, user.Coins);
+		}
+	}
+}
