@@ -40,11 +40,11 @@ namespace Game.Tests
 			Directory.Delete(dataDir, true);
 		}
 
-		private static void BootToMap()
+		private static void BootToMap(string loginButton = "GuestButton")
 		{
 			Application.LoadLevel("StartScene");
 			Assert.True(Engine.RunUntil(() => Opened("GametypeDialog"), 20));
-			Assert.Null(PlayerInput.Tap("GuestButton"));
+			Assert.Null(PlayerInput.Tap(loginButton));
 			Assert.True(Engine.RunUntil(() => GameController.Instance.mapBackground != null && GameController.Instance.mapBackground.inited, 30));
 			Engine.Run(2f);
 		}
@@ -104,6 +104,21 @@ namespace Game.Tests
 			Assert.EndsWith("/4", Assert.Single(user.Purchases));
 			Assert.Equal(7500, user.Coins);
 			Assert.Equal("7500", GameController.Instance.coinsButton.label.text);
+		}
+
+		[Fact]
+		public void AFacebookUsersPurchaseIsVerifiedUnderTheFacebookId()
+		{
+			Srv.User me = Srv.ServerState.FbUser("100000");
+			me.MaxLevel = 3;
+			me.LastLoginDay = Srv.ServerState.Now.Date;
+			BootToMap("FacebookButton");
+			BillingStore.SetPaying(true);
+			Assert.True(Tap(GameController.Instance.coinsButton));
+			Buy(DialogsController.Instance.GetBuyExtraDialog().extraBoxes[0]);
+			Assert.EndsWith("/2", Assert.Single(me.Purchases));
+			Assert.Empty(user.Purchases);
+			Assert.Equal(500 + 1200, me.Coins);
 		}
 
 		[Fact]
