@@ -107,7 +107,7 @@ public class DailyBonusDialog : DialogsParent
 	{
 		// Any action claims the bonus and closes the dialog after one second; "share" also posts
 		// to Facebook or asks for login.
-		if(!dialogClickAllowed)
+		if (!dialogClickAllowed)
 			return;
 		dialogClickAllowed = false;
 		StartCoroutine(AnimateBonus());
