@@ -646,6 +646,7 @@ public class ServerController : MonoBehaviour
         GameController.Instance.friendsRawData = (Amf3Array)Resolver.Resolve(content, "friends");
 		
 		Config.Init(config);
+		StatsController.Instance.Init(config);
 		yield return new WaitForSeconds(0.05f);
 		GameController.Instance.LocationsInit(areas);
 		
@@ -691,7 +692,6 @@ public class ServerController : MonoBehaviour
 		{
 			GameController.Instance.startLevel = PlayerPrefs.GetInt("levelSaved");
 			GameController.Instance.LoadLevel("LevelScene");
-			StatsController.Instance.Init(config);
 			yield break; // interrupt! load saved level directly
 		} else 
 		{
@@ -715,7 +715,6 @@ public class ServerController : MonoBehaviour
 			UserController.Instance.currentLevel = 1;
 			UserController.Instance.attemptsPerSession++;
 			GameController.Instance.LoadLevel("LevelScene");
-			StatsController.Instance.Init(config);
 			yield break; // interrupt! It's the first loading
 		}
         
@@ -740,9 +739,6 @@ public class ServerController : MonoBehaviour
             GameController.Instance.levelFinishedStatus = "firstload";
             GameController.Instance.LoadLevel("MapScene");
         }
-
-        yield return new WaitForSeconds(2f);
-        StatsController.Instance.Init(config);
     }
 
     void GetCampBackgrounds()

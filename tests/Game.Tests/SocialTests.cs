@@ -1,0 +1,99 @@
+extern alias server;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using PlayerStandIn;
+using UnityEngine;
+using Xunit;
+using Srv = server::GameServer;
+
+namespace Game.Tests
+{
+	/// <summary>Facebook, gifts and analytics (jobs F1-F5, A1) from the map, against the Facebook stand-in and
+	/// the stand-in server.</summary>
+	[Collection("Engine")]
+	public class SocialTests : IDisposable
+	{
+		private readonly string dataDir = Path.Combine(Path.GetTempPath(), "social-" + Guid.NewGuid().ToString("N"));
+		private readonly List<string> log = new List<string>();
+		private Srv.User guest;
+		private Srv.User me;
+
+		public SocialTests()
+		{
+			string url = Srv.Host.Start(0);
+			Srv.ServerState.Reset();
+			Environment.SetEnvironmentVariable("GAME_API_URL", url + "api/game/");
+			Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
+			Engine.Log = log.Add;
+			Engine.Reset();
+			SceneTable.Install();
+			guest = Srv.ServerState.MobileUserForDevice(SystemInfo.deviceUniqueIdentifier);
+			me = Srv.ServerState.FbUser("100000");
+			foreach (Srv.User u in new[] { guest, me })
+			{
+				u.MaxLevel = 4;
+				u.LastLoginDay = Srv.ServerState.Now.Date;
+			}
+		}
+
+		public void Dispose()
+		{
+			Engine.Reset();
+			Srv.Host.Stop();
+			Environment.SetEnvironmentVariable("GAME_API_URL", null);
+			Environment.SetEnvironmentVariable("GAME_DATA_DIR", null);
+			Environment.SetEnvironmentVariable("FACEBOOK_SETTINGS", null);
+		}
+
+		private static void Boot(string loginButton)
+		{
+			Application.LoadLevel("StartScene");
+			Assert.True(Engine.RunUntil(() => GameObject.Find(loginButton) != null, 20));
+			Assert.Null(PlayerInput.Tap(loginButton));
+			OnTheMap();
+		}
+
+		private static void OnTheMap()
+		{
+			Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "MapScene" && GameController.Instance.mapBackground != null && GameController.Instance.mapBackground.inited, 30));
+			Engine.Run(1f);
+		}
+
+		private static bool Opened(string dialog)
+		{
+			return DialogsController.Instance.IsDialogOpened(dialog + "(Clone)");
+		}
+
+		private static List<JsonNode> Records(string type)
+		{
+			lock (Srv.ServerState.Lock)
+			{
+				return Srv.ServerState.Records.Where(r => (string)r["type"] == type).ToList();
+			}
+		}
+
+		[Fact]
+		public void ADailyBonusClaimedOnArrivalIsRecordedByTheServerWithCachedKeys()
+		{
+			guest.LastLoginDay = default(DateTime);
+			Application.LoadLevel("StartScene");
+			Assert.True(Engine.RunUntil(() => GameObject.Find("GuestButton") != null, 20));
+			Assert.Null(PlayerInput.Tap("GuestButton"));
+			Assert.True(Engine.RunUntil(() => Opened("DailyBonusDialog"), 20));
+			Assert.Null(PlayerInput.Tap("DialogsPanel/DailyBonusDialog(Clone)/OkButton"));
+			Engine.Run(1f);
+
+			JsonNode bonus = Assert.Single(Records("daily_bonus_award"));
+			Assert.Equal("coins", (string)bonus["currencyType"]);
+			Assert.Equal(guest.Coins - 500, (int)bonus["currencyAward"]);
+			Assert.Equal("true", (string)bonus["isGuest"]);
+			Assert.Equal(UserController.Instance.deviceID.ToString(), (string)bonus["uid"]);
+			Assert.True(StatsController.Instance.inited);
+			Assert.StartsWith("AK", PlayerPrefs.GetString("kinesisAccessKey"));
+			Assert.DoesNotContain(log, l => l.StartsWith("Warning: [HTTP.Request]"));
+		}
+	}
+}
