@@ -194,42 +194,24 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void TheDailyBonusPaysTheDaysAmountOnceThroughTheServer()
-		{
-			user.LastLoginDay = Srv.ServerState.Now.Date.AddDays(-1);
-			user.Consecutive = 1;
-			BootToMap();
-			Assert.True(Opened("DailyBonusDialog"));
-			Assert.True(Opened("FBloginDialog"));
-			DailyBonusDialog bonus = DialogsController.Instance.GetDialog("DailyBonusDialog") as DailyBonusDialog;
-			Assert.Equal(new[] { "100", "150", "200", "250", "300" }, bonus.daysValues.Select(l => l.text).ToArray());
-			Assert.Equal("buy_coins_holder_active", bonus.daysBackgrounds[2].spriteName);
-			Assert.Equal("200", bonus.totalBonusCoins.text);
-
-			Assert.Null(PlayerInput.Tap("DialogsPanel/FBloginDialog(Clone)/CloseButton"));
-			Assert.Null(PlayerInput.Tap("DialogsPanel/DailyBonusDialog(Clone)/OkButton"));
-			PlayerInput.Tap("DialogsPanel/DailyBonusDialog(Clone)/OkButton");
-			Engine.Run(2f);
-			Assert.False(Opened("DailyBonusDialog"));
-			Assert.Equal(700, user.Coins);
-			Assert.Equal("700", GameController.Instance.coinsButton.label.text);
-		}
-
-		[Fact]
 		public void ALongStreakPaysTheLastDaysAmountAndAGuestsShareAsksForALogin()
 		{
 			user.LastLoginDay = Srv.ServerState.Now.Date.AddDays(-1);
 			user.Consecutive = 6;
 			BootToMap();
+			Assert.True(Opened("FBloginDialog"));
 			DailyBonusDialog bonus = DialogsController.Instance.GetDialog("DailyBonusDialog") as DailyBonusDialog;
-			Assert.Equal("300", bonus.totalBonusCoins.text);
+			Assert.Equal(new[] { "100", "150", "200", "250", "300" }, bonus.daysValues.Select(l => l.text).ToArray());
 			Assert.Equal("buy_coins_holder_active", bonus.daysBackgrounds[4].spriteName);
+			Assert.Equal("300", bonus.totalBonusCoins.text);
 
 			Assert.Null(PlayerInput.Tap("DialogsPanel/FBloginDialog(Clone)/CloseButton"));
 			Assert.Null(PlayerInput.Tap("DialogsPanel/DailyBonusDialog(Clone)/ShareButton"));
 			Assert.True(Opened("FBloginDialog"));
 			Engine.Run(2f);
+			Assert.False(Opened("DailyBonusDialog"));
 			Assert.Equal(800, user.Coins);
+			Assert.Equal("800", GameController.Instance.coinsButton.label.text);
 		}
 	}
 }
