@@ -280,13 +280,13 @@ namespace PlayerStandIn
 					w.Add(Button("CollectButton", "collect"));
 					break;
 				case "BuyCoinsDialog":
-					w.Set("extraBoxes", Boxes("CoinsExtraBoxManager", 13));
+					w.Set("extraBoxes", Boxes("CoinsExtraBoxManager", 5));
 					break;
 				case "BuyLivesDialog":
 					w.Set("extraBoxes", Boxes("LivesExtraBoxManager", 4));
 					break;
 				case "BuyExtraDialog":
-					w.Set("extraBoxes", Boxes("ExtraBoxManager", 16)).Set("checkBoxes", 16)
+					w.Set("extraBoxes", Boxes("ExtraBoxManager", 6)).Set("checkBoxes", 6)
 						.Set("button", N("BuyButton", "BuyExtraButtonManager", "BoxCollider"));
 					break;
 				default:

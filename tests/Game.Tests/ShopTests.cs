@@ -94,7 +94,7 @@ namespace Game.Tests
 			BootToMap();
 			Assert.True(Tap(GameController.Instance.coinsButton));
 			BuyCoinsDialog shop = DialogsController.Instance.GetBuyExtraDialog();
-			CoinsExtraBoxManager[] packs = shop.extraBoxes.Take(5).ToArray();
+			CoinsExtraBoxManager[] packs = shop.extraBoxes;
 			Assert.Equal(new[] { "1,200", "2,600", "7,000", "15,000", "40,000" }, packs.Select(b => b.value.text).ToArray());
 			Assert.Equal(new[] { "buy_coins_1", "buy_coins_2", "buy_coins_3", "buy_coins_4", "buy_coins_5" }, packs.Select(b => b.extraIcon.spriteName).ToArray());
 			Assert.All(packs, b => Assert.StartsWith("$", b.price.text));
