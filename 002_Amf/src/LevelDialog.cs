@@ -139,18 +139,12 @@ public class LevelDialog : DialogsParent
 		}
 		dialogClickAllowed = false;
 
-		List<Booster> used = new List<Booster>();
 		PreLevelBoosterManager[] boosters = { colorBoxBooster, addMovesBooster, starBombBooster };
 		for (int i = 0; i < boosters.Length; i++)
 		{
-			Booster booster = boosters[i].Apply();
-			if (booster != null)
-			{
-				used.Add(booster);
-			}
+			boosters[i].Apply();
 		}
 		GameController.Instance.selectedBoostersCost = 0;
-		StatsController.Instance.log_level_start(levelID, used);
 
 		GameController.Instance.startLevel = levelID;
 		UserController.Instance.currentLevel = levelID;

@@ -62,6 +62,14 @@ namespace Game.Tests
 			Engine.Run(1f);
 		}
 
+		private static void Tap(Component c)
+		{
+			Assert.True(c.gameObject.activeInHierarchy);
+			c.gameObject.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+			c.gameObject.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+			c.gameObject.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
+		}
+
 		private static bool Opened(string dialog)
 		{
 			return DialogsController.Instance.IsDialogOpened(dialog + "(Clone)");
@@ -94,6 +102,34 @@ namespace Game.Tests
 			Assert.True(StatsController.Instance.inited);
 			Assert.StartsWith("AK", PlayerPrefs.GetString("kinesisAccessKey"));
 			Assert.DoesNotContain(log, l => l.StartsWith("Warning: [HTTP.Request]"));
+		}
+
+		[Fact]
+		public void ALevelStartIsRecordedOnceWithItsBoosterAndGivingUpAsAFail()
+		{
+			guest.Boosters["colorbox"] = 0;
+			Boot("GuestButton");
+			GameController.Instance.boosters["colorbox"].level = 3;
+			Tap(GameController.Instance.mapBackground.iconsManagers[3]);
+			Engine.Step();
+			Assert.Null(PlayerInput.Tap("DialogsPanel/LevelDialogPhone(Clone)/ColorBoxBooster"));
+			Assert.Null(PlayerInput.Tap("DialogsPanel/LevelDialogPhone(Clone)/PlayButton"));
+			Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "LevelScene" && GameLevelController.Instance.inited, 10));
+			Engine.Run(1f);
+
+			JsonNode attempt = Assert.Single(Records("attempts"));
+			Assert.Equal(3, (int)attempt["level_id"]);
+			JsonNode helper = Assert.Single(Records("helper"));
+			Assert.Equal("colorbox", (string)helper["helper_id"]);
+			Assert.Equal(GameController.Instance.boosters["colorbox"].coinsPrice, (int)helper["currencyCost"]);
+			Assert.False((bool)helper["afterPurchase"]);
+			Assert.Equal(3, (int)helper["level_id"]);
+
+			GameLevelController.Instance.DoLevelFinish();
+			Engine.Step();
+			JsonNode fail = Assert.Single(Records("fail_reason"));
+			Assert.Equal("moves", (string)fail["fail_id"]);
+			Assert.Equal(3, (int)fail["level_id"]);
 		}
 	}
 }
