@@ -84,6 +84,51 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AGuestLoggingInOnTheMapKeepsTheProgressAndMeetsTheFriends()
+		{
+			Srv.ServerState.FbUsers.Remove("100000");
+			guest.MaxLevel = 3;
+			guest.Scores[2] = 2600;
+			Boot("GuestButton");
+			Assert.Null(PlayerInput.Tap("TopPanel/FacebookButton"));
+			Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "StartScene", 5));
+			OnTheMap();
+
+			Srv.User merged = Srv.ServerState.FbUser("100000");
+			Assert.Equal(3, merged.MaxLevel);
+			Assert.Equal(2600, merged.Scores[2]);
+			Assert.DoesNotContain(guest, Srv.ServerState.MobileUsers.Values);
+			Assert.True(UserController.Instance.isFB);
+			Assert.Equal("100000", UserController.Instance.fbID);
+			Assert.Equal(string.Empty, UserController.Instance.mobileID);
+			Assert.Equal(3, UserController.Instance.maxLevel);
+			Assert.False(GameObject.Find("TopPanel/FacebookButton"));
+
+			Dictionary<string, Friend> friends = GameController.Instance.friends;
+			Assert.Equal(5, friends["100001"].maxLevel);
+			Assert.Equal(4200, friends["100002"].score[1]);
+			Assert.False(friends["100004"].installed);
+			Assert.Equal("false", (string)Records("log_online_users").Last()["isGuest"]);
+		}
+
+		[Fact]
+		public void LoggingOutTakesTheFacebookPlayerBackToTheStartAsAGuest()
+		{
+			Boot("FacebookButton");
+			Assert.Null(PlayerInput.Tap("TopPanel/FacebookLogout"));
+			Assert.True(Engine.RunUntil(() => Opened("GametypeDialog"), 20));
+
+			Assert.Equal("StartScene", Application.loadedLevelName);
+			Assert.False(UserController.Instance.isFB);
+			Assert.Equal(string.Empty, PlayerPrefs.GetString("fbID"));
+			Assert.False(Prime31.FacebookAndroid.isSessionValid());
+			Assert.Null(PlayerInput.Tap("GuestButton"));
+			OnTheMap();
+			Assert.Equal(guest.UserId, UserController.Instance.mobileID);
+			Assert.True(GameObject.Find("TopPanel/FacebookButton"));
+		}
+
+		[Fact]
 		public void ADailyBonusClaimedOnArrivalIsRecordedByTheServerWithCachedKeys()
 		{
 			guest.LastLoginDay = default(DateTime);
