@@ -62,6 +62,14 @@ namespace Game.Tests
 			Engine.Run(1f);
 		}
 
+		private static void Tap(Component c)
+		{
+			Assert.True(c.gameObject.activeInHierarchy);
+			c.gameObject.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+			c.gameObject.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+			c.gameObject.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
+		}
+
 		private static bool Opened(string dialog)
 		{
 			return DialogsController.Instance.IsDialogOpened(dialog + "(Clone)");
@@ -73,6 +81,51 @@ namespace Game.Tests
 			{
 				return Srv.ServerState.Records.Where(r => (string)r["type"] == type).ToList();
 			}
+		}
+
+		[Fact]
+		public void AGuestLoggingInOnTheMapKeepsTheProgressAndMeetsTheFriends()
+		{
+			Srv.ServerState.FbUsers.Remove("100000");
+			guest.MaxLevel = 3;
+			guest.Scores[2] = 2600;
+			Boot("GuestButton");
+			Assert.Null(PlayerInput.Tap("TopPanel/FacebookButton"));
+			Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "StartScene", 5));
+			OnTheMap();
+
+			Srv.User merged = Srv.ServerState.FbUser("100000");
+			Assert.Equal(3, merged.MaxLevel);
+			Assert.Equal(2600, merged.Scores[2]);
+			Assert.DoesNotContain(guest, Srv.ServerState.MobileUsers.Values);
+			Assert.True(UserController.Instance.isFB);
+			Assert.Equal("100000", UserController.Instance.fbID);
+			Assert.Equal(string.Empty, UserController.Instance.mobileID);
+			Assert.Equal(3, UserController.Instance.maxLevel);
+			Assert.False(GameObject.Find("TopPanel/FacebookButton"));
+
+			Dictionary<string, Friend> friends = GameController.Instance.friends;
+			Assert.Equal(5, friends["100001"].maxLevel);
+			Assert.Equal(4200, friends["100002"].score[1]);
+			Assert.False(friends["100004"].installed);
+			Assert.Equal("false", (string)Records("log_online_users").Last()["isGuest"]);
+		}
+
+		[Fact]
+		public void LoggingOutTakesTheFacebookPlayerBackToTheStartAsAGuest()
+		{
+			Boot("FacebookButton");
+			Assert.Null(PlayerInput.Tap("TopPanel/FacebookLogout"));
+			Assert.True(Engine.RunUntil(() => Opened("GametypeDialog"), 20));
+
+			Assert.Equal("StartScene", Application.loadedLevelName);
+			Assert.False(UserController.Instance.isFB);
+			Assert.Equal(string.Empty, PlayerPrefs.GetString("fbID"));
+			Assert.False(Prime31.FacebookAndroid.isSessionValid());
+			Assert.Null(PlayerInput.Tap("GuestButton"));
+			OnTheMap();
+			Assert.Equal(guest.UserId, UserController.Instance.mobileID);
+			Assert.True(GameObject.Find("TopPanel/FacebookButton"));
 		}
 
 		[Fact]
@@ -94,6 +147,34 @@ namespace Game.Tests
 			Assert.True(StatsController.Instance.inited);
 			Assert.StartsWith("AK", PlayerPrefs.GetString("kinesisAccessKey"));
 			Assert.DoesNotContain(log, l => l.StartsWith("Warning: [HTTP.Request]"));
+		}
+
+		[Fact]
+		public void ALevelStartIsRecordedOnceWithItsBoosterAndGivingUpAsAFail()
+		{
+			guest.Boosters["colorbox"] = 0;
+			Boot("GuestButton");
+			GameController.Instance.boosters["colorbox"].level = 3;
+			Tap(GameController.Instance.mapBackground.iconsManagers[3]);
+			Engine.Step();
+			Assert.Null(PlayerInput.Tap("DialogsPanel/LevelDialogPhone(Clone)/ColorBoxBooster"));
+			Assert.Null(PlayerInput.Tap("DialogsPanel/LevelDialogPhone(Clone)/PlayButton"));
+			Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "LevelScene" && GameLevelController.Instance.inited, 10));
+			Engine.Run(1f);
+
+			JsonNode attempt = Assert.Single(Records("attempts"));
+			Assert.Equal(3, (int)attempt["level_id"]);
+			JsonNode helper = Assert.Single(Records("helper"));
+			Assert.Equal("colorbox", (string)helper["helper_id"]);
+			Assert.Equal(GameController.Instance.boosters["colorbox"].coinsPrice, (int)helper["currencyCost"]);
+			Assert.False((bool)helper["afterPurchase"]);
+			Assert.Equal(3, (int)helper["level_id"]);
+
+			GameLevelController.Instance.DoLevelFinish();
+			Engine.Step();
+			JsonNode fail = Assert.Single(Records("fail_reason"));
+			Assert.Equal("moves", (string)fail["fail_id"]);
+			Assert.Equal(3, (int)fail["level_id"]);
 		}
 	}
 }
