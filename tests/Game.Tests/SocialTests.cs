@@ -1,0 +1,180 @@
+extern alias server;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using PlayerStandIn;
+using UnityEngine;
+using Xunit;
+using Srv = server::GameServer;
+
+namespace Game.Tests
+{
+	/// <summary>Facebook, gifts and analytics (jobs F1-F5, A1) from the map, against the Facebook stand-in and
+	/// the stand-in server.</summary>
+	[Collection("Engine")]
+	public class SocialTests : IDisposable
+	{
+		private readonly string dataDir = Path.Combine(Path.GetTempPath(), "social-" + Guid.NewGuid().ToString("N"));
+		private readonly List<string> log = new List<string>();
+		private Srv.User guest;
+		private Srv.User me;
+
+		public SocialTests()
+		{
+			string url = Srv.Host.Start(0);
+			Srv.ServerState.Reset();
+			Environment.SetEnvironmentVariable("GAME_API_URL", url + "api/game/");
+			Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
+			Engine.Log = log.Add;
+			Engine.Reset();
+			SceneTable.Install();
+			guest = Srv.ServerState.MobileUserForDevice(SystemInfo.deviceUniqueIdentifier);
+			me = Srv.ServerState.FbUser("100000");
+			foreach (Srv.User u in new[] { guest, me })
+			{
+				u.MaxLevel = 4;
+				u.LastLoginDay = Srv.ServerState.Now.Date;
+			}
+		}
+
+		public void Dispose()
+		{
+			Engine.Reset();
+			Srv.Host.Stop();
+			Environment.SetEnvironmentVariable("GAME_API_URL", null);
+			Environment.SetEnvironmentVariable("GAME_DATA_DIR", null);
+			Environment.SetEnvironmentVariable("FACEBOOK_SETTINGS", null);
+		}
+
+		private static void Boot(string loginButton)
+		{
+			Application.LoadLevel("StartScene");
+			Assert.True(Engine.RunUntil(() => GameObject.Find(loginButton) != null, 20));
+			Assert.Null(PlayerInput.Tap(loginButton));
+			OnTheMap();
+		}
+
+		private static void OnTheMap()
+		{
+			Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "MapScene" && GameController.Instance.mapBackground != null && GameController.Instance.mapBackground.inited, 30));
+			Engine.Run(1f);
+		}
+
+		private static void Tap(Component c)
+		{
+			Assert.True(c.gameObject.activeInHierarchy);
+			c.gameObject.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+			c.gameObject.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+			c.gameObject.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
+		}
+
+		private static bool Opened(string dialog)
+		{
+			return DialogsController.Instance.IsDialogOpened(dialog + "(Clone)");
+		}
+
+		private static List<JsonNode> Records(string type)
+		{
+			lock (Srv.ServerState.Lock)
+			{
+				return Srv.ServerState.Records.Where(r => (string)r["type"] == type).ToList();
+			}
+		}
+
+		[Fact]
+		public void AGuestLoggingInOnTheMapKeepsTheProgressAndMeetsTheFriends()
+		{
+			Srv.ServerState.FbUsers.Remove("100000");
+			guest.MaxLevel = 3;
+			guest.Scores[2] = 2600;
+			Boot("GuestButton");
+			Assert.Null(PlayerInput.Tap("TopPanel/FacebookButton"));
+			Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "StartScene", 5));
+			OnTheMap();
+
+			Srv.User merged = Srv.ServerState.FbUser("100000");
+			Assert.Equal(3, merged.MaxLevel);
+			Assert.Equal(2600, merged.Scores[2]);
+			Assert.DoesNotContain(guest, Srv.ServerState.MobileUsers.Values);
+			Assert.True(UserController.Instance.isFB);
+			Assert.Equal("100000", UserController.Instance.fbID);
+			Assert.Equal(string.Empty, UserController.Instance.mobileID);
+			Assert.Equal(3, UserController.Instance.maxLevel);
+			Assert.False(GameObject.Find("TopPanel/FacebookButton"));
+
+			Dictionary<string, Friend> friends = GameController.Instance.friends;
+			Assert.Equal(5, friends["100001"].maxLevel);
+			Assert.Equal(4200, friends["100002"].score[1]);
+			Assert.False(friends["100004"].installed);
+			Assert.Equal("false", (string)Records("log_online_users").Last()["isGuest"]);
+		}
+
+		[Fact]
+		public void LoggingOutTakesTheFacebookPlayerBackToTheStartAsAGuest()
+		{
+			Boot("FacebookButton");
+			Assert.Null(PlayerInput.Tap("TopPanel/FacebookLogout"));
+			Assert.True(Engine.RunUntil(() => Opened("GametypeDialog"), 20));
+
+			Assert.Equal("StartScene", Application.loadedLevelName);
+			Assert.False(UserController.Instance.isFB);
+			Assert.Equal(string.Empty, PlayerPrefs.GetString("fbID"));
+			Assert.False(Prime31.FacebookAndroid.isSessionValid());
+			Assert.Null(PlayerInput.Tap("GuestButton"));
+			OnTheMap();
+			Assert.Equal(guest.UserId, UserController.Instance.mobileID);
+			Assert.True(GameObject.Find("TopPanel/FacebookButton"));
+		}
+
+		[Fact]
+		public void ADailyBonusClaimedOnArrivalIsRecordedByTheServerWithCachedKeys()
+		{
+			guest.LastLoginDay = default(DateTime);
+			Application.LoadLevel("StartScene");
+			Assert.True(Engine.RunUntil(() => GameObject.Find("GuestButton") != null, 20));
+			Assert.Null(PlayerInput.Tap("GuestButton"));
+			Assert.True(Engine.RunUntil(() => Opened("DailyBonusDialog"), 20));
+			Assert.Null(PlayerInput.Tap("DialogsPanel/DailyBonusDialog(Clone)/OkButton"));
+			Engine.Run(1f);
+
+			JsonNode bonus = Assert.Single(Records("daily_bonus_award"));
+			Assert.Equal("coins", (string)bonus["currencyType"]);
+			Assert.Equal(guest.Coins - 500, (int)bonus["currencyAward"]);
+			Assert.Equal("true", (string)bonus["isGuest"]);
+			Assert.Equal(UserController.Instance.deviceID.ToString(), (string)bonus["uid"]);
+			Assert.True(StatsController.Instance.inited);
+			Assert.StartsWith("AK", PlayerPrefs.GetString("kinesisAccessKey"));
+			Assert.DoesNotContain(log, l => l.StartsWith("Warning: [HTTP.Request]"));
+		}
+
+		[Fact]
+		public void ALevelStartIsRecordedOnceWithItsBoosterAndGivingUpAsAFail()
+		{
+			guest.Boosters["colorbox"] = 0;
+			Boot("GuestButton");
+			GameController.Instance.boosters["colorbox"].level = 3;
+			Tap(GameController.Instance.mapBackground.iconsManagers[3]);
+			Engine.Step();
+			Assert.Null(PlayerInput.Tap("DialogsPanel/LevelDialogPhone(Clone)/ColorBoxBooster"));
+			Assert.Null(PlayerInput.Tap("DialogsPanel/LevelDialogPhone(Clone)/PlayButton"));
+			Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "LevelScene" && GameLevelController.Instance.inited, 10));
+			Engine.Run(1f);
+
+			JsonNode attempt = Assert.Single(Records("attempts"));
+			Assert.Equal(3, (int)attempt["level_id"]);
+			JsonNode helper = Assert.Single(Records("helper"));
+			Assert.Equal("colorbox", (string)helper["helper_id"]);
+			Assert.Equal(GameController.Instance.boosters["colorbox"].coinsPrice, (int)helper["currencyCost"]);
+			Assert.False((bool)helper["afterPurchase"]);
+			Assert.Equal(3, (int)helper["level_id"]);
+
+			GameLevelController.Instance.DoLevelFinish();
+			Engine.Step();
+			JsonNode fail = Assert.Single(Records("fail_reason"));
+			Assert.Equal("moves", (string)fail["fail_id"]);
+			Assert.Equal(3, (int)fail["level_id"]);
+		}
+	}
+}
