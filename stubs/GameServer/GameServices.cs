@@ -44,14 +44,17 @@ namespace GameServer
 					}
 					break;
 				case "LivesService.refillLives":
+					Spend(u, 14);
 					u.Lives = Math.Max(u.Lives, u.LifeSlots);
 					break;
 				case "LivesService.addSlotAndRefill":
+					Spend(u, 13);
 					u.LifeSlots = Math.Min(u.LifeSlots + 1, User.MaxLifeSlots);
 					u.Lives = Math.Max(u.Lives, u.LifeSlots);
 					break;
 				case "LivesService.addUnlimited":
-					Require((int)args[0] > 0, "bad duration");
+					Require((int)args[0] == Value(11) || (int)args[0] == Value(12), "no package of " + args[0] + " s");
+					Spend(u, (int)args[0] == Value(11) ? 11 : 12);
 					u.UnlimitedUntil = Math.Max(u.UnlimitedUntil, now) + (int)args[0];
 					u.Lives = Math.Max(u.Lives, u.LifeSlots);
 					break;
@@ -79,10 +82,10 @@ namespace GameServer
 					u.Cash += (int)args[0];
 					return Assoc("cash", u.Cash);
 				case "StoreService.buyExtraCoins":
-					u.Coins += PackageValue((int)args[0], 1, 6, 15);
+					u.Coins += Spend(u, PackageId((int)args[0], 1, 6, 15));
 					return Assoc("coins", u.Coins);
 				case "StoreService.buyExtraCash":
-					u.Cash += PackageValue((int)args[0], 7, 10, 16);
+					u.Cash += Spend(u, PackageId((int)args[0], 7, 10, 16));
 					return Assoc("cash", u.Cash);
 				case "FriendsService.loadFriends":
 					return Friends(u);
@@ -253,9 +256,20 @@ namespace GameServer
 			return Assoc("accepted", accepted, "label", label);
 		}
 
-		private static int PackageValue(int id, int first, int last, int extra)
+		private static int PackageId(int id, int first, int last, int extra)
 		{
 			Require((id >= first && id <= last) || id == extra, "package " + id + " is not for sale here");
+			return id;
+		}
+
+		private static int Spend(User u, int id)
+		{
+			Require(u.PaidPackages.Remove(id), "package " + id + " is not paid");
+			return Value(id);
+		}
+
+		private static int Value(int id)
+		{
 			return int.Parse(GameData.Find(GameData.Packages, "id", id.ToString())["currency"].ToString());
 		}
 

@@ -2,6 +2,7 @@
 // payment verification), each call checked against the md5 hash the client sends.
 using System;
 using System.Collections.Generic;
+using System.Text.Json;
 using System.Text.Json.Nodes;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
@@ -156,16 +157,35 @@ namespace GameServer
 
 		private static JsonObject Verify(User u, Dictionary<string, string> p)
 		{
-			string receipt = p.ContainsKey("receipt") ? p["receipt"] : Get(p, "order_id") + "/" + Get(p, "package_id");
-			bool fresh = receipt != "" && receipt != "/" && !u.Purchases.Contains(receipt);
-			if (fresh)
+			string json = Get(p, "json_sig");
+			string package = Get(p, "package_id");
+			string receipt = Get(p, "order_id") + "/" + package;
+			JsonObject order = null;
+			try
+			{
+				order = JsonNode.Parse(json) as JsonObject;
+			}
+			catch (JsonException)
+			{
+			}
+			bool valid = order != null && GameData.Find(GameData.Packages, "id", package) != null
+				&& Get(p, "signature") == ServerState.Md5(json + ServerState.BillingKey)
+				&& order["orderId"]?.ToString() == Get(p, "order_id") && order["productId"]?.ToString() == StoreId(int.Parse(package))
+				&& !u.Purchases.Contains(receipt);
+			if (valid)
 			{
 				u.Purchases.Add(receipt);
+				u.PaidPackages.Add(int.Parse(package));
 			}
 			return new JsonObject
 			{
-				["result"] = new JsonArray(new JsonObject { ["receipt"] = receipt, ["valid"] = fresh ? "1" : "0" })
+				["result"] = new JsonArray(new JsonObject { ["receipt"] = p.ContainsKey("receipt") ? p["receipt"] : receipt, ["valid"] = valid ? "1" : "0" })
 			};
+		}
+
+		private static string StoreId(int package)
+		{
+			return (package < 7 || package == 15 ? "coins" : package < 11 || package == 16 ? "cash" : "lives") + package;
 		}
 	}
 }

@@ -11,6 +11,8 @@ namespace GameServer
 	public static class ServerState
 	{
 		public const string GameSecret = "GAME_SECRET_PLACEHOLDER";
+		/// <summary>The key the billing stand-in signs a paid order with (stubs/Billing).</summary>
+		public const string BillingKey = "billing-stand-in";
 
 		public static readonly object Lock = new object();
 		public static readonly Dictionary<string, User> MobileUsers = new Dictionary<string, User>();

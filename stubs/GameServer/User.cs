@@ -27,6 +27,8 @@ namespace GameServer
 		public DateTime LastLoginDay;
 		public int Consecutive;
 		public List<string> Purchases = new List<string>();
+		/// <summary>Package ids of verified orders not yet credited.</summary>
+		public List<int> PaidPackages = new List<int>();
 
 		public void UpdateLives(double now)
 		{
