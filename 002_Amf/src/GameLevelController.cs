@@ -130,6 +130,7 @@ public class GameLevelController : MonoBehaviour
 		finished = true;
 		touchAllowed = false;
 		JewelsController.Instance.allowPlayerSwap = false;
+		JewelsController.Instance.enabled = false;
 
 		Level level = GameController.Instance.GetLevel(levelId);
 		int stars = 0;
