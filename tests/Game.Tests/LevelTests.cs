@@ -132,6 +132,7 @@ namespace Game.Tests
 		public void SwapMakingThreeSpendsAMoveScoresAndRefills()
 		{
 			Play(Grid5, Colours);
+			Jewel above = At(1, 1);
 			Drag(2, 2, 10f, 0f);
 			Engine.Run(0.25f);
 			Assert.Equal(Config.score_threeGems.ToString(), Label("PlayArea/FlyScore(Clone)/label"));
@@ -140,17 +141,21 @@ namespace Game.Tests
 			Assert.True(GameLevelController.Instance.levelScores >= Config.score_threeGems);
 			Assert.Equal(GameLevelController.Instance.levelScores.ToString(), Label("PointsCounter/label"));
 			Assert.All(Board.fields, f => Assert.True(f.JewelId() >= 0));
+			Assert.Same(above, At(1, 2));
 		}
 
 		[Fact]
-		public void MatchPeelsALockInsteadOfRemovingTheJewel()
+		public void MatchPeelsLockAndIceInsteadOfRemovingTheJewels()
 		{
-			Play("o o o o o,o o o o o,o / o o o,o o o o o,o o o o o", Colours);
-			Jewel locked = At(1, 2);
+			Play("o o o o o,o o o o o,* / o o o,o o o o o,o o o o o", Colours);
+			Jewel iced = At(0, 2), locked = At(1, 2);
 			Drag(2, 2, 10f, 0f);
 			Engine.Run(0.3f);
 			Assert.Equal(0, locked.locks);
+			Assert.False(iced.frozen);
 			Assert.Same(locked, At(1, 2));
+			Assert.Same(iced, At(0, 2));
+			Assert.Equal("jewel1", iced.jManager.sprite.spriteName);
 		}
 
 		[Fact]
@@ -369,6 +374,18 @@ namespace Game.Tests
 			Assert.Equal(a, At(1, 0).jManager.jewelId);
 			Assert.False(JewelsController.Instance.boosterSwapMode);
 			Assert.Equal("20", Label("MovesCounter/label"));
+		}
+
+		[Fact]
+		public void IceDoesNotFallAndHoldsUpTheRefillBelowIt()
+		{
+			Play("o o o o o,* o o o o,o o o o o,o o o o o,o o o o o", Colours);
+			Jewel iced = At(0, 1);
+			Drag(2, 2, 10f, 0f);
+			Assert.True(Engine.RunUntil(() => JewelsController.Instance.allowPlayerSwap, 10f));
+			Assert.Same(iced, At(0, 1));
+			Assert.Null(At(0, 2));
+			Assert.NotNull(At(1, 2));
 		}
 	}
 }
