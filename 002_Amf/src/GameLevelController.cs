@@ -88,6 +88,10 @@ public class GameLevelController : MonoBehaviour
 		return selected;
 	}
 
+	/// <summary>
+	/// Starts the level's lesson, if it has one, once the pre-level boosters have landed (lessons
+	/// point at them).
+	/// </summary>
 	public IEnumerator Tutorials()
 	{
 		if (tutorialsManager == null)
@@ -97,6 +101,10 @@ public class GameLevelController : MonoBehaviour
 		{
 			NGUITools.SetActive(tutorialsManager.gameObject, false);
 			yield break;
+		}
+		if (JewelsController.Instance.levelMap.toBoostersList.Count > 0)
+		{
+			yield return new WaitForSeconds(1f);
 		}
 		NGUITools.SetActive(tutorialsManager.gameObject, true);
 		tutorialsManager.StartCoroutine((IEnumerator)lesson.Invoke(tutorialsManager, null));

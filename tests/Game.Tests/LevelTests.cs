@@ -387,5 +387,19 @@ namespace Game.Tests
 			Assert.Null(At(0, 2));
 			Assert.NotNull(At(1, 2));
 		}
+
+		[Fact]
+		public void StarBombLessonCirclesTheBombsThatFlewIn()
+		{
+			GameController.Instance.starBombBoost = true;
+			Play("o o o o o o,o o o o o o,o o o o o o,o o o o o o,o o o o o o,o o o o o o", null, 20, 26);
+			Engine.Run(3f);
+			int circles = 0;
+			foreach (TutorialCircleManager c in GameObject.Find("Tutorials").GetComponentsInChildren<TutorialCircleManager>())
+			{
+				circles += c.actionStep == "close" ? 1 : 0;
+			}
+			Assert.Equal(3, circles);
+		}
 	}
 }
