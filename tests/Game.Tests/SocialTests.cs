@@ -128,6 +128,85 @@ namespace Game.Tests
 			Assert.True(GameObject.Find("TopPanel/FacebookButton"));
 		}
 
+		/// <summary>The Facebook stand-in's settings with these pending requests (sender id, gift) instead.</summary>
+		private void Inbox(params string[][] requests)
+		{
+			DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory);
+			while (!File.Exists(Path.Combine(dir.FullName, "stubs/Prime31/facebook.json")))
+			{
+				dir = dir.Parent;
+			}
+			string prime31 = Path.Combine(dir.FullName, "stubs/Prime31");
+			JsonNode settings = JsonNode.Parse(File.ReadAllText(Path.Combine(prime31, "facebook.json")));
+			settings["picture"] = Path.Combine(prime31, (string)settings["picture"]);
+			JsonArray list = new JsonArray();
+			foreach (string[] r in requests)
+			{
+				list.Add(new JsonObject { ["from"] = r[0], ["message"] = r[1], ["data"] = "{\"data\": {\"gift\": \"" + r[1] + "\", \"qty\": 1} }" });
+			}
+			settings["requests"] = list;
+			Directory.CreateDirectory(dataDir);
+			string path = Path.Combine(dataDir, "facebook.json");
+			File.WriteAllText(path, settings.ToJsonString());
+			Environment.SetEnvironmentVariable("FACEBOOK_SETTINGS", path);
+		}
+
+		private static GiftLineManager[] GiftRows()
+		{
+			return Engine.Objects.Where(o => o.activeInHierarchy).Select(o => o.GetComponent<GiftLineManager>())
+				.Where(r => r != null).OrderBy(r => r.num).ToArray();
+		}
+
+		[Fact]
+		public void GiftRowsAreFullAtMaxLivesCoolDownAfterAnAcceptAndSendBack()
+		{
+			Inbox(new[] { "100001", "lives" }, new[] { "100002", "moves" }, new[] { "100003", "moves" });
+			me.Boosters["addmoves"] = 1;
+			Boot("FacebookButton");
+			GiftsIconManager badge = GameController.Instance.giftsIcon;
+			Assert.Equal("3", badge.num.text);
+			Tap(badge);
+			Engine.Run(0.5f);
+			GiftLineManager[] rows = GiftRows();
+			Assert.Equal(new[] { "lives", "addmoves", "addmoves" }, rows.Select(r => r.gift.name).ToArray());
+			Assert.Equal("text_maxLives", rows[0].description.key);
+
+			Tap(rows[0].gameObject.GetComponentInChildren<GiftLineButtonManager>());
+			Assert.True(Opened("SimpleMessageDialog"));
+			Assert.Equal("TitleFullGifts", (DialogsController.Instance.GetDialog("SimpleMessageDialog") as SimpleMessageDialog).title);
+			Assert.Null(PlayerInput.Tap("DialogsPanel/SimpleMessageDialog(Clone)/CloseButton"));
+
+			Tap(rows[1].gameObject.GetComponentInChildren<GiftLineButtonManager>());
+			Engine.Run(1f);
+			Assert.Equal(2, me.Boosters["addmoves"]);
+			Assert.Equal("btn_sendback", rows[1].buttonTitle.key);
+			Assert.Equal("2", badge.num.text);
+			Assert.Matches("^23:59:[0-5][0-9]$", rows[2].buttonTitle.value);
+
+			Tap(rows[2].gameObject.GetComponentInChildren<GiftLineButtonManager>());
+			Assert.Equal("TitleTimerGifts", (DialogsController.Instance.GetDialog("SimpleMessageDialog") as SimpleMessageDialog).title);
+			Assert.Null(PlayerInput.Tap("DialogsPanel/SimpleMessageDialog(Clone)/CloseButton"));
+
+			Tap(rows[1].gameObject.GetComponentInChildren<GiftLineButtonManager>());
+			Engine.Step();
+			Assert.Contains(log, l => l.StartsWith("[FacebookAndroid] game request") && l.Contains("to 100002:"));
+			Assert.Equal(2, GiftRows().Length);
+		}
+
+		[Fact]
+		public void AGiftTakenOnAnotherDeviceStartsItsRowOnCooldown()
+		{
+			me.Lives = 2;
+			me.Gifts["lives"] = Srv.ServerState.Seconds - 3600;
+			Boot("FacebookButton");
+			Tap(GameController.Instance.giftsIcon);
+			Engine.Run(0.5f);
+			GiftLineManager row = Assert.Single(GiftRows());
+			Assert.Matches("^22:59:[0-5][0-9]$", row.buttonTitle.value);
+			Tap(row.gameObject.GetComponentInChildren<GiftLineButtonManager>());
+			Assert.Equal(2, me.Lives);
+		}
+
 		[Fact]
 		public void ADailyBonusClaimedOnArrivalIsRecordedByTheServerWithCachedKeys()
 		{
