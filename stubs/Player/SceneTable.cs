@@ -260,7 +260,8 @@ namespace PlayerStandIn
 					{
 						players[i] = N("Player" + (i + 1), "Player").Set("button", N("Button", "PlayerLineButtonManager", "BoxCollider"));
 					}
-					w.Add(Button("PlayButton", "play")).Set("isForPhone", true).Set("players", players)
+					w.Add(Button("PlayButton", "play"), N("InviteAllButton", "InviteAllInLevelManager", "BoxCollider").Set("levelDialog", "@LevelDialogPhone"))
+						.Set("isForPhone", true).Set("players", players)
 						.Set("colorBoxBooster", N("ColorBoxBooster", "PreLevelBoosterManager", "BoxCollider"))
 						.Set("addMovesBooster", N("AddMovesBooster", "PreLevelBoosterManager", "BoxCollider"))
 						.Set("starBombBooster", N("StarBombBooster", "PreLevelBoosterManager", "BoxCollider"));

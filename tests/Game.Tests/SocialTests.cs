@@ -128,6 +128,31 @@ namespace Game.Tests
 			Assert.True(GameObject.Find("TopPanel/FacebookButton"));
 		}
 
+		[Fact]
+		public void InviteAllChecksEveryInvitableFriendAndALeaderboardRowSendsALife()
+		{
+			Boot("FacebookButton");
+			Tap(GameController.Instance.mapBackground.iconsManagers[1]);
+			Engine.Run(0.5f);
+			Assert.Null(PlayerInput.Tap("DialogsPanel/LevelDialogPhone(Clone)/InviteAllButton"));
+			Engine.Step();
+			Assert.True(Opened("SelectFriendsDialog"));
+			Assert.Null(PlayerInput.Tap("DialogsPanel/SelectFriendsDialog(Clone)/SendButton"));
+			Engine.Step();
+			Assert.Contains(log, l => l.StartsWith("[FacebookAndroid] game request") && l.Contains("to 100004,100005:"));
+			Assert.False(Opened("SelectFriendsDialog"));
+
+			Player boris = DialogsController.Instance.GetLevelDialog().players.Single(p => p.friend != null && p.friend.friend.fid == "100002");
+			Tap(boris.button);
+			Tap(boris.button);
+			Engine.Step();
+			Assert.Single(log, l => l.StartsWith("[FacebookAndroid] game request") && l.Contains("to 100002: Extra Life"));
+			Engine.Run(3f);
+			Tap(boris.button);
+			Engine.Step();
+			Assert.Equal(2, log.Count(l => l.StartsWith("[FacebookAndroid] game request") && l.Contains("to 100002: Extra Life")));
+		}
+
 		/// <summary>The Facebook stand-in's settings with these pending requests (sender id, gift) instead.</summary>
 		private void Inbox(params string[][] requests)
 		{
