@@ -153,6 +153,24 @@ namespace Game.Tests
 			Assert.Equal(2, log.Count(l => l.StartsWith("[FacebookAndroid] game request") && l.Contains("to 100002: Extra Life")));
 		}
 
+		[Fact]
+		public void LikeOpensTheGamesPageAndAGuestSharingTheBonusIsAskedToLogIn()
+		{
+			guest.LastLoginDay = default(DateTime);
+			Boot("GuestButton");
+			Assert.True(Opened("DailyBonusDialog"));
+			Assert.Null(PlayerInput.Tap("DialogsPanel/FBloginDialog(Clone)/CloseButton"));
+			Assert.Null(PlayerInput.Tap("DialogsPanel/DailyBonusDialog(Clone)/ShareButton"));
+			Assert.True(Opened("FBloginDialog"));
+			Engine.Run(1.5f);
+			Assert.Equal(600, guest.Coins);
+			Assert.Null(PlayerInput.Tap("DialogsPanel/FBloginDialog(Clone)/CloseButton"));
+
+			Assert.Null(PlayerInput.Tap("TopPanel/LikeButton"));
+			Assert.Contains("[Application.OpenURL] https://www.facebook.com/" + Config.FACEBOOK_PAGE_ID, log);
+			Assert.NotEqual(string.Empty, Config.FACEBOOK_PAGE_ID);
+		}
+
 		/// <summary>The Facebook stand-in's settings with these pending requests (sender id, gift) instead.</summary>
 		private void Inbox(params string[][] requests)
 		{
