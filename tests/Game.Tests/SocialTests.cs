@@ -171,6 +171,57 @@ namespace Game.Tests
 			Assert.NotEqual(string.Empty, Config.FACEBOOK_PAGE_ID);
 		}
 
+		[Fact]
+		public void AWonLevelSendsItsStarsScoreAndMovesLeftAsOneBatch()
+		{
+			Boot("FacebookButton");
+			Tap(GameController.Instance.mapBackground.iconsManagers[2]);
+			Assert.Null(PlayerInput.Tap("DialogsPanel/LevelDialogPhone(Clone)/PlayButton"));
+			Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "LevelScene" && GameLevelController.Instance.inited, 10));
+			GameLevelController level = GameLevelController.Instance;
+			level.keyPartsCollected = level.keyParts;
+			level.levelScores = GameController.Instance.GetLevel(2).stars[1];
+			level.movesLeftForStats = 4;
+			level.DoLevelFinish();
+			Engine.Step();
+
+			List<JsonNode> records;
+			lock (Srv.ServerState.Lock)
+			{
+				records = Srv.ServerState.Records.Skip(Srv.ServerState.Records.Count - 3).ToList();
+			}
+			Assert.Equal(new[] { "stars_num", "score", "moves_left" }, records.Select(r => (string)r["type"]).ToArray());
+			Assert.Equal("two_stars", (string)records[0]["stars_ach"]);
+			Assert.Equal(level.levelScores, (int)records[1]["score"]);
+			Assert.Equal(4, (int)records[2]["num_bubbles"]);
+			Assert.Equal("false", (string)records[2]["is_buyer"]);
+			Assert.All(records, r => Assert.Equal(2, (int)r["level_id"]));
+			Assert.All(records, r => Assert.Equal("100000", (string)r["uid"]));
+			Assert.All(records, r => Assert.Equal("false", (string)r["isGuest"]));
+		}
+
+		[Fact]
+		public void TheRelaysKeysAreCachedAcrossStartsAndRenewedNearTheirExpiry()
+		{
+			Boot("GuestButton");
+			string key = PlayerPrefs.GetString("kinesisAccessKey");
+			Assert.StartsWith("AK", key);
+			PlayerPrefs.Save();
+
+			Engine.Reset();
+			Boot("GuestButton");
+			Assert.True(StatsController.Instance.inited);
+			Assert.Equal(key, PlayerPrefs.GetString("kinesisAccessKey"));
+
+			PlayerPrefs.SetInt("kinesisAccessKeyValidTill", GameController.Instance.startSec + 4000);
+			PlayerPrefs.Save();
+			Engine.Reset();
+			Boot("GuestButton");
+			Assert.True(StatsController.Instance.inited);
+			Assert.NotEqual(key, PlayerPrefs.GetString("kinesisAccessKey"));
+			Assert.Equal(3, Records("log_online_users").Count);
+		}
+
 		/// <summary>The Facebook stand-in's settings with these pending requests (sender id, gift) instead.</summary>
 		private void Inbox(params string[][] requests)
 		{
