@@ -302,7 +302,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void ADailyBonusClaimedOnArrivalIsRecordedByTheServerWithCachedKeys()
+		public void ADailyBonusClaimedOnArrivalAndFreeCoinsAreRecordedByTheServer()
 		{
 			guest.LastLoginDay = default(DateTime);
 			Application.LoadLevel("StartScene");
@@ -320,20 +320,29 @@ namespace Game.Tests
 			Assert.True(StatsController.Instance.inited);
 			Assert.StartsWith("AK", PlayerPrefs.GetString("kinesisAccessKey"));
 			Assert.DoesNotContain(log, l => l.StartsWith("Warning: [HTTP.Request]"));
+
+			Engine.Run(1f);
+			GameController.Instance.currentFreeCoinsTimer = 1f;
+			Engine.Run(1.5f);
+			Assert.Null(PlayerInput.Tap("DialogsPanel/FreeCoinsDialog(Clone)/CollectButton"));
+			Engine.Step();
+			Assert.Equal(Config.free_coins_amount, (int)Assert.Single(Records("free_coin_award"))["currencyAward"]);
 		}
 
 		[Fact]
-		public void ALevelStartIsRecordedOnceWithItsBoosterAndGivingUpAsAFail()
+		public void ALevelStartIsRecordedOnceWithItsBoostersAndGivingUpAsAFail()
 		{
 			guest.Boosters["colorbox"] = 0;
+			guest.Boosters["bomb"] = 1;
 			Boot("GuestButton");
 			GameController.Instance.boosters["colorbox"].level = 3;
+			GameController.Instance.boosters["bomb"].level = 3;
 			Tap(GameController.Instance.mapBackground.iconsManagers[3]);
 			Engine.Step();
 			Assert.Null(PlayerInput.Tap("DialogsPanel/LevelDialogPhone(Clone)/ColorBoxBooster"));
 			Assert.Null(PlayerInput.Tap("DialogsPanel/LevelDialogPhone(Clone)/PlayButton"));
 			Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "LevelScene" && GameLevelController.Instance.inited, 10));
-			Engine.Run(1f);
+			Engine.Run(2f);
 
 			JsonNode attempt = Assert.Single(Records("attempts"));
 			Assert.Equal(3, (int)attempt["level_id"]);
@@ -342,6 +351,13 @@ namespace Game.Tests
 			Assert.Equal(GameController.Instance.boosters["colorbox"].coinsPrice, (int)helper["currencyCost"]);
 			Assert.False((bool)helper["afterPurchase"]);
 			Assert.Equal(3, (int)helper["level_id"]);
+
+			Assert.Null(PlayerInput.Tap("Booster_bomb"));
+			Engine.Step();
+			JsonNode bomb = Records("helper").Last();
+			Assert.Equal("bomb", (string)bomb["helper_id"]);
+			Assert.Equal("false", (string)bomb["afterPurchase"]);
+			Assert.Equal(0, (int)bomb["currencyCost"]);
 
 			GameLevelController.Instance.DoLevelFinish();
 			Engine.Step();
