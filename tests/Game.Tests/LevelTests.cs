@@ -132,23 +132,30 @@ namespace Game.Tests
 		public void SwapMakingThreeSpendsAMoveScoresAndRefills()
 		{
 			Play(Grid5, Colours);
+			Jewel above = At(1, 1);
 			Drag(2, 2, 10f, 0f);
+			Engine.Run(0.25f);
+			Assert.Equal(Config.score_threeGems.ToString(), Label("PlayArea/FlyScore(Clone)/label"));
 			Assert.True(Engine.RunUntil(() => JewelsController.Instance.allowPlayerSwap, 10f));
 			Assert.Equal("19", Label("MovesCounter/label"));
 			Assert.True(GameLevelController.Instance.levelScores >= Config.score_threeGems);
 			Assert.Equal(GameLevelController.Instance.levelScores.ToString(), Label("PointsCounter/label"));
 			Assert.All(Board.fields, f => Assert.True(f.JewelId() >= 0));
+			Assert.Same(above, At(1, 2));
 		}
 
 		[Fact]
-		public void MatchPeelsALockInsteadOfRemovingTheJewel()
+		public void MatchPeelsLockAndIceInsteadOfRemovingTheJewels()
 		{
-			Play("o o o o o,o o o o o,o / o o o,o o o o o,o o o o o", Colours);
-			Jewel locked = At(1, 2);
+			Play("o o o o o,o o o o o,* / o o o,o o o o o,o o o o o", Colours);
+			Jewel iced = At(0, 2), locked = At(1, 2);
 			Drag(2, 2, 10f, 0f);
 			Engine.Run(0.3f);
 			Assert.Equal(0, locked.locks);
+			Assert.False(iced.frozen);
 			Assert.Same(locked, At(1, 2));
+			Assert.Same(iced, At(0, 2));
+			Assert.Equal("jewel1", iced.jManager.sprite.spriteName);
 		}
 
 		[Fact]
@@ -188,31 +195,35 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void IdleBoardShowsAHintAndABoardWithoutMovesIsReshuffled()
+		public void IdleBoardShowsAHintABoardWithoutMovesIsReshuffledAndKeyPartsGlow()
 		{
 			Play(Grid5, Colours);
 			Engine.Run(7f);
 			Assert.NotNull(JewelsController.Instance.hintJewelIds);
 			Assert.Equal(3, JewelsController.Instance.hintJewelIds.Count);
-			Play("o o o,o o o,o o o", "1 2 1,3 4 3,1 2 1");
+			Play("o o k,o o o,o o #", "1 2 k,3 4 3,1 2 #");
 			string colours = "";
 			foreach (Field f in Board.fields)
 			{
-				colours += Board.jewels[f.JewelId()].visualType;
+				Jewel j = Board.GetJewelById(f.JewelId(), true);
+				colours += j != null && j.jewelType == JewelTypes.standart ? j.visualType.ToString() : "";
 			}
-			Assert.NotEqual("121343121", colours);
+			Assert.NotEqual("1234312", colours);
+			Jewel key = At(2, 0);
+			Assert.True(Engine.RunUntil(() => key.jManager.GetComponent<iTween>() != null, 20f));
 		}
 
 		[Fact]
-		public void KeyPartAtTheBottomFinishesTheLevelAndSavesIt()
+		public void KeyPartAtTheBottomFinishesTheLevelEvenWithMoreMovesThanJewels()
 		{
-			Play("o o o o o,o o o o o,o o o o o,o o o o o,o o k o o", "1 2 3 1 2,3 4 5 3 4,1 1 2 1 5,4 5 3 4 3,2 3 k 5 1", 5, 1);
+			Play("o o o o o,o o o o o,o o o o o,o o o o o,o o k o o", "1 2 3 1 2,3 4 5 3 4,1 1 2 1 5,4 5 3 4 3,2 3 k 5 1", 30, 1);
 			Drag(2, 2, 10f, 0f);
 			Assert.True(Engine.RunUntil(() => GameController.Instance.levelFinished == 1, 30f));
 			Assert.Equal(1, GameLevelController.Instance.keyPartsCollected);
 			Assert.Equal("success", GameController.Instance.levelFinishedStatus);
 			Assert.Equal(3, GameController.Instance.levelFinishedStars);
 			Assert.True(GameObject.Find("FinishSuccess") != null);
+			Assert.True(Engine.RunUntil(() => GameController.Instance.levelFinishedAdvansed == 1, 5f));
 			Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "MapScene", 20f));
 		}
 
@@ -363,6 +374,18 @@ namespace Game.Tests
 			Assert.Equal(a, At(1, 0).jManager.jewelId);
 			Assert.False(JewelsController.Instance.boosterSwapMode);
 			Assert.Equal("20", Label("MovesCounter/label"));
+		}
+
+		[Fact]
+		public void IceDoesNotFallAndHoldsUpTheRefillBelowIt()
+		{
+			Play("o o o o o,* o o o o,o o o o o,o o o o o,o o o o o", Colours);
+			Jewel iced = At(0, 1);
+			Drag(2, 2, 10f, 0f);
+			Assert.True(Engine.RunUntil(() => JewelsController.Instance.allowPlayerSwap, 10f));
+			Assert.Same(iced, At(0, 1));
+			Assert.Null(At(0, 2));
+			Assert.NotNull(At(1, 2));
 		}
 	}
 }
