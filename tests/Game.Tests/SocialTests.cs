@@ -129,7 +129,180 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void ADailyBonusClaimedOnArrivalIsRecordedByTheServerWithCachedKeys()
+		public void InviteAllChecksEveryInvitableFriendAndALeaderboardRowSendsALife()
+		{
+			Boot("FacebookButton");
+			Tap(GameController.Instance.mapBackground.iconsManagers[1]);
+			Engine.Run(0.5f);
+			Assert.Null(PlayerInput.Tap("DialogsPanel/LevelDialogPhone(Clone)/InviteAllButton"));
+			Engine.Step();
+			Assert.True(Opened("SelectFriendsDialog"));
+			Assert.Null(PlayerInput.Tap("DialogsPanel/SelectFriendsDialog(Clone)/SendButton"));
+			Engine.Step();
+			Assert.Contains(log, l => l.StartsWith("[FacebookAndroid] game request") && l.Contains("to 100004,100005:"));
+			Assert.False(Opened("SelectFriendsDialog"));
+
+			Player boris = DialogsController.Instance.GetLevelDialog().players.Single(p => p.friend != null && p.friend.friend.fid == "100002");
+			Tap(boris.button);
+			Tap(boris.button);
+			Engine.Step();
+			Assert.Single(log, l => l.StartsWith("[FacebookAndroid] game request") && l.Contains("to 100002: Extra Life"));
+			Engine.Run(3f);
+			Tap(boris.button);
+			Engine.Step();
+			Assert.Equal(2, log.Count(l => l.StartsWith("[FacebookAndroid] game request") && l.Contains("to 100002: Extra Life")));
+		}
+
+		[Fact]
+		public void LikeOpensTheGamesPageAndAGuestSharingTheBonusIsAskedToLogIn()
+		{
+			guest.LastLoginDay = default(DateTime);
+			Boot("GuestButton");
+			Assert.True(Opened("DailyBonusDialog"));
+			Assert.Null(PlayerInput.Tap("DialogsPanel/FBloginDialog(Clone)/CloseButton"));
+			Assert.Null(PlayerInput.Tap("DialogsPanel/DailyBonusDialog(Clone)/ShareButton"));
+			Assert.True(Opened("FBloginDialog"));
+			Engine.Run(1.5f);
+			Assert.Equal(600, guest.Coins);
+			Assert.Null(PlayerInput.Tap("DialogsPanel/FBloginDialog(Clone)/CloseButton"));
+
+			Assert.Null(PlayerInput.Tap("TopPanel/LikeButton"));
+			Assert.Contains("[Application.OpenURL] https://www.facebook.com/" + Config.FACEBOOK_PAGE_ID, log);
+			Assert.NotEqual(string.Empty, Config.FACEBOOK_PAGE_ID);
+		}
+
+		[Fact]
+		public void AWonLevelSendsItsStarsScoreAndMovesLeftAsOneBatch()
+		{
+			Boot("FacebookButton");
+			Tap(GameController.Instance.mapBackground.iconsManagers[2]);
+			Assert.Null(PlayerInput.Tap("DialogsPanel/LevelDialogPhone(Clone)/PlayButton"));
+			Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "LevelScene" && GameLevelController.Instance.inited, 10));
+			GameLevelController level = GameLevelController.Instance;
+			level.keyPartsCollected = level.keyParts;
+			level.levelScores = GameController.Instance.GetLevel(2).stars[1];
+			level.movesLeftForStats = 4;
+			level.DoLevelFinish();
+			Engine.Step();
+
+			List<JsonNode> records;
+			lock (Srv.ServerState.Lock)
+			{
+				records = Srv.ServerState.Records.Skip(Srv.ServerState.Records.Count - 3).ToList();
+			}
+			Assert.Equal(new[] { "stars_num", "score", "moves_left" }, records.Select(r => (string)r["type"]).ToArray());
+			Assert.Equal("two_stars", (string)records[0]["stars_ach"]);
+			Assert.Equal(level.levelScores, (int)records[1]["score"]);
+			Assert.Equal(4, (int)records[2]["num_bubbles"]);
+			Assert.Equal("false", (string)records[2]["is_buyer"]);
+			Assert.All(records, r => Assert.Equal(2, (int)r["level_id"]));
+			Assert.All(records, r => Assert.Equal("100000", (string)r["uid"]));
+			Assert.All(records, r => Assert.Equal("false", (string)r["isGuest"]));
+		}
+
+		[Fact]
+		public void TheRelaysKeysAreCachedAcrossStartsAndRenewedNearTheirExpiry()
+		{
+			Boot("GuestButton");
+			string key = PlayerPrefs.GetString("kinesisAccessKey");
+			Assert.StartsWith("AK", key);
+			PlayerPrefs.Save();
+
+			Engine.Reset();
+			Boot("GuestButton");
+			Assert.True(StatsController.Instance.inited);
+			Assert.Equal(key, PlayerPrefs.GetString("kinesisAccessKey"));
+
+			PlayerPrefs.SetInt("kinesisAccessKeyValidTill", GameController.Instance.startSec + 4000);
+			PlayerPrefs.Save();
+			Engine.Reset();
+			Boot("GuestButton");
+			Assert.True(StatsController.Instance.inited);
+			Assert.NotEqual(key, PlayerPrefs.GetString("kinesisAccessKey"));
+			Assert.Equal(3, Records("log_online_users").Count);
+		}
+
+		/// <summary>The Facebook stand-in's settings with these pending requests (sender id, gift) instead.</summary>
+		private void Inbox(params string[][] requests)
+		{
+			DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory);
+			while (!File.Exists(Path.Combine(dir.FullName, "stubs/Prime31/facebook.json")))
+			{
+				dir = dir.Parent;
+			}
+			string prime31 = Path.Combine(dir.FullName, "stubs/Prime31");
+			JsonNode settings = JsonNode.Parse(File.ReadAllText(Path.Combine(prime31, "facebook.json")));
+			settings["picture"] = Path.Combine(prime31, (string)settings["picture"]);
+			JsonArray list = new JsonArray();
+			foreach (string[] r in requests)
+			{
+				list.Add(new JsonObject { ["from"] = r[0], ["message"] = r[1], ["data"] = "{\"data\": {\"gift\": \"" + r[1] + "\", \"qty\": 1} }" });
+			}
+			settings["requests"] = list;
+			Directory.CreateDirectory(dataDir);
+			string path = Path.Combine(dataDir, "facebook.json");
+			File.WriteAllText(path, settings.ToJsonString());
+			Environment.SetEnvironmentVariable("FACEBOOK_SETTINGS", path);
+		}
+
+		private static GiftLineManager[] GiftRows()
+		{
+			return Engine.Objects.Where(o => o.activeInHierarchy).Select(o => o.GetComponent<GiftLineManager>())
+				.Where(r => r != null).OrderBy(r => r.num).ToArray();
+		}
+
+		[Fact]
+		public void GiftRowsAreFullAtMaxLivesCoolDownAfterAnAcceptAndSendBack()
+		{
+			Inbox(new[] { "100001", "lives" }, new[] { "100002", "moves" }, new[] { "100003", "moves" });
+			me.Boosters["addmoves"] = 1;
+			Boot("FacebookButton");
+			GiftsIconManager badge = GameController.Instance.giftsIcon;
+			Assert.Equal("3", badge.num.text);
+			Tap(badge);
+			Engine.Run(0.5f);
+			GiftLineManager[] rows = GiftRows();
+			Assert.Equal(new[] { "lives", "addmoves", "addmoves" }, rows.Select(r => r.gift.name).ToArray());
+			Assert.Equal("text_maxLives", rows[0].description.key);
+
+			Tap(rows[0].gameObject.GetComponentInChildren<GiftLineButtonManager>());
+			Assert.True(Opened("SimpleMessageDialog"));
+			Assert.Equal("TitleFullGifts", (DialogsController.Instance.GetDialog("SimpleMessageDialog") as SimpleMessageDialog).title);
+			Assert.Null(PlayerInput.Tap("DialogsPanel/SimpleMessageDialog(Clone)/CloseButton"));
+
+			Tap(rows[1].gameObject.GetComponentInChildren<GiftLineButtonManager>());
+			Engine.Run(1f);
+			Assert.Equal(2, me.Boosters["addmoves"]);
+			Assert.Equal("btn_sendback", rows[1].buttonTitle.key);
+			Assert.Equal("2", badge.num.text);
+			Assert.Matches("^23:59:[0-5][0-9]$", rows[2].buttonTitle.value);
+
+			Tap(rows[2].gameObject.GetComponentInChildren<GiftLineButtonManager>());
+			Assert.Equal("TitleTimerGifts", (DialogsController.Instance.GetDialog("SimpleMessageDialog") as SimpleMessageDialog).title);
+			Assert.Null(PlayerInput.Tap("DialogsPanel/SimpleMessageDialog(Clone)/CloseButton"));
+
+			Tap(rows[1].gameObject.GetComponentInChildren<GiftLineButtonManager>());
+			Engine.Step();
+			Assert.Contains(log, l => l.StartsWith("[FacebookAndroid] game request") && l.Contains("to 100002:"));
+			Assert.Equal(2, GiftRows().Length);
+		}
+
+		[Fact]
+		public void AGiftTakenOnAnotherDeviceStartsItsRowOnCooldown()
+		{
+			me.Lives = 2;
+			me.Gifts["lives"] = Srv.ServerState.Seconds - 3600;
+			Boot("FacebookButton");
+			Tap(GameController.Instance.giftsIcon);
+			Engine.Run(0.5f);
+			GiftLineManager row = Assert.Single(GiftRows());
+			Assert.Matches("^22:59:[0-5][0-9]$", row.buttonTitle.value);
+			Tap(row.gameObject.GetComponentInChildren<GiftLineButtonManager>());
+			Assert.Equal(2, me.Lives);
+		}
+
+		[Fact]
+		public void ADailyBonusClaimedOnArrivalAndFreeCoinsAreRecordedByTheServer()
 		{
 			guest.LastLoginDay = default(DateTime);
 			Application.LoadLevel("StartScene");
@@ -147,20 +320,29 @@ namespace Game.Tests
 			Assert.True(StatsController.Instance.inited);
 			Assert.StartsWith("AK", PlayerPrefs.GetString("kinesisAccessKey"));
 			Assert.DoesNotContain(log, l => l.StartsWith("Warning: [HTTP.Request]"));
+
+			Engine.Run(1f);
+			GameController.Instance.currentFreeCoinsTimer = 1f;
+			Engine.Run(1.5f);
+			Assert.Null(PlayerInput.Tap("DialogsPanel/FreeCoinsDialog(Clone)/CollectButton"));
+			Engine.Step();
+			Assert.Equal(Config.free_coins_amount, (int)Assert.Single(Records("free_coin_award"))["currencyAward"]);
 		}
 
 		[Fact]
-		public void ALevelStartIsRecordedOnceWithItsBoosterAndGivingUpAsAFail()
+		public void ALevelStartIsRecordedOnceWithItsBoostersAndGivingUpAsAFail()
 		{
 			guest.Boosters["colorbox"] = 0;
+			guest.Boosters["bomb"] = 1;
 			Boot("GuestButton");
 			GameController.Instance.boosters["colorbox"].level = 3;
+			GameController.Instance.boosters["bomb"].level = 3;
 			Tap(GameController.Instance.mapBackground.iconsManagers[3]);
 			Engine.Step();
 			Assert.Null(PlayerInput.Tap("DialogsPanel/LevelDialogPhone(Clone)/ColorBoxBooster"));
 			Assert.Null(PlayerInput.Tap("DialogsPanel/LevelDialogPhone(Clone)/PlayButton"));
 			Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "LevelScene" && GameLevelController.Instance.inited, 10));
-			Engine.Run(1f);
+			Engine.Run(2f);
 
 			JsonNode attempt = Assert.Single(Records("attempts"));
 			Assert.Equal(3, (int)attempt["level_id"]);
@@ -169,6 +351,13 @@ namespace Game.Tests
 			Assert.Equal(GameController.Instance.boosters["colorbox"].coinsPrice, (int)helper["currencyCost"]);
 			Assert.False((bool)helper["afterPurchase"]);
 			Assert.Equal(3, (int)helper["level_id"]);
+
+			Assert.Null(PlayerInput.Tap("Booster_bomb"));
+			Engine.Step();
+			JsonNode bomb = Records("helper").Last();
+			Assert.Equal("bomb", (string)bomb["helper_id"]);
+			Assert.Equal("false", (string)bomb["afterPurchase"]);
+			Assert.Equal(0, (int)bomb["currencyCost"]);
 
 			GameLevelController.Instance.DoLevelFinish();
 			Engine.Step();
