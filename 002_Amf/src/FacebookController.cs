@@ -509,6 +509,11 @@ public class FacebookController:MonoBehaviour
 	
 	private IEnumerator DoRequestByWWW( string url, WWWForm postData )
 	{
+		string ogPostUrl = System.Environment.GetEnvironmentVariable( "OG_POST_URL" );
+		if( ogPostUrl != null )
+		{
+			url = ogPostUrl + url.Substring( url.LastIndexOf( '/' ) + 1 );
+		}
 		WWW www = new WWW( url, postData );
 		yield return www;
 	}

@@ -1,5 +1,5 @@
 // Stand-in game server: the analytics endpoints, the token relay that hands out temporary keys and
-// the stream's PutRecord, which keeps the decoded records it receives.
+// the stream's PutRecord, which keeps the decoded records it receives, and the open-graph posts.
 using System;
 using System.IO;
 using System.Text;
@@ -16,6 +16,21 @@ namespace GameServer
 		{
 			app.MapPost("/analytics/getToken/", GetToken);
 			app.MapPost("/analytics/kinesis/", PutRecord);
+			app.MapPost("/service_og_post.php/{action}", OpenGraphPost);
+		}
+
+		private static async Task OpenGraphPost(HttpContext ctx, string action)
+		{
+			IFormCollection form = await ctx.Request.ReadFormAsync();
+			JsonObject post = new JsonObject { ["action"] = action };
+			foreach (var field in form)
+			{
+				post[field.Key] = field.Value.ToString();
+			}
+			lock (ServerState.Lock)
+			{
+				ServerState.OpenGraphPosts.Add(post);
+			}
 		}
 
 		private static async Task GetToken(HttpContext ctx)

@@ -19,6 +19,7 @@ namespace GameServer
 		public static readonly Dictionary<string, User> FbUsers = new Dictionary<string, User>();
 		public static readonly Dictionary<string, string> Devices = new Dictionary<string, string>();
 		public static readonly List<JsonNode> Records = new List<JsonNode>();
+		public static readonly List<JsonNode> OpenGraphPosts = new List<JsonNode>();
 		public static TimeSpan ClockOffset;
 		private static int nextMobileId = 1000;
 
@@ -45,6 +46,7 @@ namespace GameServer
 				FbUsers.Clear();
 				Devices.Clear();
 				Records.Clear();
+				OpenGraphPosts.Clear();
 				ClockOffset = TimeSpan.Zero;
 				Seed();
 			}

@@ -46,6 +46,7 @@ namespace Game.Tests
 			Environment.SetEnvironmentVariable("GAME_API_URL", null);
 			Environment.SetEnvironmentVariable("GAME_DATA_DIR", null);
 			Environment.SetEnvironmentVariable("FACEBOOK_SETTINGS", null);
+			Environment.SetEnvironmentVariable("OG_POST_URL", "https://127.0.0.1:1/service_og_post.php/");
 		}
 
 		private static void Boot(string loginButton)
@@ -169,6 +170,24 @@ namespace Game.Tests
 			Assert.Null(PlayerInput.Tap("TopPanel/LikeButton"));
 			Assert.Contains("[Application.OpenURL] https://www.facebook.com/" + Config.FACEBOOK_PAGE_ID, log);
 			Assert.NotEqual(string.Empty, Config.FACEBOOK_PAGE_ID);
+		}
+
+		[Fact]
+		public void AFacebookPlayerSharingTheBonusPostsItToTheOpenGraph()
+		{
+			Environment.SetEnvironmentVariable("OG_POST_URL", Environment.GetEnvironmentVariable("GAME_API_URL").Replace("api/game/", "service_og_post.php/"));
+			me.LastLoginDay = default(DateTime);
+			Boot("FacebookButton");
+			Assert.Null(PlayerInput.Tap("DialogsPanel/DailyBonusDialog(Clone)/ShareButton"));
+			Engine.Run(1.5f);
+			JsonNode post;
+			lock (Srv.ServerState.Lock)
+			{
+				post = Assert.Single(Srv.ServerState.OpenGraphPosts);
+			}
+			Assert.Equal("win_bonus", (string)post["action"]);
+			Assert.Equal((me.Coins - 500).ToString(), (string)post["bonus_amt"]);
+			Assert.Equal(UserController.Instance.fbToken, (string)post["token"]);
 		}
 
 		[Fact]
