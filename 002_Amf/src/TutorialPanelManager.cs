@@ -271,6 +271,9 @@ public class TutorialPanelManager : MonoBehaviour {
 			case "Tutorial34Step1Action":
 				this.Tutorial34Step1Action();
 				break;
+			case "Tutorial34Step2Action":
+				this.Tutorial34Step2Action();
+				break;
 			case "Tutorial41Step2":
 				StartCoroutine(this.Tutorial41Step2());
 				break;

@@ -163,7 +163,12 @@ namespace PlayerStandIn
 					.Set("starBombPartManager", N("StarBombPart", "StarBombPartManager", "UISprite").AsPrefab())
 					.Set("flyScorePrefab", N("FlyScore", "FlyScoreManager").AsPrefab())
 					.Set("tutorialsManager", N("Tutorials", "TutorialPanelManager", "BoxCollider").Off()
-						.Set("background", N("Background", "UISprite", "BoxCollider")))
+						.Set("background", N("Background", "UISprite", "BoxCollider"))
+						.Set("tutorialCircle", N("tutorialCircle", "TutorialCircleManager", "BoxCollider").Off())
+						.Set("tutorialCircle2", N("tutorialCircle2", "TutorialCircleManager", "BoxCollider").Off())
+						.Set("tutorial1Boxes", N("tutorial1Boxes", "TutorialIngameBoxesManager", "BoxCollider").Off())
+						.Set("tutorial2Boxes", N("tutorial2Boxes", "TutorialIngameBoxesManager", "BoxCollider").Off())
+						.Set("tutorial3Boxes", N("tutorial3Boxes", "TutorialIngameBoxesManager", "BoxCollider").Off()))
 					.Set("amuletManager", N("Amulet", "AmuletManager").Set("amuletParts", 3)),
 				N("MovesCounter", "MovesCounter"),
 				N("PointsCounter", "PointsCounter"),
@@ -199,7 +204,8 @@ namespace PlayerStandIn
 				.Set("loader", N("Loader", "LoaderManager").Off())
 				.Set("prelevelTutorial", N("PrelevelTutorial", "PreLevelTutorialPanelManager", "BoxCollider").Off()
 					.Set("arrowBoxBooster", N("ArrowBoxBooster", "ArrowPointerAnimator"))
-					.Set("tutorialCircle", N("TutorialCircle", "TutorialPrelevelCircleManager", "BoxCollider")))
+					.Set("tutorial1Boxes", N("tutorial1Boxes", "TutorialBoxesManager", "BoxCollider").Off())
+					.Set("tutorialCircle", N("TutorialCircle", "TutorialPrelevelCircleManager", "BoxCollider").Off()))
 				.Set("audioListener", N("AudioListener", "AudioListener"));
 			if (scene == "StartScene")
 			{
