@@ -98,7 +98,7 @@ namespace Game.Tests
 			Assert.Same(map.levelsAreas[1].transform, next.transform.parent);
 			Assert.Equal(map.map_tex_width, next.transform.localPosition.x - first.transform.localPosition.x, 1);
 			Assert.Equal(first.transform.localPosition.y, next.transform.localPosition.y, 1);
-			Assert.False(map.iconsManagers[7].gameObject.activeSelf);
+			Assert.False(map.iconsManagers[9].gameObject.activeSelf);
 			Assert.Equal(Screen.width * 0.5f, next.transform.localPosition.x + map.transform.localPosition.x, 1);
 		}
 
