@@ -1,0 +1,222 @@
+extern alias server;
+using System;
+using System.IO;
+using PlayerStandIn;
+using UnityEngine;
+using Xunit;
+using Srv = server::GameServer;
+
+namespace Game.Tests
+{
+	/// <summary>Lessons (jobs T1, T2): a guest of the stand-in server at a given level plays the lessons of
+	/// the server's levels through the lesson boxes and circles, as the player would.</summary>
+	[Collection("Engine")]
+	public class TutorialTests : IDisposable
+	{
+		private readonly string dataDir = Path.Combine(Path.GetTempPath(), "tutorial-tests-" + Guid.NewGuid().ToString("N"));
+
+		public TutorialTests()
+		{
+			Environment.SetEnvironmentVariable("GAME_API_URL", Srv.Host.Start(0) + "api/game/");
+			Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
+			Engine.Reset();
+		}
+
+		public void Dispose()
+		{
+			Engine.Reset();
+			Srv.Host.Stop();
+			Environment.SetEnvironmentVariable("GAME_API_URL", null);
+			Environment.SetEnvironmentVariable("GAME_DATA_DIR", null);
+			Directory.Delete(dataDir, true);
+		}
+
+		/// <summary>Boots the guest whose progress stops at <paramref name="maxLevel"/>: level 1 opens at once,
+		/// a later one waits on the map.</summary>
+		private static void Boot(int maxLevel)
+		{
+			Srv.User user = Srv.ServerState.MobileUserForDevice(SystemInfo.deviceUniqueIdentifier);
+			for (int i = 1; i < maxLevel; i++)
+			{
+				user.Stars[i] = 2;
+				user.Scores[i] = 3000;
+			}
+			user.MaxLevel = maxLevel;
+			user.LastLoginDay = Srv.ServerState.Now.Date;
+			SceneTable.Install();
+			Application.LoadLevel("StartScene");
+			Assert.True(Engine.RunUntil(() => GameObject.Find("GuestButton") != null, 30f));
+			Assert.Null(PlayerInput.Tap("GuestButton"));
+			if (maxLevel == 1)
+			{
+				Assert.True(Engine.RunUntil(LevelReady, 60f));
+			}
+			else
+			{
+				Assert.True(Engine.RunUntil(() => GameController.Instance.mapBackground != null && GameController.Instance.mapBackground.inited, 60f));
+				Engine.Run(2f);
+			}
+		}
+
+		private static bool LevelReady()
+		{
+			return Application.loadedLevelName == "LevelScene" && GameObject.Find("GameLevelController") != null
+				&& GameLevelController.Instance.inited && JewelsController.Instance.allowPlayerSwap;
+		}
+
+		/// <summary>Opens level <paramref name="id"/> from its map icon and plays it.</summary>
+		private static void PlayFromMap(int id)
+		{
+			Tap(GameController.Instance.mapBackground.iconsManagers[id].gameObject);
+			Engine.Run(1f);
+			Assert.Null(PlayerInput.Tap("PlayButton"));
+			Assert.True(Engine.RunUntil(LevelReady, 60f));
+		}
+
+		/// <summary>Plays the server's level 1 under another number, for the lessons of later levels.</summary>
+		private static void PlayAs(int id)
+		{
+			Level level = GameController.Instance.GetLevel(1);
+			level.id = id;
+			GameController.Instance.levels[id] = level;
+			GameController.Instance.startLevel = id;
+			GameController.Instance.LoadLevel("LevelScene");
+			Engine.Run(0.5f);
+			Assert.True(Engine.RunUntil(LevelReady, 30f));
+		}
+
+		private static void Tap(GameObject go)
+		{
+			go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+			go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+			go.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
+		}
+
+		private static string Hint()
+		{
+			GameObject description = GameObject.Find("PlayArea/Tutorials/girlPanelPhone/description");
+			return description == null ? null : description.GetComponent<UILocalize>().key;
+		}
+
+		private static string Moves()
+		{
+			return GameObject.Find("MovesCounter/label").GetComponent<UILabel>().text;
+		}
+
+		private static bool Settled()
+		{
+			return JewelsController.Instance.allowPlayerSwap && !JewelsController.Instance.inReposition;
+		}
+
+		private static TutorialIngameBoxesManager Box(string name)
+		{
+			return GameObject.Find(name).GetComponent<TutorialIngameBoxesManager>();
+		}
+
+		private static LevelMap Board
+		{
+			get { return JewelsController.Instance.levelMap; }
+		}
+
+		private static int Colour(int x, int y)
+		{
+			Field f = Board.GetFieldByCoordinates(x, y);
+			if (f == null || f.JewelId() < 0)
+			{
+				return -1;
+			}
+			Jewel j = Board.jewels[f.JewelId()];
+			return j.jewelType == JewelTypes.standart && j.locks < 1 && !j.frozen ? j.visualType : -1;
+		}
+
+		private static int Count(int x, int y, int dx, int dy, int c)
+		{
+			int n = 0;
+			while (Colour(x + (n + 1) * dx, y + (n + 1) * dy) == c)
+			{
+				n++;
+			}
+			return n;
+		}
+
+		private static bool InRun(int x, int y)
+		{
+			int c = Colour(x, y);
+			return c >= 0 && (Count(x, y, 1, 0, c) + Count(x, y, -1, 0, c) >= 2 || Count(x, y, 0, 1, c) + Count(x, y, 0, -1, c) >= 2);
+		}
+
+		/// <summary>A player's swap that makes a three: the jewel, and the drag delta to its right or lower
+		/// neighbour.</summary>
+		private static void SwapThatMatches(out string jewel, out Vector2 delta)
+		{
+			for (int y = 0; y < Board.mapHeight; y++)
+			{
+				for (int x = 0; x < Board.mapWidth; x++)
+				{
+					int c = Colour(x, y);
+					if (c < 0)
+					{
+						continue;
+					}
+					int[][] steps = { new[] { 1, 0 }, new[] { 0, 1 } };
+					foreach (int[] s in steps)
+					{
+						int o = Colour(x + s[0], y + s[1]);
+						if (o < 0 || o == c)
+						{
+							continue;
+						}
+						Field a = Board.GetFieldByCoordinates(x, y), b = Board.GetFieldByCoordinates(x + s[0], y + s[1]);
+						int ja = a.JewelId(), jb = b.JewelId();
+						a.SetJewelId(jb);
+						b.SetJewelId(ja);
+						bool match = InRun(x, y) || InRun(x + s[0], y + s[1]);
+						a.SetJewelId(ja);
+						b.SetJewelId(jb);
+						if (match)
+						{
+							jewel = "Jewel" + ja;
+							delta = new Vector2(s[0] * 10f, -s[1] * 10f);
+							return;
+						}
+					}
+				}
+			}
+			throw new InvalidOperationException("no move on the board");
+		}
+
+		private static void AssertPlayable()
+		{
+			Assert.Null(GameObject.Find("Tutorials"));
+			Assert.Equal(1f, Time.timeScale);
+			Assert.True(Engine.RunUntil(Settled, 20f));
+			string jewel;
+			Vector2 delta;
+			SwapThatMatches(out jewel, out delta);
+			int moves = int.Parse(Moves());
+			Assert.Null(PlayerInput.Drag(jewel, delta.x, delta.y));
+			Engine.Run(0.5f);
+			Assert.Equal((moves - 1).ToString(), Moves());
+		}
+
+		[Fact]
+		public void FirstLessonRunsToItsEndAndLeavesTheLevelPlayable()
+		{
+			Boot(1);
+			Engine.Run(0.5f);
+			Assert.Equal("tut_lvl1", Hint());
+			Assert.Null(PlayerInput.Drag("tutorial1Boxes", -10f, 0f));
+			Assert.True(Engine.RunUntil(() => Hint() == "tut_lvl1_phase2" && Settled(), 20f));
+			Assert.Equal(49, Box("tutorial3Boxes").targetField);
+			Assert.Null(PlayerInput.Drag("tutorial3Boxes", 10f, 0f));
+			Assert.True(Engine.RunUntil(() => GameObject.Find("tutorialCircle") != null, 5f));
+			Assert.Equal("tut_lvl1_phase3", Hint());
+			Assert.Equal("18", Moves());
+
+			Assert.Null(PlayerInput.Tap("tutorialCircle"));
+			Engine.Step();
+			Engine.Step();
+			AssertPlayable();
+		}
+	}
+}
