@@ -1,5 +1,6 @@
 extern alias server;
 using System;
+using System.Collections.Generic;
 using System.IO;
 using PlayerStandIn;
 using UnityEngine;
@@ -214,6 +215,50 @@ namespace Game.Tests
 			Assert.Equal("18", Moves());
 
 			Assert.Null(PlayerInput.Tap("tutorialCircle"));
+			Engine.Step();
+			Engine.Step();
+			AssertPlayable();
+		}
+
+		[Fact]
+		public void LevelEightBoosterLessonPicksTheColourBoxWhoseLessonSwapClearsAColour()
+		{
+			Boot(8);
+			Tap(GameController.Instance.mapBackground.iconsManagers[8].gameObject);
+			Engine.Run(1f);
+			Assert.Null(PlayerInput.Tap("PrelevelTutorial/tutorial1Boxes"));
+			Engine.Run(1f);
+			Assert.Null(PlayerInput.Tap("PrelevelTutorial/tutorial1Boxes"));
+			Assert.True(Engine.RunUntil(() => Hint() == "tut_lvl8_in_game" && Board.GetJewelByFieldId(65).jewelType == JewelTypes.colorbox, 60f));
+			Assert.Equal("Tutorial8Step2a", Box("tutorial3Boxes").actionStep);
+			Jewel colourBox = Board.GetJewelByFieldId(65);
+			int colour = Board.GetJewelByFieldId(77).visualType;
+			List<Jewel> ofThatColour = new List<Jewel>(Board.jewels.Values).FindAll(j => j.jewelType == JewelTypes.standart && j.visualType == colour);
+			Assert.True(ofThatColour.Count > 10);
+
+			Assert.Null(PlayerInput.Drag("tutorial3Boxes", 0f, -10f));
+			Assert.True(Engine.RunUntil(Settled, 20f));
+			Assert.DoesNotContain(colourBox, Board.jewels.Values);
+			Assert.All(ofThatColour, j => Assert.DoesNotContain(j, Board.jewels.Values));
+			Assert.Equal("24", Moves());
+			AssertPlayable();
+		}
+
+		[Fact]
+		public void MapLessonLeadsIntoLevelTwoWhoseLessonClosesOnATap()
+		{
+			Boot(2);
+			Assert.True(Engine.RunUntil(() => GameObject.Find("TutorialCircle") != null, 5f));
+			Engine.Run(0.5f);
+			Assert.Null(PlayerInput.Tap("TutorialCircle"));
+			Engine.Run(1f);
+			Assert.Null(PlayerInput.Tap("PlayButton"));
+			Assert.True(Engine.RunUntil(LevelReady, 60f));
+			Engine.Run(0.5f);
+			Assert.Equal(2, GameLevelController.Instance.levelId);
+			Assert.Equal("tut_lvl2_moves", Hint());
+
+			Assert.Null(PlayerInput.Tap("Tutorials"));
 			Engine.Step();
 			Engine.Step();
 			AssertPlayable();
