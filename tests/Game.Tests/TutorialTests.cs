@@ -263,5 +263,108 @@ namespace Game.Tests
 			Engine.Step();
 			AssertPlayable();
 		}
+
+		[Fact]
+		public void ThirdLessonSwapsDownThenLeftAndEndsWithItsSecondSwap()
+		{
+			Boot(3);
+			PlayFromMap(3);
+			Engine.Run(0.5f);
+			Assert.Equal("tut_lvl3", Hint());
+			Assert.Equal(52, Box("tutorial3Boxes").targetField);
+			int above = Board.GetFieldById(52).JewelId();
+			Assert.Null(PlayerInput.Drag("tutorial3Boxes", 0f, -10f));
+			Engine.Run(0.1f);
+			Assert.Equal(above, Board.GetFieldById(64).JewelId());
+			Assert.True(Engine.RunUntil(() => Hint() == "tut_lvl3_phase2" && Settled(), 20f));
+
+			Assert.Null(PlayerInput.Drag("tutorial1Boxes", -10f, 0f));
+			Engine.Run(0.5f);
+			Assert.Null(GameObject.Find("Tutorials"));
+			Assert.Equal("22", Moves());
+			AssertPlayable();
+		}
+
+		[Fact]
+		public void ALessonDragCountsOnlyInItsDirectionAndBeyondFiveUnits()
+		{
+			Boot(1);
+			Engine.Run(0.5f);
+			Vector2[] refused = { new Vector2(-5f, 0f), new Vector2(-6f, 7f), new Vector2(6f, 0f), new Vector2(0f, -10f) };
+			foreach (Vector2 d in refused)
+			{
+				Assert.Null(PlayerInput.Drag("tutorial1Boxes", d.x, d.y));
+				Engine.Run(0.5f);
+				Assert.Equal("Tutorial1Step2", Box("tutorial1Boxes").actionStep);
+				Assert.Equal("20", Moves());
+			}
+			Assert.Null(PlayerInput.Drag("tutorial1Boxes", -6f, 3f));
+			Assert.Null(GameObject.Find("tutorial1Boxes"));
+			Assert.True(Engine.RunUntil(Settled, 20f));
+			Assert.Equal("19", Moves());
+		}
+
+		[Fact]
+		public void TheSecondSwapOfALessonWaitsUntilTheBoardHasSettled()
+		{
+			Boot(1);
+			Engine.Run(0.5f);
+			Assert.Null(PlayerInput.Drag("tutorial1Boxes", -10f, 0f));
+			Assert.True(Engine.RunUntil(() => Hint() == "tut_lvl1_phase2", 5f));
+			Assert.False(Settled());
+			Assert.Null(PlayerInput.Drag("tutorial1Boxes", -10f, 0f));
+			Assert.Equal("Tutorial1Step3", Box("tutorial1Boxes").actionStep);
+
+			Assert.True(Engine.RunUntil(Settled, 20f));
+			Assert.Equal("19", Moves());
+			Assert.Null(PlayerInput.Drag("tutorial1Boxes", -10f, 0f));
+			Assert.True(Engine.RunUntil(() => GameObject.Find("tutorialCircle") != null, 5f));
+			Assert.Equal("18", Moves());
+		}
+
+		[Fact]
+		public void ALevelWithoutALessonHidesThePanel()
+		{
+			Boot(1);
+			PlayAs(6);
+			Engine.Run(1f);
+			Assert.Null(GameObject.Find("Tutorials"));
+			AssertPlayable();
+		}
+
+		[Fact]
+		public void ABoosterLessonUsesTheBoosterOnItsFieldAndLeavesTheStockAlone()
+		{
+			Boot(1);
+			PlayAs(19);
+			Engine.Run(0.5f);
+			Assert.Equal("tut_lvl19", Hint());
+			int stock = GameController.Instance.boosters["bomb"].userCount;
+			Jewel target = Board.GetJewelByFieldId(31);
+			Assert.Null(PlayerInput.Tap("tutorialCircle"));
+			Assert.Equal("tut_lvl19_phase2", Hint());
+			Assert.Null(PlayerInput.Tap("tutorialCircle"));
+			Assert.True(Engine.RunUntil(Settled, 20f));
+			Assert.DoesNotContain(target, Board.jewels.Values);
+			Assert.Equal(stock, GameController.Instance.boosters["bomb"].userCount);
+			Assert.Equal("20", Moves());
+			AssertPlayable();
+		}
+
+		[Fact]
+		public void TheLargeCircleOfLessonThirtyFourClosesItOnATap()
+		{
+			Boot(1);
+			PlayAs(34);
+			Engine.Run(0.5f);
+			Assert.Equal("Tutorial.T34.Step1", Hint());
+			Assert.Null(PlayerInput.Tap("tutorialCircle"));
+			Engine.Run(4f);
+			Assert.Equal("Tutorial.T34.Step2", Hint());
+			Assert.Null(PlayerInput.Tap("tutorialCircle"));
+			Engine.Step();
+			Engine.Step();
+			AssertPlayable();
+		}
 	}
 }
