@@ -34,7 +34,7 @@ namespace Game.Tests
 
 		/// <summary>Boots the guest whose progress stops at <paramref name="maxLevel"/>: level 1 opens at once,
 		/// a later one waits on the map.</summary>
-		private static void Boot(int maxLevel)
+		private static void Boot(int maxLevel, bool dailyBonus = false)
 		{
 			Srv.User user = Srv.ServerState.MobileUserForDevice(SystemInfo.deviceUniqueIdentifier);
 			for (int i = 1; i < maxLevel; i++)
@@ -43,7 +43,7 @@ namespace Game.Tests
 				user.Scores[i] = 3000;
 			}
 			user.MaxLevel = maxLevel;
-			user.LastLoginDay = Srv.ServerState.Now.Date;
+			user.LastLoginDay = Srv.ServerState.Now.Date.AddDays(dailyBonus ? -1 : 0);
 			SceneTable.Install();
 			Application.LoadLevel("StartScene");
 			Assert.True(Engine.RunUntil(() => GameObject.Find("GuestButton") != null, 30f));
@@ -365,6 +365,42 @@ namespace Game.Tests
 			Engine.Step();
 			Engine.Step();
 			AssertPlayable();
+		}
+
+		[Fact]
+		public void TheMapLessonWaitsUntilNoDialogIsOpen()
+		{
+			Boot(2, true);
+			Assert.True(DialogsController.Instance.IsDialogOpened("DailyBonusDialog(Clone)"));
+			Engine.Run(5f);
+			Assert.Null(GameObject.Find("TutorialCircle"));
+
+			Assert.Null(PlayerInput.Tap("DialogsPanel/FBloginDialog(Clone)/CloseButton"));
+			Assert.Null(PlayerInput.Tap("DialogsPanel/DailyBonusDialog(Clone)/OkButton"));
+			Assert.True(Engine.RunUntil(() => GameObject.Find("TutorialCircle") != null, 10f));
+			Assert.Equal(0, DialogsController.Instance.OpenedDialogs);
+		}
+
+		[Fact]
+		public void ATapBesideThePrelevelBoxOnlyPulsesIt()
+		{
+			Boot(8);
+			Tap(GameController.Instance.mapBackground.iconsManagers[8].gameObject);
+			Engine.Run(1f);
+			LevelDialog dialog = DialogsController.Instance.GetLevelDialog();
+			GameObject box = GameObject.Find("PrelevelTutorial/tutorial1Boxes");
+			Vector3 size = box.transform.localScale;
+
+			Assert.Null(PlayerInput.Tap("PrelevelTutorial"));
+			Engine.Run(0.1f);
+			Assert.NotEqual(size, box.transform.localScale);
+			Engine.Run(1f);
+			Assert.Equal(size, box.transform.localScale);
+			Assert.False(dialog.colorBoxBooster.selected);
+
+			Assert.Null(PlayerInput.Tap("PrelevelTutorial/tutorial1Boxes"));
+			Engine.Run(1f);
+			Assert.True(dialog.colorBoxBooster.selected);
 		}
 	}
 }
