@@ -40,9 +40,6 @@ public class JSONObject
 		}
 		catch( JsonException )
 		{
-			type = Type.NULL;
-			list = null;
-			keys = null;
 		}
 	}
 

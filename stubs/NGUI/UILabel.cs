@@ -1,6 +1,4 @@
 // Stand-in for NGUI's UILabel: a widget showing a text.
-using UnityEngine;
-
 public class UILabel : UIWidget
 {
 	public string text = "";

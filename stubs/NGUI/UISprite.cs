@@ -1,6 +1,4 @@
 // Stand-in for NGUI's UISprite: a widget showing a named sprite of an atlas (no atlas is shipped, so sizes stay as set).
-using UnityEngine;
-
 public class UISprite : UIWidget
 {
 	public string spriteName;

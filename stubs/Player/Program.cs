@@ -12,7 +12,7 @@ namespace PlayerStandIn
 	{
 		private const string Usage = "commands: tap NAME | drag NAME DX DY | wait SECONDS | pause | resume | show | quit";
 
-		public static int Main(string[] args)
+		public static int Main()
 		{
 			SceneTable.Install();
 			Application.LoadLevel("StartScene");

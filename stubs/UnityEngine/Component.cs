@@ -1,6 +1,4 @@
 // Stand-in for UnityEngine.Component: a part attached to a GameObject.
-using System;
-
 namespace UnityEngine
 {
 	public class Component : Object
@@ -28,24 +26,9 @@ namespace UnityEngine
 			return owner.GetComponent<T>();
 		}
 
-		public Component GetComponent(Type type)
-		{
-			return owner.GetComponent(type);
-		}
-
-		public void SendMessage(string methodName)
-		{
-			owner.SendMessage(methodName);
-		}
-
 		public void SendMessage(string methodName, object value)
 		{
 			owner.SendMessage(methodName, value);
-		}
-
-		public void SendMessage(string methodName, object value, SendMessageOptions options)
-		{
-			owner.SendMessage(methodName, value, options);
 		}
 	}
 }

@@ -40,7 +40,6 @@ namespace UnityEngine
 			public MonoBehaviour target;
 			public string method;
 			public double time;
-			public float repeat;
 			public int frame;
 		}
 
@@ -179,12 +178,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static void SetScreenSize(int width, int height)
-		{
-			Screen.width = width;
-			Screen.height = height;
-		}
-
 		/// <summary>Makes an object a prefab: a template outside the scene that gets no messages and is
 		/// not found, whose Instantiate copies are ordinary scene objects.</summary>
 		public static void MakePrefab(GameObject go)
@@ -260,10 +253,6 @@ namespace UnityEngine
 			Transform t = go.transform;
 			for (int i = path.Length - 1; i >= 0; i--)
 			{
-				if (path[i].Length == 0 && i == 0)
-				{
-					return t == null;
-				}
 				if (t == null || t.owner.name != path[i])
 				{
 					return false;
@@ -631,41 +620,27 @@ namespace UnityEngine
 			}
 		}
 
-		internal static void AddInvoke(MonoBehaviour target, string method, float delay, float repeat)
+		internal static void AddInvoke(MonoBehaviour target, string method, float delay)
 		{
 			Invocation i = new Invocation();
 			i.target = target;
 			i.method = method;
 			i.time = time + delay;
-			i.repeat = repeat;
 			i.frame = frameCount;
 			invokes.Add(i);
-		}
-
-		internal static void CancelInvoke(MonoBehaviour target, string method)
-		{
-			invokes.RemoveAll(delegate(Invocation i) { return i.target == (object)target && (method == null || i.method == method); });
 		}
 
 		private static void RunInvokes()
 		{
 			foreach (Invocation i in invokes.ToArray())
 			{
-				if (!invokes.Contains(i) || i.frame >= frameCount || time < i.time)
+				if (i.frame >= frameCount || time < i.time)
 				{
 					continue;
 				}
-				if (i.repeat > 0f)
-				{
-					i.time += i.repeat;
-				}
-				else
-				{
-					invokes.Remove(i);
-				}
+				invokes.Remove(i);
 				if (i.target.destroyed)
 				{
-					invokes.Remove(i);
 					continue;
 				}
 				MethodInfo m = Parameterless(i.target.GetType(), i.method);
@@ -768,17 +743,7 @@ namespace UnityEngine
 
 		internal static Object Clone(Object original)
 		{
-			GameObject source = original as GameObject;
-			if (source == null && original is Component)
-			{
-				source = ((Component)original).gameObject;
-			}
-			if (source == null)
-			{
-				Object copy = original.ShallowCopy();
-				copy.name = original.name + "(Clone)";
-				return copy;
-			}
+			GameObject source = original as GameObject ?? ((Component)original).gameObject;
 			Dictionary<object, object> map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
 			GameObject root;
 			building++;

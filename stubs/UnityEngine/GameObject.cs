@@ -110,21 +110,16 @@ namespace UnityEngine
 
 		public T GetComponentInChildren<T>() where T : Component
 		{
-			T[] found = GetComponentsInChildren<T>(false);
+			T[] found = GetComponentsInChildren<T>();
 			return found.Length > 0 ? found[0] : null;
 		}
 
 		public T[] GetComponentsInChildren<T>() where T : Component
 		{
-			return GetComponentsInChildren<T>(false);
-		}
-
-		public T[] GetComponentsInChildren<T>(bool includeInactive) where T : Component
-		{
 			List<T> found = new List<T>();
 			foreach (GameObject go in Engine.Tree(this))
 			{
-				if (!includeInactive && !go.activeInHierarchy)
+				if (!go.activeInHierarchy)
 				{
 					continue;
 				}
@@ -176,16 +171,11 @@ namespace UnityEngine
 
 		public void BroadcastMessage(string methodName)
 		{
-			BroadcastMessage(methodName, null);
-		}
-
-		public void BroadcastMessage(string methodName, object parameter)
-		{
 			foreach (GameObject go in Engine.Tree(this))
 			{
 				if (go.activeInHierarchy)
 				{
-					Engine.Send(go, methodName, parameter);
+					Engine.Send(go, methodName, null);
 				}
 			}
 		}

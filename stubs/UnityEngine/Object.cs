@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine.Object: name, destruction ("fake null"), cloning and lookups.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -49,11 +48,6 @@ namespace UnityEngine
 		public override int GetHashCode()
 		{
 			return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this);
-		}
-
-		internal Object ShallowCopy()
-		{
-			return (Object)MemberwiseClone();
 		}
 
 		public override string ToString()

@@ -1,10 +1,10 @@
-// Stand-in for UnityEngine.Screen: the device screen (size set by Engine.SetScreenSize).
+// Stand-in for UnityEngine.Screen: the device screen (640x960).
 namespace UnityEngine
 {
 	public static class Screen
 	{
-		public static int width { get; internal set; } = 640;
-		public static int height { get; internal set; } = 960;
+		public static int width { get; } = 640;
+		public static int height { get; } = 960;
 		public static int sleepTimeout { get; set; }
 		public static bool autorotateToPortrait { get; set; }
 		public static bool autorotateToPortraitUpsideDown { get; set; }

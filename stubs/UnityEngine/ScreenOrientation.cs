@@ -3,7 +3,6 @@ namespace UnityEngine
 {
 	public enum ScreenOrientation
 	{
-		Portrait = 1,
 		AutoRotation = 5
 	}
 }
