@@ -6,19 +6,13 @@ using System.Collections.Generic;
 using System.IO;
 using System.Threading.Tasks;
 using Amf;
-using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
 
 namespace GameServer
 {
 	public static class AmfGateway
 	{
-		public static void Map(WebApplication app)
-		{
-			app.MapPost("/amf", Handle);
-		}
-
-		private static async Task Handle(HttpContext ctx)
+		internal static async Task Handle(HttpContext ctx)
 		{
 			MemoryStream input = new MemoryStream();
 			await ctx.Request.Body.CopyToAsync(input);

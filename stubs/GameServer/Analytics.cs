@@ -5,21 +5,13 @@ using System.IO;
 using System.Text;
 using System.Text.Json.Nodes;
 using System.Threading.Tasks;
-using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
 
 namespace GameServer
 {
 	public static class Analytics
 	{
-		public static void Map(WebApplication app)
-		{
-			app.MapPost("/analytics/getToken/", GetToken);
-			app.MapPost("/analytics/kinesis/", PutRecord);
-			app.MapPost("/service_og_post.php/{action}", OpenGraphPost);
-		}
-
-		private static async Task OpenGraphPost(HttpContext ctx, string action)
+		internal static async Task OpenGraphPost(HttpContext ctx, string action)
 		{
 			IFormCollection form = await ctx.Request.ReadFormAsync();
 			JsonObject post = new JsonObject { ["action"] = action };
@@ -33,7 +25,7 @@ namespace GameServer
 			}
 		}
 
-		private static async Task GetToken(HttpContext ctx)
+		internal static async Task GetToken(HttpContext ctx)
 		{
 			IFormCollection form = await ctx.Request.ReadFormAsync();
 			string token = form["token"].ToString();
@@ -53,7 +45,7 @@ namespace GameServer
 			});
 		}
 
-		private static async Task PutRecord(HttpContext ctx)
+		internal static async Task PutRecord(HttpContext ctx)
 		{
 			string body = await new StreamReader(ctx.Request.Body).ReadToEndAsync();
 			JsonArray records;

@@ -6,7 +6,6 @@ using System.IO;
 using System.IO.Compression;
 using System.Text;
 using System.Text.RegularExpressions;
-using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
 
 namespace GameServer
@@ -16,18 +15,14 @@ namespace GameServer
 		private static readonly string[] Devices = { "iPhone@2x", "iPad", "iPad@2x", "android640", "android800", "android1200" };
 		private static readonly Dictionary<string, byte[]> Blanks = new Dictionary<string, byte[]>();
 
-		public static void Map(WebApplication app)
+		internal static IResult Art(string part, string kind, string device, string file)
 		{
-			app.MapGet("/assets/{part}/{kind}/{device}/{file}", (string part, string kind, string device, string file) =>
+			int[] size = Size(kind, file);
+			if (part != GameData.Config["RESOURCES_PART_URL"].ToString() || Array.IndexOf(Devices, device) < 0 || size == null)
 			{
-				int[] size = Size(kind, file);
-				if (part != GameData.Config["RESOURCES_PART_URL"].ToString() || Array.IndexOf(Devices, device) < 0 || size == null)
-				{
-					return Results.NotFound();
-				}
-				return Results.Bytes(Blank(size[0], size[1]), "image/png");
-			});
-			app.MapGet("/graph/{fid}/picture", (string fid) => Results.Bytes(Blank(128, 128), "image/png"));
+				return Results.NotFound();
+			}
+			return Results.Bytes(Blank(size[0], size[1]), "image/png");
 		}
 
 		private static int[] Size(string kind, string file)
@@ -46,7 +41,7 @@ namespace GameServer
 			return null;
 		}
 
-		private static byte[] Blank(int width, int height)
+		internal static byte[] Blank(int width, int height)
 		{
 			lock (Blanks)
 			{

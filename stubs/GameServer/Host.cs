@@ -1,5 +1,5 @@
-// Stand-in game server: starts and stops the server on https://127.0.0.1:<port>/ with a
-// self-signed certificate made at start. Tests start it in-process through Start.
+// Stand-in game server: its endpoints, served on https://127.0.0.1:<port>/ with a self-signed
+// certificate made at start. Tests start it in-process through Start.
 using System;
 using System.Linq;
 using System.Net;
@@ -7,6 +7,7 @@ using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging;
 
@@ -27,10 +28,14 @@ namespace GameServer
 			builder.WebHost.UseKestrelHttpsConfiguration();
 			builder.WebHost.ConfigureKestrel(k => k.Listen(IPAddress.Loopback, port, l => l.UseHttps(cert)));
 			app = builder.Build();
-			JsonApi.Map(app);
-			AmfGateway.Map(app);
-			Analytics.Map(app);
-			Assets.Map(app);
+			app.MapGet("/api/game/", () => Results.Text("{\"status\":\"ok\"}", "application/json"));
+			app.Map("/api/game/{**path}", JsonApi.Handle);
+			app.MapPost("/amf", AmfGateway.Handle);
+			app.MapPost("/analytics/getToken/", Analytics.GetToken);
+			app.MapPost("/analytics/kinesis/", Analytics.PutRecord);
+			app.MapPost("/service_og_post.php/{action}", Analytics.OpenGraphPost);
+			app.MapGet("/assets/{part}/{kind}/{device}/{file}", Assets.Art);
+			app.MapGet("/graph/{fid}/picture", () => Results.Bytes(Assets.Blank(128, 128), "image/png"));
 			app.StartAsync().GetAwaiter().GetResult();
 			BaseUrl = "https://127.0.0.1:" + new Uri(app.Urls.First()).Port + "/";
 			return BaseUrl;

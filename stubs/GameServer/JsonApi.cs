@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 using System.Threading.Tasks;
-using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Routing;
 
@@ -13,13 +12,7 @@ namespace GameServer
 {
 	public static class JsonApi
 	{
-		public static void Map(WebApplication app)
-		{
-			app.MapGet("/api/game/", () => Results.Text("{\"status\":\"ok\"}", "application/json"));
-			app.Map("/api/game/{**path}", Handle);
-		}
-
-		private static async Task Handle(HttpContext ctx)
+		internal static async Task Handle(HttpContext ctx)
 		{
 			string[] seg = ((string)ctx.GetRouteValue("path")).Split('/');
 			Dictionary<string, string> p = new Dictionary<string, string>();

@@ -1,8 +1,8 @@
 // Stand-in for the Facebook service behind the Prime31 plug-in: the local user, friends and pending game
 // requests come from facebook.json (env FACEBOOK_SETTINGS, else stubs/Prime31/facebook.json found walking up
 // from the current or the program's folder); it holds the session and the game requests sent, answers Graph
-// requests, and delivers answers and events in a later frame on the game thread. A fresh run (Engine.Reset
-// destroys this object) starts logged out.
+// requests, and delivers answers and events in the next frame on the game thread (Engine.When). A fresh run
+// (Engine.Reset destroys this object) starts logged out.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -39,7 +39,6 @@ namespace Prime31
 		private List<Dictionary<string, object>> requests = new List<Dictionary<string, object>>();
 		private int requestCount;
 		private int sessionCount;
-		private List<Action> pending = new List<Action>();
 
 		#region Settings
 
@@ -75,18 +74,7 @@ namespace Prime31
 			{
 				return File.Exists( path ) ? path : null;
 			}
-			foreach( string start in new[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory } )
-			{
-				for( DirectoryInfo dir = new DirectoryInfo( start ); dir != null; dir = dir.Parent )
-				{
-					string candidate = Path.Combine( dir.FullName, "stubs", "Prime31", "facebook.json" );
-					if( File.Exists( candidate ) )
-					{
-						return candidate;
-					}
-				}
-			}
-			return null;
+			return Engine.FindUp( Path.Combine( "stubs", "Prime31", "facebook.json" ) );
 		}
 
 		private static object Field( Dictionary<string, object> dict, string key )
@@ -103,7 +91,7 @@ namespace Prime31
 		{
 			if( user == null )
 			{
-				Post( () => FacebookManager.OnLoginFailed( P31Error.errorFromJson( "{\"message\":\"no Facebook user is set up\"}" ) ) );
+				Engine.When( null, () => FacebookManager.OnLoginFailed( P31Error.errorFromJson( "{\"message\":\"no Facebook user is set up\"}" ) ) );
 				return;
 			}
 			if( !sessionOpen )
@@ -118,7 +106,7 @@ namespace Prime31
 					permissions.Add( permission );
 				}
 			}
-			Post( FacebookManager.OnSessionOpened );
+			Engine.When( null, FacebookManager.OnSessionOpened );
 		}
 
 		internal void Logout()
@@ -191,7 +179,7 @@ namespace Prime31
 			{
 				result = Answer( path.Trim( '/' ).Split( '/' ), verb, query, out error );
 			}
-			Post( () => completionHandler( error, result ) );
+			Engine.When( null, () => completionHandler( error, result ) );
 		}
 
 		private object Answer( string[] parts, HTTPVerb verb, Dictionary<string, object> query, out string error )
@@ -262,35 +250,9 @@ namespace Prime31
 
 		#endregion
 
-		#region Delivery
-
-		private void Post( Action action )
-		{
-			pending.Add( action );
-		}
-
-		private void Update()
-		{
-			List<Action> due = pending;
-			pending = new List<Action>();
-			foreach( Action action in due )
-			{
-				try
-				{
-					action();
-				}
-				catch( Exception e )
-				{
-					Debug.LogError( e.ToString() );
-				}
-			}
-		}
-
 		private void OnDestroy()
 		{
 			FacebookManager.RemoveHandlers();
 		}
-
-		#endregion
 	}
 }

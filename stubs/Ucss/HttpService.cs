@@ -1,6 +1,6 @@
 // Stand-in for the Ucss asset's HTTP service: each transaction is a WWW (HttpClient underneath, on the
-// engine's clock); a hidden object polls them every frame and calls back on the game thread. A request that has
-// not answered, or has failed, by its time-out (at most the engine's wait for an answer) is reported as timed out.
+// engine's clock) whose callback comes on the game thread (Engine.When). A request that has not answered, or has
+// failed, by its time-out (at most the engine's wait for an answer) is reported as timed out.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -79,44 +79,33 @@ namespace Ucss
 			t.onError = onError;
 			t.onTimeOut = onTimeOut;
 			transactions.Add( t );
+			Engine.When( () => t.www.isDone || DateTime.UtcNow >= t.deadline, () => Finish( t ) );
 			return t;
 		}
 
-		private void Update()
+		private void Finish( Transaction t )
 		{
-			foreach( Transaction t in transactions.ToArray() )
+			if( !transactions.Remove( t ) )
 			{
-				if( !transactions.Contains( t ) )
-				{
-					continue;
-				}
-				bool failed = t.www.isDone && !string.IsNullOrEmpty( t.www.error );
-				if( ( !t.www.isDone || failed ) && DateTime.UtcNow >= t.deadline )
-				{
-					transactions.Remove( t );
-					if( t.onTimeOut != null )
-					{
-						t.onTimeOut( t.id );
-					}
-				}
-				else if( failed )
-				{
-					transactions.Remove( t );
-					if( t.onError != null )
-					{
-						t.onError( t.www.error, t.id );
-					}
-				}
-				else if( t.www.isDone )
-				{
-					transactions.Remove( t );
-					Deliver( t );
-				}
+				return;
 			}
-		}
-
-		private void Deliver( Transaction t )
-		{
+			bool failed = t.www.isDone && !string.IsNullOrEmpty( t.www.error );
+			if( ( !t.www.isDone || failed ) && DateTime.UtcNow >= t.deadline )
+			{
+				if( t.onTimeOut != null )
+				{
+					t.onTimeOut( t.id );
+				}
+				return;
+			}
+			if( failed )
+			{
+				if( t.onError != null )
+				{
+					t.onError( t.www.error, t.id );
+				}
+				return;
+			}
 			if( t.bytesCallback != null )
 			{
 				t.bytesCallback( t.www.bytes, t.id );

@@ -3,6 +3,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using System.Reflection;
 using System.Threading.Tasks;
 
@@ -32,6 +33,7 @@ namespace UnityEngine
 		private static readonly List<Object> pendingDestroy = new List<Object>();
 		private static readonly List<KeyValuePair<string, bool>> pendingLoads = new List<KeyValuePair<string, bool>>();
 		private static readonly List<Task> tracked = new List<Task>();
+		private static readonly List<KeyValuePair<Func<bool>, Action>> callbacks = new List<KeyValuePair<Func<bool>, Action>>();
 		private static readonly Dictionary<Type, Dictionary<string, MethodInfo[]>> methodCache = new Dictionary<Type, Dictionary<string, MethodInfo[]>>();
 		private static int building;
 
@@ -79,6 +81,7 @@ namespace UnityEngine
 			invokes.Clear();
 			pendingDestroy.Clear();
 			pendingLoads.Clear();
+			callbacks.Clear();
 			lock (tracked)
 			{
 				tracked.Clear();
@@ -101,6 +104,7 @@ namespace UnityEngine
 			realtime = frameCount / 30.0;
 			deltaTime = FrameTime * timeScale;
 			time += deltaTime;
+			RunCallbacks();
 
 			List<MonoBehaviour> behaviours = Behaviours();
 			foreach (MonoBehaviour mb in behaviours)
@@ -183,6 +187,50 @@ namespace UnityEngine
 		public static void MakePrefab(GameObject go)
 		{
 			go.asset = true;
+		}
+
+		/// <summary>For the stand-ins: runs callback on the game thread at the start of the first frame that
+		/// finds ready() true (ready null: the next frame), as the plug-ins' hidden objects do.</summary>
+		internal static void When(Func<bool> ready, Action callback)
+		{
+			callbacks.Add(new KeyValuePair<Func<bool>, Action>(ready, callback));
+		}
+
+		private static void RunCallbacks()
+		{
+			foreach (KeyValuePair<Func<bool>, Action> c in callbacks.ToArray())
+			{
+				if (c.Key == null || c.Key())
+				{
+					callbacks.Remove(c);
+					try
+					{
+						c.Value();
+					}
+					catch (Exception e)
+					{
+						Log("Exception in a callback: " + e);
+					}
+				}
+			}
+		}
+
+		/// <summary>For the stand-ins: the first file or folder at this relative path found in the current
+		/// folder, the program's folder or one of their parents; null if none.</summary>
+		internal static string FindUp(string relativePath)
+		{
+			foreach (string start in new string[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory })
+			{
+				for (DirectoryInfo d = new DirectoryInfo(start); d != null; d = d.Parent)
+				{
+					string candidate = Path.Combine(d.FullName, relativePath);
+					if (File.Exists(candidate) || Directory.Exists(candidate))
+					{
+						return candidate;
+					}
+				}
+			}
+			return null;
 		}
 
 		private static void WaitForTracked()

@@ -19,22 +19,7 @@ namespace UnityEngine
 			get
 			{
 				string dir = Environment.GetEnvironmentVariable("GAME_RESOURCES_DIR");
-				if (!string.IsNullOrEmpty(dir))
-				{
-					return dir;
-				}
-				foreach (string start in new string[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory })
-				{
-					for (DirectoryInfo d = new DirectoryInfo(start); d != null; d = d.Parent)
-					{
-						string candidate = Path.Combine(d.FullName, "002_Amf", "Resources");
-						if (Directory.Exists(candidate))
-						{
-							return candidate;
-						}
-					}
-				}
-				return null;
+				return string.IsNullOrEmpty(dir) ? Engine.FindUp(Path.Combine("002_Amf", "Resources")) : dir;
 			}
 		}
 
