@@ -7,7 +7,7 @@ using UnityEngine;
 
 namespace Ucss
 {
-	public class HttpService : MonoBehaviour
+	public class HttpService
 	{
 		private sealed class Transaction
 		{
@@ -21,20 +21,7 @@ namespace Ucss
 			public EventHandlerServiceTimeOut onTimeOut;
 		}
 
-		private static HttpService instance;
-		internal static HttpService Instance
-		{
-			get
-			{
-				if( instance == null )
-				{
-					GameObject gameObject = new GameObject( "HttpService" );
-					DontDestroyOnLoad( gameObject );
-					instance = gameObject.AddComponent<HttpService>();
-				}
-				return instance;
-			}
-		}
+		internal static readonly HttpService Instance = new HttpService();
 
 		private readonly List<Transaction> transactions = new List<Transaction>();
 		private int count;
