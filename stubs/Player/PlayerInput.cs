@@ -12,8 +12,6 @@ namespace PlayerStandIn
 	{
 		private static readonly string[] shownMembers = { "text", "spriteName", "key" };
 
-		/// <summary>The active object of that name or path whose collider (if any) is enabled, or null
-		/// with the reason in <paramref name="why"/>.</summary>
 		public static GameObject Target(string name, out string why)
 		{
 			GameObject go = GameObject.Find(name);

@@ -39,8 +39,6 @@ namespace PlayerStandIn
 			}
 		}
 
-		/// <summary>Builds the roots (all objects first, then the values, then the empty fields) and
-		/// returns the root objects made.</summary>
 		public static List<GameObject> BuildAll(IEnumerable<SceneNode> roots)
 		{
 			Build b = new Build();

@@ -303,7 +303,6 @@ namespace PlayerStandIn
 			return w;
 		}
 
-		/// <summary>Shop offers "extraBoxes0".., each taking taps.</summary>
 		private static SceneNode[] Boxes(string component, int count)
 		{
 			SceneNode[] boxes = new SceneNode[count];
