@@ -1,10 +1,11 @@
 // Stand-in for UnityEngine.WWW: HTTP(S) requests over HttpClient (answers hold the clock, see
-// Engine.Track) and synchronous file:// reads.
+// Engine.Track; a self-signed certificate is trusted on the loopback address only) and synchronous file:// reads.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Http;
+using System.Net.Security;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -108,8 +109,8 @@ namespace UnityEngine
 			{
 				if (client == null)
 				{
-					SocketsHttpHandler handler = new SocketsHttpHandler();
-					handler.SslOptions.RemoteCertificateValidationCallback = delegate { return true; };
+					HttpClientHandler handler = new HttpClientHandler();
+					handler.ServerCertificateCustomValidationCallback = (message, certificate, chain, errors) => errors == SslPolicyErrors.None || message.RequestUri.IsLoopback;
 					client = new HttpClient(handler);
 					client.Timeout = Timeout.InfiniteTimeSpan;
 				}
