@@ -194,10 +194,6 @@ namespace Prime31
 					return new Dictionary<string, object>( user );
 				}
 				Dictionary<string, object> request = requests.Find( r => (string)r[ "id" ] == id );
-				if( request != null && verb == HTTPVerb.GET )
-				{
-					return request;
-				}
 				if( request != null && Convert.ToString( Field( query, "method" ) ) == "delete" )
 				{
 					requests.Remove( request );

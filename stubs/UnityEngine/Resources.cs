@@ -88,11 +88,11 @@ namespace UnityEngine
 		{
 			string file = FindFile(path);
 			T found = file == null ? null : FromFile(file, path) as T;
-			if (found != null || typeof(T) == typeof(TextAsset))
+			if (found != null)
 			{
 				return found;
 			}
-			Object placeholder = typeof(T) == typeof(Texture) || typeof(T) == typeof(Texture2D) ? new Texture2D(8, 8) : (Object)Activator.CreateInstance(typeof(T), true);
+			Object placeholder = typeof(T) == typeof(Texture2D) ? new Texture2D(8, 8) : (Object)Activator.CreateInstance(typeof(T), true);
 			placeholder.name = Path.GetFileName(path);
 			return (T)placeholder;
 		}
