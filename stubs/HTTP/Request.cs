@@ -27,7 +27,7 @@ namespace HTTP
 
 		public void Send( Action<Request> callback )
 		{
-			WWW www = new WWW( uri, bytes ?? new byte[ 0 ], headers );
+			WWW www = new WWW( uri, bytes, headers );
 			Engine.When( () => www.isDone, () =>
 			{
 				if( www.error != null )

@@ -124,16 +124,7 @@ namespace PlayerStandIn
 		private static string Read(Component c, string member)
 		{
 			FieldInfo f = c.GetType().GetField(member, BindingFlags.Public | BindingFlags.Instance);
-			if (f != null && f.FieldType == typeof(string))
-			{
-				return (string)f.GetValue(c);
-			}
-			PropertyInfo p = c.GetType().GetProperty(member, BindingFlags.Public | BindingFlags.Instance);
-			if (p != null && p.PropertyType == typeof(string) && p.CanRead && p.GetIndexParameters().Length == 0)
-			{
-				return (string)p.GetValue(c);
-			}
-			return null;
+			return f != null && f.FieldType == typeof(string) ? (string)f.GetValue(c) : null;
 		}
 	}
 }

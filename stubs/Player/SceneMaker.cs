@@ -93,7 +93,7 @@ namespace PlayerStandIn
 			foreach (string typeName in node.Components)
 			{
 				Type t = Resolve(typeName);
-				if (t != null && typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && t != typeof(Transform))
+				if (t != null)
 				{
 					go.AddComponent(t);
 				}
@@ -258,22 +258,12 @@ namespace PlayerStandIn
 			{
 				return null;
 			}
-			Component c = go.GetComponent(type);
-			if (c == null && !type.IsAbstract)
-			{
-				c = go.AddComponent(ConcreteType(type));
-			}
-			return c;
+			return go.GetComponent(type) ?? go.AddComponent(type);
 		}
 
 		#endregion
 
 		#region Fields a scene fills
-
-		private static Type ConcreteType(Type type)
-		{
-			return type == typeof(Collider) ? typeof(BoxCollider) : type;
-		}
 
 		/// <summary>A child object named after the member carrying the component (filled in turn), an empty
 		/// child for a GameObject, or a blank placeholder for art.</summary>
@@ -286,44 +276,20 @@ namespace PlayerStandIn
 			}
 			if (typeof(Component).IsAssignableFrom(type))
 			{
-				if (type.IsAbstract)
-				{
-					return null;
-				}
 				GameObject child = Child(owner, name);
-				Component c = child.AddComponent(ConcreteType(type));
-				if (type.Name == "UILocalize")
+				Component c = child.AddComponent(type);
+				if (type == typeof(UILocalize))
 				{
-					Type label = Resolve("UILabel");
-					if (label != null)
-					{
-						child.AddComponent(label);
-					}
+					child.AddComponent<UILabel>();
 				}
 				Fill(b, child, depth + 1);
 				return c;
 			}
-			UnityEngine.Object art;
-			if (type == typeof(Texture) || type == typeof(Texture2D))
-			{
-				art = new Texture2D(8, 8);
-			}
-			else if (type == typeof(Material))
-			{
-				art = new Material(Shader.Find("Unlit/Transparent Colored"));
-			}
-			else if (type == typeof(Shader))
+			if (type == typeof(Shader))
 			{
 				return Shader.Find("Unlit/Transparent Colored");
 			}
-			else if (type.GetConstructor(Type.EmptyTypes) != null && !type.IsAbstract)
-			{
-				art = (UnityEngine.Object)Activator.CreateInstance(type);
-			}
-			else
-			{
-				return null;
-			}
+			UnityEngine.Object art = type == typeof(Material) ? new Material(Shader.Find("Unlit/Transparent Colored")) : new Texture2D(8, 8);
 			art.name = name;
 			return art;
 		}
