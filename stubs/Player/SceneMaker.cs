@@ -254,10 +254,6 @@ namespace PlayerStandIn
 			{
 				return go;
 			}
-			if (!typeof(Component).IsAssignableFrom(type))
-			{
-				return null;
-			}
 			return go.GetComponent(type) ?? go.AddComponent(type);
 		}
 

@@ -319,10 +319,6 @@ namespace UnityEngine
 				{
 					continue;
 				}
-				if (type.IsInstanceOfType(go))
-				{
-					found.Add(go);
-				}
 				foreach (Component c in go.components)
 				{
 					if (!c.destroyed && type.IsInstanceOfType(c))

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Resources: files under 002_Amf/Resources (or GAME_RESOURCES_DIR);
+// Stand-in for UnityEngine.Resources: text files under 002_Amf/Resources (or GAME_RESOURCES_DIR);
 // art the project does not ship comes back as blank placeholder objects.
 using System;
 using System.Collections.Generic;
@@ -10,7 +10,7 @@ namespace UnityEngine
 	{
 		// The map slices are bundled art in the game (its level backdrops are downloaded instead,
 		// so Load gives null for them and the caller reads the disk).
-		private static readonly string[] bundledArt = { "map_backgrounds/" };
+		private const string BundledArt = "map_backgrounds/";
 		private const int BundledArtWidth = 1400;
 		private const int BundledArtHeight = 1050;
 
@@ -46,52 +46,30 @@ namespace UnityEngine
 			return null;
 		}
 
-		private static Object FromFile(string file, string path)
+		public static Object Load(string path)
 		{
-			byte[] bytes = File.ReadAllBytes(file);
-			int w, h;
 			Object result;
-			if (Texture2D.ImageSize(bytes, out w, out h))
-			{
-				result = new Texture2D(w, h);
-			}
-			else
+			string file = FindFile(path);
+			if (file != null)
 			{
 				TextAsset asset = new TextAsset();
 				asset.text = File.ReadAllText(file);
 				result = asset;
 			}
+			else if (path.StartsWith(BundledArt, StringComparison.Ordinal))
+			{
+				result = new Texture2D(BundledArtWidth, BundledArtHeight);
+			}
+			else
+			{
+				return null;
+			}
 			result.name = Path.GetFileName(path);
 			return result;
 		}
 
-		public static Object Load(string path)
-		{
-			string file = FindFile(path);
-			if (file != null)
-			{
-				return FromFile(file, path);
-			}
-			foreach (string prefix in bundledArt)
-			{
-				if (path.StartsWith(prefix, StringComparison.Ordinal))
-				{
-					Texture2D art = new Texture2D(BundledArtWidth, BundledArtHeight);
-					art.name = Path.GetFileName(path);
-					return art;
-				}
-			}
-			return null;
-		}
-
 		public static T Load<T>(string path) where T : Object
 		{
-			string file = FindFile(path);
-			T found = file == null ? null : FromFile(file, path) as T;
-			if (found != null)
-			{
-				return found;
-			}
 			Object placeholder = typeof(T) == typeof(Texture2D) ? new Texture2D(8, 8) : (Object)Activator.CreateInstance(typeof(T), true);
 			placeholder.name = Path.GetFileName(path);
 			return (T)placeholder;

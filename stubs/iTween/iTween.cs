@@ -1,6 +1,6 @@
-// Stand-in for iTween: moves, scales and punches a GameObject over time. Each tween is an iTween component on the
-// moved object, removed when it ends (or destroyed by the caller to stop it). The onstart, onupdate and oncomplete
-// methods are called by name on their target object (default: the moved one), with their params.
+// Stand-in for iTween: moves (in local space, as every caller asks), scales and punches a GameObject over time. Each
+// tween is an iTween component on the moved object, removed when it ends (or destroyed by the caller to stop it).
+// The onstart, onupdate and oncomplete methods are called by name on their target object, with their params.
 using System;
 using System.Collections;
 using UnityEngine;
@@ -23,7 +23,6 @@ public class iTween : MonoBehaviour
 
 	private Kind kind;
 	private Hashtable args;
-	private bool isLocal;
 	private float time = 1f;
 	private float delay;
 	private float speed;
@@ -53,10 +52,6 @@ public class iTween : MonoBehaviour
 		iTween tw = target.AddComponent<iTween>();
 		tw.kind = kind;
 		tw.args = args;
-		if (args.Contains("islocal"))
-		{
-			tw.isLocal = (bool)args["islocal"];
-		}
 		if (args.Contains("time"))
 		{
 			tw.time = Convert.ToSingle(args["time"]);
@@ -113,7 +108,7 @@ public class iTween : MonoBehaviour
 		switch (kind)
 		{
 			case Kind.Move:
-				from = isLocal ? transform.localPosition : transform.position;
+				from = transform.localPosition;
 				to = (Vector3)args["position"];
 				break;
 			case Kind.Scale:
@@ -144,13 +139,9 @@ public class iTween : MonoBehaviour
 		{
 			transform.localScale = v;
 		}
-		else if (isLocal)
-		{
-			transform.localPosition = v;
-		}
 		else
 		{
-			transform.position = v;
+			transform.localPosition = v;
 		}
 	}
 
@@ -178,11 +169,6 @@ public class iTween : MonoBehaviour
 		{
 			return;
 		}
-		GameObject target = args[key + "target"] as GameObject;
-		if (target == null)
-		{
-			target = gameObject;
-		}
-		target.SendMessage((string)args[key], args[key + "params"], SendMessageOptions.DontRequireReceiver);
+		((GameObject)args[key + "target"]).SendMessage((string)args[key], args[key + "params"], SendMessageOptions.DontRequireReceiver);
 	}
 }
