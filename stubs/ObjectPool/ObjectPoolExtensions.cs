@@ -11,15 +11,7 @@ public static class ObjectPoolExtensions
 	public static void CreatePool<T>(this T prefab, int initialPoolSize) where T : Component
 	{
 		Stack<Component> pool = PoolOf(prefab);
-		int live = 0;
-		foreach (Component c in pool)
-		{
-			if (c != null)
-			{
-				live++;
-			}
-		}
-		for (; live < initialPoolSize; live++)
+		for (int i = pool.Count; i < initialPoolSize; i++)
 		{
 			T obj = (T)Object.Instantiate(prefab);
 			prefabOf[obj] = prefab;
