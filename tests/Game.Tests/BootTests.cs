@@ -1,6 +1,5 @@
 extern alias server;
 using System;
-using System.IO;
 using PlayerStandIn;
 using UnityEngine;
 using Xunit;
@@ -10,49 +9,8 @@ namespace Game.Tests
 {
 	/// <summary>Boot and scenes (jobs B1-B6): StartScene from the player's scene table against the
 	/// stand-in server.</summary>
-	[Collection("Engine")]
-	public class BootTests : IDisposable
+	public class BootTests : GameTest
 	{
-		private readonly string dataDir = Path.Combine(Path.GetTempPath(), "boot-tests-" + Guid.NewGuid().ToString("N"));
-		private readonly string apiUrl;
-
-		public BootTests()
-		{
-			apiUrl = Srv.Host.Start(0) + "api/game/";
-			Srv.ServerState.Reset();
-			Environment.SetEnvironmentVariable("GAME_API_URL", apiUrl);
-			Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
-			Engine.Log = delegate(string text) { };
-			Engine.Reset();
-			SceneTable.Install();
-		}
-
-		public void Dispose()
-		{
-			Engine.Reset();
-			Srv.Host.Stop();
-			Environment.SetEnvironmentVariable("GAME_API_URL", null);
-			Environment.SetEnvironmentVariable("GAME_DATA_DIR", null);
-			Directory.Delete(dataDir, true);
-		}
-
-		private static Srv.User ServerUser()
-		{
-			return Srv.ServerState.MobileUserForDevice(SystemInfo.deviceUniqueIdentifier);
-		}
-
-		private static bool Opened(string dialog)
-		{
-			return DialogsController.Instance.IsDialogOpened(dialog + "(Clone)");
-		}
-
-		private static void StartAsGuest()
-		{
-			Application.LoadLevel("StartScene");
-			Assert.True(Engine.RunUntil(() => Opened("GametypeDialog"), 20));
-			Assert.Null(PlayerInput.Tap("GuestButton"));
-		}
-
 		[Fact]
 		public void NewGuestChoosesGuestAndIsTakenIntoLevelOne()
 		{
@@ -67,18 +25,17 @@ namespace Game.Tests
 			Assert.False(DialogsController.Instance.dialogs.firstLoader.activeInHierarchy);
 			Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "LevelScene" && GameLevelController.Instance.inited, 30));
 			Assert.Equal(1, GameLevelController.Instance.levelId);
-			Srv.User user = ServerUser();
-			Assert.Equal(user.UserId, UserController.Instance.mobileID);
-			Assert.Equal(user.Coins, UserController.Instance.Coins);
-			Assert.Equal(user.Lives, UserController.Instance.lives);
+			Assert.Equal(guest.UserId, UserController.Instance.mobileID);
+			Assert.Equal(guest.Coins, UserController.Instance.Coins);
+			Assert.Equal(guest.Lives, UserController.Instance.lives);
 			Assert.NotNull(GameObject.Find("Controllers/GameController"));
 		}
 
 		[Fact]
 		public void ReturningGuestIsTakenToTheMapWithTheLoaderShown()
 		{
-			ServerUser().MaxLevel = 3;
-			StartAsGuest();
+			guest.MaxLevel = 3;
+			Boot();
 
 			Assert.True(Engine.RunUntil(() => GameController.Instance.loadLevelName == "MapScene", 20));
 			Assert.True(DialogsController.Instance.dialogs.loader.activeInHierarchy);
@@ -109,8 +66,8 @@ namespace Game.Tests
 		[Fact]
 		public void AnAmfFailureOnTheMapRestartsTheBootFromStartScene()
 		{
-			ServerUser().MaxLevel = 2;
-			StartAsGuest();
+			guest.MaxLevel = 2;
+			Boot();
 			Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "MapScene" && GameController.Instance.mapBackground != null, 30));
 
 			ServerController.Instance.serverAMFURL = "https://127.0.0.1:1/amf";
@@ -125,8 +82,8 @@ namespace Game.Tests
 		public void ALevelLeftOpenIsResumedAtBoot()
 		{
 			PlayerPrefs.SetInt("levelSaved", 2);
-			ServerUser().MaxLevel = 3;
-			StartAsGuest();
+			guest.MaxLevel = 3;
+			Boot();
 
 			Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "LevelScene" && GameLevelController.Instance.inited, 30));
 			Assert.Equal(2, GameLevelController.Instance.levelId);
@@ -163,11 +120,10 @@ namespace Game.Tests
 		[Fact]
 		public void PauseSchedulesTheLivesNotificationAndResumeCancelsItAndRefreshesLives()
 		{
-			Srv.User user = ServerUser();
-			user.MaxLevel = 2;
-			user.Lives = 2;
-			user.NextLifeAt = Srv.ServerState.Seconds + 600;
-			StartAsGuest();
+			guest.MaxLevel = 2;
+			guest.Lives = 2;
+			guest.NextLifeAt = Srv.ServerState.Seconds + 600;
+			Boot();
 			Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "MapScene" && GameController.Instance.lives != null, 30));
 			Engine.Run(1f);
 			GameController.Instance.currentFreeCoinsTimer = 42f;
@@ -177,7 +133,7 @@ namespace Game.Tests
 			Assert.Equal(42, PlayerPrefs.GetInt("freeCoinsTimer"));
 			Assert.False(GameController.Instance.isFreeCoinsTimerActive);
 
-			user.Lives = 4;
+			guest.Lives = 4;
 			GameController.Instance.currentFreeCoinsTimer = 0f;
 			Engine.Pause(false);
 			Assert.Equal(0, PlayerPrefs.GetInt("SetNotifications"));

@@ -1,5 +1,3 @@
-using System;
-using System.Collections;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -10,21 +8,8 @@ using Xunit;
 
 namespace Game.Tests
 {
-	[Collection("Engine")]
-	public class EngineTests : IDisposable
+	public class EngineTests : GameTest
 	{
-		public EngineTests()
-		{
-			Environment.SetEnvironmentVariable("GAME_DATA_DIR", Path.Combine(Path.GetTempPath(), "enginetests-" + Guid.NewGuid().ToString("N")));
-			Engine.Reset();
-		}
-
-		public void Dispose()
-		{
-			Engine.SceneBuilder = null;
-			Engine.Reset();
-		}
-
 		[Fact]
 		public void DestroyTakesEffectAtTheEndOfTheFrame()
 		{

@@ -11,22 +11,11 @@ namespace Game.Tests
 {
 	/// <summary>The Facebook sign-in (stand-in service, stubs/Prime31/facebook.json) as FacebookController and
 	/// GiftsController use it: login, the user, friends, the gift inbox, sending and deleting game requests.</summary>
-	[Collection( "Engine" )]
-	public class FacebookTests : IDisposable
+	public class FacebookTests : GameTest
 	{
 		public FacebookTests()
 		{
-			Environment.SetEnvironmentVariable( "GAME_DATA_DIR", Path.Combine( Path.GetTempPath(), "fbtests-" + Guid.NewGuid().ToString( "N" ) ) );
-			Engine.Log = delegate( string text ) { };
-			Engine.Reset();
 			new GameObject( "Controllers" );
-		}
-
-		public void Dispose()
-		{
-			Environment.SetEnvironmentVariable( "FACEBOOK_SETTINGS", null );
-			Engine.Reset();
-			Engine.Log = delegate( string text ) { System.Console.WriteLine( text ); };
 		}
 
 		private static IList Inbox( string userId )

@@ -1,25 +1,12 @@
-using System;
 using System.Collections.Generic;
-using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
 {
 	/// <summary>JSON read by the game (GameController's init data, the level positions) and written by it
 	/// (StatsController's records), through the JSONObject stand-in.</summary>
-	[Collection( "Engine" )]
-	public class JSONObjectTests : IDisposable
+	public class JSONObjectTests : GameTest
 	{
-		public JSONObjectTests()
-		{
-			Engine.Reset();
-		}
-
-		public void Dispose()
-		{
-			Engine.Reset();
-		}
-
 		[Fact]
 		public void TheInitAnswerFillsPackagesAndDailyBonusAndARecordWritesBackTheSame()
 		{

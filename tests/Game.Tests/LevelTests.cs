@@ -1,7 +1,4 @@
-extern alias server;
-using System;
 using System.Collections.Generic;
-using System.IO;
 using PlayerStandIn;
 using UnityEngine;
 using Xunit;
@@ -12,38 +9,15 @@ namespace Game.Tests
 	/// Playing a level: a guest boots against the stand-in server and lands in level 1; other boards are
 	/// then loaded as the client's copy of a level, with the colours fixed by a tutor layout.
 	/// </summary>
-	[Collection("Engine")]
-	public class LevelTests : IDisposable
+	public class LevelTests : GameTest
 	{
 		private const string Grid5 = "o o o o o,o o o o o,o o o o o,o o o o o,o o o o o";
 		private const string Colours = "1 2 3 1 2,3 4 5 3 4,1 1 2 1 5,4 5 3 4 3,2 3 4 5 1";
-		private readonly string dataDir = Path.Combine(Path.GetTempPath(), "level-tests-" + Guid.NewGuid().ToString("N"));
 
 		public LevelTests()
 		{
-			Environment.SetEnvironmentVariable("GAME_API_URL", server::GameServer.Host.Start(0) + "api/game/");
-			Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
-			Engine.Reset();
-			SceneTable.Install();
-			Application.LoadLevel("StartScene");
-			Assert.True(Engine.RunUntil(() => LevelReady() || GameObject.Find("GuestButton") != null, 60f));
-			PlayerInput.Tap("GuestButton");
+			Boot();
 			Assert.True(Engine.RunUntil(LevelReady, 60f));
-		}
-
-		public void Dispose()
-		{
-			Engine.Reset();
-			server::GameServer.Host.Stop();
-			Environment.SetEnvironmentVariable("GAME_API_URL", null);
-			Environment.SetEnvironmentVariable("GAME_DATA_DIR", null);
-			Directory.Delete(dataDir, true);
-		}
-
-		private static bool LevelReady()
-		{
-			return Application.loadedLevelName == "LevelScene" && GameObject.Find("GameLevelController") != null
-				&& GameLevelController.Instance.inited && JewelsController.Instance.allowPlayerSwap;
 		}
 
 		private static LevelMap Board

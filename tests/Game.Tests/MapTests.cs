@@ -11,64 +11,16 @@ namespace Game.Tests
 {
 	/// <summary>World map and HUD (jobs M1, M2, H1-H4): a returning guest boots against the stand-in
 	/// server into MapScene, built from the player's scene table.</summary>
-	[Collection("Engine")]
-	public class MapTests : IDisposable
+	public class MapTests : GameTest
 	{
-		private Srv.User user;
-		private System.Collections.Generic.List<string> log = new System.Collections.Generic.List<string>();
-
 		public MapTests()
 		{
-			string url = Srv.Host.Start(0);
-			Srv.ServerState.Reset();
-			Environment.SetEnvironmentVariable("GAME_API_URL", url + "api/game/");
-			Environment.SetEnvironmentVariable("GAME_DATA_DIR", Path.Combine(Path.GetTempPath(), "maptests-" + Guid.NewGuid().ToString("N")));
-			Engine.Log = log.Add;
-			Engine.Reset();
-			user = Srv.ServerState.MobileUserForDevice(SystemInfo.deviceUniqueIdentifier);
-			user.MaxLevel = 4;
-			user.Stars[1] = 3;
-			user.Stars[2] = 1;
-			user.Scores[1] = 5000;
-			user.Scores[2] = 3000;
-			user.LastLoginDay = Srv.ServerState.Now.Date;
-		}
-
-		public void Dispose()
-		{
-			Engine.SceneBuilder = null;
-			Engine.Reset();
-			Srv.Host.Stop();
-		}
-
-		private MapBackgroundInit BootToMap(string loginButton = "GuestButton")
-		{
-			SceneTable.Install();
-			Application.LoadLevel("StartScene");
-			Engine.Step();
-			Assert.True(Engine.RunUntil(() => GameObject.Find(loginButton) != null, 20));
-			Assert.Null(PlayerInput.Tap(loginButton));
-			Assert.True(Engine.RunUntil(() => GameController.Instance.mapBackground != null && GameController.Instance.mapBackground.inited, 30));
-			Engine.Run(2f);
-			return GameController.Instance.mapBackground;
-		}
-
-		private static bool Tap(Component c)
-		{
-			Collider collider = c.GetComponent<Collider>();
-			if (!c.gameObject.activeInHierarchy || (collider != null && !collider.enabled))
-			{
-				return false;
-			}
-			c.gameObject.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
-			c.gameObject.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
-			c.gameObject.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
-			return true;
-		}
-
-		private static bool Opened(string dialog)
-		{
-			return DialogsController.Instance.IsDialogOpened(dialog + "(Clone)");
+			guest.MaxLevel = 4;
+			guest.Stars[1] = 3;
+			guest.Stars[2] = 1;
+			guest.Scores[1] = 5000;
+			guest.Scores[2] = 3000;
+			guest.LastLoginDay = Srv.ServerState.Now.Date;
 		}
 
 		[Fact]
@@ -90,7 +42,7 @@ namespace Game.Tests
 		[Fact]
 		public void EachBlockOfTwentyLevelsIsOnItsOwnSliceAndTheMapCentresTheCurrentLevel()
 		{
-			user.MaxLevel = 21;
+			guest.MaxLevel = 21;
 			MapBackgroundInit map = BootToMap();
 
 			LevelIconManager first = map.iconsManagers[1];
@@ -272,9 +224,9 @@ namespace Game.Tests
 		[Fact]
 		public void AfterLevelOneTheMapLessonCirclesLevelTwoAndOpensIt()
 		{
-			user.MaxLevel = 2;
-			user.Stars.Remove(2);
-			user.Scores.Remove(2);
+			guest.MaxLevel = 2;
+			guest.Stars.Remove(2);
+			guest.Scores.Remove(2);
 			BootToMap();
 			Assert.True(Engine.RunUntil(() => GameObject.Find("TutorialCircle") != null, 5));
 			Engine.Run(1f);
@@ -289,7 +241,7 @@ namespace Game.Tests
 		[Fact]
 		public void TheLevelEightLessonPicksTheColourBoxAndPlays()
 		{
-			user.MaxLevel = 8;
+			guest.MaxLevel = 8;
 			BootToMap();
 			Level eight = GameController.Instance.GetLevel(1);
 			eight.id = 8;
@@ -312,7 +264,7 @@ namespace Game.Tests
 		[Fact]
 		public void APrelevelBoosterIsPaidInCoinsShownOnTheHudAndArmedForTheLevel()
 		{
-			user.Boosters["colorbox"] = 0;
+			guest.Boosters["colorbox"] = 0;
 			MapBackgroundInit map = BootToMap();
 			GameController.Instance.boosters["colorbox"].level = 3;
 			Tap(map.iconsManagers[3]);
@@ -326,7 +278,7 @@ namespace Game.Tests
 
 			PlayerInput.Tap("DialogsPanel/LevelDialogPhone(Clone)/PlayButton");
 			Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "LevelScene", 5));
-			Assert.Equal(300, user.Coins);
+			Assert.Equal(300, guest.Coins);
 			Assert.Equal(300, UserController.Instance.Coins);
 			Assert.True(Engine.RunUntil(() => GameLevelController.Instance.inited, 10));
 			Engine.Run(4f);
@@ -355,8 +307,8 @@ namespace Game.Tests
 		[Fact]
 		public void LivesCountDownToTheNextLifeAndRefreshFromTheServer()
 		{
-			user.Lives = 3;
-			user.NextLifeAt = Srv.ServerState.Seconds + 5;
+			guest.Lives = 3;
+			guest.NextLifeAt = Srv.ServerState.Seconds + 5;
 			BootToMap();
 			LivesManager lives = GameController.Instance.lives;
 			Assert.Equal("3", lives.counter.text);
@@ -373,7 +325,7 @@ namespace Game.Tests
 		[Fact]
 		public void UnlimitedLivesShowTheTimeLeft()
 		{
-			user.UnlimitedUntil = Srv.ServerState.Seconds + 3725;
+			guest.UnlimitedUntil = Srv.ServerState.Seconds + 3725;
 			BootToMap();
 			LivesManager lives = GameController.Instance.lives;
 
@@ -420,7 +372,7 @@ namespace Game.Tests
 		[Fact]
 		public void TheCampLightsOneItemPerTenLevelsNamesATappedItemAndTheStoryOpens()
 		{
-			user.MaxLevel = 25;
+			guest.MaxLevel = 25;
 			BootToMap();
 			Assert.Null(PlayerInput.Tap("CampButton"));
 			CampManager camp = GameObject.Find("Camp").GetComponent<CampManager>();
@@ -537,8 +489,8 @@ namespace Game.Tests
 		[Fact]
 		public void TheDailyBonusPaysTheDaysAmountOnceHoweverOftenOkIsTapped()
 		{
-			user.LastLoginDay = Srv.ServerState.Now.Date.AddDays(-1);
-			user.Consecutive = 1;
+			guest.LastLoginDay = Srv.ServerState.Now.Date.AddDays(-1);
+			guest.Consecutive = 1;
 			BootToMap();
 			Assert.True(Opened("DailyBonusDialog"));
 			Assert.Null(PlayerInput.Tap("DialogsPanel/FBloginDialog(Clone)/CloseButton"));
@@ -548,7 +500,7 @@ namespace Game.Tests
 			Assert.Null(PlayerInput.Tap("DialogsPanel/DailyBonusDialog(Clone)/OkButton"));
 			Engine.Run(1.5f);
 			Assert.False(Opened("DailyBonusDialog"));
-			Assert.Equal(500 + bonus, user.Coins);
+			Assert.Equal(500 + bonus, guest.Coins);
 		}
 
 		[Fact]
@@ -561,21 +513,21 @@ namespace Game.Tests
 
 			Assert.Null(PlayerInput.Tap("DialogsPanel/FreeCoinsDialog(Clone)/CollectButton"));
 			Engine.Run(0.5f);
-			Assert.Equal(500 + Config.free_coins_amount, user.Coins);
+			Assert.Equal(500 + Config.free_coins_amount, guest.Coins);
 			Assert.Equal((500 + Config.free_coins_amount).ToString(), GameController.Instance.coinsButton.label.text);
 		}
 
 		[Fact]
 		public void FromTheThresholdLevelFreeCoinsFlyInWithoutAPopup()
 		{
-			user.MaxLevel = Config.free_coins_levels_panel;
+			guest.MaxLevel = Config.free_coins_levels_panel;
 			BootToMap();
-			int coins = user.Coins;
+			int coins = guest.Coins;
 			GameController.Instance.currentFreeCoinsTimer = 1f;
 			Engine.Run(2f);
 
 			Assert.False(Opened("FreeCoinsDialog"));
-			Assert.Equal(coins + Config.free_coins_amount, user.Coins);
+			Assert.Equal(coins + Config.free_coins_amount, guest.Coins);
 		}
 
 		[Fact]

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
@@ -9,19 +8,8 @@ using Xunit;
 
 namespace Game.Tests
 {
-    [Collection("Engine")]
-    public class RemoteManagerTests : IDisposable
+    public class RemoteManagerTests : GameTest
     {
-        public RemoteManagerTests()
-        {
-            Engine.Reset();
-        }
-
-        public void Dispose()
-        {
-            Engine.Reset();
-        }
-
         static int FreePort()
         {
             TcpListener probe = new TcpListener(IPAddress.Loopback, 0);

@@ -1,6 +1,4 @@
 extern alias server;
-using System;
-using System.IO;
 using System.Linq;
 using PlayerStandIn;
 using UnityEngine;
@@ -11,52 +9,12 @@ namespace Game.Tests
 {
 	/// <summary>Coin, lives and combined shops and the daily bonus (jobs S1-S4) for a returning guest on
 	/// the map; the billing stand-in answers unpaid unless a test makes it pay.</summary>
-	[Collection("Engine")]
-	public class ShopTests : IDisposable
+	public class ShopTests : GameTest
 	{
-		private readonly string dataDir = Path.Combine(Path.GetTempPath(), "shop-tests-" + Guid.NewGuid().ToString("N"));
-		private Srv.User user;
-
 		public ShopTests()
 		{
-			Environment.SetEnvironmentVariable("GAME_API_URL", Srv.Host.Start(0) + "api/game/");
-			Srv.ServerState.Reset();
-			Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
-			Engine.Log = delegate(string text) { };
-			Engine.Reset();
-			SceneTable.Install();
-			user = Srv.ServerState.MobileUserForDevice(SystemInfo.deviceUniqueIdentifier);
-			user.MaxLevel = 3;
-			user.LastLoginDay = Srv.ServerState.Now.Date;
-		}
-
-		public void Dispose()
-		{
-			BillingStore.SetPaying(false);
-			Engine.Reset();
-			Srv.Host.Stop();
-			Environment.SetEnvironmentVariable("GAME_API_URL", null);
-			Environment.SetEnvironmentVariable("GAME_DATA_DIR", null);
-			Directory.Delete(dataDir, true);
-		}
-
-		private static void BootToMap(string loginButton = "GuestButton")
-		{
-			Application.LoadLevel("StartScene");
-			Assert.True(Engine.RunUntil(() => Opened("GametypeDialog"), 20));
-			Assert.Null(PlayerInput.Tap(loginButton));
-			Assert.True(Engine.RunUntil(() => GameController.Instance.mapBackground != null && GameController.Instance.mapBackground.inited, 30));
-			Engine.Run(2f);
-		}
-
-		private static bool Opened(string dialog)
-		{
-			return DialogsController.Instance.IsDialogOpened(dialog + "(Clone)");
-		}
-
-		private static bool Tap(Component c)
-		{
-			return PlayerInput.Tap(PlayerInput.Path(c.gameObject)) == null;
+			guest.MaxLevel = 3;
+			guest.LastLoginDay = Srv.ServerState.Now.Date;
 		}
 
 		/// <summary>Taps a buying control and waits until the store's answer has taken the loader away.</summary>
@@ -85,7 +43,7 @@ namespace Game.Tests
 
 		private double UnlimitedLeft()
 		{
-			return user.UnlimTimeLeft(Srv.ServerState.Seconds);
+			return guest.UnlimTimeLeft(Srv.ServerState.Seconds);
 		}
 
 		[Fact]
@@ -101,8 +59,8 @@ namespace Game.Tests
 
 			BillingStore.SetPaying(true);
 			Buy(packs[2]);
-			Assert.EndsWith("/4", Assert.Single(user.Purchases));
-			Assert.Equal(7500, user.Coins);
+			Assert.EndsWith("/4", Assert.Single(guest.Purchases));
+			Assert.Equal(7500, guest.Coins);
 			Assert.Equal("7500", GameController.Instance.coinsButton.label.text);
 		}
 
@@ -117,26 +75,26 @@ namespace Game.Tests
 			Assert.True(Tap(GameController.Instance.coinsButton));
 			Buy(DialogsController.Instance.GetBuyExtraDialog().extraBoxes[0]);
 			Assert.EndsWith("/2", Assert.Single(me.Purchases));
-			Assert.Empty(user.Purchases);
+			Assert.Empty(guest.Purchases);
 			Assert.Equal(500 + 1200, me.Coins);
 		}
 
 		[Fact]
 		public void TheLivesShopSellsEachBoxsOwnOfferAndClosingUnboughtOpensThePromo()
 		{
-			user.Lives = 2;
+			guest.Lives = 2;
 			BootToMap();
 			BuyLivesDialog shop = OpenLivesShop();
 			Assert.Equal(new[] { "info_livesForWeek", "info_livesForDay", "info_additionalSlot", "info_refill" },
 				shop.extraBoxes.Select(b => b.value.GetComponent<UILocalize>().key).ToArray());
 			Buy(shop.extraBoxes[3]);
-			Assert.Equal(2, user.Lives);
-			Assert.Empty(user.Purchases);
+			Assert.Equal(2, guest.Lives);
+			Assert.Empty(guest.Purchases);
 			Assert.Equal("MapScene", Application.loadedLevelName);
 
 			BillingStore.SetPaying(true);
 			Buy(OpenLivesShop().extraBoxes[3]);
-			Assert.Equal(5, user.Lives);
+			Assert.Equal(5, guest.Lives);
 			Assert.Equal("5", GameController.Instance.lives.counter.text);
 			Buy(OpenLivesShop().extraBoxes[0]);
 			Assert.InRange(UnlimitedLeft(), 7 * 86400 - 60, 7 * 86400);
@@ -151,8 +109,8 @@ namespace Game.Tests
 		[Fact]
 		public void LivesOffersFollowTheLivesTheSlotsAndUnlimitedTime()
 		{
-			user.LifeSlots = 8;
-			user.Lives = 8;
+			guest.LifeSlots = 8;
+			guest.Lives = 8;
 			BootToMap();
 			BuyLivesDialog shop = OpenLivesShop();
 			Assert.False(Tap(shop.extraBoxes[3]));
@@ -174,17 +132,17 @@ namespace Game.Tests
 			Assert.True(Tap(shop.extraBoxes[2]));
 			Assert.Equal(new[] { 2 }, Enumerable.Range(0, shop.checkBoxes.Length).Where(i => shop.checkBoxes[i].value).ToArray());
 			Buy(shop.button);
-			Assert.Equal(500, user.Coins);
+			Assert.Equal(500, guest.Coins);
 
 			BillingStore.SetPaying(true);
 			shop = OpenCombinedShop("coins");
 			Assert.True(Tap(shop.extraBoxes[2]));
 			Buy(shop.button);
-			Assert.Equal(500 + 2600, user.Coins);
+			Assert.Equal(500 + 2600, guest.Coins);
 			shop = OpenCombinedShop("cash");
 			Assert.True(Tap(shop.extraBoxes[4]));
 			Buy(shop.button);
-			Assert.Equal(10 + 150, user.Cash);
+			Assert.Equal(10 + 150, guest.Cash);
 
 			shop = OpenCombinedShop("lives");
 			Assert.False(Tap(shop.extraBoxes[3]));
@@ -196,8 +154,8 @@ namespace Game.Tests
 		[Fact]
 		public void ALongStreakPaysTheLastDaysAmountAndAGuestsShareAsksForALogin()
 		{
-			user.LastLoginDay = Srv.ServerState.Now.Date.AddDays(-1);
-			user.Consecutive = 6;
+			guest.LastLoginDay = Srv.ServerState.Now.Date.AddDays(-1);
+			guest.Consecutive = 6;
 			BootToMap();
 			Assert.True(Opened("FBloginDialog"));
 			DailyBonusDialog bonus = DialogsController.Instance.GetDialog("DailyBonusDialog") as DailyBonusDialog;
@@ -210,7 +168,7 @@ namespace Game.Tests
 			Assert.True(Opened("FBloginDialog"));
 			Engine.Run(2f);
 			Assert.False(Opened("DailyBonusDialog"));
-			Assert.Equal(800, user.Coins);
+			Assert.Equal(800, guest.Coins);
 			Assert.Equal("800", GameController.Instance.coinsButton.label.text);
 		}
 	}

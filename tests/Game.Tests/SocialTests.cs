@@ -13,67 +13,18 @@ namespace Game.Tests
 {
 	/// <summary>Facebook, gifts and analytics (jobs F1-F5, A1) from the map, against the Facebook stand-in and
 	/// the stand-in server.</summary>
-	[Collection("Engine")]
-	public class SocialTests : IDisposable
+	public class SocialTests : GameTest
 	{
-		private readonly string dataDir = Path.Combine(Path.GetTempPath(), "social-" + Guid.NewGuid().ToString("N"));
-		private readonly List<string> log = new List<string>();
-		private Srv.User guest;
-		private Srv.User me;
+		private readonly Srv.User me;
 
 		public SocialTests()
 		{
-			string url = Srv.Host.Start(0);
-			Srv.ServerState.Reset();
-			Environment.SetEnvironmentVariable("GAME_API_URL", url + "api/game/");
-			Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
-			Engine.Log = log.Add;
-			Engine.Reset();
-			SceneTable.Install();
-			guest = Srv.ServerState.MobileUserForDevice(SystemInfo.deviceUniqueIdentifier);
 			me = Srv.ServerState.FbUser("100000");
 			foreach (Srv.User u in new[] { guest, me })
 			{
 				u.MaxLevel = 4;
 				u.LastLoginDay = Srv.ServerState.Now.Date;
 			}
-		}
-
-		public void Dispose()
-		{
-			Engine.Reset();
-			Srv.Host.Stop();
-			Environment.SetEnvironmentVariable("GAME_API_URL", null);
-			Environment.SetEnvironmentVariable("GAME_DATA_DIR", null);
-			Environment.SetEnvironmentVariable("FACEBOOK_SETTINGS", null);
-			Environment.SetEnvironmentVariable("OG_POST_URL", "https://127.0.0.1:1/service_og_post.php/");
-		}
-
-		private static void Boot(string loginButton)
-		{
-			Application.LoadLevel("StartScene");
-			Assert.True(Engine.RunUntil(() => GameObject.Find(loginButton) != null, 20));
-			Assert.Null(PlayerInput.Tap(loginButton));
-			OnTheMap();
-		}
-
-		private static void OnTheMap()
-		{
-			Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "MapScene" && GameController.Instance.mapBackground != null && GameController.Instance.mapBackground.inited, 30));
-			Engine.Run(1f);
-		}
-
-		private static void Tap(Component c)
-		{
-			Assert.True(c.gameObject.activeInHierarchy);
-			c.gameObject.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
-			c.gameObject.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
-			c.gameObject.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
-		}
-
-		private static bool Opened(string dialog)
-		{
-			return DialogsController.Instance.IsDialogOpened(dialog + "(Clone)");
 		}
 
 		private static List<JsonNode> Records(string type)
@@ -90,7 +41,7 @@ namespace Game.Tests
 			Srv.ServerState.FbUsers.Remove("100000");
 			guest.MaxLevel = 3;
 			guest.Scores[2] = 2600;
-			Boot("GuestButton");
+			BootToMap();
 			Assert.Null(PlayerInput.Tap("TopPanel/FacebookButton"));
 			Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "StartScene", 5));
 			OnTheMap();
@@ -115,7 +66,7 @@ namespace Game.Tests
 		[Fact]
 		public void LoggingOutTakesTheFacebookPlayerBackToTheStartAsAGuest()
 		{
-			Boot("FacebookButton");
+			BootToMap("FacebookButton");
 			Assert.Null(PlayerInput.Tap("TopPanel/FacebookLogout"));
 			Assert.True(Engine.RunUntil(() => Opened("GametypeDialog"), 20));
 
@@ -132,8 +83,8 @@ namespace Game.Tests
 		[Fact]
 		public void InviteAllChecksEveryInvitableFriendAndALeaderboardRowSendsALife()
 		{
-			Boot("FacebookButton");
-			Tap(GameController.Instance.mapBackground.iconsManagers[1]);
+			BootToMap("FacebookButton");
+			Assert.True(Tap(GameController.Instance.mapBackground.iconsManagers[1]));
 			Engine.Run(0.5f);
 			Assert.Null(PlayerInput.Tap("DialogsPanel/LevelDialogPhone(Clone)/InviteAllButton"));
 			Engine.Step();
@@ -144,12 +95,12 @@ namespace Game.Tests
 			Assert.False(Opened("SelectFriendsDialog"));
 
 			Player boris = DialogsController.Instance.GetLevelDialog().players.Single(p => p.friend != null && p.friend.friend.fid == "100002");
-			Tap(boris.button);
-			Tap(boris.button);
+			Assert.True(Tap(boris.button));
+			Assert.True(Tap(boris.button));
 			Engine.Step();
 			Assert.Single(log, l => l.StartsWith("[FacebookAndroid] game request") && l.Contains("to 100002: Extra Life"));
 			Engine.Run(3f);
-			Tap(boris.button);
+			Assert.True(Tap(boris.button));
 			Engine.Step();
 			Assert.Equal(2, log.Count(l => l.StartsWith("[FacebookAndroid] game request") && l.Contains("to 100002: Extra Life")));
 		}
@@ -158,7 +109,7 @@ namespace Game.Tests
 		public void LikeOpensTheGamesPageAndAGuestSharingTheBonusIsAskedToLogIn()
 		{
 			guest.LastLoginDay = default(DateTime);
-			Boot("GuestButton");
+			BootToMap();
 			Assert.True(Opened("DailyBonusDialog"));
 			Assert.Null(PlayerInput.Tap("DialogsPanel/FBloginDialog(Clone)/CloseButton"));
 			Assert.Null(PlayerInput.Tap("DialogsPanel/DailyBonusDialog(Clone)/ShareButton"));
@@ -177,7 +128,7 @@ namespace Game.Tests
 		{
 			Environment.SetEnvironmentVariable("OG_POST_URL", Environment.GetEnvironmentVariable("GAME_API_URL").Replace("api/game/", "service_og_post.php/"));
 			me.LastLoginDay = default(DateTime);
-			Boot("FacebookButton");
+			BootToMap("FacebookButton");
 			Assert.Null(PlayerInput.Tap("DialogsPanel/DailyBonusDialog(Clone)/ShareButton"));
 			Engine.Run(1.5f);
 			JsonNode post;
@@ -193,8 +144,8 @@ namespace Game.Tests
 		[Fact]
 		public void AWonLevelSendsItsStarsScoreAndMovesLeftAsOneBatch()
 		{
-			Boot("FacebookButton");
-			Tap(GameController.Instance.mapBackground.iconsManagers[2]);
+			BootToMap("FacebookButton");
+			Assert.True(Tap(GameController.Instance.mapBackground.iconsManagers[2]));
 			Assert.Null(PlayerInput.Tap("DialogsPanel/LevelDialogPhone(Clone)/PlayButton"));
 			Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "LevelScene" && GameLevelController.Instance.inited, 10));
 			GameLevelController level = GameLevelController.Instance;
@@ -222,20 +173,20 @@ namespace Game.Tests
 		[Fact]
 		public void TheRelaysKeysAreCachedAcrossStartsAndRenewedNearTheirExpiry()
 		{
-			Boot("GuestButton");
+			BootToMap();
 			string key = PlayerPrefs.GetString("kinesisAccessKey");
 			Assert.StartsWith("AK", key);
 			PlayerPrefs.Save();
 
 			Engine.Reset();
-			Boot("GuestButton");
+			BootToMap();
 			Assert.True(StatsController.Instance.inited);
 			Assert.Equal(key, PlayerPrefs.GetString("kinesisAccessKey"));
 
 			PlayerPrefs.SetInt("kinesisAccessKeyValidTill", GameController.Instance.startSec + 4000);
 			PlayerPrefs.Save();
 			Engine.Reset();
-			Boot("GuestButton");
+			BootToMap();
 			Assert.True(StatsController.Instance.inited);
 			Assert.NotEqual(key, PlayerPrefs.GetString("kinesisAccessKey"));
 			Assert.Equal(3, Records("log_online_users").Count);
@@ -275,32 +226,32 @@ namespace Game.Tests
 		{
 			Inbox(new[] { "100001", "lives" }, new[] { "100002", "moves" }, new[] { "100003", "moves" });
 			me.Boosters["addmoves"] = 1;
-			Boot("FacebookButton");
+			BootToMap("FacebookButton");
 			GiftsIconManager badge = GameController.Instance.giftsIcon;
 			Assert.Equal("3", badge.num.text);
-			Tap(badge);
+			Assert.True(Tap(badge));
 			Engine.Run(0.5f);
 			GiftLineManager[] rows = GiftRows();
 			Assert.Equal(new[] { "lives", "addmoves", "addmoves" }, rows.Select(r => r.gift.name).ToArray());
 			Assert.Equal("text_maxLives", rows[0].description.key);
 
-			Tap(rows[0].gameObject.GetComponentInChildren<GiftLineButtonManager>());
+			Assert.True(Tap(rows[0].gameObject.GetComponentInChildren<GiftLineButtonManager>()));
 			Assert.True(Opened("SimpleMessageDialog"));
 			Assert.Equal("TitleFullGifts", (DialogsController.Instance.GetDialog("SimpleMessageDialog") as SimpleMessageDialog).title);
 			Assert.Null(PlayerInput.Tap("DialogsPanel/SimpleMessageDialog(Clone)/CloseButton"));
 
-			Tap(rows[1].gameObject.GetComponentInChildren<GiftLineButtonManager>());
+			Assert.True(Tap(rows[1].gameObject.GetComponentInChildren<GiftLineButtonManager>()));
 			Engine.Run(1f);
 			Assert.Equal(2, me.Boosters["addmoves"]);
 			Assert.Equal("btn_sendback", rows[1].buttonTitle.key);
 			Assert.Equal("2", badge.num.text);
 			Assert.Matches("^23:59:[0-5][0-9]$", rows[2].buttonTitle.value);
 
-			Tap(rows[2].gameObject.GetComponentInChildren<GiftLineButtonManager>());
+			Assert.True(Tap(rows[2].gameObject.GetComponentInChildren<GiftLineButtonManager>()));
 			Assert.Equal("TitleTimerGifts", (DialogsController.Instance.GetDialog("SimpleMessageDialog") as SimpleMessageDialog).title);
 			Assert.Null(PlayerInput.Tap("DialogsPanel/SimpleMessageDialog(Clone)/CloseButton"));
 
-			Tap(rows[1].gameObject.GetComponentInChildren<GiftLineButtonManager>());
+			Assert.True(Tap(rows[1].gameObject.GetComponentInChildren<GiftLineButtonManager>()));
 			Engine.Step();
 			Assert.Contains(log, l => l.StartsWith("[FacebookAndroid] game request") && l.Contains("to 100002:"));
 			Assert.Equal(2, GiftRows().Length);
@@ -311,12 +262,12 @@ namespace Game.Tests
 		{
 			me.Lives = 2;
 			me.Gifts["lives"] = Srv.ServerState.Seconds - 3600;
-			Boot("FacebookButton");
-			Tap(GameController.Instance.giftsIcon);
+			BootToMap("FacebookButton");
+			Assert.True(Tap(GameController.Instance.giftsIcon));
 			Engine.Run(0.5f);
 			GiftLineManager row = Assert.Single(GiftRows());
 			Assert.Matches("^22:59:[0-5][0-9]$", row.buttonTitle.value);
-			Tap(row.gameObject.GetComponentInChildren<GiftLineButtonManager>());
+			Assert.True(Tap(row.gameObject.GetComponentInChildren<GiftLineButtonManager>()));
 			Assert.Equal(2, me.Lives);
 		}
 
@@ -324,9 +275,7 @@ namespace Game.Tests
 		public void ADailyBonusClaimedOnArrivalAndFreeCoinsAreRecordedByTheServer()
 		{
 			guest.LastLoginDay = default(DateTime);
-			Application.LoadLevel("StartScene");
-			Assert.True(Engine.RunUntil(() => GameObject.Find("GuestButton") != null, 20));
-			Assert.Null(PlayerInput.Tap("GuestButton"));
+			Boot();
 			Assert.True(Engine.RunUntil(() => Opened("DailyBonusDialog"), 20));
 			Assert.Null(PlayerInput.Tap("DialogsPanel/DailyBonusDialog(Clone)/OkButton"));
 			Engine.Run(1f);
@@ -353,10 +302,10 @@ namespace Game.Tests
 		{
 			guest.Boosters["colorbox"] = 0;
 			guest.Boosters["bomb"] = 1;
-			Boot("GuestButton");
+			BootToMap();
 			GameController.Instance.boosters["colorbox"].level = 3;
 			GameController.Instance.boosters["bomb"].level = 3;
-			Tap(GameController.Instance.mapBackground.iconsManagers[3]);
+			Assert.True(Tap(GameController.Instance.mapBackground.iconsManagers[3]));
 			Engine.Step();
 			Assert.Null(PlayerInput.Tap("DialogsPanel/LevelDialogPhone(Clone)/ColorBoxBooster"));
 			Assert.Null(PlayerInput.Tap("DialogsPanel/LevelDialogPhone(Clone)/PlayButton"));

@@ -1,6 +1,4 @@
 extern alias server;
-using System;
-using System.IO;
 using PlayerStandIn;
 using UnityEngine;
 using Xunit;
@@ -9,31 +7,8 @@ using Srv = server::GameServer;
 namespace Game.Tests
 {
 	/// <summary>The coin shop against the billing stand-in: unpaid unless the test makes it pay.</summary>
-	[Collection("Engine")]
-	public class StoreTests : IDisposable
+	public class StoreTests : GameTest
 	{
-		private readonly string dataDir = Path.Combine(Path.GetTempPath(), "store-tests-" + Guid.NewGuid().ToString("N"));
-
-		public StoreTests()
-		{
-			Environment.SetEnvironmentVariable("GAME_API_URL", Srv.Host.Start(0) + "api/game/");
-			Srv.ServerState.Reset();
-			Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
-			Engine.Log = delegate(string text) { };
-			Engine.Reset();
-			SceneTable.Install();
-		}
-
-		public void Dispose()
-		{
-			BillingStore.SetPaying(false);
-			Engine.Reset();
-			Srv.Host.Stop();
-			Environment.SetEnvironmentVariable("GAME_API_URL", null);
-			Environment.SetEnvironmentVariable("GAME_DATA_DIR", null);
-			Directory.Delete(dataDir, true);
-		}
-
 		private static void BuyCoinsPack2()
 		{
 			Assert.Null(PlayerInput.Tap("CoinsButton"));
@@ -48,23 +23,22 @@ namespace Game.Tests
 		[Fact]
 		public void AnUnpaidPurchaseHidesTheLoaderAndCreditsNothingUntilTheStorePays()
 		{
-			Srv.User user = Srv.ServerState.MobileUserForDevice(SystemInfo.deviceUniqueIdentifier);
-			user.MaxLevel = 2;
-			user.LastLoginDay = Srv.ServerState.Now.Date;
+			guest.MaxLevel = 2;
+			guest.LastLoginDay = Srv.ServerState.Now.Date;
 			Application.LoadLevel("StartScene");
 			Assert.True(Engine.RunUntil(() => DialogsController.Instance.IsDialogOpened("GametypeDialog(Clone)"), 20));
 			Assert.Null(PlayerInput.Tap("GuestButton"));
 			Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "MapScene" && GameController.Instance.coinsButton != null, 30));
 			Engine.Run(3f);
-			int coins = user.Coins;
+			int coins = guest.Coins;
 
 			BuyCoinsPack2();
-			Assert.Equal(coins, user.Coins);
+			Assert.Equal(coins, guest.Coins);
 			Assert.Equal(coins, UserController.Instance.Coins);
 
 			BillingStore.SetPaying(true);
 			BuyCoinsPack2();
-			Assert.Equal(coins + 1200, user.Coins);
+			Assert.Equal(coins + 1200, guest.Coins);
 			Assert.Equal(coins + 1200, UserController.Instance.Coins);
 		}
 	}

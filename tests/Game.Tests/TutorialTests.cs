@@ -1,7 +1,6 @@
 extern alias server;
 using System;
 using System.Collections.Generic;
-using System.IO;
 using PlayerStandIn;
 using UnityEngine;
 using Xunit;
@@ -11,64 +10,34 @@ namespace Game.Tests
 {
 	/// <summary>Lessons (jobs T1, T2): a guest of the stand-in server at a given level plays the lessons of
 	/// the server's levels through the lesson boxes and circles, as the player would.</summary>
-	[Collection("Engine")]
-	public class TutorialTests : IDisposable
+	public class TutorialTests : GameTest
 	{
-		private readonly string dataDir = Path.Combine(Path.GetTempPath(), "tutorial-tests-" + Guid.NewGuid().ToString("N"));
-
-		public TutorialTests()
-		{
-			Environment.SetEnvironmentVariable("GAME_API_URL", Srv.Host.Start(0) + "api/game/");
-			Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
-			Engine.Reset();
-		}
-
-		public void Dispose()
-		{
-			Engine.Reset();
-			Srv.Host.Stop();
-			Environment.SetEnvironmentVariable("GAME_API_URL", null);
-			Environment.SetEnvironmentVariable("GAME_DATA_DIR", null);
-			Directory.Delete(dataDir, true);
-		}
-
 		/// <summary>Boots the guest whose progress stops at <paramref name="maxLevel"/>: level 1 opens at once,
 		/// a later one waits on the map.</summary>
-		private static void Boot(int maxLevel, bool dailyBonus = false)
+		private void BootAt(int maxLevel, bool dailyBonus = false)
 		{
-			Srv.User user = Srv.ServerState.MobileUserForDevice(SystemInfo.deviceUniqueIdentifier);
 			for (int i = 1; i < maxLevel; i++)
 			{
-				user.Stars[i] = 2;
-				user.Scores[i] = 3000;
+				guest.Stars[i] = 2;
+				guest.Scores[i] = 3000;
 			}
-			user.MaxLevel = maxLevel;
-			user.LastLoginDay = Srv.ServerState.Now.Date.AddDays(dailyBonus ? -1 : 0);
-			SceneTable.Install();
-			Application.LoadLevel("StartScene");
-			Assert.True(Engine.RunUntil(() => GameObject.Find("GuestButton") != null, 30f));
-			Assert.Null(PlayerInput.Tap("GuestButton"));
+			guest.MaxLevel = maxLevel;
+			guest.LastLoginDay = Srv.ServerState.Now.Date.AddDays(dailyBonus ? -1 : 0);
+			Boot();
 			if (maxLevel == 1)
 			{
 				Assert.True(Engine.RunUntil(LevelReady, 60f));
 			}
 			else
 			{
-				Assert.True(Engine.RunUntil(() => GameController.Instance.mapBackground != null && GameController.Instance.mapBackground.inited, 60f));
-				Engine.Run(2f);
+				OnTheMap();
 			}
-		}
-
-		private static bool LevelReady()
-		{
-			return Application.loadedLevelName == "LevelScene" && GameObject.Find("GameLevelController") != null
-				&& GameLevelController.Instance.inited && JewelsController.Instance.allowPlayerSwap;
 		}
 
 		/// <summary>Opens level <paramref name="id"/> from its map icon and plays it.</summary>
 		private static void PlayFromMap(int id)
 		{
-			Tap(GameController.Instance.mapBackground.iconsManagers[id].gameObject);
+			Assert.True(Tap(GameController.Instance.mapBackground.iconsManagers[id]));
 			Engine.Run(1f);
 			Assert.Null(PlayerInput.Tap("PlayButton"));
 			Assert.True(Engine.RunUntil(LevelReady, 60f));
@@ -84,13 +53,6 @@ namespace Game.Tests
 			GameController.Instance.LoadLevel("LevelScene");
 			Engine.Run(0.5f);
 			Assert.True(Engine.RunUntil(LevelReady, 30f));
-		}
-
-		private static void Tap(GameObject go)
-		{
-			go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
-			go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
-			go.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
 		}
 
 		private static string Hint()
@@ -203,7 +165,7 @@ namespace Game.Tests
 		[Fact]
 		public void FirstLessonRunsToItsEndAndLeavesTheLevelPlayable()
 		{
-			Boot(1);
+			BootAt(1);
 			Engine.Run(0.5f);
 			Assert.Equal("tut_lvl1", Hint());
 			Assert.Null(PlayerInput.Drag("tutorial1Boxes", -10f, 0f));
@@ -223,8 +185,8 @@ namespace Game.Tests
 		[Fact]
 		public void LevelEightBoosterLessonPicksTheColourBoxWhoseLessonSwapClearsAColour()
 		{
-			Boot(8);
-			Tap(GameController.Instance.mapBackground.iconsManagers[8].gameObject);
+			BootAt(8);
+			Assert.True(Tap(GameController.Instance.mapBackground.iconsManagers[8]));
 			Engine.Run(1f);
 			Assert.Null(PlayerInput.Tap("PrelevelTutorial/tutorial1Boxes"));
 			Engine.Run(1f);
@@ -247,7 +209,7 @@ namespace Game.Tests
 		[Fact]
 		public void MapLessonLeadsIntoLevelTwoWhoseLessonClosesOnATap()
 		{
-			Boot(2);
+			BootAt(2);
 			Assert.True(Engine.RunUntil(() => GameObject.Find("TutorialCircle") != null, 5f));
 			Engine.Run(0.5f);
 			Assert.Null(PlayerInput.Tap("TutorialCircle"));
@@ -267,7 +229,7 @@ namespace Game.Tests
 		[Fact]
 		public void ThirdLessonSwapsDownThenLeftAndEndsWithItsSecondSwap()
 		{
-			Boot(3);
+			BootAt(3);
 			PlayFromMap(3);
 			Engine.Run(0.5f);
 			Assert.Equal("tut_lvl3", Hint());
@@ -288,7 +250,7 @@ namespace Game.Tests
 		[Fact]
 		public void ALessonDragCountsOnlyInItsDirectionAndBeyondFiveUnits()
 		{
-			Boot(1);
+			BootAt(1);
 			Engine.Run(0.5f);
 			Vector2[] refused = { new Vector2(-5f, 0f), new Vector2(-6f, 7f), new Vector2(6f, 0f), new Vector2(0f, -10f) };
 			foreach (Vector2 d in refused)
@@ -307,7 +269,7 @@ namespace Game.Tests
 		[Fact]
 		public void TheSecondSwapOfALessonWaitsUntilTheBoardHasSettled()
 		{
-			Boot(1);
+			BootAt(1);
 			Engine.Run(0.5f);
 			Assert.Null(PlayerInput.Drag("tutorial1Boxes", -10f, 0f));
 			Assert.True(Engine.RunUntil(() => Hint() == "tut_lvl1_phase2", 5f));
@@ -325,7 +287,7 @@ namespace Game.Tests
 		[Fact]
 		public void ALevelWithoutALessonHidesThePanel()
 		{
-			Boot(1);
+			BootAt(1);
 			PlayAs(6);
 			Engine.Run(1f);
 			Assert.Null(GameObject.Find("Tutorials"));
@@ -335,7 +297,7 @@ namespace Game.Tests
 		[Fact]
 		public void ABoosterLessonUsesTheBoosterOnItsFieldAndLeavesTheStockAlone()
 		{
-			Boot(1);
+			BootAt(1);
 			PlayAs(19);
 			Engine.Run(0.5f);
 			Assert.Equal("tut_lvl19", Hint());
@@ -354,7 +316,7 @@ namespace Game.Tests
 		[Fact]
 		public void TheLargeCircleOfLessonThirtyFourClosesItOnATap()
 		{
-			Boot(1);
+			BootAt(1);
 			PlayAs(34);
 			Engine.Run(0.5f);
 			Assert.Equal("Tutorial.T34.Step1", Hint());
@@ -370,7 +332,7 @@ namespace Game.Tests
 		[Fact]
 		public void TheMapLessonWaitsUntilNoDialogIsOpen()
 		{
-			Boot(2, true);
+			BootAt(2, true);
 			Assert.True(DialogsController.Instance.IsDialogOpened("DailyBonusDialog(Clone)"));
 			Engine.Run(5f);
 			Assert.Null(GameObject.Find("TutorialCircle"));
@@ -384,8 +346,8 @@ namespace Game.Tests
 		[Fact]
 		public void ATapBesideThePrelevelBoxOnlyPulsesIt()
 		{
-			Boot(8);
-			Tap(GameController.Instance.mapBackground.iconsManagers[8].gameObject);
+			BootAt(8);
+			Assert.True(Tap(GameController.Instance.mapBackground.iconsManagers[8]));
 			Engine.Run(1f);
 			LevelDialog dialog = DialogsController.Instance.GetLevelDialog();
 			GameObject box = GameObject.Find("PrelevelTutorial/tutorial1Boxes");

@@ -1,24 +1,10 @@
-using System;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
 {
-	[Collection("Engine")]
-	public class TweenAndPoolTests : IDisposable
+	public class TweenAndPoolTests : GameTest
 	{
-		public TweenAndPoolTests()
-		{
-			Environment.SetEnvironmentVariable("GAME_DATA_DIR", Path.Combine(Path.GetTempPath(), "tweentests-" + Guid.NewGuid().ToString("N")));
-			Engine.Reset();
-		}
-
-		public void Dispose()
-		{
-			Engine.Reset();
-		}
-
 		[Fact]
 		public void MoveToCallsItsPrivateOncompleteByNameOnceTheTimeIsUp()
 		{
