@@ -64,18 +64,23 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void AnAmfFailureOnTheMapRestartsTheBootFromStartScene()
+		public void AnAmfCallWithoutAnAnswerOrRefusedOnTheMapOpensTheConnectionDialogWhichRestartsTheBoot()
 		{
 			guest.MaxLevel = 2;
-			Boot();
-			Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "MapScene" && GameController.Instance.mapBackground != null, 30));
-
+			BootToMap();
 			ServerController.Instance.serverAMFURL = "https://127.0.0.1:1/amf";
 			ServerController.Instance.RefreshLives();
 			Assert.True(Engine.RunUntil(() => Opened("ConnectionProblemDialog"), 20));
 			Assert.Null(PlayerInput.Tap("RetryButton"));
 			Assert.True(Engine.RunUntil(() => Opened("GametypeDialog"), 20));
 			Assert.Equal("StartScene", Application.loadedLevelName);
+
+			Assert.Null(PlayerInput.Tap("GuestButton"));
+			OnTheMap();
+			Assert.False(Opened("ConnectionProblemDialog"));
+			Srv.ServerState.MobileUsers.Remove(guest.UserId);
+			ServerController.Instance.RefreshLives();
+			Assert.True(Engine.RunUntil(() => Opened("ConnectionProblemDialog"), 20));
 		}
 
 		[Fact]

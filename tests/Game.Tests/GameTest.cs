@@ -2,6 +2,8 @@ extern alias server;
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
 using PlayerStandIn;
 using UnityEngine;
 using Xunit;
@@ -88,6 +90,15 @@ namespace Game.Tests
 			Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "MapScene" && GameController.Instance.mapBackground != null && GameController.Instance.mapBackground.inited, 60));
 			Engine.Run(2f);
 			return GameController.Instance.mapBackground;
+		}
+
+		/// <summary>The analytics records of that type the server has received.</summary>
+		protected static List<JsonNode> Records(string type)
+		{
+			lock (Srv.ServerState.Lock)
+			{
+				return Srv.ServerState.Records.Where(r => (string)r["type"] == type).ToList();
+			}
 		}
 
 		protected static bool LevelReady()

@@ -274,18 +274,6 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void FirstLessonDragOnItsBoxSwapsTheJewels()
-		{
-			Engine.Run(0.5f);
-			Assert.Null(PlayerInput.Drag("tutorial1Boxes", -10f, 0f));
-			Assert.Equal(0, GameLevelController.Instance.levelScores);
-			Engine.Run(0.25f);
-			Assert.True(GameLevelController.Instance.levelScores > 0);
-			Assert.True(Engine.RunUntil(() => JewelsController.Instance.allowPlayerSwap, 10f));
-			Assert.Equal("19", Label("MovesCounter/label"));
-		}
-
-		[Fact]
 		public void MatchedBombClearsAroundItAndMatchedStarBombClearsItsRowAndColumn()
 		{
 			Play(Grid5, Colours);

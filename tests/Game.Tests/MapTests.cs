@@ -9,8 +9,8 @@ using Srv = server::GameServer;
 
 namespace Game.Tests
 {
-	/// <summary>World map and HUD (jobs M1, M2, H1-H4): a returning guest boots against the stand-in
-	/// server into MapScene, built from the player's scene table.</summary>
+	/// <summary>World map, HUD and settings (jobs M1, M2, M4, H1-H4, X1-X4): a returning guest boots against the
+	/// stand-in server into MapScene, built from the player's scene table.</summary>
 	public class MapTests : GameTest
 	{
 		public MapTests()
@@ -142,126 +142,6 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void FriendsStandOnTheLevelTheyReachedAndATapSendsThemALife()
-		{
-			Srv.User me = Srv.ServerState.FbUser("100000");
-			me.MaxLevel = 4;
-			me.LastLoginDay = Srv.ServerState.Now.Date;
-			BootToMap("FacebookButton");
-
-			LeveliconFriendManager[] avatars = Engine.Objects.Where(o => o.activeInHierarchy)
-				.Select(o => o.GetComponent<LeveliconFriendManager>()).Where(a => a != null).ToArray();
-			Assert.Equal(new[] { "100000", "100002", "100003" }, avatars.Select(a => a.friendData.fid).OrderBy(f => f).ToArray());
-			LeveliconFriendManager boris = avatars.Single(a => a.friendData.fid == "100002");
-			Assert.False(avatars.Single(a => a.friendData.fid == "100000").button.gameObject.activeSelf);
-
-			Assert.True(Tap(boris.button));
-			Engine.Step();
-			Assert.Contains(log, l => l.StartsWith("[FacebookAndroid] game request") && l.Contains("to 100002"));
-			Assert.False(boris.button.sprite.gameObject.activeSelf);
-		}
-
-		[Fact]
-		public void AnInviteRowSendsTheGameRequestToTheCheckedFriends()
-		{
-			Srv.User me = Srv.ServerState.FbUser("100000");
-			me.MaxLevel = 4;
-			me.LastLoginDay = Srv.ServerState.Now.Date;
-			MapBackgroundInit map = BootToMap("FacebookButton");
-			Assert.True(Tap(map.iconsManagers[3]));
-			Engine.Run(0.5f);
-			Player invite = DialogsController.Instance.GetLevelDialog().players.First(p => p.inviteIt);
-
-			Assert.True(Tap(invite.button));
-			Engine.Step();
-			Assert.True(Opened("SelectFriendsDialog"));
-			FriendBoxManager[] boxes = Engine.Objects.Where(o => o.activeInHierarchy).Select(o => o.GetComponent<FriendBoxManager>()).Where(b => b != null).ToArray();
-			Assert.True(Tap(boxes[0].checkbox));
-			Assert.Null(PlayerInput.Tap("DialogsPanel/SelectFriendsDialog(Clone)/SendButton"));
-			Engine.Step();
-			Assert.Contains(log, l => l.StartsWith("[FacebookAndroid] game request") && l.Contains("to " + boxes[0].friendData.fid + ":"));
-		}
-
-		[Fact]
-		public void AfterAdvancingThePassedFriendAndTheUnlockedBoosterComeInTurn()
-		{
-			Srv.User me = Srv.ServerState.FbUser("100000");
-			me.MaxLevel = 3;
-			me.LastLoginDay = Srv.ServerState.Now.Date;
-			BootToMap("FacebookButton");
-			GameController.Instance.boosters["colorbox"].level = 3;
-			GameController.Instance.levelFinishedAdvansed = 1;
-			GameController.Instance.LoadLevel("MapScene");
-
-			Assert.True(Engine.RunUntil(() => Opened("PassFriendDialog"), 10));
-			PassFriendDialog passed = DialogsController.Instance.GetDialog("PassFriendDialog") as PassFriendDialog;
-			Assert.Equal("Clara", passed.name2.text);
-			Assert.Equal(new[] { "2", "Clara" }, passed.description.values);
-			Assert.False(Opened("UnlockedItemDialog"));
-
-			Assert.Null(PlayerInput.Tap("DialogsPanel/PassFriendDialog(Clone)/OkButton"));
-			Assert.True(Opened("UnlockedItemDialog"));
-			Assert.Equal("booster_colorbox", (DialogsController.Instance.GetDialog("UnlockedItemDialog") as UnlockedItemDialog).icon.spriteName);
-		}
-
-		[Fact]
-		public void ALevelDialogRanksTheFacebookFriendsScoresOnThatLevel()
-		{
-			Srv.User me = Srv.ServerState.FbUser("100000");
-			me.MaxLevel = 4;
-			me.Scores[1] = 1500;
-			me.Stars[1] = 1;
-			me.LastLoginDay = Srv.ServerState.Now.Date;
-			MapBackgroundInit map = BootToMap("FacebookButton");
-
-			Assert.True(Tap(map.iconsManagers[1]));
-			Engine.Run(0.5f);
-			Player[] rows = DialogsController.Instance.GetLevelDialog().players;
-			Assert.Equal(new[] { "#1 Boris 4,200", "#2 Anna 1,800", "#3 Local 1,500", "#4 Clara 1,100" },
-				rows.Select(r => r.number.text + " " + r.nameText.text + " " + r.score.text).ToArray());
-		}
-
-		[Fact]
-		public void AfterLevelOneTheMapLessonCirclesLevelTwoAndOpensIt()
-		{
-			guest.MaxLevel = 2;
-			guest.Stars.Remove(2);
-			guest.Scores.Remove(2);
-			BootToMap();
-			Assert.True(Engine.RunUntil(() => GameObject.Find("TutorialCircle") != null, 5));
-			Engine.Run(1f);
-
-			Assert.Null(PlayerInput.Tap("TutorialCircle"));
-			Engine.Step();
-			Assert.True(Opened("LevelDialogPhone"));
-			Assert.Equal("2", DialogsController.Instance.GetLevelDialog().levelNumber.text);
-			Assert.False(DialogsController.Instance.dialogs.prelevelTutorial.gameObject.activeSelf);
-		}
-
-		[Fact]
-		public void TheLevelEightLessonPicksTheColourBoxAndPlays()
-		{
-			guest.MaxLevel = 8;
-			BootToMap();
-			Level eight = GameController.Instance.GetLevel(1);
-			eight.id = 8;
-			GameController.Instance.levels[8] = eight;
-			LevelDialog dialog = DialogsController.Instance.GetLevelDialog();
-			dialog.levelID = 8;
-			dialog.mode = "prelevel";
-			DialogsController.Instance.Show(dialog.gameObject);
-			Engine.Run(1f);
-
-			Assert.Null(PlayerInput.Tap("PrelevelTutorial/tutorial1Boxes"));
-			Engine.Run(1f);
-			Assert.True(dialog.colorBoxBooster.selected);
-			Assert.Null(PlayerInput.Tap("PrelevelTutorial/tutorial1Boxes"));
-			Assert.True(GameController.Instance.colorBoxBoost);
-			Assert.Equal(8, GameController.Instance.startLevel);
-			Assert.Equal(500, UserController.Instance.Coins);
-		}
-
-		[Fact]
 		public void APrelevelBoosterIsPaidInCoinsShownOnTheHudAndArmedForTheLevel()
 		{
 			guest.Boosters["colorbox"] = 0;
@@ -345,28 +225,6 @@ namespace Game.Tests
 
 			Assert.True(Tap(gifts));
 			Assert.True(Opened("FBloginDialog"));
-		}
-
-		[Fact]
-		public void AFacebookUsersGiftsOpenAsRowsAndAcceptingALifeCreditsIt()
-		{
-			Srv.User me = Srv.ServerState.FbUser("100000");
-			me.MaxLevel = 4;
-			me.Lives = 3;
-			me.LastLoginDay = Srv.ServerState.Now.Date;
-			BootToMap("FacebookButton");
-			GiftsIconManager gifts = GameController.Instance.giftsIcon;
-			Assert.Equal("1", gifts.num.text);
-
-			Assert.True(Tap(gifts));
-			Engine.Run(0.5f);
-			Assert.True(Opened("GiftsDialog"));
-			GiftLineManager row = GameObject.Find("GiftLine(Clone)").GetComponent<GiftLineManager>();
-			Assert.Equal("btn_accept", row.buttonTitle.key);
-			Assert.True(Tap(row.gameObject.GetComponentInChildren<GiftLineButtonManager>()));
-			Engine.Run(1f);
-			Assert.Equal(4, me.Lives);
-			Assert.Equal("btn_sendback", row.buttonTitle.key);
 		}
 
 		[Fact]
@@ -487,24 +345,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void TheDailyBonusPaysTheDaysAmountOnceHoweverOftenOkIsTapped()
-		{
-			guest.LastLoginDay = Srv.ServerState.Now.Date.AddDays(-1);
-			guest.Consecutive = 1;
-			BootToMap();
-			Assert.True(Opened("DailyBonusDialog"));
-			Assert.Null(PlayerInput.Tap("DialogsPanel/FBloginDialog(Clone)/CloseButton"));
-			int bonus = int.Parse(Config.dailyBonus_returnDays.Split(',')[2]);
-
-			Assert.Null(PlayerInput.Tap("DialogsPanel/DailyBonusDialog(Clone)/OkButton"));
-			Assert.Null(PlayerInput.Tap("DialogsPanel/DailyBonusDialog(Clone)/OkButton"));
-			Engine.Run(1.5f);
-			Assert.False(Opened("DailyBonusDialog"));
-			Assert.Equal(500 + bonus, guest.Coins);
-		}
-
-		[Fact]
-		public void FreeCoinsArePaidThroughTheServerWhenTheTimerRunsOut()
+		public void FreeCoinsArePaidThroughTheServerAndRecordedWhenTheTimerRunsOut()
 		{
 			BootToMap();
 			GameController.Instance.currentFreeCoinsTimer = 1f;
@@ -515,6 +356,7 @@ namespace Game.Tests
 			Engine.Run(0.5f);
 			Assert.Equal(500 + Config.free_coins_amount, guest.Coins);
 			Assert.Equal((500 + Config.free_coins_amount).ToString(), GameController.Instance.coinsButton.label.text);
+			Assert.Equal(Config.free_coins_amount, (int)Assert.Single(Records("free_coin_award"))["currencyAward"]);
 		}
 
 		[Fact]

@@ -1,5 +1,6 @@
 extern alias server;
 using System.Linq;
+using System.Text.Json.Nodes;
 using PlayerStandIn;
 using UnityEngine;
 using Xunit;
@@ -47,7 +48,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void TheCoinShopShowsTheServersPacksAndCreditsTheTappedOneOnceTheServerHasTheReceipt()
+		public void TheCoinShopShowsTheServersPacksAndCreditsOnlyAPaidPurchaseOnceTheServerHasTheReceipt()
 		{
 			BootToMap();
 			Assert.True(Tap(GameController.Instance.coinsButton));
@@ -57,8 +58,14 @@ namespace Game.Tests
 			Assert.Equal(new[] { "buy_coins_1", "buy_coins_2", "buy_coins_3", "buy_coins_4", "buy_coins_5" }, packs.Select(b => b.extraIcon.spriteName).ToArray());
 			Assert.All(packs, b => Assert.StartsWith("$", b.price.text));
 
-			BillingStore.SetPaying(true);
 			Buy(packs[2]);
+			Assert.Empty(guest.Purchases);
+			Assert.Equal(500, guest.Coins);
+			Assert.Equal(500, UserController.Instance.Coins);
+
+			BillingStore.SetPaying(true);
+			Assert.True(Tap(GameController.Instance.coinsButton));
+			Buy(DialogsController.Instance.GetBuyExtraDialog().extraBoxes[2]);
 			Assert.EndsWith("/4", Assert.Single(guest.Purchases));
 			Assert.Equal(7500, guest.Coins);
 			Assert.Equal("7500", GameController.Instance.coinsButton.label.text);
@@ -127,16 +134,11 @@ namespace Game.Tests
 		public void TheCombinedShopBuysThePackOfTheCheckedBox()
 		{
 			BootToMap();
+			BillingStore.SetPaying(true);
 			BuyExtraDialog shop = OpenCombinedShop("coins");
 			Assert.True(shop.checkBoxes[0].value);
 			Assert.True(Tap(shop.extraBoxes[2]));
 			Assert.Equal(new[] { 2 }, Enumerable.Range(0, shop.checkBoxes.Length).Where(i => shop.checkBoxes[i].value).ToArray());
-			Buy(shop.button);
-			Assert.Equal(500, guest.Coins);
-
-			BillingStore.SetPaying(true);
-			shop = OpenCombinedShop("coins");
-			Assert.True(Tap(shop.extraBoxes[2]));
 			Buy(shop.button);
 			Assert.Equal(500 + 2600, guest.Coins);
 			shop = OpenCombinedShop("cash");
@@ -149,6 +151,29 @@ namespace Game.Tests
 			Assert.True(Tap(shop.extraBoxes[1]));
 			Buy(shop.button);
 			Assert.InRange(UnlimitedLeft(), 86400 - 60, 86400);
+		}
+
+		[Fact]
+		public void TheDailyBonusPaysTheDaysAmountOnceHoweverOftenOkIsTappedAndTheServerRecordsIt()
+		{
+			guest.LastLoginDay = Srv.ServerState.Now.Date.AddDays(-1);
+			guest.Consecutive = 1;
+			BootToMap();
+			Assert.True(Opened("DailyBonusDialog"));
+			Assert.Null(PlayerInput.Tap("DialogsPanel/FBloginDialog(Clone)/CloseButton"));
+			int bonus = int.Parse(Config.dailyBonus_returnDays.Split(',')[2]);
+
+			Assert.Null(PlayerInput.Tap("DialogsPanel/DailyBonusDialog(Clone)/OkButton"));
+			Assert.Null(PlayerInput.Tap("DialogsPanel/DailyBonusDialog(Clone)/OkButton"));
+			Engine.Run(1.5f);
+			Assert.False(Opened("DailyBonusDialog"));
+			Assert.Equal(500 + bonus, guest.Coins);
+			JsonNode record = Assert.Single(Records("daily_bonus_award"));
+			Assert.Equal("coins", (string)record["currencyType"]);
+			Assert.Equal(bonus, (int)record["currencyAward"]);
+			Assert.Equal("true", (string)record["isGuest"]);
+			Assert.Equal(UserController.Instance.deviceID.ToString(), (string)record["uid"]);
+			Assert.DoesNotContain(log, l => l.StartsWith("Warning: [HTTP.Request]"));
 		}
 
 		[Fact]

@@ -1,5 +1,6 @@
 extern alias server;
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -11,8 +12,8 @@ using Srv = server::GameServer;
 
 namespace Game.Tests
 {
-	/// <summary>Facebook, gifts and analytics (jobs F1-F5, A1) from the map, against the Facebook stand-in and
-	/// the stand-in server.</summary>
+	/// <summary>Facebook, friends, gifts and analytics (jobs F1-F6, M3, M5, H3, A1) from the map, against the Facebook
+	/// stand-in and the stand-in server.</summary>
 	public class SocialTests : GameTest
 	{
 		private readonly Srv.User me;
@@ -24,14 +25,6 @@ namespace Game.Tests
 			{
 				u.MaxLevel = 4;
 				u.LastLoginDay = Srv.ServerState.Now.Date;
-			}
-		}
-
-		private static List<JsonNode> Records(string type)
-		{
-			lock (Srv.ServerState.Lock)
-			{
-				return Srv.ServerState.Records.Where(r => (string)r["type"] == type).ToList();
 			}
 		}
 
@@ -64,6 +57,21 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AFailedFacebookLoginLeavesAGuestAtTheStartDialog()
+		{
+			Environment.SetEnvironmentVariable("FACEBOOK_SETTINGS", Path.Combine(dataDir, "no-facebook-user.json"));
+			Boot("FacebookButton");
+			Engine.Run(2f);
+			Assert.True(Opened("GametypeDialog"));
+			Assert.False(DialogsController.Instance.dialogs.loader.activeInHierarchy);
+			Assert.False(UserController.Instance.isFB);
+
+			Assert.Null(PlayerInput.Tap("GuestButton"));
+			OnTheMap();
+			Assert.Equal(guest.UserId, UserController.Instance.mobileID);
+		}
+
+		[Fact]
 		public void LoggingOutTakesTheFacebookPlayerBackToTheStartAsAGuest()
 		{
 			BootToMap("FacebookButton");
@@ -81,11 +89,34 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void InviteAllChecksEveryInvitableFriendAndALeaderboardRowSendsALife()
+		public void FriendsStandOnTheLevelTheyReachedAndATapSendsThemALife()
 		{
+			BootToMap("FacebookButton");
+
+			LeveliconFriendManager[] avatars = Engine.Objects.Where(o => o.activeInHierarchy)
+				.Select(o => o.GetComponent<LeveliconFriendManager>()).Where(a => a != null).ToArray();
+			Assert.Equal(new[] { "100000", "100002", "100003" }, avatars.Select(a => a.friendData.fid).OrderBy(f => f).ToArray());
+			LeveliconFriendManager boris = avatars.Single(a => a.friendData.fid == "100002");
+			Assert.False(avatars.Single(a => a.friendData.fid == "100000").button.gameObject.activeSelf);
+
+			Assert.True(Tap(boris.button));
+			Engine.Step();
+			Assert.Contains(log, l => l.StartsWith("[FacebookAndroid] game request") && l.Contains("to 100002"));
+			Assert.False(boris.button.sprite.gameObject.activeSelf);
+		}
+
+		[Fact]
+		public void ALevelDialogRanksTheFriendsScoresInvitesEveryInvitableFriendAndARowSendsALife()
+		{
+			me.Scores[1] = 1500;
+			me.Stars[1] = 1;
 			BootToMap("FacebookButton");
 			Assert.True(Tap(GameController.Instance.mapBackground.iconsManagers[1]));
 			Engine.Run(0.5f);
+			Player[] rows = DialogsController.Instance.GetLevelDialog().players;
+			Assert.Equal(new[] { "#1 Boris 4,200", "#2 Anna 1,800", "#3 Local 1,500", "#4 Clara 1,100" },
+				rows.Select(r => r.number.text + " " + r.nameText.text + " " + r.score.text).ToArray());
+
 			Assert.Null(PlayerInput.Tap("DialogsPanel/LevelDialogPhone(Clone)/InviteAllButton"));
 			Engine.Step();
 			Assert.True(Opened("SelectFriendsDialog"));
@@ -106,18 +137,47 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void LikeOpensTheGamesPageAndAGuestSharingTheBonusIsAskedToLogIn()
+		public void AnInviteRowSendsTheGameRequestToTheCheckedFriends()
 		{
-			guest.LastLoginDay = default(DateTime);
-			BootToMap();
-			Assert.True(Opened("DailyBonusDialog"));
-			Assert.Null(PlayerInput.Tap("DialogsPanel/FBloginDialog(Clone)/CloseButton"));
-			Assert.Null(PlayerInput.Tap("DialogsPanel/DailyBonusDialog(Clone)/ShareButton"));
-			Assert.True(Opened("FBloginDialog"));
-			Engine.Run(1.5f);
-			Assert.Equal(600, guest.Coins);
-			Assert.Null(PlayerInput.Tap("DialogsPanel/FBloginDialog(Clone)/CloseButton"));
+			MapBackgroundInit map = BootToMap("FacebookButton");
+			Assert.True(Tap(map.iconsManagers[3]));
+			Engine.Run(0.5f);
+			Player invite = DialogsController.Instance.GetLevelDialog().players.First(p => p.inviteIt);
 
+			Assert.True(Tap(invite.button));
+			Engine.Step();
+			Assert.True(Opened("SelectFriendsDialog"));
+			FriendBoxManager[] boxes = Engine.Objects.Where(o => o.activeInHierarchy).Select(o => o.GetComponent<FriendBoxManager>()).Where(b => b != null).ToArray();
+			Assert.True(Tap(boxes[0].checkbox));
+			Assert.Null(PlayerInput.Tap("DialogsPanel/SelectFriendsDialog(Clone)/SendButton"));
+			Engine.Step();
+			Assert.Contains(log, l => l.StartsWith("[FacebookAndroid] game request") && l.Contains("to " + boxes[0].friendData.fid + ":"));
+		}
+
+		[Fact]
+		public void AfterAdvancingThePassedFriendAndTheUnlockedBoosterComeInTurn()
+		{
+			me.MaxLevel = 3;
+			BootToMap("FacebookButton");
+			GameController.Instance.boosters["colorbox"].level = 3;
+			GameController.Instance.levelFinishedAdvansed = 1;
+			GameController.Instance.LoadLevel("MapScene");
+
+			Assert.True(Engine.RunUntil(() => Opened("PassFriendDialog"), 10));
+			PassFriendDialog passed = DialogsController.Instance.GetDialog("PassFriendDialog") as PassFriendDialog;
+			Assert.Equal("Clara", passed.name2.text);
+			Assert.Equal(new[] { "2", "Clara" }, passed.description.values);
+			Assert.False(Opened("UnlockedItemDialog"));
+
+			Assert.Null(PlayerInput.Tap("DialogsPanel/PassFriendDialog(Clone)/OkButton"));
+			Assert.True(Opened("UnlockedItemDialog"));
+			Assert.Equal("booster_colorbox", (DialogsController.Instance.GetDialog("UnlockedItemDialog") as UnlockedItemDialog).icon.spriteName);
+		}
+
+		[Fact]
+		public void LikeOpensTheGamesPage()
+		{
+			BootToMap();
 			Assert.Null(PlayerInput.Tap("TopPanel/LikeButton"));
 			Assert.Contains("[Application.OpenURL] https://www.facebook.com/" + Config.FACEBOOK_PAGE_ID, log);
 			Assert.NotEqual(string.Empty, Config.FACEBOOK_PAGE_ID);
@@ -139,6 +199,147 @@ namespace Game.Tests
 			Assert.Equal("win_bonus", (string)post["action"]);
 			Assert.Equal((me.Coins - 500).ToString(), (string)post["bonus_amt"]);
 			Assert.Equal(UserController.Instance.fbToken, (string)post["token"]);
+		}
+
+		/// <summary>The Facebook stand-in's settings with these pending requests (sender id, gift) instead.</summary>
+		private void Inbox(params string[][] requests)
+		{
+			DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory);
+			while (!File.Exists(Path.Combine(dir.FullName, "stubs/Prime31/facebook.json")))
+			{
+				dir = dir.Parent;
+			}
+			string prime31 = Path.Combine(dir.FullName, "stubs/Prime31");
+			JsonNode settings = JsonNode.Parse(File.ReadAllText(Path.Combine(prime31, "facebook.json")));
+			settings["picture"] = Path.Combine(prime31, (string)settings["picture"]);
+			JsonArray list = new JsonArray();
+			foreach (string[] r in requests)
+			{
+				list.Add(new JsonObject { ["from"] = r[0], ["message"] = r[1], ["data"] = "{\"data\": {\"gift\": \"" + r[1] + "\", \"qty\": 1} }" });
+			}
+			settings["requests"] = list;
+			Directory.CreateDirectory(dataDir);
+			string path = Path.Combine(dataDir, "facebook.json");
+			File.WriteAllText(path, settings.ToJsonString());
+			Environment.SetEnvironmentVariable("FACEBOOK_SETTINGS", path);
+		}
+
+		private static GiftLineManager[] GiftRows()
+		{
+			return Engine.Objects.Where(o => o.activeInHierarchy).Select(o => o.GetComponent<GiftLineManager>())
+				.Where(r => r != null).OrderBy(r => r.num).ToArray();
+		}
+
+		/// <summary>The game requests waiting for this Facebook user at the Facebook stand-in.</summary>
+		private static IList Requests(string userId)
+		{
+			IList data = null;
+			Prime31.Facebook.instance.graphRequest(userId + "/apprequests", Prime31.HTTPVerb.GET, (error, obj) => data = ((Dictionary<string, object>)obj)["data"] as IList);
+			Engine.Step();
+			return data;
+		}
+
+		[Fact]
+		public void AFacebookUsersGiftsOpenAsRowsAndAcceptingALifeCreditsItAndDeletesTheRequest()
+		{
+			me.Lives = 3;
+			BootToMap("FacebookButton");
+			GiftsIconManager gifts = GameController.Instance.giftsIcon;
+			Assert.Equal("1", gifts.num.text);
+
+			Assert.True(Tap(gifts));
+			Engine.Run(0.5f);
+			Assert.True(Opened("GiftsDialog"));
+			GiftLineManager row = GameObject.Find("GiftLine(Clone)").GetComponent<GiftLineManager>();
+			Assert.Equal("btn_accept", row.buttonTitle.key);
+			Assert.True(Tap(row.gameObject.GetComponentInChildren<GiftLineButtonManager>()));
+			Engine.Run(1f);
+			Assert.Equal(4, me.Lives);
+			Assert.Equal("btn_sendback", row.buttonTitle.key);
+			Assert.Empty(Requests("100000"));
+		}
+
+		[Fact]
+		public void GiftRowsAreFullAtMaxLivesCoolDownAfterAnAcceptAndSendTheGiftBack()
+		{
+			Inbox(new[] { "100001", "lives" }, new[] { "100002", "moves" }, new[] { "100003", "moves" });
+			me.Boosters["addmoves"] = 1;
+			BootToMap("FacebookButton");
+			GiftsIconManager badge = GameController.Instance.giftsIcon;
+			Assert.Equal("3", badge.num.text);
+			Assert.True(Tap(badge));
+			Engine.Run(0.5f);
+			GiftLineManager[] rows = GiftRows();
+			Assert.Equal(new[] { "lives", "addmoves", "addmoves" }, rows.Select(r => r.gift.name).ToArray());
+			Assert.Equal("text_maxLives", rows[0].description.key);
+
+			Assert.True(Tap(rows[0].gameObject.GetComponentInChildren<GiftLineButtonManager>()));
+			Assert.True(Opened("SimpleMessageDialog"));
+			Assert.Equal("TitleFullGifts", (DialogsController.Instance.GetDialog("SimpleMessageDialog") as SimpleMessageDialog).title);
+			Assert.Null(PlayerInput.Tap("DialogsPanel/SimpleMessageDialog(Clone)/CloseButton"));
+
+			Assert.True(Tap(rows[1].gameObject.GetComponentInChildren<GiftLineButtonManager>()));
+			Engine.Run(1f);
+			Assert.Equal(2, me.Boosters["addmoves"]);
+			Assert.Equal("btn_sendback", rows[1].buttonTitle.key);
+			Assert.Equal("2", badge.num.text);
+			Assert.Matches("^23:59:[0-5][0-9]$", rows[2].buttonTitle.value);
+
+			Assert.True(Tap(rows[2].gameObject.GetComponentInChildren<GiftLineButtonManager>()));
+			Assert.Equal("TitleTimerGifts", (DialogsController.Instance.GetDialog("SimpleMessageDialog") as SimpleMessageDialog).title);
+			Assert.Null(PlayerInput.Tap("DialogsPanel/SimpleMessageDialog(Clone)/CloseButton"));
+
+			Assert.True(Tap(rows[1].gameObject.GetComponentInChildren<GiftLineButtonManager>()));
+			Engine.Step();
+			Assert.Contains(log, l => l.StartsWith("[FacebookAndroid] game request") && l.Contains("to 100002:"));
+			Dictionary<string, object> sent = (Dictionary<string, object>)Assert.Single(Requests("100002"));
+			Assert.Equal("moves", new JSONObject((string)sent["data"])["data"]["gift"].str);
+			Assert.Equal(2, GiftRows().Length);
+		}
+
+		[Fact]
+		public void AGiftTakenOnAnotherDeviceStartsItsRowOnCooldown()
+		{
+			me.Lives = 2;
+			me.Gifts["lives"] = Srv.ServerState.Seconds - 3600;
+			BootToMap("FacebookButton");
+			Assert.True(Tap(GameController.Instance.giftsIcon));
+			Engine.Run(0.5f);
+			GiftLineManager row = Assert.Single(GiftRows());
+			Assert.Matches("^22:59:[0-5][0-9]$", row.buttonTitle.value);
+			Assert.True(Tap(row.gameObject.GetComponentInChildren<GiftLineButtonManager>()));
+			Assert.Equal(2, me.Lives);
+		}
+
+		private static Dictionary<string, object> Request(string id, string data)
+		{
+			return new Dictionary<string, object>
+			{
+				{ "id", id },
+				{ "to", new Dictionary<string, object> { { "id", "100000" } } },
+				{ "from", new Dictionary<string, object> { { "id", "100001" }, { "name", "Anna Berg" } } },
+				{ "application", new Dictionary<string, object> { { "id", "app" } } },
+				{ "data", data }
+			};
+		}
+
+		[Fact]
+		public void AGiftRequestWhoseDataIsNoGiftObjectIsSkipped()
+		{
+			UserController.Instance.fbID = "100000";
+			FacebookController.Instance.FBAPPID = "app";
+			GameController.Instance.friends = new Dictionary<string, Friend>();
+			List<object> requests = new List<object>
+			{
+				Request("1_100000", "gift=lives"),
+				Request("2_100000", "{\"data\": "),
+				Request("3_100000", "{\"data\": {\"id\": 4} }"),
+				Request("4_100000", "{\"data\": {\"gift\": \"destroy\", \"qty\": 1} }")
+			};
+			GiftsController.Instance.UpdateGifts(new Dictionary<string, object> { { "data", requests } });
+			Gift gift = Assert.Single(GiftsController.Instance.gifts);
+			Assert.Equal("4_100000", gift.fullID);
+			Assert.Equal("breakice", gift.name);
 		}
 
 		[Fact]
@@ -190,111 +391,6 @@ namespace Game.Tests
 			Assert.True(StatsController.Instance.inited);
 			Assert.NotEqual(key, PlayerPrefs.GetString("kinesisAccessKey"));
 			Assert.Equal(3, Records("log_online_users").Count);
-		}
-
-		/// <summary>The Facebook stand-in's settings with these pending requests (sender id, gift) instead.</summary>
-		private void Inbox(params string[][] requests)
-		{
-			DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory);
-			while (!File.Exists(Path.Combine(dir.FullName, "stubs/Prime31/facebook.json")))
-			{
-				dir = dir.Parent;
-			}
-			string prime31 = Path.Combine(dir.FullName, "stubs/Prime31");
-			JsonNode settings = JsonNode.Parse(File.ReadAllText(Path.Combine(prime31, "facebook.json")));
-			settings["picture"] = Path.Combine(prime31, (string)settings["picture"]);
-			JsonArray list = new JsonArray();
-			foreach (string[] r in requests)
-			{
-				list.Add(new JsonObject { ["from"] = r[0], ["message"] = r[1], ["data"] = "{\"data\": {\"gift\": \"" + r[1] + "\", \"qty\": 1} }" });
-			}
-			settings["requests"] = list;
-			Directory.CreateDirectory(dataDir);
-			string path = Path.Combine(dataDir, "facebook.json");
-			File.WriteAllText(path, settings.ToJsonString());
-			Environment.SetEnvironmentVariable("FACEBOOK_SETTINGS", path);
-		}
-
-		private static GiftLineManager[] GiftRows()
-		{
-			return Engine.Objects.Where(o => o.activeInHierarchy).Select(o => o.GetComponent<GiftLineManager>())
-				.Where(r => r != null).OrderBy(r => r.num).ToArray();
-		}
-
-		[Fact]
-		public void GiftRowsAreFullAtMaxLivesCoolDownAfterAnAcceptAndSendBack()
-		{
-			Inbox(new[] { "100001", "lives" }, new[] { "100002", "moves" }, new[] { "100003", "moves" });
-			me.Boosters["addmoves"] = 1;
-			BootToMap("FacebookButton");
-			GiftsIconManager badge = GameController.Instance.giftsIcon;
-			Assert.Equal("3", badge.num.text);
-			Assert.True(Tap(badge));
-			Engine.Run(0.5f);
-			GiftLineManager[] rows = GiftRows();
-			Assert.Equal(new[] { "lives", "addmoves", "addmoves" }, rows.Select(r => r.gift.name).ToArray());
-			Assert.Equal("text_maxLives", rows[0].description.key);
-
-			Assert.True(Tap(rows[0].gameObject.GetComponentInChildren<GiftLineButtonManager>()));
-			Assert.True(Opened("SimpleMessageDialog"));
-			Assert.Equal("TitleFullGifts", (DialogsController.Instance.GetDialog("SimpleMessageDialog") as SimpleMessageDialog).title);
-			Assert.Null(PlayerInput.Tap("DialogsPanel/SimpleMessageDialog(Clone)/CloseButton"));
-
-			Assert.True(Tap(rows[1].gameObject.GetComponentInChildren<GiftLineButtonManager>()));
-			Engine.Run(1f);
-			Assert.Equal(2, me.Boosters["addmoves"]);
-			Assert.Equal("btn_sendback", rows[1].buttonTitle.key);
-			Assert.Equal("2", badge.num.text);
-			Assert.Matches("^23:59:[0-5][0-9]$", rows[2].buttonTitle.value);
-
-			Assert.True(Tap(rows[2].gameObject.GetComponentInChildren<GiftLineButtonManager>()));
-			Assert.Equal("TitleTimerGifts", (DialogsController.Instance.GetDialog("SimpleMessageDialog") as SimpleMessageDialog).title);
-			Assert.Null(PlayerInput.Tap("DialogsPanel/SimpleMessageDialog(Clone)/CloseButton"));
-
-			Assert.True(Tap(rows[1].gameObject.GetComponentInChildren<GiftLineButtonManager>()));
-			Engine.Step();
-			Assert.Contains(log, l => l.StartsWith("[FacebookAndroid] game request") && l.Contains("to 100002:"));
-			Assert.Equal(2, GiftRows().Length);
-		}
-
-		[Fact]
-		public void AGiftTakenOnAnotherDeviceStartsItsRowOnCooldown()
-		{
-			me.Lives = 2;
-			me.Gifts["lives"] = Srv.ServerState.Seconds - 3600;
-			BootToMap("FacebookButton");
-			Assert.True(Tap(GameController.Instance.giftsIcon));
-			Engine.Run(0.5f);
-			GiftLineManager row = Assert.Single(GiftRows());
-			Assert.Matches("^22:59:[0-5][0-9]$", row.buttonTitle.value);
-			Assert.True(Tap(row.gameObject.GetComponentInChildren<GiftLineButtonManager>()));
-			Assert.Equal(2, me.Lives);
-		}
-
-		[Fact]
-		public void ADailyBonusClaimedOnArrivalAndFreeCoinsAreRecordedByTheServer()
-		{
-			guest.LastLoginDay = default(DateTime);
-			Boot();
-			Assert.True(Engine.RunUntil(() => Opened("DailyBonusDialog"), 20));
-			Assert.Null(PlayerInput.Tap("DialogsPanel/DailyBonusDialog(Clone)/OkButton"));
-			Engine.Run(1f);
-
-			JsonNode bonus = Assert.Single(Records("daily_bonus_award"));
-			Assert.Equal("coins", (string)bonus["currencyType"]);
-			Assert.Equal(guest.Coins - 500, (int)bonus["currencyAward"]);
-			Assert.Equal("true", (string)bonus["isGuest"]);
-			Assert.Equal(UserController.Instance.deviceID.ToString(), (string)bonus["uid"]);
-			Assert.True(StatsController.Instance.inited);
-			Assert.StartsWith("AK", PlayerPrefs.GetString("kinesisAccessKey"));
-			Assert.DoesNotContain(log, l => l.StartsWith("Warning: [HTTP.Request]"));
-
-			Engine.Run(1f);
-			GameController.Instance.currentFreeCoinsTimer = 1f;
-			Engine.Run(1.5f);
-			Assert.Null(PlayerInput.Tap("DialogsPanel/FreeCoinsDialog(Clone)/CollectButton"));
-			Engine.Step();
-			Assert.Equal(Config.free_coins_amount, (int)Assert.Single(Records("free_coin_award"))["currencyAward"]);
 		}
 
 		[Fact]

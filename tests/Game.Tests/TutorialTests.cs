@@ -197,6 +197,7 @@ namespace Game.Tests
 			int colour = Board.GetJewelByFieldId(77).visualType;
 			List<Jewel> ofThatColour = new List<Jewel>(Board.jewels.Values).FindAll(j => j.jewelType == JewelTypes.standart && j.visualType == colour);
 			Assert.True(ofThatColour.Count > 10);
+			Assert.Equal(500, UserController.Instance.Coins);
 
 			Assert.Null(PlayerInput.Drag("tutorial3Boxes", 0f, -10f));
 			Assert.True(Engine.RunUntil(Settled, 20f));
@@ -214,6 +215,8 @@ namespace Game.Tests
 			Engine.Run(0.5f);
 			Assert.Null(PlayerInput.Tap("TutorialCircle"));
 			Engine.Run(1f);
+			Assert.Equal("2", DialogsController.Instance.GetLevelDialog().levelNumber.text);
+			Assert.False(DialogsController.Instance.dialogs.prelevelTutorial.gameObject.activeSelf);
 			Assert.Null(PlayerInput.Tap("PlayButton"));
 			Assert.True(Engine.RunUntil(LevelReady, 60f));
 			Engine.Run(0.5f);
