@@ -101,6 +101,21 @@ namespace Game.Tests
 			}
 		}
 
+		protected static LevelMap Board
+		{
+			get { return JewelsController.Instance.levelMap; }
+		}
+
+		/// <summary>Loads LevelScene on this level (the client's copy of it) and waits until it is playable.</summary>
+		protected static void PlayLevel(Level level)
+		{
+			GameController.Instance.levels[level.id] = level;
+			GameController.Instance.startLevel = level.id;
+			GameController.Instance.LoadLevel("LevelScene");
+			Engine.Run(0.5f);
+			Assert.True(Engine.RunUntil(LevelReady, 30f));
+		}
+
 		protected static bool LevelReady()
 		{
 			return Application.loadedLevelName == "LevelScene" && GameObject.Find("GameLevelController") != null

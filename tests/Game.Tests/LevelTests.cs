@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Text.Json.Nodes;
 using PlayerStandIn;
 using UnityEngine;
 using Xunit;
@@ -20,11 +21,6 @@ namespace Game.Tests
 			Assert.True(Engine.RunUntil(LevelReady, 60f));
 		}
 
-		private static LevelMap Board
-		{
-			get { return JewelsController.Instance.levelMap; }
-		}
-
 		/// <summary>Plays the given board as level <paramref name="id"/> (the client's copy of it).</summary>
 		private static void Play(string layout, string colours, int moves = 20, int id = 90)
 		{
@@ -36,11 +32,7 @@ namespace Game.Tests
 			level.key = "1";
 			level.layout = layout;
 			level.layoutTutor = colours;
-			GameController.Instance.levels[id] = level;
-			GameController.Instance.startLevel = id;
-			GameController.Instance.LoadLevel("LevelScene");
-			Engine.Run(0.5f);
-			Assert.True(Engine.RunUntil(LevelReady, 30f));
+			PlayLevel(level);
 		}
 
 		private static Jewel At(int x, int y)
@@ -52,6 +44,13 @@ namespace Game.Tests
 		private static void Drag(int x, int y, float dx, float dy)
 		{
 			Assert.Null(PlayerInput.Drag("Jewel" + Board.GetFieldByCoordinates(x, y).JewelId(), dx, dy));
+		}
+
+		private static void SpendTheLastMove()
+		{
+			Play(Grid5, Colours, 1);
+			Drag(2, 2, 10f, 0f);
+			Assert.True(Engine.RunUntil(() => DialogsController.Instance.IsDialogOpened("BuyMovesDialog(Clone)"), 10f));
 		}
 
 		private static string Label(string path)
@@ -133,18 +132,13 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void FourInARowMakesABombOnTheSwappedCell()
+		public void FourInARowMakesABombAStraightFiveAColourBoxAndAnLAStarBomb()
 		{
 			Play(Grid5, "1 2 3 1 2,3 4 5 3 4,1 1 2 1 5,4 5 1 4 3,2 3 4 5 1");
 			Drag(2, 2, 0f, -10f);
 			Engine.Run(0.3f);
 			Assert.True(At(2, 2).bomb);
 			Assert.Equal("jewel1_bomb", At(2, 2).jManager.sprite.spriteName);
-		}
-
-		[Fact]
-		public void StraightFiveMakesAColourBoxAndAnLMakesAStarBomb()
-		{
 			Play(Grid5, "1 2 3 1 2,3 4 5 3 4,1 1 2 1 1,4 5 1 4 3,2 3 4 5 2");
 			Drag(2, 2, 0f, -10f);
 			Engine.Run(0.3f);
@@ -153,19 +147,6 @@ namespace Game.Tests
 			Drag(3, 2, -10f, 0f);
 			Engine.Run(0.3f);
 			Assert.Contains(Board.jewels.Values, j => j.fiery);
-		}
-
-		[Fact]
-		public void ColourBoxSwappedClearsThatColour()
-		{
-			Play(Grid5, Colours);
-			JewelsController.Instance.ConvertJewelToColorbox(At(2, 2));
-			Drag(2, 2, 0f, 10f);
-			Engine.Run(0.25f);
-			Assert.Equal("19", Label("MovesCounter/label"));
-			Engine.Run(1f);
-			Assert.DoesNotContain(Board.jewels.Values, j => j.jewelType == JewelTypes.colorbox);
-			Assert.True(Engine.RunUntil(() => JewelsController.Instance.allowPlayerSwap, 10f));
 		}
 
 		[Fact]
@@ -202,16 +183,18 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void OutOfMovesOffersMovesAndGivingUpFailsTheLevel()
+		public void OutOfMovesOffersMovesAndGivingUpFailsTheLevelAsRecorded()
 		{
-			Play(Grid5, Colours, 1);
-			Drag(2, 2, 10f, 0f);
-			Assert.True(Engine.RunUntil(() => DialogsController.Instance.IsDialogOpened("BuyMovesDialog(Clone)"), 10f));
+			SpendTheLastMove();
 			Assert.False(GameLevelController.Instance.touchAllowed);
 			Assert.Null(PlayerInput.Tap("FinishButton"));
 			Assert.Equal("fail", GameController.Instance.levelFinishedStatus);
 			Assert.Equal(0, GameController.Instance.levelFinishedStars);
 			Assert.True(Engine.RunUntil(() => GameObject.Find("GameOver") != null, 2f));
+			Engine.Run(1f);
+			JsonNode fail = Assert.Single(Records("fail_reason"));
+			Assert.Equal("moves", (string)fail["fail_id"]);
+			Assert.Equal(90, (int)fail["level_id"]);
 		}
 
 		[Fact]
@@ -227,9 +210,7 @@ namespace Game.Tests
 		[Fact]
 		public void BoughtMovesLetThePlayGoOn()
 		{
-			Play(Grid5, Colours, 1);
-			Drag(2, 2, 10f, 0f);
-			Assert.True(Engine.RunUntil(() => DialogsController.Instance.IsDialogOpened("BuyMovesDialog(Clone)"), 10f));
+			SpendTheLastMove();
 			Assert.Equal(1, GameController.Instance.boosters["addmoves"].userCount);
 			Assert.Null(PlayerInput.Tap("PurchaseButton"));
 			Assert.True(Engine.RunUntil(() => GameLevelController.Instance.touchAllowed, 5f));
@@ -252,6 +233,10 @@ namespace Game.Tests
 			Assert.DoesNotContain(target, Board.jewels.Values);
 			Assert.True(Engine.RunUntil(() => JewelsController.Instance.allowPlayerSwap, 10f));
 			Engine.Run(1f);
+			JsonNode helper = Assert.Single(Records("helper"));
+			Assert.Equal("bomb", (string)helper["helper_id"]);
+			Assert.Equal("false", (string)helper["afterPurchase"]);
+			Assert.Equal(0, (int)helper["currencyCost"]);
 			int coins = UserController.Instance.Coins;
 			Assert.Null(PlayerInput.Tap("Booster_bomb"));
 			Assert.True(DialogsController.Instance.IsDialogOpened("BuyBoosterDialog(Clone)"));
@@ -274,7 +259,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void MatchedBombClearsAroundItAndMatchedStarBombClearsItsRowAndColumn()
+		public void AMatchedBombClearsAroundItAStarBombItsRowAndColumnAndASwappedColourBoxItsColour()
 		{
 			Play(Grid5, Colours);
 			JewelsController.Instance.ConvertJewelToBomb(At(0, 2));
@@ -294,6 +279,15 @@ namespace Game.Tests
 			Assert.True(Engine.RunUntil(() => JewelsController.Instance.allowPlayerSwap, 10f));
 			Assert.All(crossed, j => Assert.DoesNotContain(j, Board.jewels.Values));
 			Assert.Contains(far, Board.jewels.Values);
+
+			Play(Grid5, Colours);
+			JewelsController.Instance.ConvertJewelToColorbox(At(2, 2));
+			Drag(2, 2, 0f, 10f);
+			Engine.Run(0.25f);
+			Assert.Equal("19", Label("MovesCounter/label"));
+			Engine.Run(1f);
+			Assert.DoesNotContain(Board.jewels.Values, j => j.jewelType == JewelTypes.colorbox);
+			Assert.True(Engine.RunUntil(() => JewelsController.Instance.allowPlayerSwap, 10f));
 		}
 
 		[Fact]
@@ -307,20 +301,6 @@ namespace Game.Tests
 			}
 			Assert.True(Engine.RunUntil(() => JewelsController.Instance.lastIdAdded >= lastId + Board.fieldsForWeapon, 10f));
 			Assert.True(Engine.RunUntil(() => JewelsController.Instance.allowPlayerSwap, 10f));
-		}
-
-		[Fact]
-		public void ClosingTheLessonThatStopsTheClockStartsItAgain()
-		{
-			Play(Grid5, Colours, 20, 91);
-			Engine.Run(0.5f);
-			Assert.Null(PlayerInput.Tap("Tutorials"));
-			Engine.Run(3f);
-			Assert.Equal(0f, Time.timeScale);
-			Assert.Null(PlayerInput.Tap("Tutorials"));
-			Engine.Step();
-			Engine.Step();
-			Assert.Equal(1f, Time.timeScale);
 		}
 
 		[Fact]
@@ -348,20 +328,6 @@ namespace Game.Tests
 			Assert.Same(iced, At(0, 1));
 			Assert.Null(At(0, 2));
 			Assert.NotNull(At(1, 2));
-		}
-
-		[Fact]
-		public void StarBombLessonCirclesTheBombsThatFlewIn()
-		{
-			GameController.Instance.starBombBoost = true;
-			Play("o o o o o o,o o o o o o,o o o o o o,o o o o o o,o o o o o o,o o o o o o", null, 20, 26);
-			Engine.Run(3f);
-			int circles = 0;
-			foreach (TutorialCircleManager c in GameObject.Find("Tutorials").GetComponentsInChildren<TutorialCircleManager>())
-			{
-				circles += c.actionStep == "close" ? 1 : 0;
-			}
-			Assert.Equal(3, circles);
 		}
 	}
 }

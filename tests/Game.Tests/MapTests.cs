@@ -2,6 +2,7 @@ extern alias server;
 using System;
 using System.IO;
 using System.Linq;
+using System.Text.Json.Nodes;
 using PlayerStandIn;
 using UnityEngine;
 using Xunit;
@@ -142,12 +143,12 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void APrelevelBoosterIsPaidInCoinsShownOnTheHudAndArmedForTheLevel()
+		public void APrelevelBoosterIsPaidInCoinsShownOnTheHudArmedForTheLevelAndRecordedWithItsStart()
 		{
 			guest.Boosters["colorbox"] = 0;
 			MapBackgroundInit map = BootToMap();
 			GameController.Instance.boosters["colorbox"].level = 3;
-			Tap(map.iconsManagers[3]);
+			Assert.True(Tap(map.iconsManagers[3]));
 			Engine.Step();
 			LevelDialog dialog = DialogsController.Instance.GetLevelDialog();
 			Assert.False(Tap(dialog.starBombBooster));
@@ -163,6 +164,12 @@ namespace Game.Tests
 			Assert.True(Engine.RunUntil(() => GameLevelController.Instance.inited, 10));
 			Engine.Run(4f);
 			Assert.NotEqual(-1, JewelsController.Instance.levelMap.GetFieldIdWithColorBox());
+			Assert.Equal(3, (int)Assert.Single(Records("attempts"))["level_id"]);
+			JsonNode helper = Assert.Single(Records("helper"));
+			Assert.Equal("colorbox", (string)helper["helper_id"]);
+			Assert.Equal(200, (int)helper["currencyCost"]);
+			Assert.False((bool)helper["afterPurchase"]);
+			Assert.Equal(3, (int)helper["level_id"]);
 		}
 
 		[Fact]
@@ -248,7 +255,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void ALongPressOnTheTrophiesButtonShowsItsTooltipInsteadOfOpening()
+		public void TheTrophiesButtonShowsItsTooltipOnALongPressAndOnATapTheDialogThatPagesBySwipe()
 		{
 			BootToMap();
 			GameObject button = GameObject.Find("TrophiesButton");
@@ -259,12 +266,7 @@ namespace Game.Tests
 			button.SendMessage("OnPress", false);
 			button.SendMessage("OnClick");
 			Assert.False(Opened("TrophiesDialog"));
-		}
 
-		[Fact]
-		public void TheTrophiesDialogPagesBySwipe()
-		{
-			BootToMap();
 			Assert.Null(PlayerInput.Tap("TrophiesButton"));
 			Engine.Run(1f);
 			TrophiesDialog trophies = DialogsController.Instance.GetDialog("TrophiesDialog") as TrophiesDialog;

@@ -392,42 +392,5 @@ namespace Game.Tests
 			Assert.NotEqual(key, PlayerPrefs.GetString("kinesisAccessKey"));
 			Assert.Equal(3, Records("log_online_users").Count);
 		}
-
-		[Fact]
-		public void ALevelStartIsRecordedOnceWithItsBoostersAndGivingUpAsAFail()
-		{
-			guest.Boosters["colorbox"] = 0;
-			guest.Boosters["bomb"] = 1;
-			BootToMap();
-			GameController.Instance.boosters["colorbox"].level = 3;
-			GameController.Instance.boosters["bomb"].level = 3;
-			Assert.True(Tap(GameController.Instance.mapBackground.iconsManagers[3]));
-			Engine.Step();
-			Assert.Null(PlayerInput.Tap("DialogsPanel/LevelDialogPhone(Clone)/ColorBoxBooster"));
-			Assert.Null(PlayerInput.Tap("DialogsPanel/LevelDialogPhone(Clone)/PlayButton"));
-			Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "LevelScene" && GameLevelController.Instance.inited, 10));
-			Engine.Run(2f);
-
-			JsonNode attempt = Assert.Single(Records("attempts"));
-			Assert.Equal(3, (int)attempt["level_id"]);
-			JsonNode helper = Assert.Single(Records("helper"));
-			Assert.Equal("colorbox", (string)helper["helper_id"]);
-			Assert.Equal(GameController.Instance.boosters["colorbox"].coinsPrice, (int)helper["currencyCost"]);
-			Assert.False((bool)helper["afterPurchase"]);
-			Assert.Equal(3, (int)helper["level_id"]);
-
-			Assert.Null(PlayerInput.Tap("Booster_bomb"));
-			Engine.Step();
-			JsonNode bomb = Records("helper").Last();
-			Assert.Equal("bomb", (string)bomb["helper_id"]);
-			Assert.Equal("false", (string)bomb["afterPurchase"]);
-			Assert.Equal(0, (int)bomb["currencyCost"]);
-
-			GameLevelController.Instance.DoLevelFinish();
-			Engine.Step();
-			JsonNode fail = Assert.Single(Records("fail_reason"));
-			Assert.Equal("moves", (string)fail["fail_id"]);
-			Assert.Equal(3, (int)fail["level_id"]);
-		}
 	}
 }

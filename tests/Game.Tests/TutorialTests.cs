@@ -48,11 +48,7 @@ namespace Game.Tests
 		{
 			Level level = GameController.Instance.GetLevel(1);
 			level.id = id;
-			GameController.Instance.levels[id] = level;
-			GameController.Instance.startLevel = id;
-			GameController.Instance.LoadLevel("LevelScene");
-			Engine.Run(0.5f);
-			Assert.True(Engine.RunUntil(LevelReady, 30f));
+			PlayLevel(level);
 		}
 
 		private static string Hint()
@@ -74,11 +70,6 @@ namespace Game.Tests
 		private static TutorialIngameBoxesManager Box(string name)
 		{
 			return GameObject.Find(name).GetComponent<TutorialIngameBoxesManager>();
-		}
-
-		private static LevelMap Board
-		{
-			get { return JewelsController.Instance.levelMap; }
 		}
 
 		private static int Colour(int x, int y)
@@ -314,6 +305,36 @@ namespace Game.Tests
 			Assert.Equal(stock, GameController.Instance.boosters["bomb"].userCount);
 			Assert.Equal("20", Moves());
 			AssertPlayable();
+		}
+
+		[Fact]
+		public void StarBombLessonCirclesTheBombsThatFlewIn()
+		{
+			BootAt(1);
+			GameController.Instance.starBombBoost = true;
+			PlayAs(26);
+			Engine.Run(3f);
+			int circles = 0;
+			foreach (TutorialCircleManager c in GameObject.Find("Tutorials").GetComponentsInChildren<TutorialCircleManager>())
+			{
+				circles += c.actionStep == "close" ? 1 : 0;
+			}
+			Assert.Equal(3, circles);
+		}
+
+		[Fact]
+		public void ClosingTheLessonThatStopsTheClockStartsItAgain()
+		{
+			BootAt(1);
+			PlayAs(91);
+			Engine.Run(0.5f);
+			Assert.Null(PlayerInput.Tap("Tutorials"));
+			Engine.Run(3f);
+			Assert.Equal(0f, Time.timeScale);
+			Assert.Null(PlayerInput.Tap("Tutorials"));
+			Engine.Step();
+			Engine.Step();
+			Assert.Equal(1f, Time.timeScale);
 		}
 
 		[Fact]
