@@ -64,7 +64,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void AnAmfCallWithoutAnAnswerOrRefusedOnTheMapOpensTheConnectionDialogWhichRestartsTheBoot()
+		public void AnUnansweredOrRefusedCallOnTheMapOpensTheConnectionDialogWhoseRetryRestartsTheBoot()
 		{
 			guest.MaxLevel = 2;
 			BootToMap();

@@ -50,7 +50,7 @@ namespace Game.Tests
 		{
 			Play(Grid5, Colours, 1);
 			Drag(2, 2, 10f, 0f);
-			Assert.True(Engine.RunUntil(() => DialogsController.Instance.IsDialogOpened("BuyMovesDialog(Clone)"), 10f));
+			Assert.True(Engine.RunUntil(() => Opened("BuyMovesDialog"), 10f));
 		}
 
 		private static string Label(string path)
@@ -71,7 +71,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void LayoutGivesHolesLocksIceBlocksAndKeyParts()
+		public void TheLayoutShowsHolesLocksIceBlocksAndKeyParts()
 		{
 			Play("- o / k,o x * o,# o k o", "- 1 2 k,3 4 5 1,# 2 k 3");
 			Assert.NotNull(GameObject.Find("LevelBackground/BackgroundSprite").GetComponent<UITexture>().mainTexture);
@@ -89,7 +89,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void SwapWithoutMatchGoesBack()
+		public void ASwapWithoutAMatchGoesBackAndSpendsNoMove()
 		{
 			Play(Grid5, Colours);
 			int a = At(0, 0).jManager.jewelId, b = At(1, 0).jManager.jewelId;
@@ -102,7 +102,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void SwapMakingThreeSpendsAMoveScoresAndRefills()
+		public void ASwapMakingThreeSpendsAMoveScoresWithAFlyingLabelAndRefills()
 		{
 			Play(Grid5, Colours);
 			Jewel above = At(1, 1);
@@ -132,6 +132,18 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void IceDoesNotFallAndHoldsUpTheRefillBelowIt()
+		{
+			Play("o o o o o,* o o o o,o o o o o,o o o o o,o o o o o", Colours);
+			Jewel iced = At(0, 1);
+			Drag(2, 2, 10f, 0f);
+			Assert.True(Engine.RunUntil(() => JewelsController.Instance.allowPlayerSwap, 10f));
+			Assert.Same(iced, At(0, 1));
+			Assert.Null(At(0, 2));
+			Assert.NotNull(At(1, 2));
+		}
+
+		[Fact]
 		public void FourInARowMakesABombAStraightFiveAColourBoxAndAnLAStarBomb()
 		{
 			Play(Grid5, "1 2 3 1 2,3 4 5 3 4,1 1 2 1 5,4 5 1 4 3,2 3 4 5 1");
@@ -147,115 +159,6 @@ namespace Game.Tests
 			Drag(3, 2, -10f, 0f);
 			Engine.Run(0.3f);
 			Assert.Contains(Board.jewels.Values, j => j.fiery);
-		}
-
-		[Fact]
-		public void IdleBoardShowsAHintABoardWithoutMovesIsReshuffledAndKeyPartsGlow()
-		{
-			Play(Grid5, Colours);
-			Engine.Run(7f);
-			Assert.NotNull(JewelsController.Instance.hintJewelIds);
-			Assert.Equal(3, JewelsController.Instance.hintJewelIds.Count);
-			Play("o o k,o o o,o o #", "1 2 k,3 4 3,1 2 #");
-			string colours = "";
-			foreach (Field f in Board.fields)
-			{
-				Jewel j = Board.GetJewelById(f.JewelId(), true);
-				colours += j != null && j.jewelType == JewelTypes.standart ? j.visualType.ToString() : "";
-			}
-			Assert.NotEqual("1234312", colours);
-			Jewel key = At(2, 0);
-			Assert.True(Engine.RunUntil(() => key.jManager.GetComponent<iTween>() != null, 20f));
-		}
-
-		[Fact]
-		public void KeyPartAtTheBottomFinishesTheLevelEvenWithMoreMovesThanJewels()
-		{
-			Play("o o o o o,o o o o o,o o o o o,o o o o o,o o k o o", "1 2 3 1 2,3 4 5 3 4,1 1 2 1 5,4 5 3 4 3,2 3 k 5 1", 30, 1);
-			Drag(2, 2, 10f, 0f);
-			Assert.True(Engine.RunUntil(() => GameController.Instance.levelFinished == 1, 30f));
-			Assert.Equal(1, GameLevelController.Instance.keyPartsCollected);
-			Assert.Equal("success", GameController.Instance.levelFinishedStatus);
-			Assert.Equal(3, GameController.Instance.levelFinishedStars);
-			Assert.True(GameObject.Find("FinishSuccess") != null);
-			Assert.True(Engine.RunUntil(() => GameController.Instance.levelFinishedAdvansed == 1, 5f));
-			Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "MapScene", 20f));
-		}
-
-		[Fact]
-		public void OutOfMovesOffersMovesAndGivingUpFailsTheLevelAsRecorded()
-		{
-			SpendTheLastMove();
-			Assert.False(GameLevelController.Instance.touchAllowed);
-			Assert.Null(PlayerInput.Tap("FinishButton"));
-			Assert.Equal("fail", GameController.Instance.levelFinishedStatus);
-			Assert.Equal(0, GameController.Instance.levelFinishedStars);
-			Assert.True(Engine.RunUntil(() => GameObject.Find("GameOver") != null, 2f));
-			Engine.Run(1f);
-			JsonNode fail = Assert.Single(Records("fail_reason"));
-			Assert.Equal("moves", (string)fail["fail_id"]);
-			Assert.Equal(90, (int)fail["level_id"]);
-		}
-
-		[Fact]
-		public void ExitButtonAsksAndLeavingGoesToTheMap()
-		{
-			Assert.Null(PlayerInput.Tap("EndLevelButton"));
-			Assert.True(DialogsController.Instance.IsDialogOpened("ExitDialog(Clone)"));
-			Assert.Null(PlayerInput.Tap("ExitButton"));
-			Assert.Equal("fail", GameController.Instance.levelFinishedStatus);
-			Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "MapScene", 20f));
-		}
-
-		[Fact]
-		public void BoughtMovesLetThePlayGoOn()
-		{
-			SpendTheLastMove();
-			Assert.Equal(1, GameController.Instance.boosters["addmoves"].userCount);
-			Assert.Null(PlayerInput.Tap("PurchaseButton"));
-			Assert.True(Engine.RunUntil(() => GameLevelController.Instance.touchAllowed, 5f));
-			Assert.Equal(Config.extra_moves.ToString(), Label("MovesCounter/label"));
-			Assert.Equal(0, GameController.Instance.boosters["addmoves"].userCount);
-		}
-
-		[Fact]
-		public void BombBoosterFromStockTappedOnAJewelRemovesIt()
-		{
-			Play(Grid5, Colours);
-			Engine.Run(2f);
-			Assert.Equal(1, GameController.Instance.boosters["bomb"].userCount);
-			Assert.Null(PlayerInput.Tap("Booster_bomb"));
-			Assert.True(JewelsController.Instance.boosterBombMode);
-			Assert.Equal(0, GameController.Instance.boosters["bomb"].userCount);
-			Jewel target = At(0, 4);
-			Assert.Null(PlayerInput.Tap("Jewel" + Board.GetFieldByCoordinates(0, 4).JewelId()));
-			Assert.False(JewelsController.Instance.boosterBombMode);
-			Assert.DoesNotContain(target, Board.jewels.Values);
-			Assert.True(Engine.RunUntil(() => JewelsController.Instance.allowPlayerSwap, 10f));
-			Engine.Run(1f);
-			JsonNode helper = Assert.Single(Records("helper"));
-			Assert.Equal("bomb", (string)helper["helper_id"]);
-			Assert.Equal("false", (string)helper["afterPurchase"]);
-			Assert.Equal(0, (int)helper["currencyCost"]);
-			int coins = UserController.Instance.Coins;
-			Assert.Null(PlayerInput.Tap("Booster_bomb"));
-			Assert.True(DialogsController.Instance.IsDialogOpened("BuyBoosterDialog(Clone)"));
-			Assert.Null(PlayerInput.Tap("PurchaseButton"));
-			Assert.True(Engine.RunUntil(() => JewelsController.Instance.boosterBombMode, 5f));
-			Assert.Equal(coins - GameController.Instance.boosters["bomb"].coinsPrice, UserController.Instance.Coins);
-		}
-
-		[Fact]
-		public void PreLevelBoostersLandOnTheBoard()
-		{
-			GameController.Instance.colorBoxBoost = true;
-			GameController.Instance.starBombBoost = true;
-			GameController.Instance.addMovesBoost = true;
-			Play(Grid5, Colours);
-			Assert.Equal((20 + Config.extra_moves).ToString(), Label("MovesCounter/label"));
-			Engine.Run(3f);
-			Assert.Single(Board.jewels.Values, j => j.jewelType == JewelTypes.colorbox);
-			Assert.Equal(3, new List<Jewel>(Board.jewels.Values).FindAll(j => j.bomb).Count);
 		}
 
 		[Fact]
@@ -304,6 +207,102 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void KeyPartAtTheBottomFinishesTheLevelEvenWithMoreMovesThanJewels()
+		{
+			Play("o o o o o,o o o o o,o o o o o,o o o o o,o o k o o", "1 2 3 1 2,3 4 5 3 4,1 1 2 1 5,4 5 3 4 3,2 3 k 5 1", 30, 1);
+			Drag(2, 2, 10f, 0f);
+			Assert.True(Engine.RunUntil(() => GameController.Instance.levelFinished == 1, 30f));
+			Assert.Equal(1, GameLevelController.Instance.keyPartsCollected);
+			Assert.Equal("success", GameController.Instance.levelFinishedStatus);
+			Assert.Equal(3, GameController.Instance.levelFinishedStars);
+			Assert.True(GameObject.Find("FinishSuccess") != null);
+			Assert.True(Engine.RunUntil(() => GameController.Instance.levelFinishedAdvansed == 1, 5f));
+			Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "MapScene", 20f));
+		}
+
+		[Fact]
+		public void IdleBoardShowsAHintABoardWithoutMovesIsReshuffledAndKeyPartsGlow()
+		{
+			Play(Grid5, Colours);
+			Engine.Run(7f);
+			Assert.NotNull(JewelsController.Instance.hintJewelIds);
+			Assert.Equal(3, JewelsController.Instance.hintJewelIds.Count);
+			Play("o o k,o o o,o o #", "1 2 k,3 4 3,1 2 #");
+			string colours = "";
+			foreach (Field f in Board.fields)
+			{
+				Jewel j = Board.GetJewelById(f.JewelId(), true);
+				colours += j != null && j.jewelType == JewelTypes.standart ? j.visualType.ToString() : "";
+			}
+			Assert.NotEqual("1234312", colours);
+			Jewel key = At(2, 0);
+			Assert.True(Engine.RunUntil(() => key.jManager.GetComponent<iTween>() != null, 20f));
+		}
+
+		[Fact]
+		public void OutOfMovesOffersMovesAndGivingUpFailsTheLevelAsTheServerRecords()
+		{
+			SpendTheLastMove();
+			Assert.False(GameLevelController.Instance.touchAllowed);
+			Assert.Null(PlayerInput.Tap("FinishButton"));
+			Assert.Equal("fail", GameController.Instance.levelFinishedStatus);
+			Assert.Equal(0, GameController.Instance.levelFinishedStars);
+			Assert.True(Engine.RunUntil(() => GameObject.Find("GameOver") != null, 2f));
+			Engine.Run(1f);
+			JsonNode fail = Assert.Single(Records("fail_reason"));
+			Assert.Equal("moves", (string)fail["fail_id"]);
+			Assert.Equal(90, (int)fail["level_id"]);
+		}
+
+		[Fact]
+		public void MovesTakenFromAGiftLetThePlayGoOn()
+		{
+			SpendTheLastMove();
+			Assert.Equal(1, GameController.Instance.boosters["addmoves"].userCount);
+			Assert.Null(PlayerInput.Tap("PurchaseButton"));
+			Assert.True(Engine.RunUntil(() => GameLevelController.Instance.touchAllowed, 5f));
+			Assert.Equal(Config.extra_moves.ToString(), Label("MovesCounter/label"));
+			Assert.Equal(0, GameController.Instance.boosters["addmoves"].userCount);
+		}
+
+		[Fact]
+		public void ExitButtonAsksAndLeavingGoesToTheMap()
+		{
+			Assert.Null(PlayerInput.Tap("EndLevelButton"));
+			Assert.True(Opened("ExitDialog"));
+			Assert.Null(PlayerInput.Tap("ExitButton"));
+			Assert.Equal("fail", GameController.Instance.levelFinishedStatus);
+			Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "MapScene", 20f));
+		}
+
+		[Fact]
+		public void ABombBoosterFromStockRemovesTheTappedJewelAndWithoutStockIsBoughtWithCoins()
+		{
+			Play(Grid5, Colours);
+			Engine.Run(2f);
+			Assert.Equal(1, GameController.Instance.boosters["bomb"].userCount);
+			Assert.Null(PlayerInput.Tap("Booster_bomb"));
+			Assert.True(JewelsController.Instance.boosterBombMode);
+			Assert.Equal(0, GameController.Instance.boosters["bomb"].userCount);
+			Jewel target = At(0, 4);
+			Assert.Null(PlayerInput.Tap("Jewel" + Board.GetFieldByCoordinates(0, 4).JewelId()));
+			Assert.False(JewelsController.Instance.boosterBombMode);
+			Assert.DoesNotContain(target, Board.jewels.Values);
+			Assert.True(Engine.RunUntil(() => JewelsController.Instance.allowPlayerSwap, 10f));
+			Engine.Run(1f);
+			JsonNode helper = Assert.Single(Records("helper"));
+			Assert.Equal("bomb", (string)helper["helper_id"]);
+			Assert.Equal("false", (string)helper["afterPurchase"]);
+			Assert.Equal(0, (int)helper["currencyCost"]);
+			int coins = UserController.Instance.Coins;
+			Assert.Null(PlayerInput.Tap("Booster_bomb"));
+			Assert.True(Opened("BuyBoosterDialog"));
+			Assert.Null(PlayerInput.Tap("PurchaseButton"));
+			Assert.True(Engine.RunUntil(() => JewelsController.Instance.boosterBombMode, 5f));
+			Assert.Equal(coins - GameController.Instance.boosters["bomb"].coinsPrice, UserController.Instance.Coins);
+		}
+
+		[Fact]
 		public void SwapBoosterKeepsASwapThatMakesNoMatchAndSpendsNoMove()
 		{
 			Play(Grid5, Colours);
@@ -319,15 +318,16 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void IceDoesNotFallAndHoldsUpTheRefillBelowIt()
+		public void PreLevelBoostersLandOnTheBoard()
 		{
-			Play("o o o o o,* o o o o,o o o o o,o o o o o,o o o o o", Colours);
-			Jewel iced = At(0, 1);
-			Drag(2, 2, 10f, 0f);
-			Assert.True(Engine.RunUntil(() => JewelsController.Instance.allowPlayerSwap, 10f));
-			Assert.Same(iced, At(0, 1));
-			Assert.Null(At(0, 2));
-			Assert.NotNull(At(1, 2));
+			GameController.Instance.colorBoxBoost = true;
+			GameController.Instance.starBombBoost = true;
+			GameController.Instance.addMovesBoost = true;
+			Play(Grid5, Colours);
+			Assert.Equal((20 + Config.extra_moves).ToString(), Label("MovesCounter/label"));
+			Engine.Run(3f);
+			Assert.Single(Board.jewels.Values, j => j.jewelType == JewelTypes.colorbox);
+			Assert.Equal(3, new List<Jewel>(Board.jewels.Values).FindAll(j => j.bomb).Count);
 		}
 	}
 }

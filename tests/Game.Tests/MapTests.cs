@@ -72,6 +72,22 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ScrollingOntoASliceNotDownloadedShowsMapLoadingDialog()
+		{
+			MapBackgroundInit map = BootToMap();
+			string slices = Path.Combine(Application.persistentDataPath, "MapBackgrounds", retinaProAtlasController.realDeviceName);
+			foreach (string file in Directory.GetFiles(slices))
+			{
+				File.Delete(file);
+			}
+
+			map.transform.localPosition -= new Vector3(map.map_tex_width * 4f, 0f, 0f);
+			Engine.Step();
+
+			Assert.True(Opened("MapLoadingDialog"));
+		}
+
+		[Fact]
 		public void DraggingAcrossTheMapFreesTheSlicesLeftFarBehind()
 		{
 			MapBackgroundInit map = BootToMap();
@@ -90,22 +106,6 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void ScrollingOntoASliceNotDownloadedShowsMapLoadingDialog()
-		{
-			MapBackgroundInit map = BootToMap();
-			string slices = Path.Combine(Application.persistentDataPath, "MapBackgrounds", retinaProAtlasController.realDeviceName);
-			foreach (string file in Directory.GetFiles(slices))
-			{
-				File.Delete(file);
-			}
-
-			map.transform.localPosition -= new Vector3(map.map_tex_width * 4f, 0f, 0f);
-			Engine.Step();
-
-			Assert.True(Opened("MapLoadingDialog"));
-		}
-
-		[Fact]
 		public void TappingALevelOpensItsPrelevelDialogAndPlayStartsIt()
 		{
 			MapBackgroundInit map = BootToMap();
@@ -120,26 +120,6 @@ namespace Game.Tests
 			Assert.Null(PlayerInput.Tap("DialogsPanel/LevelDialogPhone(Clone)/PlayButton"));
 			Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "LevelScene", 5));
 			Assert.Equal(3, GameController.Instance.startLevel);
-		}
-
-		[Fact]
-		public void BackOnTheMapAfterALevelTheLevelDialogShowsTheResult()
-		{
-			BootToMap();
-			GameController gc = GameController.Instance;
-			gc.levelFinished = 3;
-			gc.levelFinishedStatus = "success";
-			gc.levelFinishedStars = 2;
-			gc.levelFinishedPoints = 2500;
-			gc.LoadLevel("MapScene");
-			Assert.True(Engine.RunUntil(() => Opened("LevelDialogPhone"), 10));
-
-			LevelDialog dialog = DialogsController.Instance.GetLevelDialog();
-			Assert.Equal("3", dialog.levelNumber.text);
-			Assert.False(dialog.prelevelPanel.activeSelf);
-			Assert.True(dialog.characters_win.enabled);
-			Assert.Equal("checkbox_mark", dialog.results.starsCheckpoint.spriteName);
-			Assert.Equal(new[] { "2500" }, dialog.results.scores.values);
 		}
 
 		[Fact]
@@ -170,6 +150,26 @@ namespace Game.Tests
 			Assert.Equal(200, (int)helper["currencyCost"]);
 			Assert.False((bool)helper["afterPurchase"]);
 			Assert.Equal(3, (int)helper["level_id"]);
+		}
+
+		[Fact]
+		public void BackOnTheMapAfterALevelTheLevelDialogShowsTheResult()
+		{
+			BootToMap();
+			GameController gc = GameController.Instance;
+			gc.levelFinished = 3;
+			gc.levelFinishedStatus = "success";
+			gc.levelFinishedStars = 2;
+			gc.levelFinishedPoints = 2500;
+			gc.LoadLevel("MapScene");
+			Assert.True(Engine.RunUntil(() => Opened("LevelDialogPhone"), 10));
+
+			LevelDialog dialog = DialogsController.Instance.GetLevelDialog();
+			Assert.Equal("3", dialog.levelNumber.text);
+			Assert.False(dialog.prelevelPanel.activeSelf);
+			Assert.True(dialog.characters_win.enabled);
+			Assert.Equal("checkbox_mark", dialog.results.starsCheckpoint.spriteName);
+			Assert.Equal(new[] { "2500" }, dialog.results.scores.values);
 		}
 
 		[Fact]
@@ -232,6 +232,45 @@ namespace Game.Tests
 
 			Assert.True(Tap(gifts));
 			Assert.True(Opened("FBloginDialog"));
+		}
+
+		[Fact]
+		public void FreeCoinsArePaidThroughTheServerAndRecordedWhenTheTimerRunsOut()
+		{
+			BootToMap();
+			GameController.Instance.currentFreeCoinsTimer = 1f;
+			Engine.Run(1.5f);
+			Assert.True(Opened("FreeCoinsDialog"));
+
+			Assert.Null(PlayerInput.Tap("DialogsPanel/FreeCoinsDialog(Clone)/CollectButton"));
+			Engine.Run(0.5f);
+			Assert.Equal(500 + Config.free_coins_amount, guest.Coins);
+			Assert.Equal((500 + Config.free_coins_amount).ToString(), GameController.Instance.coinsButton.label.text);
+			Assert.Equal(Config.free_coins_amount, (int)Assert.Single(Records("free_coin_award"))["currencyAward"]);
+		}
+
+		[Fact]
+		public void FromTheThresholdLevelFreeCoinsFlyInWithoutAPopup()
+		{
+			guest.MaxLevel = Config.free_coins_levels_panel;
+			BootToMap();
+			int coins = guest.Coins;
+			GameController.Instance.currentFreeCoinsTimer = 1f;
+			Engine.Run(2f);
+
+			Assert.False(Opened("FreeCoinsDialog"));
+			Assert.Equal(coins + Config.free_coins_amount, guest.Coins);
+		}
+
+		[Fact]
+		public void FreeCoinsTimerStopsAfterThreeMinutesIdle()
+		{
+			BootToMap();
+			Engine.Run(181f);
+			float stopped = GameController.Instance.currentFreeCoinsTimer;
+			Engine.Run(5f);
+			Assert.False(GameController.Instance.isFreeCoinsTimerActive);
+			Assert.Equal(stopped, GameController.Instance.currentFreeCoinsTimer);
 		}
 
 		[Fact]
@@ -344,45 +383,6 @@ namespace Game.Tests
 			Assert.Null(PlayerInput.Tap("MusicButton"));
 			Engine.Run(0.5f);
 			Assert.Equal(PlayerPrefs.GetFloat("musicVol"), music.volume);
-		}
-
-		[Fact]
-		public void FreeCoinsArePaidThroughTheServerAndRecordedWhenTheTimerRunsOut()
-		{
-			BootToMap();
-			GameController.Instance.currentFreeCoinsTimer = 1f;
-			Engine.Run(1.5f);
-			Assert.True(Opened("FreeCoinsDialog"));
-
-			Assert.Null(PlayerInput.Tap("DialogsPanel/FreeCoinsDialog(Clone)/CollectButton"));
-			Engine.Run(0.5f);
-			Assert.Equal(500 + Config.free_coins_amount, guest.Coins);
-			Assert.Equal((500 + Config.free_coins_amount).ToString(), GameController.Instance.coinsButton.label.text);
-			Assert.Equal(Config.free_coins_amount, (int)Assert.Single(Records("free_coin_award"))["currencyAward"]);
-		}
-
-		[Fact]
-		public void FromTheThresholdLevelFreeCoinsFlyInWithoutAPopup()
-		{
-			guest.MaxLevel = Config.free_coins_levels_panel;
-			BootToMap();
-			int coins = guest.Coins;
-			GameController.Instance.currentFreeCoinsTimer = 1f;
-			Engine.Run(2f);
-
-			Assert.False(Opened("FreeCoinsDialog"));
-			Assert.Equal(coins + Config.free_coins_amount, guest.Coins);
-		}
-
-		[Fact]
-		public void FreeCoinsTimerStopsAfterThreeMinutesIdle()
-		{
-			BootToMap();
-			Engine.Run(181f);
-			float stopped = GameController.Instance.currentFreeCoinsTimer;
-			Engine.Run(5f);
-			Assert.False(GameController.Instance.isFreeCoinsTimerActive);
-			Assert.Equal(stopped, GameController.Instance.currentFreeCoinsTimer);
 		}
 	}
 }

@@ -174,74 +174,6 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void LevelEightBoosterLessonPicksTheColourBoxWhoseLessonSwapClearsAColour()
-		{
-			BootAt(8);
-			Assert.True(Tap(GameController.Instance.mapBackground.iconsManagers[8]));
-			Engine.Run(1f);
-			Assert.Null(PlayerInput.Tap("PrelevelTutorial/tutorial1Boxes"));
-			Engine.Run(1f);
-			Assert.Null(PlayerInput.Tap("PrelevelTutorial/tutorial1Boxes"));
-			Assert.True(Engine.RunUntil(() => Hint() == "tut_lvl8_in_game" && Board.GetJewelByFieldId(65).jewelType == JewelTypes.colorbox, 60f));
-			Assert.Equal("Tutorial8Step2a", Box("tutorial3Boxes").actionStep);
-			Jewel colourBox = Board.GetJewelByFieldId(65);
-			int colour = Board.GetJewelByFieldId(77).visualType;
-			List<Jewel> ofThatColour = new List<Jewel>(Board.jewels.Values).FindAll(j => j.jewelType == JewelTypes.standart && j.visualType == colour);
-			Assert.True(ofThatColour.Count > 10);
-			Assert.Equal(500, UserController.Instance.Coins);
-
-			Assert.Null(PlayerInput.Drag("tutorial3Boxes", 0f, -10f));
-			Assert.True(Engine.RunUntil(Settled, 20f));
-			Assert.DoesNotContain(colourBox, Board.jewels.Values);
-			Assert.All(ofThatColour, j => Assert.DoesNotContain(j, Board.jewels.Values));
-			Assert.Equal("24", Moves());
-			AssertPlayable();
-		}
-
-		[Fact]
-		public void MapLessonLeadsIntoLevelTwoWhoseLessonClosesOnATap()
-		{
-			BootAt(2);
-			Assert.True(Engine.RunUntil(() => GameObject.Find("TutorialCircle") != null, 5f));
-			Engine.Run(0.5f);
-			Assert.Null(PlayerInput.Tap("TutorialCircle"));
-			Engine.Run(1f);
-			Assert.Equal("2", DialogsController.Instance.GetLevelDialog().levelNumber.text);
-			Assert.False(DialogsController.Instance.dialogs.prelevelTutorial.gameObject.activeSelf);
-			Assert.Null(PlayerInput.Tap("PlayButton"));
-			Assert.True(Engine.RunUntil(LevelReady, 60f));
-			Engine.Run(0.5f);
-			Assert.Equal(2, GameLevelController.Instance.levelId);
-			Assert.Equal("tut_lvl2_moves", Hint());
-
-			Assert.Null(PlayerInput.Tap("Tutorials"));
-			Engine.Step();
-			Engine.Step();
-			AssertPlayable();
-		}
-
-		[Fact]
-		public void ThirdLessonSwapsDownThenLeftAndEndsWithItsSecondSwap()
-		{
-			BootAt(3);
-			PlayFromMap(3);
-			Engine.Run(0.5f);
-			Assert.Equal("tut_lvl3", Hint());
-			Assert.Equal(52, Box("tutorial3Boxes").targetField);
-			int above = Board.GetFieldById(52).JewelId();
-			Assert.Null(PlayerInput.Drag("tutorial3Boxes", 0f, -10f));
-			Engine.Run(0.1f);
-			Assert.Equal(above, Board.GetFieldById(64).JewelId());
-			Assert.True(Engine.RunUntil(() => Hint() == "tut_lvl3_phase2" && Settled(), 20f));
-
-			Assert.Null(PlayerInput.Drag("tutorial1Boxes", -10f, 0f));
-			Engine.Run(0.5f);
-			Assert.Null(GameObject.Find("Tutorials"));
-			Assert.Equal("22", Moves());
-			AssertPlayable();
-		}
-
-		[Fact]
 		public void ALessonDragCountsOnlyInItsDirectionAndBeyondFiveUnits()
 		{
 			BootAt(1);
@@ -279,12 +211,23 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void ALevelWithoutALessonHidesThePanel()
+		public void ThirdLessonSwapsDownThenLeftAndEndsWithItsSecondSwap()
 		{
-			BootAt(1);
-			PlayAs(6);
-			Engine.Run(1f);
+			BootAt(3);
+			PlayFromMap(3);
+			Engine.Run(0.5f);
+			Assert.Equal("tut_lvl3", Hint());
+			Assert.Equal(52, Box("tutorial3Boxes").targetField);
+			int above = Board.GetFieldById(52).JewelId();
+			Assert.Null(PlayerInput.Drag("tutorial3Boxes", 0f, -10f));
+			Engine.Run(0.1f);
+			Assert.Equal(above, Board.GetFieldById(64).JewelId());
+			Assert.True(Engine.RunUntil(() => Hint() == "tut_lvl3_phase2" && Settled(), 20f));
+
+			Assert.Null(PlayerInput.Drag("tutorial1Boxes", -10f, 0f));
+			Engine.Run(0.5f);
 			Assert.Null(GameObject.Find("Tutorials"));
+			Assert.Equal("22", Moves());
 			AssertPlayable();
 		}
 
@@ -323,21 +266,6 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void ClosingTheLessonThatStopsTheClockStartsItAgain()
-		{
-			BootAt(1);
-			PlayAs(91);
-			Engine.Run(0.5f);
-			Assert.Null(PlayerInput.Tap("Tutorials"));
-			Engine.Run(3f);
-			Assert.Equal(0f, Time.timeScale);
-			Assert.Null(PlayerInput.Tap("Tutorials"));
-			Engine.Step();
-			Engine.Step();
-			Assert.Equal(1f, Time.timeScale);
-		}
-
-		[Fact]
 		public void TheLargeCircleOfLessonThirtyFourClosesItOnATap()
 		{
 			BootAt(1);
@@ -354,10 +282,57 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ClosingTheLessonThatStopsTheClockStartsItAgain()
+		{
+			BootAt(1);
+			PlayAs(91);
+			Engine.Run(0.5f);
+			Assert.Null(PlayerInput.Tap("Tutorials"));
+			Engine.Run(3f);
+			Assert.Equal(0f, Time.timeScale);
+			Assert.Null(PlayerInput.Tap("Tutorials"));
+			Engine.Step();
+			Engine.Step();
+			Assert.Equal(1f, Time.timeScale);
+		}
+
+		[Fact]
+		public void ALevelWithoutALessonHidesThePanel()
+		{
+			BootAt(1);
+			PlayAs(6);
+			Engine.Run(1f);
+			Assert.Null(GameObject.Find("Tutorials"));
+			AssertPlayable();
+		}
+
+		[Fact]
+		public void MapLessonLeadsIntoLevelTwoWhoseLessonClosesOnATap()
+		{
+			BootAt(2);
+			Assert.True(Engine.RunUntil(() => GameObject.Find("TutorialCircle") != null, 5f));
+			Engine.Run(0.5f);
+			Assert.Null(PlayerInput.Tap("TutorialCircle"));
+			Engine.Run(1f);
+			Assert.Equal("2", DialogsController.Instance.GetLevelDialog().levelNumber.text);
+			Assert.False(DialogsController.Instance.dialogs.prelevelTutorial.gameObject.activeSelf);
+			Assert.Null(PlayerInput.Tap("PlayButton"));
+			Assert.True(Engine.RunUntil(LevelReady, 60f));
+			Engine.Run(0.5f);
+			Assert.Equal(2, GameLevelController.Instance.levelId);
+			Assert.Equal("tut_lvl2_moves", Hint());
+
+			Assert.Null(PlayerInput.Tap("Tutorials"));
+			Engine.Step();
+			Engine.Step();
+			AssertPlayable();
+		}
+
+		[Fact]
 		public void TheMapLessonWaitsUntilNoDialogIsOpen()
 		{
 			BootAt(2, true);
-			Assert.True(DialogsController.Instance.IsDialogOpened("DailyBonusDialog(Clone)"));
+			Assert.True(Opened("DailyBonusDialog"));
 			Engine.Run(5f);
 			Assert.Null(GameObject.Find("TutorialCircle"));
 
@@ -365,6 +340,31 @@ namespace Game.Tests
 			Assert.Null(PlayerInput.Tap("DialogsPanel/DailyBonusDialog(Clone)/OkButton"));
 			Assert.True(Engine.RunUntil(() => GameObject.Find("TutorialCircle") != null, 10f));
 			Assert.Equal(0, DialogsController.Instance.OpenedDialogs);
+		}
+
+		[Fact]
+		public void LevelEightsBoosterLessonPicksAFreeColourBoxWhoseLessonSwapClearsAColour()
+		{
+			BootAt(8);
+			Assert.True(Tap(GameController.Instance.mapBackground.iconsManagers[8]));
+			Engine.Run(1f);
+			Assert.Null(PlayerInput.Tap("PrelevelTutorial/tutorial1Boxes"));
+			Engine.Run(1f);
+			Assert.Null(PlayerInput.Tap("PrelevelTutorial/tutorial1Boxes"));
+			Assert.True(Engine.RunUntil(() => Hint() == "tut_lvl8_in_game" && Board.GetJewelByFieldId(65).jewelType == JewelTypes.colorbox, 60f));
+			Assert.Equal("Tutorial8Step2a", Box("tutorial3Boxes").actionStep);
+			Jewel colourBox = Board.GetJewelByFieldId(65);
+			int colour = Board.GetJewelByFieldId(77).visualType;
+			List<Jewel> ofThatColour = new List<Jewel>(Board.jewels.Values).FindAll(j => j.jewelType == JewelTypes.standart && j.visualType == colour);
+			Assert.True(ofThatColour.Count > 10);
+			Assert.Equal(500, UserController.Instance.Coins);
+
+			Assert.Null(PlayerInput.Drag("tutorial3Boxes", 0f, -10f));
+			Assert.True(Engine.RunUntil(Settled, 20f));
+			Assert.DoesNotContain(colourBox, Board.jewels.Values);
+			Assert.All(ofThatColour, j => Assert.DoesNotContain(j, Board.jewels.Values));
+			Assert.Equal("24", Moves());
+			AssertPlayable();
 		}
 
 		[Fact]
