@@ -1,7 +1,5 @@
-extern alias server;
-using System;
 using System.Collections.Generic;
-using System.IO;
+using System.Text.Json.Nodes;
 using PlayerStandIn;
 using UnityEngine;
 using Xunit;
@@ -12,43 +10,15 @@ namespace Game.Tests
 	/// Playing a level: a guest boots against the stand-in server and lands in level 1; other boards are
 	/// then loaded as the client's copy of a level, with the colours fixed by a tutor layout.
 	/// </summary>
-	[Collection("Engine")]
-	public class LevelTests : IDisposable
+	public class LevelTests : GameTest
 	{
 		private const string Grid5 = "o o o o o,o o o o o,o o o o o,o o o o o,o o o o o";
 		private const string Colours = "1 2 3 1 2,3 4 5 3 4,1 1 2 1 5,4 5 3 4 3,2 3 4 5 1";
-		private readonly string dataDir = Path.Combine(Path.GetTempPath(), "level-tests-" + Guid.NewGuid().ToString("N"));
 
 		public LevelTests()
 		{
-			Environment.SetEnvironmentVariable("GAME_API_URL", server::GameServer.Host.Start(0) + "api/game/");
-			Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
-			Engine.Reset();
-			SceneTable.Install();
-			Application.LoadLevel("StartScene");
-			Assert.True(Engine.RunUntil(() => LevelReady() || GameObject.Find("GuestButton") != null, 60f));
-			PlayerInput.Tap("GuestButton");
+			Boot();
 			Assert.True(Engine.RunUntil(LevelReady, 60f));
-		}
-
-		public void Dispose()
-		{
-			Engine.Reset();
-			server::GameServer.Host.Stop();
-			Environment.SetEnvironmentVariable("GAME_API_URL", null);
-			Environment.SetEnvironmentVariable("GAME_DATA_DIR", null);
-			Directory.Delete(dataDir, true);
-		}
-
-		private static bool LevelReady()
-		{
-			return Application.loadedLevelName == "LevelScene" && GameObject.Find("GameLevelController") != null
-				&& GameLevelController.Instance.inited && JewelsController.Instance.allowPlayerSwap;
-		}
-
-		private static LevelMap Board
-		{
-			get { return JewelsController.Instance.levelMap; }
 		}
 
 		/// <summary>Plays the given board as level <paramref name="id"/> (the client's copy of it).</summary>
@@ -62,11 +32,7 @@ namespace Game.Tests
 			level.key = "1";
 			level.layout = layout;
 			level.layoutTutor = colours;
-			GameController.Instance.levels[id] = level;
-			GameController.Instance.startLevel = id;
-			GameController.Instance.LoadLevel("LevelScene");
-			Engine.Run(0.5f);
-			Assert.True(Engine.RunUntil(LevelReady, 30f));
+			PlayLevel(level);
 		}
 
 		private static Jewel At(int x, int y)
@@ -78,6 +44,13 @@ namespace Game.Tests
 		private static void Drag(int x, int y, float dx, float dy)
 		{
 			Assert.Null(PlayerInput.Drag("Jewel" + Board.GetFieldByCoordinates(x, y).JewelId(), dx, dy));
+		}
+
+		private static void SpendTheLastMove()
+		{
+			Play(Grid5, Colours, 1);
+			Drag(2, 2, 10f, 0f);
+			Assert.True(Engine.RunUntil(() => Opened("BuyMovesDialog"), 10f));
 		}
 
 		private static string Label(string path)
@@ -98,7 +71,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void LayoutGivesHolesLocksIceBlocksAndKeyParts()
+		public void TheLayoutShowsHolesLocksIceBlocksAndKeyParts()
 		{
 			Play("- o / k,o x * o,# o k o", "- 1 2 k,3 4 5 1,# 2 k 3");
 			Assert.NotNull(GameObject.Find("LevelBackground/BackgroundSprite").GetComponent<UITexture>().mainTexture);
@@ -116,7 +89,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void SwapWithoutMatchGoesBack()
+		public void ASwapWithoutAMatchGoesBackAndSpendsNoMove()
 		{
 			Play(Grid5, Colours);
 			int a = At(0, 0).jManager.jewelId, b = At(1, 0).jManager.jewelId;
@@ -129,7 +102,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void SwapMakingThreeSpendsAMoveScoresAndRefills()
+		public void ASwapMakingThreeSpendsAMoveScoresWithAFlyingLabelAndRefills()
 		{
 			Play(Grid5, Colours);
 			Jewel above = At(1, 1);
@@ -159,18 +132,25 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void FourInARowMakesABombOnTheSwappedCell()
+		public void IceDoesNotFallAndHoldsUpTheRefillBelowIt()
+		{
+			Play("o o o o o,* o o o o,o o o o o,o o o o o,o o o o o", Colours);
+			Jewel iced = At(0, 1);
+			Drag(2, 2, 10f, 0f);
+			Assert.True(Engine.RunUntil(() => JewelsController.Instance.allowPlayerSwap, 10f));
+			Assert.Same(iced, At(0, 1));
+			Assert.Null(At(0, 2));
+			Assert.NotNull(At(1, 2));
+		}
+
+		[Fact]
+		public void FourInARowMakesABombAStraightFiveAColourBoxAndAnLAStarBomb()
 		{
 			Play(Grid5, "1 2 3 1 2,3 4 5 3 4,1 1 2 1 5,4 5 1 4 3,2 3 4 5 1");
 			Drag(2, 2, 0f, -10f);
 			Engine.Run(0.3f);
 			Assert.True(At(2, 2).bomb);
 			Assert.Equal("jewel1_bomb", At(2, 2).jManager.sprite.spriteName);
-		}
-
-		[Fact]
-		public void StraightFiveMakesAColourBoxAndAnLMakesAStarBomb()
-		{
 			Play(Grid5, "1 2 3 1 2,3 4 5 3 4,1 1 2 1 1,4 5 1 4 3,2 3 4 5 2");
 			Drag(2, 2, 0f, -10f);
 			Engine.Run(0.3f);
@@ -182,8 +162,27 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void ColourBoxSwappedClearsThatColour()
+		public void AMatchedBombClearsAroundItAStarBombItsRowAndColumnAndASwappedColourBoxItsColour()
 		{
+			Play(Grid5, Colours);
+			JewelsController.Instance.ConvertJewelToBomb(At(0, 2));
+			Board.ResetJewelsList();
+			Jewel above = At(1, 1), below = At(1, 3), far = At(4, 0);
+			Drag(2, 2, 10f, 0f);
+			Assert.True(Engine.RunUntil(() => JewelsController.Instance.allowPlayerSwap, 10f));
+			Assert.DoesNotContain(above, Board.jewels.Values);
+			Assert.DoesNotContain(below, Board.jewels.Values);
+			Assert.Contains(far, Board.jewels.Values);
+
+			Play(Grid5, Colours);
+			JewelsController.Instance.ConvertJewelToFiery(At(0, 2));
+			List<Jewel> crossed = new List<Jewel> { At(0, 0), At(0, 4), At(4, 2) };
+			far = At(4, 0);
+			Drag(2, 2, 10f, 0f);
+			Assert.True(Engine.RunUntil(() => JewelsController.Instance.allowPlayerSwap, 10f));
+			Assert.All(crossed, j => Assert.DoesNotContain(j, Board.jewels.Values));
+			Assert.Contains(far, Board.jewels.Values);
+
 			Play(Grid5, Colours);
 			JewelsController.Instance.ConvertJewelToColorbox(At(2, 2));
 			Drag(2, 2, 0f, 10f);
@@ -192,6 +191,33 @@ namespace Game.Tests
 			Engine.Run(1f);
 			Assert.DoesNotContain(Board.jewels.Values, j => j.jewelType == JewelTypes.colorbox);
 			Assert.True(Engine.RunUntil(() => JewelsController.Instance.allowPlayerSwap, 10f));
+		}
+
+		[Fact]
+		public void ThreeSpecialsChargeTheWeaponWhichHitsRandomJewels()
+		{
+			Play(Grid5, Colours);
+			int lastId = JewelsController.Instance.lastIdAdded;
+			for (int i = 0; i < 3; i++)
+			{
+				GameLevelController.Instance.playArea.weaponManager.Charge(Board.fields[0]);
+			}
+			Assert.True(Engine.RunUntil(() => JewelsController.Instance.lastIdAdded >= lastId + Board.fieldsForWeapon, 10f));
+			Assert.True(Engine.RunUntil(() => JewelsController.Instance.allowPlayerSwap, 10f));
+		}
+
+		[Fact]
+		public void KeyPartAtTheBottomFinishesTheLevelEvenWithMoreMovesThanJewels()
+		{
+			Play("o o o o o,o o o o o,o o o o o,o o o o o,o o k o o", "1 2 3 1 2,3 4 5 3 4,1 1 2 1 5,4 5 3 4 3,2 3 k 5 1", 30, 1);
+			Drag(2, 2, 10f, 0f);
+			Assert.True(Engine.RunUntil(() => GameController.Instance.levelFinished == 1, 30f));
+			Assert.Equal(1, GameLevelController.Instance.keyPartsCollected);
+			Assert.Equal("success", GameController.Instance.levelFinishedStatus);
+			Assert.Equal(3, GameController.Instance.levelFinishedStars);
+			Assert.True(GameObject.Find("FinishSuccess") != null);
+			Assert.True(Engine.RunUntil(() => GameController.Instance.levelFinishedAdvansed == 1, 5f));
+			Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "MapScene", 20f));
 		}
 
 		[Fact]
@@ -214,48 +240,24 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void KeyPartAtTheBottomFinishesTheLevelEvenWithMoreMovesThanJewels()
+		public void OutOfMovesOffersMovesAndGivingUpFailsTheLevelAsTheServerRecords()
 		{
-			Play("o o o o o,o o o o o,o o o o o,o o o o o,o o k o o", "1 2 3 1 2,3 4 5 3 4,1 1 2 1 5,4 5 3 4 3,2 3 k 5 1", 30, 1);
-			Drag(2, 2, 10f, 0f);
-			Assert.True(Engine.RunUntil(() => GameController.Instance.levelFinished == 1, 30f));
-			Assert.Equal(1, GameLevelController.Instance.keyPartsCollected);
-			Assert.Equal("success", GameController.Instance.levelFinishedStatus);
-			Assert.Equal(3, GameController.Instance.levelFinishedStars);
-			Assert.True(GameObject.Find("FinishSuccess") != null);
-			Assert.True(Engine.RunUntil(() => GameController.Instance.levelFinishedAdvansed == 1, 5f));
-			Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "MapScene", 20f));
-		}
-
-		[Fact]
-		public void OutOfMovesOffersMovesAndGivingUpFailsTheLevel()
-		{
-			Play(Grid5, Colours, 1);
-			Drag(2, 2, 10f, 0f);
-			Assert.True(Engine.RunUntil(() => DialogsController.Instance.IsDialogOpened("BuyMovesDialog(Clone)"), 10f));
+			SpendTheLastMove();
 			Assert.False(GameLevelController.Instance.touchAllowed);
 			Assert.Null(PlayerInput.Tap("FinishButton"));
 			Assert.Equal("fail", GameController.Instance.levelFinishedStatus);
 			Assert.Equal(0, GameController.Instance.levelFinishedStars);
 			Assert.True(Engine.RunUntil(() => GameObject.Find("GameOver") != null, 2f));
+			Engine.Run(1f);
+			JsonNode fail = Assert.Single(Records("fail_reason"));
+			Assert.Equal("moves", (string)fail["fail_id"]);
+			Assert.Equal(90, (int)fail["level_id"]);
 		}
 
 		[Fact]
-		public void ExitButtonAsksAndLeavingGoesToTheMap()
+		public void MovesTakenFromAGiftLetThePlayGoOn()
 		{
-			Assert.Null(PlayerInput.Tap("EndLevelButton"));
-			Assert.True(DialogsController.Instance.IsDialogOpened("ExitDialog(Clone)"));
-			Assert.Null(PlayerInput.Tap("ExitButton"));
-			Assert.Equal("fail", GameController.Instance.levelFinishedStatus);
-			Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "MapScene", 20f));
-		}
-
-		[Fact]
-		public void BoughtMovesLetThePlayGoOn()
-		{
-			Play(Grid5, Colours, 1);
-			Drag(2, 2, 10f, 0f);
-			Assert.True(Engine.RunUntil(() => DialogsController.Instance.IsDialogOpened("BuyMovesDialog(Clone)"), 10f));
+			SpendTheLastMove();
 			Assert.Equal(1, GameController.Instance.boosters["addmoves"].userCount);
 			Assert.Null(PlayerInput.Tap("PurchaseButton"));
 			Assert.True(Engine.RunUntil(() => GameLevelController.Instance.touchAllowed, 5f));
@@ -264,7 +266,17 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void BombBoosterFromStockTappedOnAJewelRemovesIt()
+		public void ExitButtonAsksAndLeavingGoesToTheMap()
+		{
+			Assert.Null(PlayerInput.Tap("EndLevelButton"));
+			Assert.True(Opened("ExitDialog"));
+			Assert.Null(PlayerInput.Tap("ExitButton"));
+			Assert.Equal("fail", GameController.Instance.levelFinishedStatus);
+			Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "MapScene", 20f));
+		}
+
+		[Fact]
+		public void ABombBoosterFromStockRemovesTheTappedJewelAndWithoutStockIsBoughtWithCoins()
 		{
 			Play(Grid5, Colours);
 			Engine.Run(2f);
@@ -278,87 +290,16 @@ namespace Game.Tests
 			Assert.DoesNotContain(target, Board.jewels.Values);
 			Assert.True(Engine.RunUntil(() => JewelsController.Instance.allowPlayerSwap, 10f));
 			Engine.Run(1f);
+			JsonNode helper = Assert.Single(Records("helper"));
+			Assert.Equal("bomb", (string)helper["helper_id"]);
+			Assert.Equal("false", (string)helper["afterPurchase"]);
+			Assert.Equal(0, (int)helper["currencyCost"]);
 			int coins = UserController.Instance.Coins;
 			Assert.Null(PlayerInput.Tap("Booster_bomb"));
-			Assert.True(DialogsController.Instance.IsDialogOpened("BuyBoosterDialog(Clone)"));
+			Assert.True(Opened("BuyBoosterDialog"));
 			Assert.Null(PlayerInput.Tap("PurchaseButton"));
 			Assert.True(Engine.RunUntil(() => JewelsController.Instance.boosterBombMode, 5f));
 			Assert.Equal(coins - GameController.Instance.boosters["bomb"].coinsPrice, UserController.Instance.Coins);
-		}
-
-		[Fact]
-		public void PreLevelBoostersLandOnTheBoard()
-		{
-			GameController.Instance.colorBoxBoost = true;
-			GameController.Instance.starBombBoost = true;
-			GameController.Instance.addMovesBoost = true;
-			Play(Grid5, Colours);
-			Assert.Equal((20 + Config.extra_moves).ToString(), Label("MovesCounter/label"));
-			Engine.Run(3f);
-			Assert.Single(Board.jewels.Values, j => j.jewelType == JewelTypes.colorbox);
-			Assert.Equal(3, new List<Jewel>(Board.jewels.Values).FindAll(j => j.bomb).Count);
-		}
-
-		[Fact]
-		public void FirstLessonDragOnItsBoxSwapsTheJewels()
-		{
-			Engine.Run(0.5f);
-			Assert.Null(PlayerInput.Drag("tutorial1Boxes", -10f, 0f));
-			Assert.Equal(0, GameLevelController.Instance.levelScores);
-			Engine.Run(0.25f);
-			Assert.True(GameLevelController.Instance.levelScores > 0);
-			Assert.True(Engine.RunUntil(() => JewelsController.Instance.allowPlayerSwap, 10f));
-			Assert.Equal("19", Label("MovesCounter/label"));
-		}
-
-		[Fact]
-		public void MatchedBombClearsAroundItAndMatchedStarBombClearsItsRowAndColumn()
-		{
-			Play(Grid5, Colours);
-			JewelsController.Instance.ConvertJewelToBomb(At(0, 2));
-			Board.ResetJewelsList();
-			Jewel above = At(1, 1), below = At(1, 3), far = At(4, 0);
-			Drag(2, 2, 10f, 0f);
-			Assert.True(Engine.RunUntil(() => JewelsController.Instance.allowPlayerSwap, 10f));
-			Assert.DoesNotContain(above, Board.jewels.Values);
-			Assert.DoesNotContain(below, Board.jewels.Values);
-			Assert.Contains(far, Board.jewels.Values);
-
-			Play(Grid5, Colours);
-			JewelsController.Instance.ConvertJewelToFiery(At(0, 2));
-			List<Jewel> crossed = new List<Jewel> { At(0, 0), At(0, 4), At(4, 2) };
-			far = At(4, 0);
-			Drag(2, 2, 10f, 0f);
-			Assert.True(Engine.RunUntil(() => JewelsController.Instance.allowPlayerSwap, 10f));
-			Assert.All(crossed, j => Assert.DoesNotContain(j, Board.jewels.Values));
-			Assert.Contains(far, Board.jewels.Values);
-		}
-
-		[Fact]
-		public void ThreeSpecialsChargeTheWeaponWhichHitsRandomJewels()
-		{
-			Play(Grid5, Colours);
-			int lastId = JewelsController.Instance.lastIdAdded;
-			for (int i = 0; i < 3; i++)
-			{
-				GameLevelController.Instance.playArea.weaponManager.Charge(Board.fields[0]);
-			}
-			Assert.True(Engine.RunUntil(() => JewelsController.Instance.lastIdAdded >= lastId + Board.fieldsForWeapon, 10f));
-			Assert.True(Engine.RunUntil(() => JewelsController.Instance.allowPlayerSwap, 10f));
-		}
-
-		[Fact]
-		public void ClosingTheLessonThatStopsTheClockStartsItAgain()
-		{
-			Play(Grid5, Colours, 20, 91);
-			Engine.Run(0.5f);
-			Assert.Null(PlayerInput.Tap("Tutorials"));
-			Engine.Run(3f);
-			Assert.Equal(0f, Time.timeScale);
-			Assert.Null(PlayerInput.Tap("Tutorials"));
-			Engine.Step();
-			Engine.Step();
-			Assert.Equal(1f, Time.timeScale);
 		}
 
 		[Fact]
@@ -377,29 +318,16 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void IceDoesNotFallAndHoldsUpTheRefillBelowIt()
+		public void PreLevelBoostersLandOnTheBoard()
 		{
-			Play("o o o o o,* o o o o,o o o o o,o o o o o,o o o o o", Colours);
-			Jewel iced = At(0, 1);
-			Drag(2, 2, 10f, 0f);
-			Assert.True(Engine.RunUntil(() => JewelsController.Instance.allowPlayerSwap, 10f));
-			Assert.Same(iced, At(0, 1));
-			Assert.Null(At(0, 2));
-			Assert.NotNull(At(1, 2));
-		}
-
-		[Fact]
-		public void StarBombLessonCirclesTheBombsThatFlewIn()
-		{
+			GameController.Instance.colorBoxBoost = true;
 			GameController.Instance.starBombBoost = true;
-			Play("o o o o o o,o o o o o o,o o o o o o,o o o o o o,o o o o o o,o o o o o o", null, 20, 26);
+			GameController.Instance.addMovesBoost = true;
+			Play(Grid5, Colours);
+			Assert.Equal((20 + Config.extra_moves).ToString(), Label("MovesCounter/label"));
 			Engine.Run(3f);
-			int circles = 0;
-			foreach (TutorialCircleManager c in GameObject.Find("Tutorials").GetComponentsInChildren<TutorialCircleManager>())
-			{
-				circles += c.actionStep == "close" ? 1 : 0;
-			}
-			Assert.Equal(3, circles);
+			Assert.Single(Board.jewels.Values, j => j.jewelType == JewelTypes.colorbox);
+			Assert.Equal(3, new List<Jewel>(Board.jewels.Values).FindAll(j => j.bomb).Count);
 		}
 	}
 }

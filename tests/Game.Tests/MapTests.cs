@@ -2,6 +2,7 @@ extern alias server;
 using System;
 using System.IO;
 using System.Linq;
+using System.Text.Json.Nodes;
 using PlayerStandIn;
 using UnityEngine;
 using Xunit;
@@ -9,66 +10,18 @@ using Srv = server::GameServer;
 
 namespace Game.Tests
 {
-	/// <summary>World map and HUD (jobs M1, M2, H1-H4): a returning guest boots against the stand-in
-	/// server into MapScene, built from the player's scene table.</summary>
-	[Collection("Engine")]
-	public class MapTests : IDisposable
+	/// <summary>World map, HUD and settings (jobs M1, M2, M4, H1-H4, X1-X4): a returning guest boots against the
+	/// stand-in server into MapScene, built from the player's scene table.</summary>
+	public class MapTests : GameTest
 	{
-		private Srv.User user;
-		private System.Collections.Generic.List<string> log = new System.Collections.Generic.List<string>();
-
 		public MapTests()
 		{
-			string url = Srv.Host.Start(0);
-			Srv.ServerState.Reset();
-			Environment.SetEnvironmentVariable("GAME_API_URL", url + "api/game/");
-			Environment.SetEnvironmentVariable("GAME_DATA_DIR", Path.Combine(Path.GetTempPath(), "maptests-" + Guid.NewGuid().ToString("N")));
-			Engine.Log = log.Add;
-			Engine.Reset();
-			user = Srv.ServerState.MobileUserForDevice(SystemInfo.deviceUniqueIdentifier);
-			user.MaxLevel = 4;
-			user.Stars[1] = 3;
-			user.Stars[2] = 1;
-			user.Scores[1] = 5000;
-			user.Scores[2] = 3000;
-			user.LastLoginDay = Srv.ServerState.Now.Date;
-		}
-
-		public void Dispose()
-		{
-			Engine.SceneBuilder = null;
-			Engine.Reset();
-			Srv.Host.Stop();
-		}
-
-		private MapBackgroundInit BootToMap(string loginButton = "GuestButton")
-		{
-			SceneTable.Install();
-			Application.LoadLevel("StartScene");
-			Engine.Step();
-			Assert.True(Engine.RunUntil(() => GameObject.Find(loginButton) != null, 20));
-			Assert.Null(PlayerInput.Tap(loginButton));
-			Assert.True(Engine.RunUntil(() => GameController.Instance.mapBackground != null && GameController.Instance.mapBackground.inited, 30));
-			Engine.Run(2f);
-			return GameController.Instance.mapBackground;
-		}
-
-		private static bool Tap(Component c)
-		{
-			Collider collider = c.GetComponent<Collider>();
-			if (!c.gameObject.activeInHierarchy || (collider != null && !collider.enabled))
-			{
-				return false;
-			}
-			c.gameObject.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
-			c.gameObject.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
-			c.gameObject.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
-			return true;
-		}
-
-		private static bool Opened(string dialog)
-		{
-			return DialogsController.Instance.IsDialogOpened(dialog + "(Clone)");
+			guest.MaxLevel = 4;
+			guest.Stars[1] = 3;
+			guest.Stars[2] = 1;
+			guest.Scores[1] = 5000;
+			guest.Scores[2] = 3000;
+			guest.LastLoginDay = Srv.ServerState.Now.Date;
 		}
 
 		[Fact]
@@ -90,7 +43,7 @@ namespace Game.Tests
 		[Fact]
 		public void EachBlockOfTwentyLevelsIsOnItsOwnSliceAndTheMapCentresTheCurrentLevel()
 		{
-			user.MaxLevel = 21;
+			guest.MaxLevel = 21;
 			MapBackgroundInit map = BootToMap();
 
 			LevelIconManager first = map.iconsManagers[1];
@@ -119,6 +72,22 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ScrollingOntoASliceNotDownloadedShowsMapLoadingDialog()
+		{
+			MapBackgroundInit map = BootToMap();
+			string slices = Path.Combine(Application.persistentDataPath, "MapBackgrounds", retinaProAtlasController.realDeviceName);
+			foreach (string file in Directory.GetFiles(slices))
+			{
+				File.Delete(file);
+			}
+
+			map.transform.localPosition -= new Vector3(map.map_tex_width * 4f, 0f, 0f);
+			Engine.Step();
+
+			Assert.True(Opened("MapLoadingDialog"));
+		}
+
+		[Fact]
 		public void DraggingAcrossTheMapFreesTheSlicesLeftFarBehind()
 		{
 			MapBackgroundInit map = BootToMap();
@@ -134,22 +103,6 @@ namespace Game.Tests
 			Assert.False(slices[9].enabled);
 			Assert.All(slices.Skip(2).Take(6), t => Assert.Null(t.mainTexture));
 			Assert.NotNull(slices[0].mainTexture);
-		}
-
-		[Fact]
-		public void ScrollingOntoASliceNotDownloadedShowsMapLoadingDialog()
-		{
-			MapBackgroundInit map = BootToMap();
-			string slices = Path.Combine(Application.persistentDataPath, "MapBackgrounds", retinaProAtlasController.realDeviceName);
-			foreach (string file in Directory.GetFiles(slices))
-			{
-				File.Delete(file);
-			}
-
-			map.transform.localPosition -= new Vector3(map.map_tex_width * 4f, 0f, 0f);
-			Engine.Step();
-
-			Assert.True(Opened("MapLoadingDialog"));
 		}
 
 		[Fact]
@@ -170,6 +123,36 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void APrelevelBoosterIsPaidInCoinsShownOnTheHudArmedForTheLevelAndRecordedWithItsStart()
+		{
+			guest.Boosters["colorbox"] = 0;
+			MapBackgroundInit map = BootToMap();
+			GameController.Instance.boosters["colorbox"].level = 3;
+			Assert.True(Tap(map.iconsManagers[3]));
+			Engine.Step();
+			LevelDialog dialog = DialogsController.Instance.GetLevelDialog();
+			Assert.False(Tap(dialog.starBombBooster));
+
+			Assert.True(Tap(dialog.colorBoxBooster));
+			Engine.Run(0.5f);
+			Assert.Equal("300", GameController.Instance.coinsButton.label.text);
+
+			PlayerInput.Tap("DialogsPanel/LevelDialogPhone(Clone)/PlayButton");
+			Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "LevelScene", 5));
+			Assert.Equal(300, guest.Coins);
+			Assert.Equal(300, UserController.Instance.Coins);
+			Assert.True(Engine.RunUntil(() => GameLevelController.Instance.inited, 10));
+			Engine.Run(4f);
+			Assert.NotEqual(-1, JewelsController.Instance.levelMap.GetFieldIdWithColorBox());
+			Assert.Equal(3, (int)Assert.Single(Records("attempts"))["level_id"]);
+			JsonNode helper = Assert.Single(Records("helper"));
+			Assert.Equal("colorbox", (string)helper["helper_id"]);
+			Assert.Equal(200, (int)helper["currencyCost"]);
+			Assert.False((bool)helper["afterPurchase"]);
+			Assert.Equal(3, (int)helper["level_id"]);
+		}
+
+		[Fact]
 		public void BackOnTheMapAfterALevelTheLevelDialogShowsTheResult()
 		{
 			BootToMap();
@@ -187,150 +170,6 @@ namespace Game.Tests
 			Assert.True(dialog.characters_win.enabled);
 			Assert.Equal("checkbox_mark", dialog.results.starsCheckpoint.spriteName);
 			Assert.Equal(new[] { "2500" }, dialog.results.scores.values);
-		}
-
-		[Fact]
-		public void FriendsStandOnTheLevelTheyReachedAndATapSendsThemALife()
-		{
-			Srv.User me = Srv.ServerState.FbUser("100000");
-			me.MaxLevel = 4;
-			me.LastLoginDay = Srv.ServerState.Now.Date;
-			BootToMap("FacebookButton");
-
-			LeveliconFriendManager[] avatars = Engine.Objects.Where(o => o.activeInHierarchy)
-				.Select(o => o.GetComponent<LeveliconFriendManager>()).Where(a => a != null).ToArray();
-			Assert.Equal(new[] { "100000", "100002", "100003" }, avatars.Select(a => a.friendData.fid).OrderBy(f => f).ToArray());
-			LeveliconFriendManager boris = avatars.Single(a => a.friendData.fid == "100002");
-			Assert.False(avatars.Single(a => a.friendData.fid == "100000").button.gameObject.activeSelf);
-
-			Assert.True(Tap(boris.button));
-			Engine.Step();
-			Assert.Contains(log, l => l.StartsWith("[FacebookAndroid] game request") && l.Contains("to 100002"));
-			Assert.False(boris.button.sprite.gameObject.activeSelf);
-		}
-
-		[Fact]
-		public void AnInviteRowSendsTheGameRequestToTheCheckedFriends()
-		{
-			Srv.User me = Srv.ServerState.FbUser("100000");
-			me.MaxLevel = 4;
-			me.LastLoginDay = Srv.ServerState.Now.Date;
-			MapBackgroundInit map = BootToMap("FacebookButton");
-			Assert.True(Tap(map.iconsManagers[3]));
-			Engine.Run(0.5f);
-			Player invite = DialogsController.Instance.GetLevelDialog().players.First(p => p.inviteIt);
-
-			Assert.True(Tap(invite.button));
-			Engine.Step();
-			Assert.True(Opened("SelectFriendsDialog"));
-			FriendBoxManager[] boxes = Engine.Objects.Where(o => o.activeInHierarchy).Select(o => o.GetComponent<FriendBoxManager>()).Where(b => b != null).ToArray();
-			Assert.True(Tap(boxes[0].checkbox));
-			Assert.Null(PlayerInput.Tap("DialogsPanel/SelectFriendsDialog(Clone)/SendButton"));
-			Engine.Step();
-			Assert.Contains(log, l => l.StartsWith("[FacebookAndroid] game request") && l.Contains("to " + boxes[0].friendData.fid + ":"));
-		}
-
-		[Fact]
-		public void AfterAdvancingThePassedFriendAndTheUnlockedBoosterComeInTurn()
-		{
-			Srv.User me = Srv.ServerState.FbUser("100000");
-			me.MaxLevel = 3;
-			me.LastLoginDay = Srv.ServerState.Now.Date;
-			BootToMap("FacebookButton");
-			GameController.Instance.boosters["colorbox"].level = 3;
-			GameController.Instance.levelFinishedAdvansed = 1;
-			GameController.Instance.LoadLevel("MapScene");
-
-			Assert.True(Engine.RunUntil(() => Opened("PassFriendDialog"), 10));
-			PassFriendDialog passed = DialogsController.Instance.GetDialog("PassFriendDialog") as PassFriendDialog;
-			Assert.Equal("Clara", passed.name2.text);
-			Assert.Equal(new[] { "2", "Clara" }, passed.description.values);
-			Assert.False(Opened("UnlockedItemDialog"));
-
-			Assert.Null(PlayerInput.Tap("DialogsPanel/PassFriendDialog(Clone)/OkButton"));
-			Assert.True(Opened("UnlockedItemDialog"));
-			Assert.Equal("booster_colorbox", (DialogsController.Instance.GetDialog("UnlockedItemDialog") as UnlockedItemDialog).icon.spriteName);
-		}
-
-		[Fact]
-		public void ALevelDialogRanksTheFacebookFriendsScoresOnThatLevel()
-		{
-			Srv.User me = Srv.ServerState.FbUser("100000");
-			me.MaxLevel = 4;
-			me.Scores[1] = 1500;
-			me.Stars[1] = 1;
-			me.LastLoginDay = Srv.ServerState.Now.Date;
-			MapBackgroundInit map = BootToMap("FacebookButton");
-
-			Assert.True(Tap(map.iconsManagers[1]));
-			Engine.Run(0.5f);
-			Player[] rows = DialogsController.Instance.GetLevelDialog().players;
-			Assert.Equal(new[] { "#1 Boris 4,200", "#2 Anna 1,800", "#3 Local 1,500", "#4 Clara 1,100" },
-				rows.Select(r => r.number.text + " " + r.nameText.text + " " + r.score.text).ToArray());
-		}
-
-		[Fact]
-		public void AfterLevelOneTheMapLessonCirclesLevelTwoAndOpensIt()
-		{
-			user.MaxLevel = 2;
-			user.Stars.Remove(2);
-			user.Scores.Remove(2);
-			BootToMap();
-			Assert.True(Engine.RunUntil(() => GameObject.Find("TutorialCircle") != null, 5));
-			Engine.Run(1f);
-
-			Assert.Null(PlayerInput.Tap("TutorialCircle"));
-			Engine.Step();
-			Assert.True(Opened("LevelDialogPhone"));
-			Assert.Equal("2", DialogsController.Instance.GetLevelDialog().levelNumber.text);
-			Assert.False(DialogsController.Instance.dialogs.prelevelTutorial.gameObject.activeSelf);
-		}
-
-		[Fact]
-		public void TheLevelEightLessonPicksTheColourBoxAndPlays()
-		{
-			user.MaxLevel = 8;
-			BootToMap();
-			Level eight = GameController.Instance.GetLevel(1);
-			eight.id = 8;
-			GameController.Instance.levels[8] = eight;
-			LevelDialog dialog = DialogsController.Instance.GetLevelDialog();
-			dialog.levelID = 8;
-			dialog.mode = "prelevel";
-			DialogsController.Instance.Show(dialog.gameObject);
-			Engine.Run(1f);
-
-			Assert.Null(PlayerInput.Tap("PrelevelTutorial/tutorial1Boxes"));
-			Engine.Run(1f);
-			Assert.True(dialog.colorBoxBooster.selected);
-			Assert.Null(PlayerInput.Tap("PrelevelTutorial/tutorial1Boxes"));
-			Assert.True(GameController.Instance.colorBoxBoost);
-			Assert.Equal(8, GameController.Instance.startLevel);
-			Assert.Equal(500, UserController.Instance.Coins);
-		}
-
-		[Fact]
-		public void APrelevelBoosterIsPaidInCoinsShownOnTheHudAndArmedForTheLevel()
-		{
-			user.Boosters["colorbox"] = 0;
-			MapBackgroundInit map = BootToMap();
-			GameController.Instance.boosters["colorbox"].level = 3;
-			Tap(map.iconsManagers[3]);
-			Engine.Step();
-			LevelDialog dialog = DialogsController.Instance.GetLevelDialog();
-			Assert.False(Tap(dialog.starBombBooster));
-
-			Assert.True(Tap(dialog.colorBoxBooster));
-			Engine.Run(0.5f);
-			Assert.Equal("300", GameController.Instance.coinsButton.label.text);
-
-			PlayerInput.Tap("DialogsPanel/LevelDialogPhone(Clone)/PlayButton");
-			Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "LevelScene", 5));
-			Assert.Equal(300, user.Coins);
-			Assert.Equal(300, UserController.Instance.Coins);
-			Assert.True(Engine.RunUntil(() => GameLevelController.Instance.inited, 10));
-			Engine.Run(4f);
-			Assert.NotEqual(-1, JewelsController.Instance.levelMap.GetFieldIdWithColorBox());
 		}
 
 		[Fact]
@@ -355,8 +194,8 @@ namespace Game.Tests
 		[Fact]
 		public void LivesCountDownToTheNextLifeAndRefreshFromTheServer()
 		{
-			user.Lives = 3;
-			user.NextLifeAt = Srv.ServerState.Seconds + 5;
+			guest.Lives = 3;
+			guest.NextLifeAt = Srv.ServerState.Seconds + 5;
 			BootToMap();
 			LivesManager lives = GameController.Instance.lives;
 			Assert.Equal("3", lives.counter.text);
@@ -373,7 +212,7 @@ namespace Game.Tests
 		[Fact]
 		public void UnlimitedLivesShowTheTimeLeft()
 		{
-			user.UnlimitedUntil = Srv.ServerState.Seconds + 3725;
+			guest.UnlimitedUntil = Srv.ServerState.Seconds + 3725;
 			BootToMap();
 			LivesManager lives = GameController.Instance.lives;
 
@@ -396,31 +235,48 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void AFacebookUsersGiftsOpenAsRowsAndAcceptingALifeCreditsIt()
+		public void FreeCoinsArePaidThroughTheServerAndRecordedWhenTheTimerRunsOut()
 		{
-			Srv.User me = Srv.ServerState.FbUser("100000");
-			me.MaxLevel = 4;
-			me.Lives = 3;
-			me.LastLoginDay = Srv.ServerState.Now.Date;
-			BootToMap("FacebookButton");
-			GiftsIconManager gifts = GameController.Instance.giftsIcon;
-			Assert.Equal("1", gifts.num.text);
+			BootToMap();
+			GameController.Instance.currentFreeCoinsTimer = 1f;
+			Engine.Run(1.5f);
+			Assert.True(Opened("FreeCoinsDialog"));
 
-			Assert.True(Tap(gifts));
+			Assert.Null(PlayerInput.Tap("DialogsPanel/FreeCoinsDialog(Clone)/CollectButton"));
 			Engine.Run(0.5f);
-			Assert.True(Opened("GiftsDialog"));
-			GiftLineManager row = GameObject.Find("GiftLine(Clone)").GetComponent<GiftLineManager>();
-			Assert.Equal("btn_accept", row.buttonTitle.key);
-			Assert.True(Tap(row.gameObject.GetComponentInChildren<GiftLineButtonManager>()));
-			Engine.Run(1f);
-			Assert.Equal(4, me.Lives);
-			Assert.Equal("btn_sendback", row.buttonTitle.key);
+			Assert.Equal(500 + Config.free_coins_amount, guest.Coins);
+			Assert.Equal((500 + Config.free_coins_amount).ToString(), GameController.Instance.coinsButton.label.text);
+			Assert.Equal(Config.free_coins_amount, (int)Assert.Single(Records("free_coin_award"))["currencyAward"]);
+		}
+
+		[Fact]
+		public void FromTheThresholdLevelFreeCoinsFlyInWithoutAPopup()
+		{
+			guest.MaxLevel = Config.free_coins_levels_panel;
+			BootToMap();
+			int coins = guest.Coins;
+			GameController.Instance.currentFreeCoinsTimer = 1f;
+			Engine.Run(2f);
+
+			Assert.False(Opened("FreeCoinsDialog"));
+			Assert.Equal(coins + Config.free_coins_amount, guest.Coins);
+		}
+
+		[Fact]
+		public void FreeCoinsTimerStopsAfterThreeMinutesIdle()
+		{
+			BootToMap();
+			Engine.Run(181f);
+			float stopped = GameController.Instance.currentFreeCoinsTimer;
+			Engine.Run(5f);
+			Assert.False(GameController.Instance.isFreeCoinsTimerActive);
+			Assert.Equal(stopped, GameController.Instance.currentFreeCoinsTimer);
 		}
 
 		[Fact]
 		public void TheCampLightsOneItemPerTenLevelsNamesATappedItemAndTheStoryOpens()
 		{
-			user.MaxLevel = 25;
+			guest.MaxLevel = 25;
 			BootToMap();
 			Assert.Null(PlayerInput.Tap("CampButton"));
 			CampManager camp = GameObject.Find("Camp").GetComponent<CampManager>();
@@ -438,7 +294,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void ALongPressOnTheTrophiesButtonShowsItsTooltipInsteadOfOpening()
+		public void TheTrophiesButtonShowsItsTooltipOnALongPressAndOnATapTheDialogThatPagesBySwipe()
 		{
 			BootToMap();
 			GameObject button = GameObject.Find("TrophiesButton");
@@ -449,12 +305,7 @@ namespace Game.Tests
 			button.SendMessage("OnPress", false);
 			button.SendMessage("OnClick");
 			Assert.False(Opened("TrophiesDialog"));
-		}
 
-		[Fact]
-		public void TheTrophiesDialogPagesBySwipe()
-		{
-			BootToMap();
 			Assert.Null(PlayerInput.Tap("TrophiesButton"));
 			Engine.Run(1f);
 			TrophiesDialog trophies = DialogsController.Instance.GetDialog("TrophiesDialog") as TrophiesDialog;
@@ -532,61 +383,6 @@ namespace Game.Tests
 			Assert.Null(PlayerInput.Tap("MusicButton"));
 			Engine.Run(0.5f);
 			Assert.Equal(PlayerPrefs.GetFloat("musicVol"), music.volume);
-		}
-
-		[Fact]
-		public void TheDailyBonusPaysTheDaysAmountOnceHoweverOftenOkIsTapped()
-		{
-			user.LastLoginDay = Srv.ServerState.Now.Date.AddDays(-1);
-			user.Consecutive = 1;
-			BootToMap();
-			Assert.True(Opened("DailyBonusDialog"));
-			Assert.Null(PlayerInput.Tap("DialogsPanel/FBloginDialog(Clone)/CloseButton"));
-			int bonus = int.Parse(Config.dailyBonus_returnDays.Split(',')[2]);
-
-			Assert.Null(PlayerInput.Tap("DialogsPanel/DailyBonusDialog(Clone)/OkButton"));
-			Assert.Null(PlayerInput.Tap("DialogsPanel/DailyBonusDialog(Clone)/OkButton"));
-			Engine.Run(1.5f);
-			Assert.False(Opened("DailyBonusDialog"));
-			Assert.Equal(500 + bonus, user.Coins);
-		}
-
-		[Fact]
-		public void FreeCoinsArePaidThroughTheServerWhenTheTimerRunsOut()
-		{
-			BootToMap();
-			GameController.Instance.currentFreeCoinsTimer = 1f;
-			Engine.Run(1.5f);
-			Assert.True(Opened("FreeCoinsDialog"));
-
-			Assert.Null(PlayerInput.Tap("DialogsPanel/FreeCoinsDialog(Clone)/CollectButton"));
-			Engine.Run(0.5f);
-			Assert.Equal(500 + Config.free_coins_amount, user.Coins);
-			Assert.Equal((500 + Config.free_coins_amount).ToString(), GameController.Instance.coinsButton.label.text);
-		}
-
-		[Fact]
-		public void FromTheThresholdLevelFreeCoinsFlyInWithoutAPopup()
-		{
-			user.MaxLevel = Config.free_coins_levels_panel;
-			BootToMap();
-			int coins = user.Coins;
-			GameController.Instance.currentFreeCoinsTimer = 1f;
-			Engine.Run(2f);
-
-			Assert.False(Opened("FreeCoinsDialog"));
-			Assert.Equal(coins + Config.free_coins_amount, user.Coins);
-		}
-
-		[Fact]
-		public void FreeCoinsTimerStopsAfterThreeMinutesIdle()
-		{
-			BootToMap();
-			Engine.Run(181f);
-			float stopped = GameController.Instance.currentFreeCoinsTimer;
-			Engine.Run(5f);
-			Assert.False(GameController.Instance.isFreeCoinsTimerActive);
-			Assert.Equal(stopped, GameController.Instance.currentFreeCoinsTimer);
 		}
 	}
 }

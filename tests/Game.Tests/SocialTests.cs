@@ -1,5 +1,6 @@
 extern alias server;
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -11,76 +12,19 @@ using Srv = server::GameServer;
 
 namespace Game.Tests
 {
-	/// <summary>Facebook, gifts and analytics (jobs F1-F5, A1) from the map, against the Facebook stand-in and
-	/// the stand-in server.</summary>
-	[Collection("Engine")]
-	public class SocialTests : IDisposable
+	/// <summary>Facebook, friends, gifts and analytics (jobs F1-F6, M3, M5, H3, A1) from the map, against the Facebook
+	/// stand-in and the stand-in server.</summary>
+	public class SocialTests : GameTest
 	{
-		private readonly string dataDir = Path.Combine(Path.GetTempPath(), "social-" + Guid.NewGuid().ToString("N"));
-		private readonly List<string> log = new List<string>();
-		private Srv.User guest;
-		private Srv.User me;
+		private readonly Srv.User me;
 
 		public SocialTests()
 		{
-			string url = Srv.Host.Start(0);
-			Srv.ServerState.Reset();
-			Environment.SetEnvironmentVariable("GAME_API_URL", url + "api/game/");
-			Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
-			Engine.Log = log.Add;
-			Engine.Reset();
-			SceneTable.Install();
-			guest = Srv.ServerState.MobileUserForDevice(SystemInfo.deviceUniqueIdentifier);
 			me = Srv.ServerState.FbUser("100000");
 			foreach (Srv.User u in new[] { guest, me })
 			{
 				u.MaxLevel = 4;
 				u.LastLoginDay = Srv.ServerState.Now.Date;
-			}
-		}
-
-		public void Dispose()
-		{
-			Engine.Reset();
-			Srv.Host.Stop();
-			Environment.SetEnvironmentVariable("GAME_API_URL", null);
-			Environment.SetEnvironmentVariable("GAME_DATA_DIR", null);
-			Environment.SetEnvironmentVariable("FACEBOOK_SETTINGS", null);
-			Environment.SetEnvironmentVariable("OG_POST_URL", "https://127.0.0.1:1/service_og_post.php/");
-		}
-
-		private static void Boot(string loginButton)
-		{
-			Application.LoadLevel("StartScene");
-			Assert.True(Engine.RunUntil(() => GameObject.Find(loginButton) != null, 20));
-			Assert.Null(PlayerInput.Tap(loginButton));
-			OnTheMap();
-		}
-
-		private static void OnTheMap()
-		{
-			Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "MapScene" && GameController.Instance.mapBackground != null && GameController.Instance.mapBackground.inited, 30));
-			Engine.Run(1f);
-		}
-
-		private static void Tap(Component c)
-		{
-			Assert.True(c.gameObject.activeInHierarchy);
-			c.gameObject.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
-			c.gameObject.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
-			c.gameObject.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
-		}
-
-		private static bool Opened(string dialog)
-		{
-			return DialogsController.Instance.IsDialogOpened(dialog + "(Clone)");
-		}
-
-		private static List<JsonNode> Records(string type)
-		{
-			lock (Srv.ServerState.Lock)
-			{
-				return Srv.ServerState.Records.Where(r => (string)r["type"] == type).ToList();
 			}
 		}
 
@@ -90,7 +34,7 @@ namespace Game.Tests
 			Srv.ServerState.FbUsers.Remove("100000");
 			guest.MaxLevel = 3;
 			guest.Scores[2] = 2600;
-			Boot("GuestButton");
+			BootToMap();
 			Assert.Null(PlayerInput.Tap("TopPanel/FacebookButton"));
 			Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "StartScene", 5));
 			OnTheMap();
@@ -113,9 +57,24 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AFailedFacebookLoginLeavesAGuestAtTheStartDialog()
+		{
+			Environment.SetEnvironmentVariable("FACEBOOK_SETTINGS", Path.Combine(dataDir, "no-facebook-user.json"));
+			Boot("FacebookButton");
+			Engine.Run(2f);
+			Assert.True(Opened("GametypeDialog"));
+			Assert.False(DialogsController.Instance.dialogs.loader.activeInHierarchy);
+			Assert.False(UserController.Instance.isFB);
+
+			Assert.Null(PlayerInput.Tap("GuestButton"));
+			OnTheMap();
+			Assert.Equal(guest.UserId, UserController.Instance.mobileID);
+		}
+
+		[Fact]
 		public void LoggingOutTakesTheFacebookPlayerBackToTheStartAsAGuest()
 		{
-			Boot("FacebookButton");
+			BootToMap("FacebookButton");
 			Assert.Null(PlayerInput.Tap("TopPanel/FacebookLogout"));
 			Assert.True(Engine.RunUntil(() => Opened("GametypeDialog"), 20));
 
@@ -130,11 +89,34 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void InviteAllChecksEveryInvitableFriendAndALeaderboardRowSendsALife()
+		public void FriendsStandOnTheLevelTheyReachedAndATapSendsThemALife()
 		{
-			Boot("FacebookButton");
-			Tap(GameController.Instance.mapBackground.iconsManagers[1]);
+			BootToMap("FacebookButton");
+
+			LeveliconFriendManager[] avatars = Engine.Objects.Where(o => o.activeInHierarchy)
+				.Select(o => o.GetComponent<LeveliconFriendManager>()).Where(a => a != null).ToArray();
+			Assert.Equal(new[] { "100000", "100002", "100003" }, avatars.Select(a => a.friendData.fid).OrderBy(f => f).ToArray());
+			LeveliconFriendManager boris = avatars.Single(a => a.friendData.fid == "100002");
+			Assert.False(avatars.Single(a => a.friendData.fid == "100000").button.gameObject.activeSelf);
+
+			Assert.True(Tap(boris.button));
+			Engine.Step();
+			Assert.Contains(log, l => l.StartsWith("[FacebookAndroid] game request") && l.Contains("to 100002"));
+			Assert.False(boris.button.sprite.gameObject.activeSelf);
+		}
+
+		[Fact]
+		public void ALevelDialogRanksTheFriendsScoresInvitesEveryInvitableFriendAndARowSendsALife()
+		{
+			me.Scores[1] = 1500;
+			me.Stars[1] = 1;
+			BootToMap("FacebookButton");
+			Assert.True(Tap(GameController.Instance.mapBackground.iconsManagers[1]));
 			Engine.Run(0.5f);
+			Player[] rows = DialogsController.Instance.GetLevelDialog().players;
+			Assert.Equal(new[] { "#1 Boris 4,200", "#2 Anna 1,800", "#3 Local 1,500", "#4 Clara 1,100" },
+				rows.Select(r => r.number.text + " " + r.nameText.text + " " + r.score.text).ToArray());
+
 			Assert.Null(PlayerInput.Tap("DialogsPanel/LevelDialogPhone(Clone)/InviteAllButton"));
 			Engine.Step();
 			Assert.True(Opened("SelectFriendsDialog"));
@@ -144,29 +126,58 @@ namespace Game.Tests
 			Assert.False(Opened("SelectFriendsDialog"));
 
 			Player boris = DialogsController.Instance.GetLevelDialog().players.Single(p => p.friend != null && p.friend.friend.fid == "100002");
-			Tap(boris.button);
-			Tap(boris.button);
+			Assert.True(Tap(boris.button));
+			Assert.True(Tap(boris.button));
 			Engine.Step();
 			Assert.Single(log, l => l.StartsWith("[FacebookAndroid] game request") && l.Contains("to 100002: Extra Life"));
 			Engine.Run(3f);
-			Tap(boris.button);
+			Assert.True(Tap(boris.button));
 			Engine.Step();
 			Assert.Equal(2, log.Count(l => l.StartsWith("[FacebookAndroid] game request") && l.Contains("to 100002: Extra Life")));
 		}
 
 		[Fact]
-		public void LikeOpensTheGamesPageAndAGuestSharingTheBonusIsAskedToLogIn()
+		public void AnInviteRowSendsTheGameRequestToTheCheckedFriends()
 		{
-			guest.LastLoginDay = default(DateTime);
-			Boot("GuestButton");
-			Assert.True(Opened("DailyBonusDialog"));
-			Assert.Null(PlayerInput.Tap("DialogsPanel/FBloginDialog(Clone)/CloseButton"));
-			Assert.Null(PlayerInput.Tap("DialogsPanel/DailyBonusDialog(Clone)/ShareButton"));
-			Assert.True(Opened("FBloginDialog"));
-			Engine.Run(1.5f);
-			Assert.Equal(600, guest.Coins);
-			Assert.Null(PlayerInput.Tap("DialogsPanel/FBloginDialog(Clone)/CloseButton"));
+			MapBackgroundInit map = BootToMap("FacebookButton");
+			Assert.True(Tap(map.iconsManagers[3]));
+			Engine.Run(0.5f);
+			Player invite = DialogsController.Instance.GetLevelDialog().players.First(p => p.inviteIt);
 
+			Assert.True(Tap(invite.button));
+			Engine.Step();
+			Assert.True(Opened("SelectFriendsDialog"));
+			FriendBoxManager[] boxes = Engine.Objects.Where(o => o.activeInHierarchy).Select(o => o.GetComponent<FriendBoxManager>()).Where(b => b != null).ToArray();
+			Assert.True(Tap(boxes[0].checkbox));
+			Assert.Null(PlayerInput.Tap("DialogsPanel/SelectFriendsDialog(Clone)/SendButton"));
+			Engine.Step();
+			Assert.Contains(log, l => l.StartsWith("[FacebookAndroid] game request") && l.Contains("to " + boxes[0].friendData.fid + ":"));
+		}
+
+		[Fact]
+		public void AfterAdvancingThePassedFriendAndTheUnlockedBoosterComeInTurn()
+		{
+			me.MaxLevel = 3;
+			BootToMap("FacebookButton");
+			GameController.Instance.boosters["colorbox"].level = 3;
+			GameController.Instance.levelFinishedAdvansed = 1;
+			GameController.Instance.LoadLevel("MapScene");
+
+			Assert.True(Engine.RunUntil(() => Opened("PassFriendDialog"), 10));
+			PassFriendDialog passed = DialogsController.Instance.GetDialog("PassFriendDialog") as PassFriendDialog;
+			Assert.Equal("Clara", passed.name2.text);
+			Assert.Equal(new[] { "2", "Clara" }, passed.description.values);
+			Assert.False(Opened("UnlockedItemDialog"));
+
+			Assert.Null(PlayerInput.Tap("DialogsPanel/PassFriendDialog(Clone)/OkButton"));
+			Assert.True(Opened("UnlockedItemDialog"));
+			Assert.Equal("booster_colorbox", (DialogsController.Instance.GetDialog("UnlockedItemDialog") as UnlockedItemDialog).icon.spriteName);
+		}
+
+		[Fact]
+		public void LikeOpensTheGamesPage()
+		{
+			BootToMap();
 			Assert.Null(PlayerInput.Tap("TopPanel/LikeButton"));
 			Assert.Contains("[Application.OpenURL] https://www.facebook.com/" + Config.FACEBOOK_PAGE_ID, log);
 			Assert.NotEqual(string.Empty, Config.FACEBOOK_PAGE_ID);
@@ -177,7 +188,7 @@ namespace Game.Tests
 		{
 			Environment.SetEnvironmentVariable("OG_POST_URL", Environment.GetEnvironmentVariable("GAME_API_URL").Replace("api/game/", "service_og_post.php/"));
 			me.LastLoginDay = default(DateTime);
-			Boot("FacebookButton");
+			BootToMap("FacebookButton");
 			Assert.Null(PlayerInput.Tap("DialogsPanel/DailyBonusDialog(Clone)/ShareButton"));
 			Engine.Run(1.5f);
 			JsonNode post;
@@ -188,57 +199,6 @@ namespace Game.Tests
 			Assert.Equal("win_bonus", (string)post["action"]);
 			Assert.Equal((me.Coins - 500).ToString(), (string)post["bonus_amt"]);
 			Assert.Equal(UserController.Instance.fbToken, (string)post["token"]);
-		}
-
-		[Fact]
-		public void AWonLevelSendsItsStarsScoreAndMovesLeftAsOneBatch()
-		{
-			Boot("FacebookButton");
-			Tap(GameController.Instance.mapBackground.iconsManagers[2]);
-			Assert.Null(PlayerInput.Tap("DialogsPanel/LevelDialogPhone(Clone)/PlayButton"));
-			Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "LevelScene" && GameLevelController.Instance.inited, 10));
-			GameLevelController level = GameLevelController.Instance;
-			level.keyPartsCollected = level.keyParts;
-			level.levelScores = GameController.Instance.GetLevel(2).stars[1];
-			level.movesLeftForStats = 4;
-			level.DoLevelFinish();
-			Engine.Step();
-
-			List<JsonNode> records;
-			lock (Srv.ServerState.Lock)
-			{
-				records = Srv.ServerState.Records.Skip(Srv.ServerState.Records.Count - 3).ToList();
-			}
-			Assert.Equal(new[] { "stars_num", "score", "moves_left" }, records.Select(r => (string)r["type"]).ToArray());
-			Assert.Equal("two_stars", (string)records[0]["stars_ach"]);
-			Assert.Equal(level.levelScores, (int)records[1]["score"]);
-			Assert.Equal(4, (int)records[2]["num_bubbles"]);
-			Assert.Equal("false", (string)records[2]["is_buyer"]);
-			Assert.All(records, r => Assert.Equal(2, (int)r["level_id"]));
-			Assert.All(records, r => Assert.Equal("100000", (string)r["uid"]));
-			Assert.All(records, r => Assert.Equal("false", (string)r["isGuest"]));
-		}
-
-		[Fact]
-		public void TheRelaysKeysAreCachedAcrossStartsAndRenewedNearTheirExpiry()
-		{
-			Boot("GuestButton");
-			string key = PlayerPrefs.GetString("kinesisAccessKey");
-			Assert.StartsWith("AK", key);
-			PlayerPrefs.Save();
-
-			Engine.Reset();
-			Boot("GuestButton");
-			Assert.True(StatsController.Instance.inited);
-			Assert.Equal(key, PlayerPrefs.GetString("kinesisAccessKey"));
-
-			PlayerPrefs.SetInt("kinesisAccessKeyValidTill", GameController.Instance.startSec + 4000);
-			PlayerPrefs.Save();
-			Engine.Reset();
-			Boot("GuestButton");
-			Assert.True(StatsController.Instance.inited);
-			Assert.NotEqual(key, PlayerPrefs.GetString("kinesisAccessKey"));
-			Assert.Equal(3, Records("log_online_users").Count);
 		}
 
 		/// <summary>The Facebook stand-in's settings with these pending requests (sender id, gift) instead.</summary>
@@ -270,39 +230,70 @@ namespace Game.Tests
 				.Where(r => r != null).OrderBy(r => r.num).ToArray();
 		}
 
+		/// <summary>The game requests waiting for this Facebook user at the Facebook stand-in.</summary>
+		private static IList Requests(string userId)
+		{
+			IList data = null;
+			Prime31.Facebook.instance.graphRequest(userId + "/apprequests", Prime31.HTTPVerb.GET, (error, obj) => data = ((Dictionary<string, object>)obj)["data"] as IList);
+			Engine.Step();
+			return data;
+		}
+
 		[Fact]
-		public void GiftRowsAreFullAtMaxLivesCoolDownAfterAnAcceptAndSendBack()
+		public void AFacebookUsersGiftsOpenAsRowsAndAcceptingALifeCreditsItAndDeletesTheRequest()
+		{
+			me.Lives = 3;
+			BootToMap("FacebookButton");
+			GiftsIconManager gifts = GameController.Instance.giftsIcon;
+			Assert.Equal("1", gifts.num.text);
+
+			Assert.True(Tap(gifts));
+			Engine.Run(0.5f);
+			Assert.True(Opened("GiftsDialog"));
+			GiftLineManager row = GameObject.Find("GiftLine(Clone)").GetComponent<GiftLineManager>();
+			Assert.Equal("btn_accept", row.buttonTitle.key);
+			Assert.True(Tap(row.gameObject.GetComponentInChildren<GiftLineButtonManager>()));
+			Engine.Run(1f);
+			Assert.Equal(4, me.Lives);
+			Assert.Equal("btn_sendback", row.buttonTitle.key);
+			Assert.Empty(Requests("100000"));
+		}
+
+		[Fact]
+		public void GiftRowsAreFullAtMaxLivesCoolDownAfterAnAcceptAndSendTheGiftBack()
 		{
 			Inbox(new[] { "100001", "lives" }, new[] { "100002", "moves" }, new[] { "100003", "moves" });
 			me.Boosters["addmoves"] = 1;
-			Boot("FacebookButton");
+			BootToMap("FacebookButton");
 			GiftsIconManager badge = GameController.Instance.giftsIcon;
 			Assert.Equal("3", badge.num.text);
-			Tap(badge);
+			Assert.True(Tap(badge));
 			Engine.Run(0.5f);
 			GiftLineManager[] rows = GiftRows();
 			Assert.Equal(new[] { "lives", "addmoves", "addmoves" }, rows.Select(r => r.gift.name).ToArray());
 			Assert.Equal("text_maxLives", rows[0].description.key);
 
-			Tap(rows[0].gameObject.GetComponentInChildren<GiftLineButtonManager>());
+			Assert.True(Tap(rows[0].gameObject.GetComponentInChildren<GiftLineButtonManager>()));
 			Assert.True(Opened("SimpleMessageDialog"));
 			Assert.Equal("TitleFullGifts", (DialogsController.Instance.GetDialog("SimpleMessageDialog") as SimpleMessageDialog).title);
 			Assert.Null(PlayerInput.Tap("DialogsPanel/SimpleMessageDialog(Clone)/CloseButton"));
 
-			Tap(rows[1].gameObject.GetComponentInChildren<GiftLineButtonManager>());
+			Assert.True(Tap(rows[1].gameObject.GetComponentInChildren<GiftLineButtonManager>()));
 			Engine.Run(1f);
 			Assert.Equal(2, me.Boosters["addmoves"]);
 			Assert.Equal("btn_sendback", rows[1].buttonTitle.key);
 			Assert.Equal("2", badge.num.text);
 			Assert.Matches("^23:59:[0-5][0-9]$", rows[2].buttonTitle.value);
 
-			Tap(rows[2].gameObject.GetComponentInChildren<GiftLineButtonManager>());
+			Assert.True(Tap(rows[2].gameObject.GetComponentInChildren<GiftLineButtonManager>()));
 			Assert.Equal("TitleTimerGifts", (DialogsController.Instance.GetDialog("SimpleMessageDialog") as SimpleMessageDialog).title);
 			Assert.Null(PlayerInput.Tap("DialogsPanel/SimpleMessageDialog(Clone)/CloseButton"));
 
-			Tap(rows[1].gameObject.GetComponentInChildren<GiftLineButtonManager>());
+			Assert.True(Tap(rows[1].gameObject.GetComponentInChildren<GiftLineButtonManager>()));
 			Engine.Step();
 			Assert.Contains(log, l => l.StartsWith("[FacebookAndroid] game request") && l.Contains("to 100002:"));
+			Dictionary<string, object> sent = (Dictionary<string, object>)Assert.Single(Requests("100002"));
+			Assert.Equal("moves", new JSONObject((string)sent["data"])["data"]["gift"].str);
 			Assert.Equal(2, GiftRows().Length);
 		}
 
@@ -311,78 +302,95 @@ namespace Game.Tests
 		{
 			me.Lives = 2;
 			me.Gifts["lives"] = Srv.ServerState.Seconds - 3600;
-			Boot("FacebookButton");
-			Tap(GameController.Instance.giftsIcon);
+			BootToMap("FacebookButton");
+			Assert.True(Tap(GameController.Instance.giftsIcon));
 			Engine.Run(0.5f);
 			GiftLineManager row = Assert.Single(GiftRows());
 			Assert.Matches("^22:59:[0-5][0-9]$", row.buttonTitle.value);
-			Tap(row.gameObject.GetComponentInChildren<GiftLineButtonManager>());
+			Assert.True(Tap(row.gameObject.GetComponentInChildren<GiftLineButtonManager>()));
 			Assert.Equal(2, me.Lives);
 		}
 
-		[Fact]
-		public void ADailyBonusClaimedOnArrivalAndFreeCoinsAreRecordedByTheServer()
+		private static Dictionary<string, object> Request(string id, string data)
 		{
-			guest.LastLoginDay = default(DateTime);
-			Application.LoadLevel("StartScene");
-			Assert.True(Engine.RunUntil(() => GameObject.Find("GuestButton") != null, 20));
-			Assert.Null(PlayerInput.Tap("GuestButton"));
-			Assert.True(Engine.RunUntil(() => Opened("DailyBonusDialog"), 20));
-			Assert.Null(PlayerInput.Tap("DialogsPanel/DailyBonusDialog(Clone)/OkButton"));
-			Engine.Run(1f);
-
-			JsonNode bonus = Assert.Single(Records("daily_bonus_award"));
-			Assert.Equal("coins", (string)bonus["currencyType"]);
-			Assert.Equal(guest.Coins - 500, (int)bonus["currencyAward"]);
-			Assert.Equal("true", (string)bonus["isGuest"]);
-			Assert.Equal(UserController.Instance.deviceID.ToString(), (string)bonus["uid"]);
-			Assert.True(StatsController.Instance.inited);
-			Assert.StartsWith("AK", PlayerPrefs.GetString("kinesisAccessKey"));
-			Assert.DoesNotContain(log, l => l.StartsWith("Warning: [HTTP.Request]"));
-
-			Engine.Run(1f);
-			GameController.Instance.currentFreeCoinsTimer = 1f;
-			Engine.Run(1.5f);
-			Assert.Null(PlayerInput.Tap("DialogsPanel/FreeCoinsDialog(Clone)/CollectButton"));
-			Engine.Step();
-			Assert.Equal(Config.free_coins_amount, (int)Assert.Single(Records("free_coin_award"))["currencyAward"]);
+			return new Dictionary<string, object>
+			{
+				{ "id", id },
+				{ "to", new Dictionary<string, object> { { "id", "100000" } } },
+				{ "from", new Dictionary<string, object> { { "id", "100001" }, { "name", "Anna Berg" } } },
+				{ "application", new Dictionary<string, object> { { "id", "app" } } },
+				{ "data", data }
+			};
 		}
 
 		[Fact]
-		public void ALevelStartIsRecordedOnceWithItsBoostersAndGivingUpAsAFail()
+		public void AGiftRequestWhoseDataIsNoGiftObjectIsSkipped()
 		{
-			guest.Boosters["colorbox"] = 0;
-			guest.Boosters["bomb"] = 1;
-			Boot("GuestButton");
-			GameController.Instance.boosters["colorbox"].level = 3;
-			GameController.Instance.boosters["bomb"].level = 3;
-			Tap(GameController.Instance.mapBackground.iconsManagers[3]);
-			Engine.Step();
-			Assert.Null(PlayerInput.Tap("DialogsPanel/LevelDialogPhone(Clone)/ColorBoxBooster"));
+			UserController.Instance.fbID = "100000";
+			FacebookController.Instance.FBAPPID = "app";
+			GameController.Instance.friends = new Dictionary<string, Friend>();
+			List<object> requests = new List<object>
+			{
+				Request("1_100000", "gift=lives"),
+				Request("2_100000", "{\"data\": "),
+				Request("3_100000", "{\"data\": {\"id\": 4} }"),
+				Request("4_100000", "{\"data\": {\"gift\": \"destroy\", \"qty\": 1} }")
+			};
+			GiftsController.Instance.UpdateGifts(new Dictionary<string, object> { { "data", requests } });
+			Gift gift = Assert.Single(GiftsController.Instance.gifts);
+			Assert.Equal("4_100000", gift.fullID);
+			Assert.Equal("breakice", gift.name);
+		}
+
+		[Fact]
+		public void AWonLevelSendsItsStarsScoreAndMovesLeftAsOneBatch()
+		{
+			BootToMap("FacebookButton");
+			Assert.True(Tap(GameController.Instance.mapBackground.iconsManagers[2]));
 			Assert.Null(PlayerInput.Tap("DialogsPanel/LevelDialogPhone(Clone)/PlayButton"));
 			Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "LevelScene" && GameLevelController.Instance.inited, 10));
-			Engine.Run(2f);
-
-			JsonNode attempt = Assert.Single(Records("attempts"));
-			Assert.Equal(3, (int)attempt["level_id"]);
-			JsonNode helper = Assert.Single(Records("helper"));
-			Assert.Equal("colorbox", (string)helper["helper_id"]);
-			Assert.Equal(GameController.Instance.boosters["colorbox"].coinsPrice, (int)helper["currencyCost"]);
-			Assert.False((bool)helper["afterPurchase"]);
-			Assert.Equal(3, (int)helper["level_id"]);
-
-			Assert.Null(PlayerInput.Tap("Booster_bomb"));
+			GameLevelController level = GameLevelController.Instance;
+			level.keyPartsCollected = level.keyParts;
+			level.levelScores = GameController.Instance.GetLevel(2).stars[1];
+			level.movesLeftForStats = 4;
+			level.DoLevelFinish();
 			Engine.Step();
-			JsonNode bomb = Records("helper").Last();
-			Assert.Equal("bomb", (string)bomb["helper_id"]);
-			Assert.Equal("false", (string)bomb["afterPurchase"]);
-			Assert.Equal(0, (int)bomb["currencyCost"]);
 
-			GameLevelController.Instance.DoLevelFinish();
-			Engine.Step();
-			JsonNode fail = Assert.Single(Records("fail_reason"));
-			Assert.Equal("moves", (string)fail["fail_id"]);
-			Assert.Equal(3, (int)fail["level_id"]);
+			List<JsonNode> records;
+			lock (Srv.ServerState.Lock)
+			{
+				records = Srv.ServerState.Records.Skip(Srv.ServerState.Records.Count - 3).ToList();
+			}
+			Assert.Equal(new[] { "stars_num", "score", "moves_left" }, records.Select(r => (string)r["type"]).ToArray());
+			Assert.Equal("two_stars", (string)records[0]["stars_ach"]);
+			Assert.Equal(level.levelScores, (int)records[1]["score"]);
+			Assert.Equal(4, (int)records[2]["num_bubbles"]);
+			Assert.Equal("false", (string)records[2]["is_buyer"]);
+			Assert.All(records, r => Assert.Equal(2, (int)r["level_id"]));
+			Assert.All(records, r => Assert.Equal("100000", (string)r["uid"]));
+			Assert.All(records, r => Assert.Equal("false", (string)r["isGuest"]));
+		}
+
+		[Fact]
+		public void TheRelaysKeysAreCachedAcrossStartsAndRenewedNearTheirExpiry()
+		{
+			BootToMap();
+			string key = PlayerPrefs.GetString("kinesisAccessKey");
+			Assert.StartsWith("AK", key);
+			PlayerPrefs.Save();
+
+			Engine.Reset();
+			BootToMap();
+			Assert.True(StatsController.Instance.inited);
+			Assert.Equal(key, PlayerPrefs.GetString("kinesisAccessKey"));
+
+			PlayerPrefs.SetInt("kinesisAccessKeyValidTill", GameController.Instance.startSec + 4000);
+			PlayerPrefs.Save();
+			Engine.Reset();
+			BootToMap();
+			Assert.True(StatsController.Instance.inited);
+			Assert.NotEqual(key, PlayerPrefs.GetString("kinesisAccessKey"));
+			Assert.Equal(3, Records("log_online_users").Count);
 		}
 	}
 }

@@ -1,7 +1,6 @@
 extern alias server;
 using System;
 using System.Collections.Generic;
-using System.IO;
 using PlayerStandIn;
 using UnityEngine;
 using Xunit;
@@ -11,64 +10,34 @@ namespace Game.Tests
 {
 	/// <summary>Lessons (jobs T1, T2): a guest of the stand-in server at a given level plays the lessons of
 	/// the server's levels through the lesson boxes and circles, as the player would.</summary>
-	[Collection("Engine")]
-	public class TutorialTests : IDisposable
+	public class TutorialTests : GameTest
 	{
-		private readonly string dataDir = Path.Combine(Path.GetTempPath(), "tutorial-tests-" + Guid.NewGuid().ToString("N"));
-
-		public TutorialTests()
-		{
-			Environment.SetEnvironmentVariable("GAME_API_URL", Srv.Host.Start(0) + "api/game/");
-			Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
-			Engine.Reset();
-		}
-
-		public void Dispose()
-		{
-			Engine.Reset();
-			Srv.Host.Stop();
-			Environment.SetEnvironmentVariable("GAME_API_URL", null);
-			Environment.SetEnvironmentVariable("GAME_DATA_DIR", null);
-			Directory.Delete(dataDir, true);
-		}
-
 		/// <summary>Boots the guest whose progress stops at <paramref name="maxLevel"/>: level 1 opens at once,
 		/// a later one waits on the map.</summary>
-		private static void Boot(int maxLevel, bool dailyBonus = false)
+		private void BootAt(int maxLevel, bool dailyBonus = false)
 		{
-			Srv.User user = Srv.ServerState.MobileUserForDevice(SystemInfo.deviceUniqueIdentifier);
 			for (int i = 1; i < maxLevel; i++)
 			{
-				user.Stars[i] = 2;
-				user.Scores[i] = 3000;
+				guest.Stars[i] = 2;
+				guest.Scores[i] = 3000;
 			}
-			user.MaxLevel = maxLevel;
-			user.LastLoginDay = Srv.ServerState.Now.Date.AddDays(dailyBonus ? -1 : 0);
-			SceneTable.Install();
-			Application.LoadLevel("StartScene");
-			Assert.True(Engine.RunUntil(() => GameObject.Find("GuestButton") != null, 30f));
-			Assert.Null(PlayerInput.Tap("GuestButton"));
+			guest.MaxLevel = maxLevel;
+			guest.LastLoginDay = Srv.ServerState.Now.Date.AddDays(dailyBonus ? -1 : 0);
+			Boot();
 			if (maxLevel == 1)
 			{
 				Assert.True(Engine.RunUntil(LevelReady, 60f));
 			}
 			else
 			{
-				Assert.True(Engine.RunUntil(() => GameController.Instance.mapBackground != null && GameController.Instance.mapBackground.inited, 60f));
-				Engine.Run(2f);
+				OnTheMap();
 			}
-		}
-
-		private static bool LevelReady()
-		{
-			return Application.loadedLevelName == "LevelScene" && GameObject.Find("GameLevelController") != null
-				&& GameLevelController.Instance.inited && JewelsController.Instance.allowPlayerSwap;
 		}
 
 		/// <summary>Opens level <paramref name="id"/> from its map icon and plays it.</summary>
 		private static void PlayFromMap(int id)
 		{
-			Tap(GameController.Instance.mapBackground.iconsManagers[id].gameObject);
+			Assert.True(Tap(GameController.Instance.mapBackground.iconsManagers[id]));
 			Engine.Run(1f);
 			Assert.Null(PlayerInput.Tap("PlayButton"));
 			Assert.True(Engine.RunUntil(LevelReady, 60f));
@@ -79,18 +48,7 @@ namespace Game.Tests
 		{
 			Level level = GameController.Instance.GetLevel(1);
 			level.id = id;
-			GameController.Instance.levels[id] = level;
-			GameController.Instance.startLevel = id;
-			GameController.Instance.LoadLevel("LevelScene");
-			Engine.Run(0.5f);
-			Assert.True(Engine.RunUntil(LevelReady, 30f));
-		}
-
-		private static void Tap(GameObject go)
-		{
-			go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
-			go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
-			go.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
+			PlayLevel(level);
 		}
 
 		private static string Hint()
@@ -112,11 +70,6 @@ namespace Game.Tests
 		private static TutorialIngameBoxesManager Box(string name)
 		{
 			return GameObject.Find(name).GetComponent<TutorialIngameBoxesManager>();
-		}
-
-		private static LevelMap Board
-		{
-			get { return JewelsController.Instance.levelMap; }
 		}
 
 		private static int Colour(int x, int y)
@@ -203,7 +156,7 @@ namespace Game.Tests
 		[Fact]
 		public void FirstLessonRunsToItsEndAndLeavesTheLevelPlayable()
 		{
-			Boot(1);
+			BootAt(1);
 			Engine.Run(0.5f);
 			Assert.Equal("tut_lvl1", Hint());
 			Assert.Null(PlayerInput.Drag("tutorial1Boxes", -10f, 0f));
@@ -221,74 +174,9 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void LevelEightBoosterLessonPicksTheColourBoxWhoseLessonSwapClearsAColour()
-		{
-			Boot(8);
-			Tap(GameController.Instance.mapBackground.iconsManagers[8].gameObject);
-			Engine.Run(1f);
-			Assert.Null(PlayerInput.Tap("PrelevelTutorial/tutorial1Boxes"));
-			Engine.Run(1f);
-			Assert.Null(PlayerInput.Tap("PrelevelTutorial/tutorial1Boxes"));
-			Assert.True(Engine.RunUntil(() => Hint() == "tut_lvl8_in_game" && Board.GetJewelByFieldId(65).jewelType == JewelTypes.colorbox, 60f));
-			Assert.Equal("Tutorial8Step2a", Box("tutorial3Boxes").actionStep);
-			Jewel colourBox = Board.GetJewelByFieldId(65);
-			int colour = Board.GetJewelByFieldId(77).visualType;
-			List<Jewel> ofThatColour = new List<Jewel>(Board.jewels.Values).FindAll(j => j.jewelType == JewelTypes.standart && j.visualType == colour);
-			Assert.True(ofThatColour.Count > 10);
-
-			Assert.Null(PlayerInput.Drag("tutorial3Boxes", 0f, -10f));
-			Assert.True(Engine.RunUntil(Settled, 20f));
-			Assert.DoesNotContain(colourBox, Board.jewels.Values);
-			Assert.All(ofThatColour, j => Assert.DoesNotContain(j, Board.jewels.Values));
-			Assert.Equal("24", Moves());
-			AssertPlayable();
-		}
-
-		[Fact]
-		public void MapLessonLeadsIntoLevelTwoWhoseLessonClosesOnATap()
-		{
-			Boot(2);
-			Assert.True(Engine.RunUntil(() => GameObject.Find("TutorialCircle") != null, 5f));
-			Engine.Run(0.5f);
-			Assert.Null(PlayerInput.Tap("TutorialCircle"));
-			Engine.Run(1f);
-			Assert.Null(PlayerInput.Tap("PlayButton"));
-			Assert.True(Engine.RunUntil(LevelReady, 60f));
-			Engine.Run(0.5f);
-			Assert.Equal(2, GameLevelController.Instance.levelId);
-			Assert.Equal("tut_lvl2_moves", Hint());
-
-			Assert.Null(PlayerInput.Tap("Tutorials"));
-			Engine.Step();
-			Engine.Step();
-			AssertPlayable();
-		}
-
-		[Fact]
-		public void ThirdLessonSwapsDownThenLeftAndEndsWithItsSecondSwap()
-		{
-			Boot(3);
-			PlayFromMap(3);
-			Engine.Run(0.5f);
-			Assert.Equal("tut_lvl3", Hint());
-			Assert.Equal(52, Box("tutorial3Boxes").targetField);
-			int above = Board.GetFieldById(52).JewelId();
-			Assert.Null(PlayerInput.Drag("tutorial3Boxes", 0f, -10f));
-			Engine.Run(0.1f);
-			Assert.Equal(above, Board.GetFieldById(64).JewelId());
-			Assert.True(Engine.RunUntil(() => Hint() == "tut_lvl3_phase2" && Settled(), 20f));
-
-			Assert.Null(PlayerInput.Drag("tutorial1Boxes", -10f, 0f));
-			Engine.Run(0.5f);
-			Assert.Null(GameObject.Find("Tutorials"));
-			Assert.Equal("22", Moves());
-			AssertPlayable();
-		}
-
-		[Fact]
 		public void ALessonDragCountsOnlyInItsDirectionAndBeyondFiveUnits()
 		{
-			Boot(1);
+			BootAt(1);
 			Engine.Run(0.5f);
 			Vector2[] refused = { new Vector2(-5f, 0f), new Vector2(-6f, 7f), new Vector2(6f, 0f), new Vector2(0f, -10f) };
 			foreach (Vector2 d in refused)
@@ -307,7 +195,7 @@ namespace Game.Tests
 		[Fact]
 		public void TheSecondSwapOfALessonWaitsUntilTheBoardHasSettled()
 		{
-			Boot(1);
+			BootAt(1);
 			Engine.Run(0.5f);
 			Assert.Null(PlayerInput.Drag("tutorial1Boxes", -10f, 0f));
 			Assert.True(Engine.RunUntil(() => Hint() == "tut_lvl1_phase2", 5f));
@@ -323,19 +211,30 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void ALevelWithoutALessonHidesThePanel()
+		public void ThirdLessonSwapsDownThenLeftAndEndsWithItsSecondSwap()
 		{
-			Boot(1);
-			PlayAs(6);
-			Engine.Run(1f);
+			BootAt(3);
+			PlayFromMap(3);
+			Engine.Run(0.5f);
+			Assert.Equal("tut_lvl3", Hint());
+			Assert.Equal(52, Box("tutorial3Boxes").targetField);
+			int above = Board.GetFieldById(52).JewelId();
+			Assert.Null(PlayerInput.Drag("tutorial3Boxes", 0f, -10f));
+			Engine.Run(0.1f);
+			Assert.Equal(above, Board.GetFieldById(64).JewelId());
+			Assert.True(Engine.RunUntil(() => Hint() == "tut_lvl3_phase2" && Settled(), 20f));
+
+			Assert.Null(PlayerInput.Drag("tutorial1Boxes", -10f, 0f));
+			Engine.Run(0.5f);
 			Assert.Null(GameObject.Find("Tutorials"));
+			Assert.Equal("22", Moves());
 			AssertPlayable();
 		}
 
 		[Fact]
 		public void ABoosterLessonUsesTheBoosterOnItsFieldAndLeavesTheStockAlone()
 		{
-			Boot(1);
+			BootAt(1);
 			PlayAs(19);
 			Engine.Run(0.5f);
 			Assert.Equal("tut_lvl19", Hint());
@@ -352,9 +251,24 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void StarBombLessonCirclesTheBombsThatFlewIn()
+		{
+			BootAt(1);
+			GameController.Instance.starBombBoost = true;
+			PlayAs(26);
+			Engine.Run(3f);
+			int circles = 0;
+			foreach (TutorialCircleManager c in GameObject.Find("Tutorials").GetComponentsInChildren<TutorialCircleManager>())
+			{
+				circles += c.actionStep == "close" ? 1 : 0;
+			}
+			Assert.Equal(3, circles);
+		}
+
+		[Fact]
 		public void TheLargeCircleOfLessonThirtyFourClosesItOnATap()
 		{
-			Boot(1);
+			BootAt(1);
 			PlayAs(34);
 			Engine.Run(0.5f);
 			Assert.Equal("Tutorial.T34.Step1", Hint());
@@ -368,10 +282,57 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ClosingTheLessonThatStopsTheClockStartsItAgain()
+		{
+			BootAt(1);
+			PlayAs(91);
+			Engine.Run(0.5f);
+			Assert.Null(PlayerInput.Tap("Tutorials"));
+			Engine.Run(3f);
+			Assert.Equal(0f, Time.timeScale);
+			Assert.Null(PlayerInput.Tap("Tutorials"));
+			Engine.Step();
+			Engine.Step();
+			Assert.Equal(1f, Time.timeScale);
+		}
+
+		[Fact]
+		public void ALevelWithoutALessonHidesThePanel()
+		{
+			BootAt(1);
+			PlayAs(6);
+			Engine.Run(1f);
+			Assert.Null(GameObject.Find("Tutorials"));
+			AssertPlayable();
+		}
+
+		[Fact]
+		public void MapLessonLeadsIntoLevelTwoWhoseLessonClosesOnATap()
+		{
+			BootAt(2);
+			Assert.True(Engine.RunUntil(() => GameObject.Find("TutorialCircle") != null, 5f));
+			Engine.Run(0.5f);
+			Assert.Null(PlayerInput.Tap("TutorialCircle"));
+			Engine.Run(1f);
+			Assert.Equal("2", DialogsController.Instance.GetLevelDialog().levelNumber.text);
+			Assert.False(DialogsController.Instance.dialogs.prelevelTutorial.gameObject.activeSelf);
+			Assert.Null(PlayerInput.Tap("PlayButton"));
+			Assert.True(Engine.RunUntil(LevelReady, 60f));
+			Engine.Run(0.5f);
+			Assert.Equal(2, GameLevelController.Instance.levelId);
+			Assert.Equal("tut_lvl2_moves", Hint());
+
+			Assert.Null(PlayerInput.Tap("Tutorials"));
+			Engine.Step();
+			Engine.Step();
+			AssertPlayable();
+		}
+
+		[Fact]
 		public void TheMapLessonWaitsUntilNoDialogIsOpen()
 		{
-			Boot(2, true);
-			Assert.True(DialogsController.Instance.IsDialogOpened("DailyBonusDialog(Clone)"));
+			BootAt(2, true);
+			Assert.True(Opened("DailyBonusDialog"));
 			Engine.Run(5f);
 			Assert.Null(GameObject.Find("TutorialCircle"));
 
@@ -382,10 +343,35 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void LevelEightsBoosterLessonPicksAFreeColourBoxWhoseLessonSwapClearsAColour()
+		{
+			BootAt(8);
+			Assert.True(Tap(GameController.Instance.mapBackground.iconsManagers[8]));
+			Engine.Run(1f);
+			Assert.Null(PlayerInput.Tap("PrelevelTutorial/tutorial1Boxes"));
+			Engine.Run(1f);
+			Assert.Null(PlayerInput.Tap("PrelevelTutorial/tutorial1Boxes"));
+			Assert.True(Engine.RunUntil(() => Hint() == "tut_lvl8_in_game" && Board.GetJewelByFieldId(65).jewelType == JewelTypes.colorbox, 60f));
+			Assert.Equal("Tutorial8Step2a", Box("tutorial3Boxes").actionStep);
+			Jewel colourBox = Board.GetJewelByFieldId(65);
+			int colour = Board.GetJewelByFieldId(77).visualType;
+			List<Jewel> ofThatColour = new List<Jewel>(Board.jewels.Values).FindAll(j => j.jewelType == JewelTypes.standart && j.visualType == colour);
+			Assert.True(ofThatColour.Count > 10);
+			Assert.Equal(500, UserController.Instance.Coins);
+
+			Assert.Null(PlayerInput.Drag("tutorial3Boxes", 0f, -10f));
+			Assert.True(Engine.RunUntil(Settled, 20f));
+			Assert.DoesNotContain(colourBox, Board.jewels.Values);
+			Assert.All(ofThatColour, j => Assert.DoesNotContain(j, Board.jewels.Values));
+			Assert.Equal("24", Moves());
+			AssertPlayable();
+		}
+
+		[Fact]
 		public void ATapBesideThePrelevelBoxOnlyPulsesIt()
 		{
-			Boot(8);
-			Tap(GameController.Instance.mapBackground.iconsManagers[8].gameObject);
+			BootAt(8);
+			Assert.True(Tap(GameController.Instance.mapBackground.iconsManagers[8]));
 			Engine.Run(1f);
 			LevelDialog dialog = DialogsController.Instance.GetLevelDialog();
 			GameObject box = GameObject.Find("PrelevelTutorial/tutorial1Boxes");
