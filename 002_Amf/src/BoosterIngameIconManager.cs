@@ -144,6 +144,10 @@ public class BoosterIngameIconManager : MonoBehaviour
 		{
 			return;
 		}
+		if (JewelsController.Instance.boosterBombMode || JewelsController.Instance.boosterStealMode || JewelsController.Instance.boosterBreakMode || JewelsController.Instance.boosterUnlockMode || JewelsController.Instance.boosterSwapMode)
+		{
+			return;
+		}
 		if (!this.avaiable)
 		{
 			if (GameLevelController.Instance.levelId < GameController.Instance.boosters[this.boosterName.ToString()].level)
@@ -243,8 +247,7 @@ public class BoosterIngameIconManager : MonoBehaviour
 
 	public void DoAction()
 	{
-		// Only one booster mode at a time. In this case the item was already counted or paid
-		// before returning.
+		// Only one booster mode at a time.
 		if (JewelsController.Instance.boosterBombMode || JewelsController.Instance.boosterStealMode || JewelsController.Instance.boosterBreakMode || JewelsController.Instance.boosterUnlockMode || JewelsController.Instance.boosterSwapMode)
 		{
 			Debug.Log("Some booster is already in use");

@@ -182,6 +182,19 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AnotherBoosterTappedWhileOneIsInUseCostsNothing()
+		{
+			Play();
+			Assert.Null(PlayerInput.Tap("Booster_bomb"));
+			Assert.Null(PlayerInput.Tap("Booster_swap"));
+			Engine.Run(0.5f);
+			Assert.True(Jc.boosterBombMode);
+			Assert.False(Jc.boosterSwapMode);
+			Assert.Equal(1, GameController.Instance.boosters["swap"].userCount);
+			Assert.Equal(1, guest.Boosters["swap"]);
+		}
+
+		[Fact]
 		public void TooFewCoinsOpenNeedCoinsWhichLeadsToTheCoinShop()
 		{
 			guest.Boosters["bomb"] = 0;
