@@ -146,7 +146,7 @@ public class DialogsController : MonoBehaviour
 
 	public void ShowImmediately(GameObject dialog)
 	{
-		Show(dialog, false, true);
+		Show(dialog);
 	}
 
 	public void AddToQueue(GameObject dialog)

@@ -47,11 +47,6 @@ public class GiftsDialog : DialogsParent
 		PlaceLines();
 	}
 
-	public override void DoAction(string actionType = "")
-	{
-		DialogsController.Instance.Close(gameObject, true);
-	}
-
 	private void ClearLines()
 	{
 		for (int i = 0; i < lines.Count; i++)

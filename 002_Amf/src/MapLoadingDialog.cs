@@ -3,8 +3,4 @@
 /// </summary>
 public class MapLoadingDialog : DialogsParent
 {
-	public override void DoAction(string actionType = "")
-	{
-		DialogsController.Instance.Close(gameObject, true);
-	}
 }

@@ -19,9 +19,4 @@ public class PassFriendDialog : DialogsParent
 		description.values = new string[] { levelNum.ToString(), friend2.friend.firstName };
 		description.Localize();
 	}
-
-	public override void DoAction(string actionType = "")
-	{
-		DialogsController.Instance.Close(gameObject, true);
-	}
 }

@@ -72,13 +72,13 @@ public class PreLevelBoosterManager : MonoBehaviour
 
 	/// <summary>
 	/// Pays for a selected booster (from stock or in coins, through the server) and arms it for the
-	/// level; returns the booster, or null when it is not selected.
+	/// level.
 	/// </summary>
-	public Booster Apply()
+	public void Apply()
 	{
 		if (!selected)
 		{
-			return null;
+			return;
 		}
 		if (!free)
 		{
@@ -106,6 +106,5 @@ public class PreLevelBoosterManager : MonoBehaviour
 			GameController.Instance.addMovesBoost = true;
 		}
 		selected = false;
-		return booster;
 	}
 }

@@ -44,9 +44,4 @@ public class TrophiesDialog : DialogsParent
 		tooltip.SetText("trophy_" + itemId + "_name");
 		tooltip.Show(localPos, "top", 2.5f);
 	}
-
-	public override void DoAction(string actionType = "")
-	{
-		DialogsController.Instance.Close(gameObject, true);
-	}
 }

@@ -17,9 +17,4 @@ public class UnlockedItemDialog : DialogsParent
 		description.values = new string[] { value };
 		description.Localize();
 	}
-
-	public override void DoAction(string actionType = "")
-	{
-		DialogsController.Instance.Close(gameObject, true);
-	}
 }
