@@ -2,6 +2,7 @@ extern alias server;
 using System;
 using System.IO;
 using System.Linq;
+using System.Text.Json.Nodes;
 using PlayerStandIn;
 using UnityEngine;
 using Xunit;
@@ -71,6 +72,22 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ScrollingOntoASliceNotDownloadedShowsMapLoadingDialog()
+		{
+			MapBackgroundInit map = BootToMap();
+			string slices = Path.Combine(Application.persistentDataPath, "MapBackgrounds", retinaProAtlasController.realDeviceName);
+			foreach (string file in Directory.GetFiles(slices))
+			{
+				File.Delete(file);
+			}
+
+			map.transform.localPosition -= new Vector3(map.map_tex_width * 4f, 0f, 0f);
+			Engine.Step();
+
+			Assert.True(Opened("MapLoadingDialog"));
+		}
+
+		[Fact]
 		public void DraggingAcrossTheMapFreesTheSlicesLeftFarBehind()
 		{
 			MapBackgroundInit map = BootToMap();
@@ -86,22 +103,6 @@ namespace Game.Tests
 			Assert.False(slices[9].enabled);
 			Assert.All(slices.Skip(2).Take(6), t => Assert.Null(t.mainTexture));
 			Assert.NotNull(slices[0].mainTexture);
-		}
-
-		[Fact]
-		public void ScrollingOntoASliceNotDownloadedShowsMapLoadingDialog()
-		{
-			MapBackgroundInit map = BootToMap();
-			string slices = Path.Combine(Application.persistentDataPath, "MapBackgrounds", retinaProAtlasController.realDeviceName);
-			foreach (string file in Directory.GetFiles(slices))
-			{
-				File.Delete(file);
-			}
-
-			map.transform.localPosition -= new Vector3(map.map_tex_width * 4f, 0f, 0f);
-			Engine.Step();
-
-			Assert.True(Opened("MapLoadingDialog"));
 		}
 
 		[Fact]
@@ -122,6 +123,36 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void APrelevelBoosterIsPaidInCoinsShownOnTheHudArmedForTheLevelAndRecordedWithItsStart()
+		{
+			guest.Boosters["colorbox"] = 0;
+			MapBackgroundInit map = BootToMap();
+			GameController.Instance.boosters["colorbox"].level = 3;
+			Assert.True(Tap(map.iconsManagers[3]));
+			Engine.Step();
+			LevelDialog dialog = DialogsController.Instance.GetLevelDialog();
+			Assert.False(Tap(dialog.starBombBooster));
+
+			Assert.True(Tap(dialog.colorBoxBooster));
+			Engine.Run(0.5f);
+			Assert.Equal("300", GameController.Instance.coinsButton.label.text);
+
+			PlayerInput.Tap("DialogsPanel/LevelDialogPhone(Clone)/PlayButton");
+			Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "LevelScene", 5));
+			Assert.Equal(300, guest.Coins);
+			Assert.Equal(300, UserController.Instance.Coins);
+			Assert.True(Engine.RunUntil(() => GameLevelController.Instance.inited, 10));
+			Engine.Run(4f);
+			Assert.NotEqual(-1, JewelsController.Instance.levelMap.GetFieldIdWithColorBox());
+			Assert.Equal(3, (int)Assert.Single(Records("attempts"))["level_id"]);
+			JsonNode helper = Assert.Single(Records("helper"));
+			Assert.Equal("colorbox", (string)helper["helper_id"]);
+			Assert.Equal(200, (int)helper["currencyCost"]);
+			Assert.False((bool)helper["afterPurchase"]);
+			Assert.Equal(3, (int)helper["level_id"]);
+		}
+
+		[Fact]
 		public void BackOnTheMapAfterALevelTheLevelDialogShowsTheResult()
 		{
 			BootToMap();
@@ -139,30 +170,6 @@ namespace Game.Tests
 			Assert.True(dialog.characters_win.enabled);
 			Assert.Equal("checkbox_mark", dialog.results.starsCheckpoint.spriteName);
 			Assert.Equal(new[] { "2500" }, dialog.results.scores.values);
-		}
-
-		[Fact]
-		public void APrelevelBoosterIsPaidInCoinsShownOnTheHudAndArmedForTheLevel()
-		{
-			guest.Boosters["colorbox"] = 0;
-			MapBackgroundInit map = BootToMap();
-			GameController.Instance.boosters["colorbox"].level = 3;
-			Tap(map.iconsManagers[3]);
-			Engine.Step();
-			LevelDialog dialog = DialogsController.Instance.GetLevelDialog();
-			Assert.False(Tap(dialog.starBombBooster));
-
-			Assert.True(Tap(dialog.colorBoxBooster));
-			Engine.Run(0.5f);
-			Assert.Equal("300", GameController.Instance.coinsButton.label.text);
-
-			PlayerInput.Tap("DialogsPanel/LevelDialogPhone(Clone)/PlayButton");
-			Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "LevelScene", 5));
-			Assert.Equal(300, guest.Coins);
-			Assert.Equal(300, UserController.Instance.Coins);
-			Assert.True(Engine.RunUntil(() => GameLevelController.Instance.inited, 10));
-			Engine.Run(4f);
-			Assert.NotEqual(-1, JewelsController.Instance.levelMap.GetFieldIdWithColorBox());
 		}
 
 		[Fact]
@@ -228,6 +235,45 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void FreeCoinsArePaidThroughTheServerAndRecordedWhenTheTimerRunsOut()
+		{
+			BootToMap();
+			GameController.Instance.currentFreeCoinsTimer = 1f;
+			Engine.Run(1.5f);
+			Assert.True(Opened("FreeCoinsDialog"));
+
+			Assert.Null(PlayerInput.Tap("DialogsPanel/FreeCoinsDialog(Clone)/CollectButton"));
+			Engine.Run(0.5f);
+			Assert.Equal(500 + Config.free_coins_amount, guest.Coins);
+			Assert.Equal((500 + Config.free_coins_amount).ToString(), GameController.Instance.coinsButton.label.text);
+			Assert.Equal(Config.free_coins_amount, (int)Assert.Single(Records("free_coin_award"))["currencyAward"]);
+		}
+
+		[Fact]
+		public void FromTheThresholdLevelFreeCoinsFlyInWithoutAPopup()
+		{
+			guest.MaxLevel = Config.free_coins_levels_panel;
+			BootToMap();
+			int coins = guest.Coins;
+			GameController.Instance.currentFreeCoinsTimer = 1f;
+			Engine.Run(2f);
+
+			Assert.False(Opened("FreeCoinsDialog"));
+			Assert.Equal(coins + Config.free_coins_amount, guest.Coins);
+		}
+
+		[Fact]
+		public void FreeCoinsTimerStopsAfterThreeMinutesIdle()
+		{
+			BootToMap();
+			Engine.Run(181f);
+			float stopped = GameController.Instance.currentFreeCoinsTimer;
+			Engine.Run(5f);
+			Assert.False(GameController.Instance.isFreeCoinsTimerActive);
+			Assert.Equal(stopped, GameController.Instance.currentFreeCoinsTimer);
+		}
+
+		[Fact]
 		public void TheCampLightsOneItemPerTenLevelsNamesATappedItemAndTheStoryOpens()
 		{
 			guest.MaxLevel = 25;
@@ -248,7 +294,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void ALongPressOnTheTrophiesButtonShowsItsTooltipInsteadOfOpening()
+		public void TheTrophiesButtonShowsItsTooltipOnALongPressAndOnATapTheDialogThatPagesBySwipe()
 		{
 			BootToMap();
 			GameObject button = GameObject.Find("TrophiesButton");
@@ -259,12 +305,7 @@ namespace Game.Tests
 			button.SendMessage("OnPress", false);
 			button.SendMessage("OnClick");
 			Assert.False(Opened("TrophiesDialog"));
-		}
 
-		[Fact]
-		public void TheTrophiesDialogPagesBySwipe()
-		{
-			BootToMap();
 			Assert.Null(PlayerInput.Tap("TrophiesButton"));
 			Engine.Run(1f);
 			TrophiesDialog trophies = DialogsController.Instance.GetDialog("TrophiesDialog") as TrophiesDialog;
@@ -342,45 +383,6 @@ namespace Game.Tests
 			Assert.Null(PlayerInput.Tap("MusicButton"));
 			Engine.Run(0.5f);
 			Assert.Equal(PlayerPrefs.GetFloat("musicVol"), music.volume);
-		}
-
-		[Fact]
-		public void FreeCoinsArePaidThroughTheServerAndRecordedWhenTheTimerRunsOut()
-		{
-			BootToMap();
-			GameController.Instance.currentFreeCoinsTimer = 1f;
-			Engine.Run(1.5f);
-			Assert.True(Opened("FreeCoinsDialog"));
-
-			Assert.Null(PlayerInput.Tap("DialogsPanel/FreeCoinsDialog(Clone)/CollectButton"));
-			Engine.Run(0.5f);
-			Assert.Equal(500 + Config.free_coins_amount, guest.Coins);
-			Assert.Equal((500 + Config.free_coins_amount).ToString(), GameController.Instance.coinsButton.label.text);
-			Assert.Equal(Config.free_coins_amount, (int)Assert.Single(Records("free_coin_award"))["currencyAward"]);
-		}
-
-		[Fact]
-		public void FromTheThresholdLevelFreeCoinsFlyInWithoutAPopup()
-		{
-			guest.MaxLevel = Config.free_coins_levels_panel;
-			BootToMap();
-			int coins = guest.Coins;
-			GameController.Instance.currentFreeCoinsTimer = 1f;
-			Engine.Run(2f);
-
-			Assert.False(Opened("FreeCoinsDialog"));
-			Assert.Equal(coins + Config.free_coins_amount, guest.Coins);
-		}
-
-		[Fact]
-		public void FreeCoinsTimerStopsAfterThreeMinutesIdle()
-		{
-			BootToMap();
-			Engine.Run(181f);
-			float stopped = GameController.Instance.currentFreeCoinsTimer;
-			Engine.Run(5f);
-			Assert.False(GameController.Instance.isFreeCoinsTimerActive);
-			Assert.Equal(stopped, GameController.Instance.currentFreeCoinsTimer);
 		}
 	}
 }
