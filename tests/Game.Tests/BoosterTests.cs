@@ -16,11 +16,6 @@ namespace Game.Tests
 		private const string Layout = "o o k o k,o o o o o,* x o o o,o o o o o,o o o o o";
 		private const string Colours = "1 2 k 1 k,3 4 5 3 4,1 1 2 1 5,4 5 3 4 3,2 3 4 5 1";
 
-		private static LevelMap Board
-		{
-			get { return JewelsController.Instance.levelMap; }
-		}
-
 		private static JewelsController Jc
 		{
 			get { return JewelsController.Instance; }
@@ -39,11 +34,7 @@ namespace Game.Tests
 			level.key = "1";
 			level.layout = layout;
 			level.layoutTutor = colours;
-			GameController.Instance.levels[90] = level;
-			GameController.Instance.startLevel = 90;
-			GameController.Instance.LoadLevel("LevelScene");
-			Engine.Run(0.5f);
-			Assert.True(Engine.RunUntil(LevelReady, 30f));
+			PlayLevel(level);
 			Engine.Run(2f);
 		}
 
