@@ -412,12 +412,7 @@ public class JewelManager : MonoBehaviour
 		yield return new WaitForSeconds(0.2f);
 		JewelsController jc = JewelsController.Instance;
 		LevelMap levelMap = jc.levelMap;
-		if (j.jewelType == JewelTypes.colorbox || other.jewelType == JewelTypes.colorbox)
-		{
-			GameLevelController.Instance.movesCounter.MinusMove();
-			jc.DoColorbox(j, other);
-		}
-		else if (jc.boosterSwapMode)
+		if (jc.boosterSwapMode)
 		{
 			levelMap.currentMatchesStep = 1;
 			levelMap.CheckMapForMatches(to, from);
@@ -425,6 +420,11 @@ public class JewelManager : MonoBehaviour
 			jc.UnMaskTheGameField(JewelTypes.standart, Boosters.swap);
 			GameLevelController.Instance.onDemandBoosters.UpdateBoostersStates();
 			jc.WaitAndRepositionJewels();
+		}
+		else if (j.jewelType == JewelTypes.colorbox || other.jewelType == JewelTypes.colorbox)
+		{
+			GameLevelController.Instance.movesCounter.MinusMove();
+			jc.DoColorbox(j, other);
 		}
 		else
 		{

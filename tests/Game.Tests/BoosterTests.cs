@@ -186,6 +186,21 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheSwapBoosterMovesAColourBoxWithoutSettingItOffAndEnds()
+		{
+			Play();
+			Jewel box = At(2, 2);
+			JewelsController.Instance.ConvertJewelToColorbox(box);
+			Assert.Null(PlayerInput.Tap("Booster_swap"));
+			Assert.Null(PlayerInput.Drag("Jewel" + box.jManager.jewelId, 0f, 10f));
+			Engine.Run(0.5f);
+			Assert.True(Engine.RunUntil(() => Jc.allowPlayerSwap, 10f));
+			Assert.False(Jc.boosterSwapMode);
+			Assert.Same(box, At(2, 1));
+			Assert.Equal(20, GameLevelController.Instance.movesLeft);
+		}
+
+		[Fact]
 		public void TooFewCoinsOpenNeedCoinsWhichLeadsToTheCoinShop()
 		{
 			guest.Boosters["bomb"] = 0;
