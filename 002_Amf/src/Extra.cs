@@ -9,5 +9,9 @@ public class Extra
 	public string description;
 	public int value;
 	public float price;
-	public string IdForStore;
+
+	public string IdForStore
+	{
+		get { return name + id; }
+	}
 }

@@ -380,6 +380,8 @@ public class JewelsController : MonoBehaviour
 	/// </summary>
 	public void DoStarBombOnJewels(int fieldId, List<Field> doNotAffectFields = null)
 	{
+		lockers.Add("startbomb");
+		
 		Field f = levelMap.GetFieldById(fieldId);
 		int curX = f.x;
 		int curY = f.y;
@@ -449,7 +451,6 @@ public class JewelsController : MonoBehaviour
 		
 		if (allNeighborsToKill.Count > 0)
 		{
-			lockers.Add("startbomb");
 			StartCoroutine(KillJewelsWithDelay(allNeighborsToKill));
 		}
 	}

@@ -170,7 +170,7 @@ public class LevelMap
 			// from being counted twice, so the board needs at least three eligible jewels.
 			do
 			{
-				int num3 = UnityEngine.Random.Range(1, this.jewels.Count + 1);
+				int num3 = UnityEngine.Random.Range(0, this.jewels.Count - 1);
 				if (GameLevelController.Instance.levelId == 26)
 				{
 					// On this level the random pick starts from a fixed lower bound instead of
