@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Threading;
 using Amf;
 
 /// <summary>
@@ -27,26 +26,20 @@ public class AMFRequest
     public AMFRequest(string service, string method, Amf3Array parameters)
     {
         target = service + "." + method;
-        responseURI = "/" + Interlocked.Increment(ref requestCount);
+        responseURI = "/" + ++requestCount;
         this.parameters = parameters;
     }
 
     public static void addGlobalHeader(string name, bool mustUnderstand, object value)
     {
-        lock (globalHeaders)
-        {
-            globalHeaders.RemoveAll(h => h.Name == name);
-            globalHeaders.Add(new AmfHeader(name, mustUnderstand, value));
-        }
+        globalHeaders.RemoveAll(h => h.Name == name);
+        globalHeaders.Add(new AmfHeader(name, mustUnderstand, value));
     }
 
     public byte[] parsePostData()
     {
         AmfMessage message = new AmfMessage();
-        lock (globalHeaders)
-        {
-            message.Headers.AddRange(globalHeaders);
-        }
+        message.Headers.AddRange(globalHeaders);
         List<object> arguments = new List<object>();
         foreach (object argument in parameters.DenseArray)
         {

@@ -141,7 +141,6 @@ public class BuyExtraDialog : DialogsParent {
 			return;
 		}
 	
-		// The checked box's own pack is bought.
 		buyId = extraBoxes[selected - 1].Extra.id;
 		
 		if(GameController.Instance.sceneName == "level") {

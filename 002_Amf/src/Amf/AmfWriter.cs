@@ -58,7 +58,7 @@ namespace Amf {
         }
 
         private void WriteUtf8(string value) {
-            byte[] bytes = Encoding.UTF8.GetBytes(value ?? "");
+            byte[] bytes = Encoding.UTF8.GetBytes(value);
             WriteU16(bytes.Length);
             stream.Write(bytes, 0, bytes.Length);
         }
