@@ -39,10 +39,6 @@ public static class Config
 
 	public static void Init(Amf3Array config)
 	{
-		if (config == null)
-		{
-			return;
-		}
 		Dictionary<string, object> c = config.AssociativeArray;
 		RESOURCES_PART_URL = Str(c, "RESOURCES_PART_URL", RESOURCES_PART_URL);
 		FACEBOOK_PAGE_ID = Str(c, "FACEBOOK_PAGE_ID", FACEBOOK_PAGE_ID);
@@ -107,16 +103,6 @@ public static class Config
 	private static int Int(Dictionary<string, object> c, string key, int fallback)
 	{
 		object value;
-		if (c.TryGetValue(key, out value) && value != null)
-		{
-			try
-			{
-				return Convert.ToInt32(value, CultureInfo.InvariantCulture);
-			}
-			catch (FormatException)
-			{
-			}
-		}
-		return fallback;
+		return c.TryGetValue(key, out value) && value != null ? Convert.ToInt32(value, CultureInfo.InvariantCulture) : fallback;
 	}
 }

@@ -216,17 +216,6 @@ public class UserController : MonoBehaviour
 
 	private static int ToInt(object value, int fallback)
 	{
-		if (value == null)
-		{
-			return fallback;
-		}
-		try
-		{
-			return Convert.ToInt32(value, System.Globalization.CultureInfo.InvariantCulture);
-		}
-		catch (FormatException)
-		{
-			return fallback;
-		}
+		return value == null ? fallback : Convert.ToInt32(value, System.Globalization.CultureInfo.InvariantCulture);
 	}
 }
