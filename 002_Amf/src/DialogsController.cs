@@ -67,7 +67,7 @@ public class DialogsController : MonoBehaviour
 			{
 				GameObject go = (GameObject)Instantiate(window);
 				go.name = name + "(Clone)";
-				go.transform.parent = window.transform.parent != null ? window.transform.parent : dialogs.transform;
+				go.transform.parent = window.transform.parent;
 				go.transform.localPosition = window.transform.localPosition;
 				go.transform.localScale = window.transform.localScale;
 				go.SetActive(false);
@@ -320,7 +320,7 @@ public class DialogsController : MonoBehaviour
 	{
 		foreach (Transform t in go.GetComponentsInChildren<Transform>())
 		{
-			if (t != go.transform && t.localPosition != Vector3.zero)
+			if (t != go.transform)
 			{
 				Vector3 pos = t.localPosition;
 				pos.x = Mathf.Round(pos.x * GameController.Instance.dialogsMulty);
