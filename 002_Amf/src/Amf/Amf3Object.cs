@@ -2,7 +2,8 @@ using System.Collections.Generic;
 
 namespace Amf {
     /// <summary>
-    /// An anonymous dynamic AMF3 object. A missing key reads as null.
+    /// An AMF3 object: anonymous and dynamic when written; a typed object's sealed members read into
+    /// the same properties. A missing key reads as null.
     /// </summary>
     public class Amf3Object {
         public Dictionary<string, object> Properties = new Dictionary<string, object>();

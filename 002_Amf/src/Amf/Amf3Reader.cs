@@ -5,12 +5,20 @@ using System.Text;
 
 namespace Amf {
     /// <summary>
-    /// Reads the AMF3 values Amf3Writer writes: null, booleans, integers as int, doubles, strings,
-    /// arrays as Amf3Array and anonymous dynamic objects as Amf3Object.
+    /// Reads AMF3 values: undefined and null as null, booleans, integers as int, doubles, strings,
+    /// dates as UTC DateTime, XML as its string, arrays as Amf3Array, objects (anonymous or typed,
+    /// dynamic or sealed) as Amf3Object, byte arrays as byte[].
     /// </summary>
     public class Amf3Reader {
+        private class Traits {
+            public string[] Members;
+            public bool Dynamic;
+        }
+
         private readonly Stream stream;
         private readonly List<string> strings = new List<string>();
+        private readonly List<object> objects = new List<object>();
+        private readonly List<Traits> traits = new List<Traits>();
 
         public Amf3Reader(Stream stream) {
             this.stream = stream;
@@ -19,6 +27,7 @@ namespace Amf {
         public object ReadValue() {
             Amf3TypeCode type = (Amf3TypeCode)ReadByte();
             switch (type) {
+                case Amf3TypeCode.Undefined:
                 case Amf3TypeCode.Null:
                     return null;
                 case Amf3TypeCode.False:
@@ -32,6 +41,12 @@ namespace Amf {
                     return ReadDouble();
                 case Amf3TypeCode.String:
                     return ReadString();
+                case Amf3TypeCode.LegacyXmlDocument:
+                case Amf3TypeCode.Xml:
+                case Amf3TypeCode.ByteArray:
+                    return ReadBytesOrXml(type);
+                case Amf3TypeCode.Date:
+                    return ReadDate();
                 case Amf3TypeCode.Array:
                     return ReadArray();
                 case Amf3TypeCode.Object:
@@ -41,9 +56,34 @@ namespace Amf {
             }
         }
 
+        private object ReadBytesOrXml(Amf3TypeCode type) {
+            int header = ReadU29();
+            if ((header & 1) == 0) {
+                return objects[header >> 1];
+            }
+            byte[] bytes = ReadBytes(header >> 1);
+            object value = type == Amf3TypeCode.ByteArray ? (object)bytes : Encoding.UTF8.GetString(bytes);
+            objects.Add(value);
+            return value;
+        }
+
+        private object ReadDate() {
+            int header = ReadU29();
+            if ((header & 1) == 0) {
+                return objects[header >> 1];
+            }
+            object value = DateTime.UnixEpoch.AddMilliseconds(ReadDouble());
+            objects.Add(value);
+            return value;
+        }
+
         private object ReadArray() {
             int header = ReadU29();
+            if ((header & 1) == 0) {
+                return objects[header >> 1];
+            }
             Amf3Array array = new Amf3Array();
+            objects.Add(array);
             for (string key = ReadString(); key.Length > 0; key = ReadString()) {
                 array.AssociativeArray[key] = ReadValue();
             }
@@ -54,12 +94,35 @@ namespace Amf {
         }
 
         private object ReadObject() {
-            if ((ReadU29() & 2) != 0) {
+            int header = ReadU29();
+            if ((header & 1) == 0) {
+                return objects[header >> 1];
+            }
+            Traits t;
+            if ((header & 2) == 0) {
+                t = traits[header >> 2];
+            } else {
+                if ((header & 4) != 0) {
+                    throw new NotSupportedException("AMF3 externalizable object " + ReadString());
+                }
+                t = new Traits();
+                t.Dynamic = (header & 8) != 0;
                 ReadString();
+                t.Members = new string[header >> 4];
+                for (int i = 0; i < t.Members.Length; i++) {
+                    t.Members[i] = ReadString();
+                }
+                traits.Add(t);
             }
             Amf3Object obj = new Amf3Object();
-            for (string key = ReadString(); key.Length > 0; key = ReadString()) {
-                obj[key] = ReadValue();
+            objects.Add(obj);
+            foreach (string member in t.Members) {
+                obj[member] = ReadValue();
+            }
+            if (t.Dynamic) {
+                for (string key = ReadString(); key.Length > 0; key = ReadString()) {
+                    obj[key] = ReadValue();
+                }
             }
             return obj;
         }
@@ -96,7 +159,7 @@ namespace Amf {
             return value << 8 | ReadByte();
         }
 
-        internal int ReadByte() {
+        private int ReadByte() {
             int b = stream.ReadByte();
             if (b < 0) {
                 throw new EndOfStreamException();
@@ -104,7 +167,7 @@ namespace Amf {
             return b;
         }
 
-        internal byte[] ReadBytes(int count) {
+        private byte[] ReadBytes(int count) {
             byte[] bytes = new byte[count];
             stream.ReadExactly(bytes, 0, count);
             return bytes;

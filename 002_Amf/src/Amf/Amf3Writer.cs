@@ -6,13 +6,15 @@ using System.Text;
 
 namespace Amf {
     /// <summary>
-    /// Writes AMF3 values with string and traits references. An int inside the 29-bit range goes as
-    /// an integer, other ints and doubles as doubles; a list goes as a dense array.
+    /// Writes AMF3 values with string, object and traits references. int-like values inside the
+    /// 29-bit range go as integers, other numbers as doubles; a List or object[] goes as a dense array.
     /// </summary>
     public class Amf3Writer {
         private readonly Stream stream;
         private readonly Dictionary<string, int> strings = new Dictionary<string, int>();
-        private bool traitsWritten;
+        private readonly Dictionary<object, int> objects = new Dictionary<object, int>(ReferenceEqualityComparer.Instance);
+        private int anonymousTraits = -1;
+        private int traitsCount;
 
         public Amf3Writer(Stream stream) {
             this.stream = stream;
@@ -28,21 +30,22 @@ namespace Amf {
             } else if (value is string) {
                 stream.WriteByte((byte)Amf3TypeCode.String);
                 WriteString((string)value);
-            } else if (value is int) {
-                int n = (int)value;
+            } else if (value is int || value is short || value is byte || value is sbyte || value is ushort
+                       || value is uint || value is long) {
+                long n = Convert.ToInt64(value);
                 if (n >= -0x10000000 && n <= 0x0FFFFFFF) {
                     stream.WriteByte((byte)Amf3TypeCode.Integer);
-                    WriteU29(n & 0x1FFFFFFF);
+                    WriteU29((int)n & 0x1FFFFFFF);
                 } else {
                     WriteDouble(n);
                 }
-            } else if (value is double) {
-                WriteDouble((double)value);
+            } else if (value is double || value is float || value is decimal) {
+                WriteDouble(Convert.ToDouble(value));
             } else if (value is Amf3Array) {
                 Amf3Array array = (Amf3Array)value;
-                WriteArray(array.DenseArray, array.AssociativeArray);
+                WriteArray(array, array.DenseArray, array.AssociativeArray);
             } else if (value is IList) {
-                WriteArray((IList)value, null);
+                WriteArray(value, (IList)value, null);
             } else if (value is Amf3Object) {
                 WriteObject((Amf3Object)value);
             } else {
@@ -59,8 +62,21 @@ namespace Amf {
             stream.Write(bytes, 0, 8);
         }
 
-        private void WriteArray(IList dense, Dictionary<string, object> associative) {
+        private bool WriteReference(object value) {
+            int index;
+            if (objects.TryGetValue(value, out index)) {
+                WriteU29(index << 1);
+                return true;
+            }
+            objects[value] = objects.Count;
+            return false;
+        }
+
+        private void WriteArray(object value, IList dense, Dictionary<string, object> associative) {
             stream.WriteByte((byte)Amf3TypeCode.Array);
+            if (WriteReference(value)) {
+                return;
+            }
             WriteU29(dense.Count << 1 | 1);
             if (associative != null) {
                 foreach (KeyValuePair<string, object> pair in associative) {
@@ -76,10 +92,13 @@ namespace Amf {
 
         private void WriteObject(Amf3Object value) {
             stream.WriteByte((byte)Amf3TypeCode.Object);
-            if (traitsWritten) {
-                WriteU29(0x01);
+            if (WriteReference(value)) {
+                return;
+            }
+            if (anonymousTraits >= 0) {
+                WriteU29(anonymousTraits << 2 | 1);
             } else {
-                traitsWritten = true;
+                anonymousTraits = traitsCount++;
                 WriteU29(0x0B);
                 WriteString("");
             }

@@ -1,11 +1,12 @@
+using System;
 using System.Collections;
 using System.IO;
 using System.Text;
 
 namespace Amf {
     /// <summary>
-    /// Writes AMF0 messages and values. A list goes as an AMF0 strict array; any other value
-    /// switches to AMF3, as does an Amf3Wrapper's content.
+    /// Writes AMF0 messages and values. null, strings, booleans, numbers and lists (strict arrays)
+    /// go as AMF0; any other value switches to AMF3, as does an Amf3Wrapper's content.
     /// </summary>
     public class AmfWriter {
         private readonly Stream stream;
@@ -41,6 +42,28 @@ namespace Amf {
         public void WriteValue(object value) {
             if (value is IAmfSerializable) {
                 ((IAmfSerializable)value).Serialize(this);
+            } else if (value == null) {
+                stream.WriteByte((byte)AmfTypeCode.Null);
+            } else if (value is bool) {
+                stream.WriteByte((byte)AmfTypeCode.Boolean);
+                stream.WriteByte((byte)((bool)value ? 1 : 0));
+            } else if (value is string) {
+                byte[] bytes = Encoding.UTF8.GetBytes((string)value);
+                if (bytes.Length > 0xFFFF) {
+                    stream.WriteByte((byte)AmfTypeCode.LongString);
+                    WriteU32((uint)bytes.Length);
+                } else {
+                    stream.WriteByte((byte)AmfTypeCode.String);
+                    WriteU16(bytes.Length);
+                }
+                stream.Write(bytes, 0, bytes.Length);
+            } else if (value is int || value is double || value is float || value is long) {
+                stream.WriteByte((byte)AmfTypeCode.Number);
+                byte[] bytes = BitConverter.GetBytes(BitConverter.DoubleToInt64Bits(Convert.ToDouble(value)));
+                if (BitConverter.IsLittleEndian) {
+                    Array.Reverse(bytes);
+                }
+                stream.Write(bytes, 0, 8);
             } else if (value is IList) {
                 IList list = (IList)value;
                 stream.WriteByte((byte)AmfTypeCode.Array);
