@@ -9,9 +9,5 @@ public class Extra
 	public string description;
 	public int value;
 	public float price;
-
-	public string IdForStore
-	{
-		get { return name + id; }
-	}
+	public string IdForStore;
 }

@@ -1011,6 +1011,7 @@ public class GameController : MonoBehaviour
             }
             
             extra.name = name;
+            extra.IdForStore = name + extra.id.ToString();
             extra.title = extraData["title"].str;
             extra.description = extraData["description"].str;
             extra.value = int.Parse(extraData["currency"].str);

@@ -380,8 +380,6 @@ public class JewelsController : MonoBehaviour
 	/// </summary>
 	public void DoStarBombOnJewels(int fieldId, List<Field> doNotAffectFields = null)
 	{
-		lockers.Add("startbomb");
-		
 		Field f = levelMap.GetFieldById(fieldId);
 		int curX = f.x;
 		int curY = f.y;
@@ -451,6 +449,7 @@ public class JewelsController : MonoBehaviour
 		
 		if (allNeighborsToKill.Count > 0)
 		{
+			lockers.Add("startbomb");
 			StartCoroutine(KillJewelsWithDelay(allNeighborsToKill));
 		}
 	}
