@@ -387,15 +387,7 @@ public class KillJewelManager : MonoBehaviour
 
 		Field f = JewelsController.Instance.levelMap.GetFieldById (fieldId);
 
-		// Fields in doNotAffectFields keep their jewel registered; only the visual fade and kill
-		// still run.
-		if (doNotAffectFields != null && doNotAffectFields.Contains (f)) {
-
-		} else {
-
-			JewelsController.Instance.RemoveFromJewels (jewelManager.jewelId);
-
-		}
+		JewelsController.Instance.RemoveFromJewels (jewelManager.jewelId);
 
 		for (int i = 0; i < 10; i++) {
 

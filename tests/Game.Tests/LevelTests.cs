@@ -194,6 +194,29 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AStarBombGoingOffInsideAnLLeavesNothingForTheReshuffleToMoveTheKeyPartWith()
+		{
+			Play("k o o o o,o o o o o,o o o o o,# o o o o,- o o o o", "k 2 3 1 2,3 4 5 3 4,1 1 2 1 5,# 5 1 4 3,- 3 1 5 1");
+			JewelsController.Instance.ConvertJewelToFiery(At(0, 2));
+			Drag(3, 2, -10f, 0f);
+			Assert.True(Engine.RunUntil(() => JewelsController.Instance.allowPlayerSwap, 10f));
+			Jewel key = At(0, 2);
+			Assert.Equal(JewelTypes.amulet, key.jewelType);
+			string[] noMoves = { "1 2 3 4 5", "3 4 5 1 2", "5 1 2 3 4", "2 3 4 5 1", "4 5 1 2 3" };
+			foreach (Field f in Board.fields)
+			{
+				Jewel j = Board.GetJewelById(f.JewelId(), true);
+				if (j != null && j.jewelType == JewelTypes.standart)
+				{
+					j.visualType = noMoves[f.y][2 * f.x] - '0';
+				}
+			}
+			Assert.True(Engine.RunUntil(() => !JewelsController.Instance.allowPlayerSwap, 5f));
+			Assert.True(Engine.RunUntil(() => JewelsController.Instance.allowPlayerSwap, 10f));
+			Assert.Same(key, At(0, 2));
+		}
+
+		[Fact]
 		public void ThreeSpecialsChargeTheWeaponWhichHitsRandomJewels()
 		{
 			Play(Grid5, Colours);
