@@ -641,6 +641,7 @@ public class JewelsController : MonoBehaviour
 		w.finishWeapon = finishWeapon;
 		
 		w.doRepositionAfter = doRepositionAfter;
+		lockers.Add("weapon");
 		
 		NGUITools.SetActive(w.gameObject, true);
 		
@@ -664,6 +665,7 @@ public class JewelsController : MonoBehaviour
 	{
 		// анимация бомбы оружия закончилась
 		wbm.Kill();
+		lockers.Remove("weapon");
 		
 		int toFieldId = wbm.toFieldId;
 		Jewel j = levelMap.GetJewelByFieldId(toFieldId);

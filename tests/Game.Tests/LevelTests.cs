@@ -230,6 +230,22 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheBoardIsRefilledOnlyWhenTheWeaponsLastProjectileHasLanded()
+		{
+			JewelsController jc = JewelsController.Instance;
+			for (int v = 0; v < 6; v++)
+			{
+				for (int i = 0; i < 3; i++)
+				{
+					GameLevelController.Instance.playArea.weaponManager.Charge(Board.fields[0]);
+				}
+				Engine.Run(2f);
+				Assert.True(Engine.RunUntil(() => jc.allowPlayerSwap && !jc.inReposition && jc.lockers.Count == 0, 20f));
+				Assert.All(Board.fields, f => Assert.True(f.JewelId() >= 0));
+			}
+		}
+
+		[Fact]
 		public void KeyPartAtTheBottomFinishesTheLevelEvenWithMoreMovesThanJewels()
 		{
 			Play("o o o o o,o o o o o,o o o o o,o o o o o,o o k o o", "1 2 3 1 2,3 4 5 3 4,1 1 2 1 5,4 5 3 4 3,2 3 k 5 1", 30, 1);
