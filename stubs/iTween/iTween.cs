@@ -1,5 +1,6 @@
 // Stand-in for iTween: moves (in local space, as every caller asks), scales and punches a GameObject over time. Each
-// tween is an iTween component on the moved object, removed when it ends (or destroyed by the caller to stop it).
+// tween is an iTween component on the moved object, removed when it ends, when a new tween of its kind starts on the
+// object, or when the caller destroys it.
 // The onstart, onupdate and oncomplete methods are called by name on their target object, with their params.
 using System;
 using System.Collections;
@@ -49,6 +50,13 @@ public class iTween : MonoBehaviour
 
 	private static void Launch(GameObject target, Kind kind, Hashtable args)
 	{
+		foreach (iTween tween in target.GetComponents(typeof(iTween)))
+		{
+			if (tween.kind == kind)
+			{
+				Destroy(tween);
+			}
+		}
 		iTween tw = target.AddComponent<iTween>();
 		tw.kind = kind;
 		tw.args = args;
