@@ -139,7 +139,7 @@ namespace Amf {
             return value;
         }
 
-        private double ReadDouble() {
+        internal double ReadDouble() {
             byte[] bytes = ReadBytes(8);
             if (BitConverter.IsLittleEndian) {
                 Array.Reverse(bytes);
@@ -159,7 +159,7 @@ namespace Amf {
             return value << 8 | ReadByte();
         }
 
-        private int ReadByte() {
+        internal int ReadByte() {
             int b = stream.ReadByte();
             if (b < 0) {
                 throw new EndOfStreamException();
@@ -167,7 +167,7 @@ namespace Amf {
             return b;
         }
 
-        private byte[] ReadBytes(int count) {
+        internal byte[] ReadBytes(int count) {
             byte[] bytes = new byte[count];
             stream.ReadExactly(bytes, 0, count);
             return bytes;

@@ -12,10 +12,11 @@ namespace Amf {
     public class AmfReader {
         private readonly Stream stream;
         private readonly List<object> objects = new List<object>();
-        private Amf3Reader amf3;
+        private readonly Amf3Reader amf3;
 
         public AmfReader(Stream stream) {
             this.stream = stream;
+            amf3 = new Amf3Reader(stream);
         }
 
         public AmfMessage ReadMessage() {
@@ -23,7 +24,7 @@ namespace Amf {
             message.Version = (ushort)ReadU16();
             for (int i = ReadU16(); i > 0; i--) {
                 string name = ReadUtf8(ReadU16());
-                bool mustUnderstand = ReadByte() != 0;
+                bool mustUnderstand = amf3.ReadByte() != 0;
                 ReadU32();
                 message.Headers.Add(new AmfHeader(name, mustUnderstand, new AmfReader(stream).ReadValue()));
             }
@@ -37,12 +38,12 @@ namespace Amf {
         }
 
         public object ReadValue() {
-            AmfTypeCode type = (AmfTypeCode)ReadByte();
+            AmfTypeCode type = (AmfTypeCode)amf3.ReadByte();
             switch (type) {
                 case AmfTypeCode.Number:
-                    return ReadDouble();
+                    return amf3.ReadDouble();
                 case AmfTypeCode.Boolean:
-                    return ReadByte() != 0;
+                    return amf3.ReadByte() != 0;
                 case AmfTypeCode.String:
                     return ReadUtf8(ReadU16());
                 case AmfTypeCode.LongString:
@@ -69,13 +70,10 @@ namespace Amf {
                     }
                     return list;
                 case AmfTypeCode.Date:
-                    double ms = ReadDouble();
+                    double ms = amf3.ReadDouble();
                     ReadU16();
                     return DateTime.UnixEpoch.AddMilliseconds(ms);
                 case AmfTypeCode.Amf3Data:
-                    if (amf3 == null) {
-                        amf3 = new Amf3Reader(stream);
-                    }
                     return new Amf3Wrapper(amf3.ReadValue());
                 default:
                     throw new NotSupportedException("AMF0 type " + (int)type);
@@ -93,42 +91,20 @@ namespace Amf {
                     ((Amf3Array)target).Add(key, value);
                 }
             }
-            ReadByte();
+            amf3.ReadByte();
             return target;
         }
 
-        private double ReadDouble() {
-            byte[] bytes = ReadBytes(8);
-            if (BitConverter.IsLittleEndian) {
-                Array.Reverse(bytes);
-            }
-            return BitConverter.ToDouble(bytes, 0);
-        }
-
         private string ReadUtf8(int length) {
-            return Encoding.UTF8.GetString(ReadBytes(length));
+            return Encoding.UTF8.GetString(amf3.ReadBytes(length));
         }
 
         private int ReadU16() {
-            return ReadByte() << 8 | ReadByte();
+            return amf3.ReadByte() << 8 | amf3.ReadByte();
         }
 
         private uint ReadU32() {
             return (uint)ReadU16() << 16 | (uint)ReadU16();
-        }
-
-        private int ReadByte() {
-            int b = stream.ReadByte();
-            if (b < 0) {
-                throw new EndOfStreamException();
-            }
-            return b;
-        }
-
-        private byte[] ReadBytes(int count) {
-            byte[] bytes = new byte[count];
-            stream.ReadExactly(bytes, 0, count);
-            return bytes;
         }
     }
 }
