@@ -140,7 +140,7 @@ namespace GameServer
 		private static SortedSet<int> OpenAreas(User u)
 		{
 			SortedSet<int> open = new SortedSet<int>(u.Areas);
-			JsonNode level = GameData.Find(GameData.Levels, "number", u.MaxLevel.ToString());
+			JsonNode level = GameData.Find(GameData.Levels, "number", Math.Min(u.MaxLevel, GameData.LastServed).ToString());
 			if (level != null)
 			{
 				open.Add((int)level["area"]);
@@ -224,7 +224,7 @@ namespace GameServer
 				int best;
 				u.Scores[level] = u.Scores.TryGetValue(level, out best) ? Math.Max(best, score) : score;
 				u.Stars[level] = Math.Max(u.Stars.TryGetValue(level, out best) ? best : 0, Math.Clamp(stars, 0, 3));
-				if (level == u.MaxLevel && level < GameData.LastLevel())
+				if (level == u.MaxLevel && level < GameData.LastServed)
 				{
 					u.MaxLevel++;
 					advanced = 1;

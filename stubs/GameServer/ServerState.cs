@@ -57,8 +57,12 @@ namespace GameServer
 			foreach (JsonNode f in GameData.Friends)
 			{
 				User u = FbUser(f["fbId"].ToString());
-				foreach (JsonNode s in (JsonArray)f["scores"])
+				JsonArray scores = (JsonArray)f["scores"];
+				// The player stands at "level" (else one past its scores), its scores repeated on the levels behind.
+				int level = f["level"] != null ? (int)f["level"] : scores.Count + 1;
+				while (u.MaxLevel < level)
 				{
+					JsonNode s = scores[(u.MaxLevel - 1) % scores.Count];
 					u.Scores[u.MaxLevel] = (int)s[0];
 					u.Stars[u.MaxLevel] = (int)s[1];
 					u.MaxLevel++;

@@ -105,19 +105,17 @@ namespace Game.Tests
 		[Fact]
 		public void PrelevelAddMovesAndStarBombComeFromTheStockIntoTheLevel()
 		{
-			guest.MaxLevel = 3;
+			guest.MaxLevel = 27;
 			guest.LastLoginDay = Srv.ServerState.Now.Date;
 			MapBackgroundInit map = BootToMap();
-			GameController.Instance.boosters["addmoves"].level = 3;
-			GameController.Instance.boosters["starbomb"].level = 3;
-			Tap(map.iconsManagers[3]);
+			Tap(map.iconsManagers[27]);
 			Engine.Step();
 			LevelDialog dialog = DialogsController.Instance.GetLevelDialog();
 			Assert.True(Tap(dialog.addMovesBooster));
 			Assert.True(Tap(dialog.starBombBooster));
 			Assert.Null(PlayerInput.Tap("DialogsPanel/LevelDialogPhone(Clone)/PlayButton"));
 			Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "LevelScene" && GameLevelController.Instance.inited, 20f));
-			Assert.Equal((GameController.Instance.GetLevel(3).moves + Config.extra_moves).ToString(), GameObject.Find("MovesCounter/label").GetComponent<UILabel>().text);
+			Assert.Equal((GameController.Instance.GetLevel(27).moves + Config.extra_moves).ToString(), GameObject.Find("MovesCounter/label").GetComponent<UILabel>().text);
 			Engine.Run(3f);
 			Assert.Equal(3, new List<Jewel>(Board.jewels.Values).FindAll(j => j.bomb).Count);
 			Assert.Equal(0, guest.Boosters["addmoves"]);
@@ -128,13 +126,12 @@ namespace Game.Tests
 		[Fact]
 		public void APrelevelBoosterTooDearOpensTheCoinShopInstead()
 		{
-			guest.MaxLevel = 3;
+			guest.MaxLevel = 9;
 			guest.LastLoginDay = Srv.ServerState.Now.Date;
 			guest.Coins = 100;
 			guest.Boosters["colorbox"] = 0;
 			MapBackgroundInit map = BootToMap();
-			GameController.Instance.boosters["colorbox"].level = 3;
-			Tap(map.iconsManagers[3]);
+			Tap(map.iconsManagers[9]);
 			Engine.Step();
 			Assert.True(Tap(DialogsController.Instance.GetLevelDialog().colorBoxBooster));
 			Assert.Null(PlayerInput.Tap("DialogsPanel/LevelDialogPhone(Clone)/PlayButton"));

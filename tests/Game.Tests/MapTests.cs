@@ -41,9 +41,9 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void EachBlockOfTwentyLevelsIsOnItsOwnSliceAndTheMapCentresTheCurrentLevel()
+		public void PastLevelTwentyEachBlockOfTwentyLevelsIsShownOnItsOwnSliceAndTheMapCentresTheCurrentLevel()
 		{
-			guest.MaxLevel = 21;
+			guest.MaxLevel = 26;
 			MapBackgroundInit map = BootToMap();
 
 			LevelIconManager first = map.iconsManagers[1];
@@ -51,8 +51,8 @@ namespace Game.Tests
 			Assert.Same(map.levelsAreas[1].transform, next.transform.parent);
 			Assert.Equal(map.map_tex_width, next.transform.localPosition.x - first.transform.localPosition.x, 1);
 			Assert.Equal(first.transform.localPosition.y, next.transform.localPosition.y, 1);
-			Assert.False(map.iconsManagers[9].gameObject.activeSelf);
-			Assert.Equal(Screen.width * 0.5f, next.transform.localPosition.x + map.transform.localPosition.x, 1);
+			Assert.All(Enumerable.Range(1, 26), n => Assert.True(map.iconsManagers[n].gameObject.activeInHierarchy));
+			Assert.Equal(Screen.width * 0.5f, map.iconsManagers[26].transform.localPosition.x + map.transform.localPosition.x, 1);
 		}
 
 		[Fact]

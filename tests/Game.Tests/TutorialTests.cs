@@ -43,12 +43,10 @@ namespace Game.Tests
 			Assert.True(Engine.RunUntil(LevelReady, 60f));
 		}
 
-		/// <summary>Plays the server's level 1 under another number, for the lessons of later levels.</summary>
+		/// <summary>Plays the server's level <paramref name="id"/>, past the guest's progress.</summary>
 		private static void PlayAs(int id)
 		{
-			Level level = GameController.Instance.GetLevel(1);
-			level.id = id;
-			PlayLevel(level);
+			PlayLevel(GameController.Instance.GetLevel(id));
 		}
 
 		private static string Hint()
