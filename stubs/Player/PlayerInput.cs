@@ -14,7 +14,7 @@ namespace PlayerStandIn
 
 		public static GameObject Target(string name, out string why)
 		{
-			GameObject go = GameObject.Find(name);
+			GameObject go = name.Contains("#") ? FindNumbered(name) : GameObject.Find(name);
 			why = null;
 			if (go == null)
 			{
@@ -30,7 +30,8 @@ namespace PlayerStandIn
 			return go;
 		}
 
-		public static string Tap(string name)
+		/// <summary>A tap; with hold above 0 the finger stays down that many game seconds (a long press).</summary>
+		public static string Tap(string name, float hold = 0f)
 		{
 			string why;
 			GameObject go = Target(name, out why);
@@ -39,6 +40,10 @@ namespace PlayerStandIn
 				return why;
 			}
 			go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+			if (hold > 0f)
+			{
+				Engine.Run(hold);
+			}
 			go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
 			go.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
 			return null;
@@ -68,6 +73,88 @@ namespace PlayerStandIn
 			return path;
 		}
 
+		/// <summary>The number of each active object among the active objects of the same path (1, 2, ... in
+		/// the order of Engine.Objects, which show follows; 0 when its path is its own), its path numbered
+		/// that way in its ancestors too ("Map/Levelicon(Clone)#3/Label").</summary>
+		private static Dictionary<GameObject, int> Numbers(out Dictionary<GameObject, string> paths)
+		{
+			Dictionary<GameObject, int> numbers = new Dictionary<GameObject, int>();
+			paths = new Dictionary<GameObject, string>();
+			List<GameObject> active = new List<GameObject>();
+			foreach (GameObject go in Engine.Objects)
+			{
+				if (go.activeInHierarchy)
+				{
+					active.Add(go);
+				}
+			}
+			for (int depth = 0; paths.Count < active.Count; depth++)
+			{
+				Dictionary<string, List<GameObject>> same = new Dictionary<string, List<GameObject>>();
+				foreach (GameObject go in active)
+				{
+					Transform parent = go.transform.parent;
+					if (Depth(go) != depth)
+					{
+						continue;
+					}
+					string path = parent == null ? go.name : paths[parent.gameObject] + "/" + go.name;
+					if (!same.ContainsKey(path))
+					{
+						same[path] = new List<GameObject>();
+					}
+					same[path].Add(go);
+				}
+				foreach (KeyValuePair<string, List<GameObject>> group in same)
+				{
+					for (int i = 0; i < group.Value.Count; i++)
+					{
+						numbers[group.Value[i]] = group.Value.Count > 1 ? i + 1 : 0;
+						paths[group.Value[i]] = group.Value.Count > 1 ? group.Key + "#" + (i + 1) : group.Key;
+					}
+				}
+			}
+			return numbers;
+		}
+
+		private static int Depth(GameObject go)
+		{
+			int depth = 0;
+			for (Transform t = go.transform.parent; t != null; t = t.parent)
+			{
+				depth++;
+			}
+			return depth;
+		}
+
+		/// <summary>The active object of a path whose parts may carry a number as show gives them
+		/// ("Levelicon(Clone)#3", "GiftLine(Clone)#2/AcceptButton"): the Nth of the objects of that path.</summary>
+		private static GameObject FindNumbered(string name)
+		{
+			Dictionary<GameObject, string> paths;
+			Dictionary<GameObject, int> numbers = Numbers(out paths);
+			string[] parts = name.Split('/');
+			foreach (GameObject go in Engine.Objects)
+			{
+				Transform t = go.transform;
+				for (int i = parts.Length - 1; i >= 0 && t != null; i--, t = t.parent)
+				{
+					int hash = parts[i].LastIndexOf('#');
+					int n;
+					if (!numbers.ContainsKey(t.gameObject) || t.gameObject.name != (hash < 0 ? parts[i] : parts[i].Substring(0, hash))
+						|| (hash >= 0 && (!int.TryParse(parts[i].Substring(hash + 1), out n) || numbers[t.gameObject] != n)))
+					{
+						break;
+					}
+					if (i == 0)
+					{
+						return go;
+					}
+				}
+			}
+			return null;
+		}
+
 		private static bool IsDialog(Type t)
 		{
 			for (; t != null; t = t.BaseType)
@@ -81,11 +168,14 @@ namespace PlayerStandIn
 		}
 
 		/// <summary>The scene, the open dialogs and every shown label text, sprite name and
-		/// localisation key of the active objects, one a line.</summary>
+		/// localisation key of the active objects, one a line; an object that shares its path with other
+		/// active objects is numbered ("Levelicon(Clone)#3"), and a command can name it so.</summary>
 		public static string Show()
 		{
 			StringBuilder sb = new StringBuilder();
 			sb.Append("scene ").Append(Application.loadedLevelName).Append('\n');
+			Dictionary<GameObject, string> paths;
+			Numbers(out paths);
 			List<string> lines = new List<string>();
 			foreach (GameObject go in Engine.Objects)
 			{
@@ -109,7 +199,7 @@ namespace PlayerStandIn
 						string value = Read(c, member);
 						if (!string.IsNullOrEmpty(value))
 						{
-							lines.Add(Path(go) + "  " + c.GetType().Name + "." + member + " = \"" + value + "\"");
+							lines.Add(paths[go] + "  " + c.GetType().Name + "." + member + " = \"" + value + "\"");
 						}
 					}
 				}

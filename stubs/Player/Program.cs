@@ -10,7 +10,7 @@ namespace PlayerStandIn
 {
 	public static class Program
 	{
-		private const string Usage = "commands: tap NAME | drag NAME DX DY | wait SECONDS | pause | resume | show | quit";
+		private const string Usage = "commands: tap NAME [SECONDS] | drag NAME DX DY | wait SECONDS | pause | resume | show | quit";
 
 		public static int Main()
 		{
@@ -76,6 +76,11 @@ namespace PlayerStandIn
 			switch (words[0])
 			{
 				case "tap":
+					if (words.Length > 2 && Number(words[words.Length - 1], out seconds))
+					{
+						problem = PlayerInput.Tap(string.Join(" ", words, 1, words.Length - 2), seconds);
+						break;
+					}
 					problem = PlayerInput.Tap(rest);
 					break;
 				case "drag":
