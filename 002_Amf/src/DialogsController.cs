@@ -244,6 +244,11 @@ public class DialogsController : MonoBehaviour
 					}
 				}
 			}
+			// CampManager lights camp item k from maxLevel 10k + 1 on.
+			if (UserController.Instance.maxLevel > 10 && UserController.Instance.maxLevel % 10 == 1)
+			{
+				gc.ShowUnlockPanel("campitem", (UserController.Instance.maxLevel / 10).ToString());
+			}
 			gc.levelFinishedAdvansed = 0;
 		}
 		Level second = gc.GetLevel(2);

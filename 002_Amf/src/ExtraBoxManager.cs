@@ -34,6 +34,9 @@ public class ExtraBoxManager : MonoBehaviour {
 	}
 	
 	private void OnClick() {
+		// The cash shop fills five of the six boxes; the one left without a pack takes no taps.
+		if(_extra == null)
+			return;
 		SoundEffectsController.Instance.PlayEffect(soundEffectsTypes.ui_select);
 		GameController.Instance.UserActive();
 		int id = _extra.id;

@@ -149,6 +149,12 @@ public class GameLevelController : MonoBehaviour
 		}
 		bool cleared = keyParts > 0 && keyPartsCollected == keyParts;
 		bool success = cleared && stars > 0;
+		if (success)
+		{
+			FacebookController.Instance.DoCompleteLevelCall(levelId, levelScores, stars);
+			if (levelScores > level.userTopScore)
+				FacebookController.Instance.DoHighscoreCall(levelScores);
+		}
 
 		GameController gc = GameController.Instance;
 		gc.levelFinished = levelId;

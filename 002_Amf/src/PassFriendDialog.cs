@@ -1,5 +1,6 @@
 /// <summary>
-/// Shows the player next to the friend they have just passed on the map.
+/// Shows the player next to the friend they have just passed on the map; a Facebook player's pass is
+/// posted to the open graph.
 /// </summary>
 public class PassFriendDialog : DialogsParent
 {
@@ -18,5 +19,6 @@ public class PassFriendDialog : DialogsParent
 		name2.text = friend2.friend.firstName;
 		description.values = new string[] { levelNum.ToString(), friend2.friend.firstName };
 		description.Localize();
+		FacebookController.Instance.DoFriendPassedCall(friend2.friend.fid, levelNum);
 	}
 }

@@ -3,7 +3,8 @@ using UnityEngine;
 
 /// <summary>
 /// Friend picker: invites (forGift empty or "invite") list friends who do not play yet, gifts list
-/// those who do. "send" sends the game request to the checked friends; any other action closes.
+/// those who do. "send" sends the game request to the checked friends, "invite" opens the share dialog;
+/// every action closes.
 /// </summary>
 public class SelectFriendsDialog : DialogsParent
 {
@@ -57,7 +58,7 @@ public class SelectFriendsDialog : DialogsParent
 
 	public override void DoAction(string actionType = "")
 	{
-		if (actionType == "send")
+		if (actionType == "send" || actionType == "invite")
 		{
 			List<string> ids = new List<string>();
 			for (int i = 0; i < boxes.Count; i++)
@@ -67,7 +68,11 @@ public class SelectFriendsDialog : DialogsParent
 					ids.Add(boxes[i].friendData.fid);
 				}
 			}
-			if (ids.Count > 0)
+			if (actionType == "invite")
+			{
+				FacebookController.Instance.InviteUser(string.Join(",", ids.ToArray()));
+			}
+			else if (ids.Count > 0)
 			{
 				FacebookController.Instance.SendGiftToUser(string.Join(",", ids.ToArray()), ForInvite ? "invite" : forGift, 1);
 			}

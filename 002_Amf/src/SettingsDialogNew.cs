@@ -46,8 +46,7 @@ public class SettingsDialogNew : DialogsParent
 			PlayerPrefs.SetString("language", actionType);
 			PlayerPrefs.Save();
 			Localization.language = GameController.languages[actionType];
-			LanguageButtonManager flag = FindObjectOfType(typeof(LanguageButtonManager)) as LanguageButtonManager;
-			if (flag != null)
+			foreach (LanguageButtonManager flag in Resources.FindObjectsOfTypeAll(typeof(LanguageButtonManager)))
 			{
 				flag.UpdateFlag();
 			}

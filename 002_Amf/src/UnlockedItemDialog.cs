@@ -1,5 +1,6 @@
 /// <summary>
-/// Announces an item unlocked by progress: type names the kind, value the item.
+/// Announces an item unlocked by progress: type names the kind ("booster" or "campitem"), value the item;
+/// a Facebook player's unlock is posted to the open graph.
 /// </summary>
 public class UnlockedItemDialog : DialogsParent
 {
@@ -16,5 +17,13 @@ public class UnlockedItemDialog : DialogsParent
 		description.key = "unlocked_" + type;
 		description.values = new string[] { value };
 		description.Localize();
+		if (type == "booster")
+		{
+			FacebookController.Instance.DoUnlockBoosterCall(value);
+		}
+		else
+		{
+			FacebookController.Instance.DoUnlockCampitemCall(value);
+		}
 	}
 }

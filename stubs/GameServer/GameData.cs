@@ -1,5 +1,6 @@
 // Stand-in game server: the game's data (areas, levels, boosters, config, payment packages, the
-// players who are already there to be friends), read from the JSON files under Data/ at start.
+// players who are already there to be friends), read from the JSON files under Data/ at start, and the
+// Facebook stand-in's settings.
 using System.IO;
 using System.Reflection;
 using System.Text.Json.Nodes;
@@ -14,6 +15,8 @@ namespace GameServer
 		public static readonly JsonObject Config = (JsonObject)Load("config.json");
 		public static readonly JsonArray Packages = (JsonArray)Load("packages.json");
 		public static readonly JsonArray Friends = (JsonArray)Load("friends.json");
+		/// <summary>The Facebook stand-in's own settings (stubs/Prime31/facebook.json).</summary>
+		public static readonly JsonObject FacebookSettings = (JsonObject)Load("facebook.json");
 
 		private static JsonNode Load(string name)
 		{

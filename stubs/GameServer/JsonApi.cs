@@ -2,6 +2,7 @@
 // payment verification), each call checked against the md5 hash the client sends.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 using System.Threading.Tasks;
@@ -74,7 +75,7 @@ namespace GameServer
 				case "init":
 					if (fb)
 					{
-						return InitAnswer(ServerState.FbUser(uid));
+						return InitAnswer(WithFacebookLocale(ServerState.FbUser(uid)));
 					}
 					break;
 				case "mobileFbMerge":
@@ -100,6 +101,19 @@ namespace GameServer
 			}
 			status = 404;
 			return new JsonObject { ["error"] = "unknown call" };
+		}
+
+		/// <summary>The user's locale as Facebook gives it: the Facebook stand-in's settings (the file
+		/// FACEBOOK_SETTINGS names, else its own), when their user is this one.</summary>
+		private static User WithFacebookLocale(User u)
+		{
+			string path = Environment.GetEnvironmentVariable("FACEBOOK_SETTINGS");
+			JsonNode me = (string.IsNullOrEmpty(path) ? GameData.FacebookSettings : JsonNode.Parse(File.ReadAllText(path)))["user"];
+			if ((string)me["id"] == u.FbId)
+			{
+				u.Locale = (string)me["locale"];
+			}
+			return u;
 		}
 
 		private static JsonObject InitAnswer(User u)

@@ -112,9 +112,11 @@ namespace PlayerStandIn
 				campItems[i] = N("Item" + (i + 1), "CampItemManager", "BoxCollider").Set("manager", "@Camp").Set("collider", "@Camp/Item" + (i + 1));
 			}
 			SceneNode camp = N("Camp", "CampManager").Off().Set("items", campItems)
-				.Set("background1", N("Background1", "UITexture", "BoxCollider")).Set("background2", N("Background2", "UITexture", "BoxCollider"));
+				.Set("background1", N("Background1", "UITexture", "BoxCollider")).Set("background2", N("Background2", "UITexture", "BoxCollider"))
+				.Set("closeButton", N("CloseButton", "CampCloseButtonManager", "BoxCollider").Set("map", "@Map").Set("camp", "@Camp"));
 			SceneNode topPanel = N("TopPanel").Off().Add(
 				N("CoinsButton", "CoinsButtonManager", "BoxCollider"),
+				N("CashButton", "CashButtonManager", "BoxCollider"),
 				N("LivesButton", "LivesManager", "BoxCollider"),
 				N("GiftsButton", "GiftsIconManager", "BoxCollider"),
 				N("FreeCoins", "FreeCoinsManager", "BoxCollider"),

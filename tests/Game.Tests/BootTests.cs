@@ -1,5 +1,6 @@
 extern alias server;
 using System;
+using System.Text.Json.Nodes;
 using PlayerStandIn;
 using UnityEngine;
 using Xunit;
@@ -111,7 +112,9 @@ namespace Game.Tests
 		[Fact]
 		public void WithoutASavedLanguageTheFacebookLocaleIsTaken()
 		{
-			Srv.ServerState.FbUser("100000").Locale = "de_DE";
+			JsonNode settings = FacebookSettings();
+			settings["user"]["locale"] = "de_DE";
+			UseFacebookSettings(settings);
 			Application.LoadLevel("StartScene");
 			Assert.True(Engine.RunUntil(() => Opened("GametypeDialog"), 20));
 			Assert.Null(PlayerInput.Tap("FacebookButton"));

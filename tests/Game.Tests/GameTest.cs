@@ -70,6 +70,29 @@ namespace Game.Tests
 			return true;
 		}
 
+		/// <summary>A copy of the Facebook stand-in's settings (stubs/Prime31/facebook.json), its picture by full path.</summary>
+		protected static JsonNode FacebookSettings()
+		{
+			DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory);
+			while (!File.Exists(Path.Combine(dir.FullName, "stubs/Prime31/facebook.json")))
+			{
+				dir = dir.Parent;
+			}
+			string prime31 = Path.Combine(dir.FullName, "stubs/Prime31");
+			JsonNode settings = JsonNode.Parse(File.ReadAllText(Path.Combine(prime31, "facebook.json")));
+			settings["picture"] = Path.Combine(prime31, (string)settings["picture"]);
+			return settings;
+		}
+
+		/// <summary>Writes these settings to the test's folder and points FACEBOOK_SETTINGS at them.</summary>
+		protected void UseFacebookSettings(JsonNode settings)
+		{
+			Directory.CreateDirectory(dataDir);
+			string path = Path.Combine(dataDir, "facebook.json");
+			File.WriteAllText(path, settings.ToJsonString());
+			Environment.SetEnvironmentVariable("FACEBOOK_SETTINGS", path);
+		}
+
 		/// <summary>Starts the game and taps the start dialog's login choice.</summary>
 		protected static void Boot(string loginButton = "GuestButton")
 		{

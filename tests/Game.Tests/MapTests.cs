@@ -294,6 +294,16 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheCampsCloseButtonTakesThePlayerBackToTheMap()
+		{
+			BootToMap();
+			Assert.Null(PlayerInput.Tap("CampButton"));
+			Assert.Null(PlayerInput.Tap("Camp/CloseButton"));
+			Assert.True(GameController.Instance.mapBackground.gameObject.activeInHierarchy);
+			Assert.Null(GameObject.Find("Camp"));
+		}
+
+		[Fact]
 		public void TheTrophiesButtonShowsItsTooltipOnALongPressAndOnATapTheDialogThatPagesBySwipe()
 		{
 			BootToMap();
@@ -328,6 +338,7 @@ namespace Game.Tests
 			Assert.Null(PlayerInput.Tap("SoundButton"));
 			Assert.Equal("German", Localization.language);
 			Assert.Equal("de", PlayerPrefs.GetString("language"));
+			Assert.Equal("German", ((LanguageButtonManager)Resources.FindObjectsOfTypeAll(typeof(LanguageButtonManager))[0]).flag.material.name);
 			Assert.Equal(0, PlayerPrefs.GetInt("sound"));
 		}
 

@@ -154,6 +154,23 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheCashCounterOpensTheCashShopWhoseUnpaidPurchaseCreditsNothing()
+		{
+			BootToMap();
+			Assert.Equal("10", GameController.Instance.cashButton.label.text);
+			Assert.Null(PlayerInput.Tap("TopPanel/CashButton"));
+			Assert.True(Opened("BuyExtraDialog"));
+			BuyExtraDialog shop = DialogsController.Instance.GetDialog("BuyExtraDialog") as BuyExtraDialog;
+			Assert.Equal(new[] { "5", "12", "30", "70", "150" }, shop.extraBoxes.Take(5).Select(b => b.value.text).ToArray());
+			Assert.True(Tap(shop.extraBoxes[5]));
+			Assert.True(Tap(shop.extraBoxes[1]));
+			Buy(shop.button);
+			Assert.Empty(guest.Purchases);
+			Assert.Equal(10, guest.Cash);
+			Assert.DoesNotContain(log, l => l.StartsWith("Exception"));
+		}
+
+		[Fact]
 		public void TheDailyBonusPaysTheDaysAmountOnceHoweverOftenOkIsTappedAndTheServerRecordsIt()
 		{
 			guest.LastLoginDay = Srv.ServerState.Now.Date.AddDays(-1);

@@ -204,24 +204,14 @@ namespace Game.Tests
 		/// <summary>The Facebook stand-in's settings with these pending requests (sender id, gift) instead.</summary>
 		private void Inbox(params string[][] requests)
 		{
-			DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory);
-			while (!File.Exists(Path.Combine(dir.FullName, "stubs/Prime31/facebook.json")))
-			{
-				dir = dir.Parent;
-			}
-			string prime31 = Path.Combine(dir.FullName, "stubs/Prime31");
-			JsonNode settings = JsonNode.Parse(File.ReadAllText(Path.Combine(prime31, "facebook.json")));
-			settings["picture"] = Path.Combine(prime31, (string)settings["picture"]);
+			JsonNode settings = FacebookSettings();
 			JsonArray list = new JsonArray();
 			foreach (string[] r in requests)
 			{
 				list.Add(new JsonObject { ["from"] = r[0], ["message"] = r[1], ["data"] = "{\"data\": {\"gift\": \"" + r[1] + "\", \"qty\": 1} }" });
 			}
 			settings["requests"] = list;
-			Directory.CreateDirectory(dataDir);
-			string path = Path.Combine(dataDir, "facebook.json");
-			File.WriteAllText(path, settings.ToJsonString());
-			Environment.SetEnvironmentVariable("FACEBOOK_SETTINGS", path);
+			UseFacebookSettings(settings);
 		}
 
 		private static GiftLineManager[] GiftRows()
@@ -342,16 +332,23 @@ namespace Game.Tests
 			Assert.Equal("breakice", gift.name);
 		}
 
-		[Fact]
-		public void AWonLevelSendsItsStarsScoreAndMovesLeftAsOneBatch()
+		/// <summary>Plays this level from its map icon and collects its key parts and a two-star score; the caller finishes it.</summary>
+		private static GameLevelController PlayToTwoStars(int levelId)
 		{
-			BootToMap("FacebookButton");
-			Assert.True(Tap(GameController.Instance.mapBackground.iconsManagers[2]));
+			Assert.True(Tap(GameController.Instance.mapBackground.iconsManagers[levelId]));
 			Assert.Null(PlayerInput.Tap("DialogsPanel/LevelDialogPhone(Clone)/PlayButton"));
 			Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "LevelScene" && GameLevelController.Instance.inited, 10));
 			GameLevelController level = GameLevelController.Instance;
 			level.keyPartsCollected = level.keyParts;
-			level.levelScores = GameController.Instance.GetLevel(2).stars[1];
+			level.levelScores = GameController.Instance.GetLevel(levelId).stars[1];
+			return level;
+		}
+
+		[Fact]
+		public void AWonLevelSendsItsStarsScoreAndMovesLeftAsOneBatch()
+		{
+			BootToMap("FacebookButton");
+			GameLevelController level = PlayToTwoStars(2);
 			level.movesLeftForStats = 4;
 			level.DoLevelFinish();
 			Engine.Step();
@@ -369,6 +366,39 @@ namespace Game.Tests
 			Assert.All(records, r => Assert.Equal(2, (int)r["level_id"]));
 			Assert.All(records, r => Assert.Equal("100000", (string)r["uid"]));
 			Assert.All(records, r => Assert.Equal("false", (string)r["isGuest"]));
+		}
+
+		[Fact]
+		public void AFacebookPlayersWinBestScorePassedFriendAndUnlocksArePostedToTheOpenGraph()
+		{
+			Environment.SetEnvironmentVariable("OG_POST_URL", apiUrl.Replace("api/game/", "service_og_post.php/"));
+			me.MaxLevel = 3;
+			BootToMap("FacebookButton");
+			GameLevelController level = PlayToTwoStars(3);
+			level.DoLevelFinish();
+			Engine.Step();
+			GameController.Instance.boosters["colorbox"].level = UserController.Instance.maxLevel;
+			Assert.True(Engine.RunUntil(() => Opened("LevelDialogPhone"), 15));
+			Assert.Null(PlayerInput.Tap("DialogsPanel/LevelDialogPhone(Clone)/CloseButton"));
+			Assert.Null(PlayerInput.Tap("DialogsPanel/PassFriendDialog(Clone)/OkButton"));
+			Assert.True(Opened("UnlockedItemDialog"));
+			PassFriendDialog passed = DialogsController.Instance.GetDialog("PassFriendDialog") as PassFriendDialog;
+
+			UserController.Instance.maxLevel = 11;
+			GameController.Instance.levelFinishedAdvansed = 1;
+			GameController.Instance.LoadLevel("MapScene");
+			Engine.Step();
+			OnTheMap();
+			Assert.True(Opened("UnlockedItemDialog"));
+			List<JsonNode> posts;
+			lock (Srv.ServerState.Lock)
+			{
+				posts = Srv.ServerState.OpenGraphPosts.ToList();
+			}
+			Assert.Equal(new[] { "complete_level 3 " + level.levelScores + " 2", "post_highscore 100000 " + level.levelScores,
+				"surpass_profile " + passed.friend2.friend.fid + " " + passed.levelNum, "unlock_booster hyper", "unlock_zone 1" },
+				posts.Select(p => string.Join(" ", p.AsObject().Where(f => f.Key != "token").Select(f => (string)f.Value))).Order().ToArray());
+			Assert.All(posts, p => Assert.Equal(UserController.Instance.fbToken, (string)p["token"]));
 		}
 
 		[Fact]
