@@ -64,6 +64,7 @@ public class BuyMovesDialog : DialogsParent
 	{
 		base.DialogOpened();
 		dialogClickAllowed = true;
+		movesButtonCollider.enabled = true;
 	}
 	
 	public override void DoAction(string actionType = "")

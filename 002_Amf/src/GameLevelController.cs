@@ -164,7 +164,10 @@ public class GameLevelController : MonoBehaviour
 		if (success)
 			StatsController.Instance.log_succes_level(levelId, stars, levelScores, movesLeftForStats, isBuyer);
 		else
+		{
 			StatsController.Instance.log_fail_level(levelId, cleared ? "stars" : "moves");
+			ServerController.Instance.RemoveLive();
+		}
 
 		DialogsController.Instance.dialogs.finishLevelAnimationManager.Show(success, stars);
 	}

@@ -815,6 +815,14 @@ public class ServerController : MonoBehaviour
 		
 		UserController.Instance.Coins = (int) Resolver.Resolve(content, "coins");
 		GameController.Instance.levelFinishedAdvansed = (int) Resolver.Resolve(content, "hasAdvancedLevel");
+		// The client's copy of the progress follows the save: the next level opens and a won level keeps its best.
+		UserController.Instance.maxLevel += GameController.Instance.levelFinishedAdvansed;
+		Level level = GameController.Instance.GetLevel(GameController.Instance.levelFinished);
+		if (level != null && GameController.Instance.levelFinishedStars > 0)
+		{
+			level.userStars = Math.Max(level.userStars, GameController.Instance.levelFinishedStars);
+			level.userTopScore = Math.Max(level.userTopScore, GameController.Instance.levelFinishedPoints);
+		}
     }
 	
 	private void onRemoteGetLivesResponse(object data)

@@ -33,11 +33,13 @@ public class WeaponManager : MonoBehaviour
 		yield return jc.StartCoroutine(jc.WeaponKillJewels(true, finishWeapon));
 		if (!finishWeapon)
 			yield break;
+		// The level ends on a settled board, open to swaps again: a weapon charged by the finishing
+		// cascades takes the board first and would play on into the map's loading.
 		do
 		{
 			yield return new WaitForSeconds(0.5f);
 		}
-		while (jc.inReposition || jc.lockers.Count > 0);
+		while (jc.inReposition || jc.lockers.Count > 0 || !jc.allowPlayerSwap);
 		GameLevelController.Instance.DoLevelFinish();
 	}
 }

@@ -315,6 +315,18 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ALostLevelSpendsALifeAndTheMapCountsDownToTheNextOne()
+		{
+			Assert.Null(PlayerInput.Tap("EndLevelButton"));
+			Assert.Null(PlayerInput.Tap("ExitButton"));
+			OnTheMap();
+			Assert.Equal(4, guest.Lives);
+			LivesManager lives = GameController.Instance.lives;
+			Assert.Equal("4", lives.counter.text);
+			Assert.Matches("^[0-9]+:[0-5][0-9]$", lives.timerCounterText.text);
+		}
+
+		[Fact]
 		public void ABombBoosterFromStockRemovesTheTappedJewelAndWithoutStockIsBoughtWithCoins()
 		{
 			Play(Grid5, Colours);

@@ -173,6 +173,23 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AWonLevelShowsItsStarsAndTheNextLevelIsTheCurrentOne()
+		{
+			guest.MaxLevel = 6;
+			BootToMap();
+			Level level = GameController.Instance.GetLevel(6);
+			level.stars = new int[] { 100, 200, 300 };
+			level.layout = "o o o o o,o o o o o,o o o o o,o o o o o,o o k o o";
+			level.layoutTutor = "1 2 3 1 2,3 4 5 3 4,1 1 2 1 5,4 5 3 4 3,2 3 k 5 1";
+			PlayLevel(level);
+			Assert.Null(PlayerInput.Drag("Jewel" + Board.GetFieldByCoordinates(2, 2).JewelId(), 10f, 0f));
+
+			MapBackgroundInit map = OnTheMap();
+			Assert.Equal("stars_3", map.iconsManagers[6].starsSprite.spriteName);
+			Assert.Equal("level_placeholder_active", map.iconsManagers[7].iconSprite.spriteName);
+		}
+
+		[Fact]
 		public void CoinsShowTheBalanceATooltipOnALongPressAndTheShopOnATap()
 		{
 			BootToMap();
