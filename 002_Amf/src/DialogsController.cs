@@ -244,12 +244,11 @@ public class DialogsController : MonoBehaviour
 					}
 				}
 			}
+			if (UserController.Instance.maxLevel == 2)
+			{
+				gc.ShowTutorLevel2();
+			}
 			gc.levelFinishedAdvansed = 0;
-		}
-		Level second = gc.GetLevel(2);
-		if (UserController.Instance.maxLevel == 2 && second != null && second.userStars == 0)
-		{
-			gc.ShowTutorLevel2();
 		}
 	}
 

@@ -14,7 +14,7 @@ namespace Game.Tests
 	{
 		/// <summary>Boots the guest whose progress stops at <paramref name="maxLevel"/>: level 1 opens at once,
 		/// a later one waits on the map.</summary>
-		private void BootAt(int maxLevel, bool dailyBonus = false)
+		private void BootAt(int maxLevel)
 		{
 			for (int i = 1; i < maxLevel; i++)
 			{
@@ -22,7 +22,7 @@ namespace Game.Tests
 				guest.Scores[i] = 3000;
 			}
 			guest.MaxLevel = maxLevel;
-			guest.LastLoginDay = Srv.ServerState.Now.Date.AddDays(dailyBonus ? -1 : 0);
+			guest.LastLoginDay = Srv.ServerState.Now.Date;
 			Boot();
 			if (maxLevel == 1)
 			{
@@ -49,6 +49,17 @@ namespace Game.Tests
 			Level level = GameController.Instance.GetLevel(1);
 			level.id = id;
 			PlayLevel(level);
+		}
+
+		/// <summary>The guest's first win of level 1 (a one-move copy of it), and back on the map.</summary>
+		private static void WinLevelOne()
+		{
+			Level level = GameController.Instance.GetLevel(1);
+			level.layout = "o o o o o,o o o o o,o o o o o,o o o o o,o o k o o";
+			level.layoutTutor = "1 2 3 1 2,3 4 5 3 4,1 1 2 1 5,4 5 3 4 3,2 3 k 5 1";
+			PlayLevel(level);
+			Assert.Null(PlayerInput.Drag("Jewel" + Board.GetFieldByCoordinates(2, 2).JewelId(), 10f, 0f));
+			OnTheMap();
 		}
 
 		private static string Hint()
@@ -309,7 +320,9 @@ namespace Game.Tests
 		[Fact]
 		public void MapLessonLeadsIntoLevelTwoWhoseLessonClosesOnATap()
 		{
-			BootAt(2);
+			BootAt(1);
+			WinLevelOne();
+			Assert.Null(PlayerInput.Tap("LevelDialogPhone(Clone)/CloseButton"));
 			Assert.True(Engine.RunUntil(() => GameObject.Find("TutorialCircle") != null, 5f));
 			Engine.Run(0.5f);
 			Assert.Null(PlayerInput.Tap("TutorialCircle"));
@@ -331,13 +344,13 @@ namespace Game.Tests
 		[Fact]
 		public void TheMapLessonWaitsUntilNoDialogIsOpen()
 		{
-			BootAt(2, true);
-			Assert.True(Opened("DailyBonusDialog"));
+			BootAt(1);
+			WinLevelOne();
+			Assert.True(Opened("LevelDialogPhone"));
 			Engine.Run(5f);
 			Assert.Null(GameObject.Find("TutorialCircle"));
 
-			Assert.Null(PlayerInput.Tap("DialogsPanel/FBloginDialog(Clone)/CloseButton"));
-			Assert.Null(PlayerInput.Tap("DialogsPanel/DailyBonusDialog(Clone)/OkButton"));
+			Assert.Null(PlayerInput.Tap("LevelDialogPhone(Clone)/CloseButton"));
 			Assert.True(Engine.RunUntil(() => GameObject.Find("TutorialCircle") != null, 10f));
 			Assert.Equal(0, DialogsController.Instance.OpenedDialogs);
 		}
