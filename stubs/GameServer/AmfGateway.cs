@@ -36,8 +36,10 @@ namespace GameServer
 				}
 			}
 			AmfMessage reply = new AmfMessage();
+			List<string> calls = new List<string>();
 			foreach (AmfBody body in request.Bodies)
 			{
+				calls.Add(body.Target);
 				object result;
 				string status = "/onResult";
 				try
@@ -54,9 +56,11 @@ namespace GameServer
 					fault["description"] = e.Message;
 					result = fault;
 					status = "/onStatus";
+					calls[calls.Count - 1] += " (fault: " + e.Message + ")";
 				}
 				reply.Bodies.Add(new AmfBody(body.Response + status, "null", new Amf3Wrapper(result)));
 			}
+			ctx.Items["call"] = "/amf " + string.Join(", ", calls);
 			MemoryStream output = new MemoryStream();
 			new AmfWriter(output).WriteMessage(reply);
 			ctx.Response.ContentType = "application/x-amf";

@@ -19,6 +19,7 @@ namespace GameServer
 			{
 				post[field.Key] = field.Value.ToString();
 			}
+			ctx.Items["call"] = ctx.Request.Path.Value + " " + post.ToJsonString();
 			lock (ServerState.Lock)
 			{
 				ServerState.OpenGraphPosts.Add(post);
@@ -60,10 +61,12 @@ namespace GameServer
 				return;
 			}
 			int count;
+			ctx.Items["call"] = "/analytics/kinesis/";
 			lock (ServerState.Lock)
 			{
 				foreach (JsonNode r in records)
 				{
+					ctx.Items["call"] += " " + r["type"];
 					ServerState.Records.Add(r.DeepClone());
 				}
 				count = ServerState.Records.Count;

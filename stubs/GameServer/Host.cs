@@ -5,6 +5,7 @@ using System.Linq;
 using System.Net;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
+using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;
@@ -28,6 +29,7 @@ namespace GameServer
 			builder.WebHost.UseKestrelHttpsConfiguration();
 			builder.WebHost.ConfigureKestrel(k => k.Listen(IPAddress.Loopback, port, l => l.UseHttps(cert)));
 			app = builder.Build();
+			app.Use(Log);
 			app.MapGet("/api/game/", () => Results.Text("{\"status\":\"ok\"}", "application/json"));
 			app.Map("/api/game/{**path}", JsonApi.Handle);
 			app.MapPost("/amf", AmfGateway.Handle);
@@ -55,6 +57,14 @@ namespace GameServer
 				((IDisposable)app).Dispose();
 				app = null;
 			}
+		}
+
+		/// <summary>One line on the console for each call answered: its method, path (or the call a handler
+		/// named in Items["call"]) and status.</summary>
+		private static async Task Log(HttpContext ctx, Func<Task> next)
+		{
+			await next();
+			Console.WriteLine(ctx.Request.Method + " " + (ctx.Items["call"] ?? ctx.Request.Path.Value) + " " + ctx.Response.StatusCode);
 		}
 
 		private static X509Certificate2 MakeCertificate()

@@ -15,6 +15,7 @@ namespace GameServer
 		internal static async Task Handle(HttpContext ctx)
 		{
 			string[] seg = ((string)ctx.GetRouteValue("path")).Split('/');
+			ctx.Items["call"] = "/api/game/" + seg[0];
 			Dictionary<string, string> p = new Dictionary<string, string>();
 			for (int i = 1; i + 1 < seg.Length; i += 2)
 			{
