@@ -2,6 +2,7 @@
 // the touched object) and a text view of what is on screen.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Reflection;
 using System.Text;
 using UnityEngine;
@@ -10,7 +11,9 @@ namespace PlayerStandIn
 {
 	public static class PlayerInput
 	{
-		private static readonly string[] shownMembers = { "text", "spriteName", "key" };
+		private static readonly string[] shownMembers = { "text", "spriteName", "key", "material", "clip" };
+		// The level's board: the pieces on it say the cell they stand on.
+		private static readonly string[] boards = { "PlayArea", "fieldsHolder" };
 
 		public static GameObject Target(string name, out string why)
 		{
@@ -30,7 +33,11 @@ namespace PlayerStandIn
 			return go;
 		}
 
-		/// <summary>A tap; with hold above 0 the finger stays down that many game seconds (a long press).</summary>
+		private static GameObject finger;
+		private static float liftAt;
+
+		/// <summary>A tap; with hold above 0 a long press: the finger stays down until that many game seconds
+		/// have run (through Step and Run), so what the press shows can be seen meanwhile.</summary>
 		public static string Tap(string name, float hold = 0f)
 		{
 			string why;
@@ -39,14 +46,45 @@ namespace PlayerStandIn
 			{
 				return why;
 			}
+			Lift();
 			go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
-			if (hold > 0f)
+			finger = go;
+			liftAt = Time.realtimeSinceStartup + hold;
+			if (hold <= 0f)
 			{
-				Engine.Run(hold);
+				Lift();
 			}
-			go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
-			go.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
 			return null;
+		}
+
+		private static void Lift()
+		{
+			GameObject go = finger;
+			finger = null;
+			if (go != null)
+			{
+				go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+				go.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
+			}
+		}
+
+		/// <summary>One frame; a held finger lifts when its time is up.</summary>
+		public static void Step()
+		{
+			Engine.Step();
+			if (Time.realtimeSinceStartup >= liftAt - 0.001f)
+			{
+				Lift();
+			}
+		}
+
+		public static void Run(float seconds)
+		{
+			float end = Time.realtimeSinceStartup + seconds - 0.001f;
+			while (Time.realtimeSinceStartup < end)
+			{
+				Step();
+			}
 		}
 
 		public static string Drag(string name, float dx, float dy)
@@ -167,8 +205,10 @@ namespace PlayerStandIn
 			return false;
 		}
 
-		/// <summary>The scene, the open dialogs and every shown label text, sprite name and
-		/// localisation key of the active objects, one a line; an object that shares its path with other
+		/// <summary>The scene, the open dialogs and every drawn label text, sprite name, localisation key
+		/// and texture material, and every playing sound, of the active objects, one a line, with a widget's
+		/// alpha below 1, a source's volume and a board piece's cell (and scale when not 1); nothing under a
+		/// disabled UIPanel is drawn. An object that shares its path with other
 		/// active objects is numbered ("Levelicon(Clone)#3"), and a command can name it so.</summary>
 		public static string Show()
 		{
@@ -179,14 +219,14 @@ namespace PlayerStandIn
 			List<string> lines = new List<string>();
 			foreach (GameObject go in Engine.Objects)
 			{
-				if (!go.activeInHierarchy)
+				if (!go.activeInHierarchy || Hidden(go))
 				{
 					continue;
 				}
 				foreach (Component c in go.GetComponents(typeof(Component)))
 				{
 					Behaviour b = c as Behaviour;
-					if (b != null && !b.enabled)
+					if (b != null && !b.enabled || c is AudioSource && !((AudioSource)c).isPlaying)
 					{
 						continue;
 					}
@@ -199,7 +239,7 @@ namespace PlayerStandIn
 						string value = Read(c, member);
 						if (!string.IsNullOrEmpty(value))
 						{
-							lines.Add(paths[go] + "  " + c.GetType().Name + "." + member + " = \"" + value + "\"");
+							lines.Add(paths[go] + "  " + c.GetType().Name + "." + member + " = \"" + value + "\"" + Drawn(c));
 						}
 					}
 				}
@@ -211,10 +251,56 @@ namespace PlayerStandIn
 			return sb.ToString();
 		}
 
+		private static bool Hidden(GameObject go)
+		{
+			for (Transform t = go.transform; t != null; t = t.parent)
+			{
+				UIPanel panel = t.GetComponent<UIPanel>();
+				if (panel != null && !panel.enabled)
+				{
+					return true;
+				}
+			}
+			return false;
+		}
+
+		private static string Drawn(Component c)
+		{
+			string text = "";
+			UIWidget w = c as UIWidget;
+			if (w != null && w.alpha < 1f)
+			{
+				text += "  alpha " + Number(w.alpha);
+			}
+			if (c is AudioSource)
+			{
+				text += "  volume " + Number(((AudioSource)c).volume);
+			}
+			Transform t = c.transform;
+			if (w != null && t.parent != null && Array.IndexOf(boards, t.parent.gameObject.name) >= 0)
+			{
+				text += "  cell " + Mathf.RoundToInt(t.localPosition.x / w.width) + "," + Mathf.RoundToInt(-t.localPosition.y / w.height);
+				if (t.localScale.x != 1f)
+				{
+					text += "  scale " + Number(t.localScale.x);
+				}
+			}
+			return text;
+		}
+
+		private static string Number(float value)
+		{
+			return value.ToString("0.##", CultureInfo.InvariantCulture);
+		}
+
+		/// <summary>A member's string, or the name of the asset it holds.</summary>
 		private static string Read(Component c, string member)
 		{
 			FieldInfo f = c.GetType().GetField(member, BindingFlags.Public | BindingFlags.Instance);
-			return f != null && f.FieldType == typeof(string) ? (string)f.GetValue(c) : null;
+			PropertyInfo p = f == null ? c.GetType().GetProperty(member, BindingFlags.Public | BindingFlags.Instance) : null;
+			object value = f != null ? f.GetValue(c) : p != null ? p.GetValue(c) : null;
+			UnityEngine.Object asset = value as UnityEngine.Object;
+			return asset && !(asset is Component) && !(asset is GameObject) ? asset.name : value as string;
 		}
 	}
 }

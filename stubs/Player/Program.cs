@@ -41,7 +41,7 @@ namespace PlayerStandIn
 						{
 							break;
 						}
-						Engine.Step();
+						PlayerInput.Step();
 						continue;
 					}
 				}
@@ -53,7 +53,7 @@ namespace PlayerStandIn
 				{
 					break;
 				}
-				Engine.Step();
+				PlayerInput.Step();
 			}
 			PlayerPrefs.Save();
 			return 0;
@@ -97,7 +97,7 @@ namespace PlayerStandIn
 						problem = Usage;
 						break;
 					}
-					Engine.Run(seconds);
+					PlayerInput.Run(seconds);
 					break;
 				case "pause":
 					Engine.Pause(true);

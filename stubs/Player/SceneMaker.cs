@@ -221,6 +221,10 @@ namespace PlayerStandIn
 				}
 				return Of(target, type);
 			}
+			if (text != null && typeof(UnityEngine.Object).IsAssignableFrom(type))
+			{
+				return Make(b, owner, text, type, 0);
+			}
 			if (type.IsEnum)
 			{
 				return Enum.Parse(type, value.ToString());
@@ -285,7 +289,8 @@ namespace PlayerStandIn
 			{
 				return Shader.Find("Unlit/Transparent Colored");
 			}
-			UnityEngine.Object art = type == typeof(Material) ? new Material(Shader.Find("Unlit/Transparent Colored")) : new Texture2D(8, 8);
+			UnityEngine.Object art = type == typeof(Material) ? new Material(Shader.Find("Unlit/Transparent Colored"))
+				: type == typeof(AudioClip) ? new AudioClip() : (UnityEngine.Object)new Texture2D(8, 8);
 			art.name = name;
 			return art;
 		}

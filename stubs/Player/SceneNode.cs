@@ -28,7 +28,8 @@ namespace PlayerStandIn
 
 		/// <summary>Sets a member ("field" or "Type.field") of a component of this object. A SceneNode
 		/// value is built as a child (or as a prefab) and referenced; "@name" refers to another object of
-		/// the scene; an int gives an array of engine objects that many elements; a string[] names them.</summary>
+		/// the scene, another string names an engine object made as a scene would (art: a blank placeholder);
+		/// an int gives an array of engine objects that many elements; a string[] names them.</summary>
 		public SceneNode Set(string member, object value)
 		{
 			Values.Add(new KeyValuePair<string, object>(member, value));

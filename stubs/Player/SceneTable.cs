@@ -48,6 +48,12 @@ namespace PlayerStandIn
 			return new SceneNode(name, components);
 		}
 
+		/// <summary>A tooltip whose panel (hidden and shown by it) is on its own object, over its text.</summary>
+		private static SceneNode Tooltip(string name)
+		{
+			return N(name, "TooltipManager", "UIPanel");
+		}
+
 		private static SceneNode Button(string name, string action)
 		{
 			return N(name, "DialogActionButtonManager", "BoxCollider", "UISprite").Set("actionName", action);
@@ -105,18 +111,18 @@ namespace PlayerStandIn
 				N("ContactUsButton", "ContactUsButtonManager", "BoxCollider").Set("settingsButton", "@SettingsButton"),
 				N("ConsoleButton", "ConsoleButtonManager", "BoxCollider").Set("settingsButton", "@SettingsButton"));
 			settings.Set("panel", settingsPanel);
-			SceneNode tooltips = N("CampTooltips", "CampStoryTrophiesTooltips");
+			SceneNode tooltips = N("CampTooltips", "CampStoryTrophiesTooltips").Set("tooltip", Tooltip("tooltip"));
 			SceneNode[] campItems = new SceneNode[10];
 			for (int i = 0; i < campItems.Length; i++)
 			{
-				campItems[i] = N("Item" + (i + 1), "CampItemManager", "BoxCollider").Set("manager", "@Camp").Set("collider", "@Camp/Item" + (i + 1));
+				campItems[i] = N("Item" + (i + 1), "CampItemManager", "BoxCollider", "UISprite").Set("spriteName", "camp_item" + (i + 1)).Set("manager", "@Camp").Set("collider", "@Camp/Item" + (i + 1));
 			}
-			SceneNode camp = N("Camp", "CampManager").Off().Set("items", campItems)
+			SceneNode camp = N("Camp", "CampManager").Off().Set("items", campItems).Set("tooltip", Tooltip("tooltip"))
 				.Set("background1", N("Background1", "UITexture", "BoxCollider")).Set("background2", N("Background2", "UITexture", "BoxCollider"));
 			SceneNode topPanel = N("TopPanel").Off().Add(
-				N("CoinsButton", "CoinsButtonManager", "BoxCollider"),
-				N("LivesButton", "LivesManager", "BoxCollider"),
-				N("GiftsButton", "GiftsIconManager", "BoxCollider"),
+				N("CoinsButton", "CoinsButtonManager", "BoxCollider").Set("tooltip", Tooltip("tooltip")),
+				N("LivesButton", "LivesManager", "BoxCollider").Set("tooltip", Tooltip("tooltip")),
+				N("GiftsButton", "GiftsIconManager", "BoxCollider").Set("tooltip", Tooltip("tooltip")),
 				N("FreeCoins", "FreeCoinsManager", "BoxCollider"),
 				N("FacebookButton", "FacebookButtonManager", "BoxCollider", "UISprite"),
 				N("FacebookLogout", "FacebookLogoutManager", "BoxCollider"),
@@ -136,13 +142,14 @@ namespace PlayerStandIn
 					.Set("panel", N("MapPanel", "UIPanel").Set("clipRange", new Vector4(Screen.width * 0.5f, 0f, Screen.width, Screen.height))),
 				camp,
 				tooltips,
-				N("MusicManager", "MusicManager", "AudioSource")
+				N("MusicManager", "MusicManager", "AudioSource").Set("clip", "map_music").Set("loop", true)
 			};
 		}
 
 		private static List<SceneNode> LevelScene()
 		{
-			SceneNode jewel = N("Jewel", "JewelManager", "BoxCollider", "UISprite")
+			// A board piece's sprite is a cell (GameLevelController.fieldSize) wide and high.
+			SceneNode jewel = N("Jewel", "JewelManager", "BoxCollider", "UISprite").Set("width", 80).Set("height", 80)
 				.Set("overHolder", N("OverHolder").Add(N("SpriteOver", "UISprite", "UISpriteAnimation")))
 				.Set("spriteOver", "@OverHolder/SpriteOver").Set("spriteOverAnim", "@OverHolder/SpriteOver")
 				.Set("spriteOver2", N("SpriteOver2", "UISprite", "UISpriteAnimation")).Set("spriteOverAnim2", "@Jewel/SpriteOver2").AsPrefab();
@@ -150,7 +157,8 @@ namespace PlayerStandIn
 			SceneNode[] boosters = new SceneNode[boosterNames.Length];
 			for (int i = 0; i < boosters.Length; i++)
 			{
-				boosters[i] = N("Booster_" + boosterNames[i], "BoosterIngameIconManager", "BoxCollider").Set("boosterName", boosterNames[i]);
+				boosters[i] = N("Booster_" + boosterNames[i], "BoosterIngameIconManager", "BoxCollider").Set("boosterName", boosterNames[i])
+					.Set("tooltip", Tooltip("tooltip")).Set("tooltipHover", Tooltip("tooltipHover"));
 			}
 			return new List<SceneNode>
 			{
@@ -158,8 +166,8 @@ namespace PlayerStandIn
 					N("EndLevelButton", "EndLevelButtonManager", "BoxCollider").Set("settingsButton", N("SettingsButton", "SettingsPanelSwitcher", "BoxCollider")))),
 				N("PlayArea", "PlayArea")
 					.Set("jewelPrefab", jewel)
-					.Set("fieldPrefab", N("Field", "FieldManager", "UISprite").AsPrefab())
-					.Set("weaponBombPrefab", N("WeaponBomb", "WeaponBombManager", "UISprite").AsPrefab())
+					.Set("fieldPrefab", N("Field", "FieldManager", "UISprite").Set("width", 80).Set("height", 80).AsPrefab())
+					.Set("weaponBombPrefab", N("WeaponBomb", "WeaponBombManager", "UISprite").Set("spriteName", "weapon_bomb").Set("width", 80).Set("height", 80).AsPrefab())
 					.Set("starBombPartManager", N("StarBombPart", "StarBombPartManager", "UISprite").AsPrefab())
 					.Set("flyScorePrefab", N("FlyScore", "FlyScoreManager").AsPrefab())
 					.Set("tutorialsManager", N("Tutorials", "TutorialPanelManager", "BoxCollider").Off()
@@ -201,7 +209,7 @@ namespace PlayerStandIn
 			SceneNode panel = N("DialogsPanel", "Dialogs", "UIPanel")
 				.Set("dialogsWindows", windows.ToArray())
 				.Set("dialogsBackground", N("DialogsBackground", "UIPanel").Off())
-				.Set("loader", N("Loader", "LoaderManager").Off())
+				.Set("loader", N("Loader", "LoaderManager").Off().Set("backtone", N("backtone", "UISprite").Set("spriteName", "loader_backtone")))
 				.Set("prelevelTutorial", N("PrelevelTutorial", "PreLevelTutorialPanelManager", "BoxCollider").Off()
 					.Set("arrowBoxBooster", N("ArrowBoxBooster", "ArrowPointerAnimator"))
 					.Set("tutorial1Boxes", N("tutorial1Boxes", "TutorialBoxesManager", "BoxCollider").Off())
@@ -211,8 +219,13 @@ namespace PlayerStandIn
 			{
 				panel.Set("firstLoader", "@FirstLoader");
 			}
+			SceneNode success = N("FinishSuccess", "FinishSuccessManager", "BoxCollider");
+			foreach (string part in new string[] { "nameplate", "title", "torch", "fire", "leftStar", "centerStar", "rightStar" })
+			{
+				success.Set(part, N(part, "UISprite").Set("spriteName", part.EndsWith("Star") ? "finish_star" : "finish_" + part).Set("enabled", false));
+			}
 			panel.Set("finishLevelAnimationManager", scene != "LevelScene" ? null : N("FinishLevelAnimation", "FinishLevelAnimationManager")
-				.Set("finishSuccess", N("FinishSuccess", "FinishSuccessManager", "BoxCollider"))
+				.Set("finishSuccess", success)
 				.Set("gameOver", N("GameOver", "GameOverManager", "BoxCollider")));
 			return panel;
 		}
@@ -254,7 +267,8 @@ namespace PlayerStandIn
 						.Set("boxPrefab", N("FriendBox", "FriendBoxManager").Off());
 					break;
 				case "SettingsDialogNew":
-					w.Add(Button("SoundButton", "sound"), Button("MusicButton", "music"));
+					w.Add(Button("SoundButton", "sound"), Button("MusicButton", "music"))
+						.Set("soundOff", N("soundOff", "UISprite").Set("spriteName", "sound_off")).Set("musicOff", N("musicOff", "UISprite").Set("spriteName", "music_off"));
 					foreach (string code in languageCodes)
 					{
 						w.Add(Button("Lang" + char.ToUpperInvariant(code[0]) + code.Substring(1), code));
@@ -281,7 +295,7 @@ namespace PlayerStandIn
 					{
 						holders[i] = N("Holder" + (i + 1), "TrophiesHolder", "BoxCollider");
 					}
-					w.Set("holders", holders);
+					w.Set("holders", holders).Set("tooltip", Tooltip("tooltip"));
 					break;
 				case "FreeCoinsDialog":
 					w.Add(Button("CollectButton", "collect"));
