@@ -125,7 +125,7 @@ namespace PlayerStandIn
 				N("CashButton", "CashButtonManager", "BoxCollider"),
 				N("LivesButton", "LivesManager", "BoxCollider").Set("tooltip", Tooltip("tooltip")),
 				N("GiftsButton", "GiftsIconManager", "BoxCollider").Set("tooltip", Tooltip("tooltip")),
-				N("FreeCoins", "FreeCoinsManager", "BoxCollider"),
+				N("FreeCoins", "FreeCoinsManager", "BoxCollider").Set("animateCoin", N("animateCoin", "UIPanel").Off().Add(N("coin", "UISprite").Set("spriteName", "coin_price_icon"))),
 				N("FacebookButton", "FacebookButtonManager", "BoxCollider", "UISprite"),
 				N("FacebookLogout", "FacebookLogoutManager", "BoxCollider"),
 				N("LikeButton", "LikeButtonManager", "BoxCollider"),
