@@ -1,6 +1,6 @@
 // Stand-in for the game's copy of NGUI's UILocalize: puts a key's text on the sibling label. No localisation
-// text is shipped, so a key shows as itself, its values (the text's arguments) after it in brackets; with no key the
-// raw value shows. postFixValue is appended.
+// text is shipped, so a key shows as itself (with no key the raw value), its values (the text's arguments) after it
+// in brackets. postFixValue is appended.
 using UnityEngine;
 
 public class UILocalize : MonoBehaviour
@@ -32,7 +32,7 @@ public class UILocalize : MonoBehaviour
 		if (label != null)
 		{
 			string args = values != null && values.Length > 0 ? " [" + string.Join(", ", values) + "]" : "";
-			label.text = (string.IsNullOrEmpty(key) ? value : key + args) + postFixValue;
+			label.text = (string.IsNullOrEmpty(key) ? value : key) + args + postFixValue;
 		}
 	}
 }
