@@ -101,23 +101,11 @@ namespace PlayerStandIn
 			return null;
 		}
 
-		public static string Path(GameObject go)
+		/// <summary>Each active object's path, numbered where several active objects share it (1, 2, ... in
+		/// the order of Engine.Objects, which show follows), in its ancestors too ("Map/Levelicon(Clone)#3/Label").</summary>
+		private static Dictionary<GameObject, string> Paths()
 		{
-			string path = go.name;
-			for (Transform t = go.transform.parent; t != null; t = t.parent)
-			{
-				path = t.gameObject.name + "/" + path;
-			}
-			return path;
-		}
-
-		/// <summary>The number of each active object among the active objects of the same path (1, 2, ... in
-		/// the order of Engine.Objects, which show follows; 0 when its path is its own), its path numbered
-		/// that way in its ancestors too ("Map/Levelicon(Clone)#3/Label").</summary>
-		private static Dictionary<GameObject, int> Numbers(out Dictionary<GameObject, string> paths)
-		{
-			Dictionary<GameObject, int> numbers = new Dictionary<GameObject, int>();
-			paths = new Dictionary<GameObject, string>();
+			Dictionary<GameObject, string> paths = new Dictionary<GameObject, string>();
 			List<GameObject> active = new List<GameObject>();
 			foreach (GameObject go in Engine.Objects)
 			{
@@ -147,12 +135,11 @@ namespace PlayerStandIn
 				{
 					for (int i = 0; i < group.Value.Count; i++)
 					{
-						numbers[group.Value[i]] = group.Value.Count > 1 ? i + 1 : 0;
 						paths[group.Value[i]] = group.Value.Count > 1 ? group.Key + "#" + (i + 1) : group.Key;
 					}
 				}
 			}
-			return numbers;
+			return paths;
 		}
 
 		private static int Depth(GameObject go)
@@ -169,25 +156,21 @@ namespace PlayerStandIn
 		/// ("Levelicon(Clone)#3", "GiftLine(Clone)#2/AcceptButton"): the Nth of the objects of that path.</summary>
 		private static GameObject FindNumbered(string name)
 		{
-			Dictionary<GameObject, string> paths;
-			Dictionary<GameObject, int> numbers = Numbers(out paths);
+			Dictionary<GameObject, string> paths = Paths();
 			string[] parts = name.Split('/');
 			foreach (GameObject go in Engine.Objects)
 			{
-				Transform t = go.transform;
-				for (int i = parts.Length - 1; i >= 0 && t != null; i--, t = t.parent)
+				string path;
+				string[] steps = paths.TryGetValue(go, out path) ? path.Split('/') : new string[0];
+				bool found = steps.Length >= parts.Length;
+				for (int i = 1; found && i <= parts.Length; i++)
 				{
-					int hash = parts[i].LastIndexOf('#');
-					int n;
-					if (!numbers.ContainsKey(t.gameObject) || t.gameObject.name != (hash < 0 ? parts[i] : parts[i].Substring(0, hash))
-						|| (hash >= 0 && (!int.TryParse(parts[i].Substring(hash + 1), out n) || numbers[t.gameObject] != n)))
-					{
-						break;
-					}
-					if (i == 0)
-					{
-						return go;
-					}
+					string step = steps[steps.Length - i], part = parts[parts.Length - i];
+					found = step == part || !part.Contains("#") && step.StartsWith(part + "#");
+				}
+				if (found)
+				{
+					return go;
 				}
 			}
 			return null;
@@ -214,8 +197,7 @@ namespace PlayerStandIn
 		{
 			StringBuilder sb = new StringBuilder();
 			sb.Append("scene ").Append(Application.loadedLevelName).Append('\n');
-			Dictionary<GameObject, string> paths;
-			Numbers(out paths);
+			Dictionary<GameObject, string> paths = Paths();
 			List<string> lines = new List<string>();
 			foreach (GameObject go in Engine.Objects)
 			{

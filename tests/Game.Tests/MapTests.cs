@@ -338,7 +338,7 @@ namespace Game.Tests
 			TrophiesDialog trophies = DialogsController.Instance.GetDialog("TrophiesDialog") as TrophiesDialog;
 			Assert.Equal(1, trophies.currentScreen);
 
-			Assert.Null(PlayerInput.Drag(PlayerInput.Path(trophies.holders[0].gameObject), -200f, 0f));
+			Assert.Null(PlayerInput.Drag("DialogsPanel/TrophiesDialog(Clone)/Holder1", -200f, 0f));
 			Assert.Equal(2, trophies.currentScreen);
 			Assert.Equal("trophy_9_pre", trophies.holders[0].backgroundDescription.key);
 		}
