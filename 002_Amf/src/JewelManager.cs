@@ -309,6 +309,7 @@ public class JewelManager : MonoBehaviour
 	public void BreakIceByBooster()
 	{
 		Unfroze();
+		StopHintBoosterAnimation();
 		FinishBooster(JewelTypes.standart, Boosters.breakice);
 	}
 
@@ -316,6 +317,7 @@ public class JewelManager : MonoBehaviour
 	{
 		Jewel.locks = 0;
 		UpdateView();
+		StopHintBoosterAnimation();
 		SoundEffectsController.Instance.PlayEffect(soundEffectsTypes.game_unlock);
 		FinishBooster(JewelTypes.standart, Boosters.unlock);
 	}

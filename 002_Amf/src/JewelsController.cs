@@ -32,6 +32,10 @@ public class JewelsController : MonoBehaviour
 	[HideInInspector]
 	public List<string> lockers;
 	
+	/// <summary>Weapons charged that still wait for the board.</summary>
+	[HideInInspector]
+	public int weaponsWaiting;
+	
 	[HideInInspector]
 	public List<Field> hintJewelIds  = null;
 	
@@ -569,10 +573,12 @@ public class JewelsController : MonoBehaviour
 	/// </summary>
 	public IEnumerator WeaponKillJewels(bool doRepositionAfter, bool finishWeapon)
 	{
+		weaponsWaiting++;
 		while(!Instance.allowPlayerSwap)
 		{
 			yield return new WaitForEndOfFrame();
 		}
+		weaponsWaiting--;
 		
 		Instance.allowPlayerSwap = false;
 		
@@ -624,6 +630,10 @@ public class JewelsController : MonoBehaviour
 			yield return new WaitForSeconds(0.5f + 1.5f);
 			GameLevelController.Instance.movesCounter.SetCounter(0);
 		}
+		
+		// Nothing thrown, so no projectile asks for the refill that hands the board back.
+		if (totalJewelsToKill == 0)
+			WaitAndRepositionJewels(0f);
 	}
 	
 	private void KillJewelOnFieldByWeapon(int fieldId, bool finishWeapon, bool doRepositionAfter = false)

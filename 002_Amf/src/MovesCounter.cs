@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// HUD moves counter; when the board settles with no move left and the key incomplete it offers
-/// more moves.
+/// HUD moves counter; when the board settles with no move left, no weapon still to fire and the key
+/// incomplete it offers more moves.
 /// </summary>
 public class MovesCounter : MonoBehaviour
 {
@@ -39,7 +39,8 @@ public class MovesCounter : MonoBehaviour
 	public void CheckMovesLeft()
 	{
 		GameLevelController glc = GameLevelController.Instance;
-		if (glc.movesLeft > 0 || (glc.keyParts > 0 && glc.keyPartsCollected == glc.keyParts) || !glc.touchAllowed)
+		if (glc.movesLeft > 0 || (glc.keyParts > 0 && glc.keyPartsCollected == glc.keyParts) || !glc.touchAllowed
+			|| JewelsController.Instance.weaponsWaiting > 0)
 			return;
 		glc.touchAllowed = false;
 		DialogsController.Instance.Show(DialogsController.Instance.GetDialog("BuyMovesDialog").gameObject, false);

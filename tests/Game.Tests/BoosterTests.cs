@@ -67,6 +67,7 @@ namespace Game.Tests
 			Assert.False(Icon(booster).spriteAnimBack.enabled);
 			Assert.Equal(1f, refused.jManager.sprite.alpha);
 			Assert.True(Engine.RunUntil(() => Jc.allowPlayerSwap, 10f));
+			Assert.All(Board.jewels.Values, j => Assert.Equal(1f, j.jManager.sprite.alpha));
 		}
 
 		[Fact]

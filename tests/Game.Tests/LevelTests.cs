@@ -260,6 +260,30 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AKeyCompletedOnTheLastMoveWinsTheLevel()
+		{
+			Play("o o o o o,o o o o o,o o o o o,o o o o o,o o k o o", "1 2 3 1 2,3 4 5 3 4,1 1 2 1 5,4 5 3 4 3,2 3 k 5 1", 1, 1);
+			Drag(2, 2, 10f, 0f);
+			Assert.True(Engine.RunUntil(() => GameController.Instance.levelFinished == 1, 30f));
+			Assert.Equal("success", GameController.Instance.levelFinishedStatus);
+			Assert.False(Opened("BuyMovesDialog"));
+			Assert.True(GameObject.Find("FinishSuccess") != null);
+		}
+
+		[Fact]
+		public void AWeaponChargedByTheLastMoveThatBringsTheKeyDownWinsWithoutAMovesOffer()
+		{
+			Play("o o o o o,o o o o o,o o o o o,o o o o k,o o o o o", "1 2 3 1 2,3 4 5 3 4,1 1 2 1 5,4 5 1 4 k,2 3 4 5 1", 1, 1);
+			Board.fieldsForWeapon = 25;
+			GameLevelController.Instance.playArea.weaponManager.Charge(Board.fields[0]);
+			GameLevelController.Instance.playArea.weaponManager.Charge(Board.fields[0]);
+			Drag(2, 2, 0f, -10f);
+			Assert.True(Engine.RunUntil(() => GameController.Instance.levelFinished == 1, 30f));
+			Assert.Equal("success", GameController.Instance.levelFinishedStatus);
+			Assert.False(Opened("BuyMovesDialog"));
+		}
+
+		[Fact]
 		public void IdleBoardShowsAHintABoardWithoutMovesIsReshuffledAndKeyPartsGlow()
 		{
 			Play(Grid5, Colours);
