@@ -174,7 +174,8 @@ public class CampManager : MonoBehaviour
 			{
 				Texture = new Texture2D(256, 256, TextureFormat.DXT1, false);
 				WWW www = new WWW("file://" + directory);
-				// The local file WWW is read at once without yielding.
+				// The local file WWW is waited for here, without yielding.
+				while (!www.isDone) { }
 				Texture = www.textureNonReadable;
 				if (i == 1)
 					background1.mainTexture = Texture;

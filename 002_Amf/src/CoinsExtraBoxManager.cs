@@ -50,7 +50,7 @@ public class CoinsExtraBoxManager : MonoBehaviour {
 	}
 	
 	private void Init() {
-		price.text = "$" + (_extra.price / 100f);
+		price.text = "$" + (_extra.price / 100f).ToString("0.00", System.Globalization.CultureInfo.InvariantCulture);
 		
 		if(type == "lives") {
 			if(valueIcon != null)

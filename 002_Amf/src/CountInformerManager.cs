@@ -43,7 +43,7 @@ public class CountInformerManager : MonoBehaviour {
 		Count = startCount;
 		
 		// An unavailable booster hides the informer even when the user owns some.
-		if(!booster.avaiable) {
+		if(booster != null && !booster.avaiable) {
 			NGUITools.SetActive(gameObject, false);
 		}
 	}

@@ -320,7 +320,7 @@ public class FacebookController:MonoBehaviour
 					if(valid == false)
 					{
 						string[] p = { "publish_actions" };
-						FacebookAndroid.loginWithReadPermissions( p );
+						FacebookAndroid.loginWithPublishPermissions( p );
 					}
 					UserController.Instance.isFB = true;
 					UserController.Instance.fbPASS = Common.Md5Sum( UserController.Instance.fbID + ServerController.Instance.gameSecret );

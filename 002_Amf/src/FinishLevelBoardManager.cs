@@ -30,7 +30,7 @@ public class FinishLevelBoardManager : MonoBehaviour {
 		iTweenSettings = new Hashtable();
 		iTweenSettings.Add("position", position);
 		iTweenSettings.Add("islocal", true);
-		iTweenSettings.Add("easytype", iTween.EaseType.linear);
+		iTweenSettings.Add("easetype", iTween.EaseType.linear);
 		iTweenSettings.Add("speed", 200);
 		iTweenSettings.Add("oncomplete", "AnimationFinished");
 		iTweenSettings.Add("oncompletetarget", gameObject);
@@ -73,7 +73,7 @@ public class FinishLevelBoardManager : MonoBehaviour {
 		iTweenSettings = new Hashtable();
 		iTweenSettings.Add("position", position);
 		iTweenSettings.Add("islocal", true);
-		iTweenSettings.Add("easytype", iTween.EaseType.linear);
+		iTweenSettings.Add("easetype", iTween.EaseType.linear);
 		iTweenSettings.Add("speed", 300);
 		iTweenSettings.Add("oncomplete", "AnimationBoardFinished");
 		iTweenSettings.Add("oncompletetarget", gameObject);

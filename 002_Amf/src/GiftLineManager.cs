@@ -204,6 +204,9 @@ public class GiftLineManager : MonoBehaviour {
 		} else {
 			giftSprite.spriteName = "gift_" + gift.name + "_icon";
 			
+			if (!GameController.Instance.boosters.ContainsKey(gift.name) || GameController.Instance.boosters[gift.name].userCount >= Config.boostersLimit) {
+				mode = "full";
+			}
 			if (giftCallback == null) {
 				giftCallback =  new EventHandler( BoostersRefreshed );
 				GameController.Instance.OnBoostersInited += giftCallback;
@@ -272,7 +275,9 @@ public class GiftLineManager : MonoBehaviour {
 		if (mode == "full") {
 		    buttonTitle.key = "btn_accept";
 			button.alpha = 0.5f;
-			this.description.key = "text_maxLives";
+			if (gift.name == "lives") {
+				this.description.key = "text_maxLives";
+			}
 		}
 		
 		if (mode == "sendback") {

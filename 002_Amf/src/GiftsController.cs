@@ -172,6 +172,11 @@ public class GiftsController : MonoBehaviour
             {
                 giftID = "breakice";
             }
+            if (!requestData.ContainsKey("from"))
+            {
+                Debug.LogWarning("[GiftsController] [UpdateGifts] requestData does NOT have 'from' key");
+                continue;
+            }
             Dictionary<string, object> from = requestData["from"] as Dictionary<string, object>;
             Gift g = new Gift();
             g.fullID = requestData["id"].ToString();

@@ -185,7 +185,7 @@ public class JewelsController : MonoBehaviour
 		int oldFromFieldId = j.fieldId;
 		
 		// smart swap fields :) 
-		toF.SetJewelId(oldFromFieldId);
+		toF.SetJewelId(oldJewelId);
 		
 		Jewel oldToJewel = levelMap.GetJewelById(oldJewelId);
 		Field oldFromField = levelMap.GetFieldById(oldFromFieldId);
@@ -552,7 +552,7 @@ public class JewelsController : MonoBehaviour
 		if ((j != null) && (j.jewelType == JewelTypes.colorbox))
 		{
 			levelMap.fields[j.fieldId].SetJewelId(-1);
-			j.jManager.TempJewel = jColorBox; 
+			j.jManager.TempJewel = j; 
 			j.jManager.Kill();
 		}
 		
@@ -1349,8 +1349,9 @@ public class JewelsController : MonoBehaviour
 				
 				for (int i=0;i<hintJewelIds.Count;i++)
 				{
-					if (levelMap.jewels[hintJewelIds[i].JewelId()].jManager != null)
-						levelMap.jewels[hintJewelIds[i].JewelId()].jManager.StartHintAnimation();
+					Jewel hinted = levelMap.GetJewelById(hintJewelIds[i].JewelId(), true);
+					if (hinted != null && hinted.jManager != null)
+						hinted.jManager.StartHintAnimation();
 				}
 			}
 		}

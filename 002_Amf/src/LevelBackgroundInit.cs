@@ -100,6 +100,7 @@ public class LevelBackgroundInit : MonoBehaviour
             if( File.Exists( fileLoadPath ) ) {
                 r = new Texture2D( 256, 256, TextureFormat.DXT1, false );
                 WWW www = new WWW( "file://" + fileLoadPath );
+                while( !www.isDone ) { }
                 r = www.textureNonReadable;
             }
             else {

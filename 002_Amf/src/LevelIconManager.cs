@@ -15,6 +15,7 @@ public class LevelIconManager : MonoBehaviour
 	public string avatarPosition; // l, r or n
 
 	private bool inited;
+	private GameObject friendAvatarIcon;
 
 	private BoxCollider bc;
 
@@ -49,6 +50,7 @@ public class LevelIconManager : MonoBehaviour
 		{
 			inited = true;
 			InitPositionsToScreen();
+			num.height = Mathf.RoundToInt(num.height * GameController.Instance.dialogsMulty);
 		}
 		
 		// Levels that do not exist or are beyond maxLevel are hidden and cannot be clicked.
@@ -89,9 +91,6 @@ public class LevelIconManager : MonoBehaviour
 	{
 		num.text = levelID.ToString();
 
-        // The label height is multiplied on every Init, so repeated calls make it grow.
-        num.height = Mathf.RoundToInt(num.height * GameController.Instance.dialogsMulty);
-
 		if (GameController.Instance.GetLevel(levelID) != null && GameController.Instance.GetLevel(levelID).isOpen && GameController.Instance.GetLevel(levelID).userStars > 0)
 		{
 			starsSprite.enabled = true;
@@ -131,6 +130,8 @@ public class LevelIconManager : MonoBehaviour
 		}
 
 		GameObject newFriendAvatarIcon = null;
+		if (friendAvatarIcon != null)
+			Destroy(friendAvatarIcon);
 
 		int lastLevel = UserController.Instance.maxLevel;
 		
@@ -159,6 +160,7 @@ public class LevelIconManager : MonoBehaviour
 			LeveliconFriendManager lifm = newFriendAvatarIcon.GetComponent<LeveliconFriendManager>();
 			lifm.friendData = frnd;
 		}
+		friendAvatarIcon = newFriendAvatarIcon;
 				
 		if (newFriendAvatarIcon != null)
 		{

@@ -94,14 +94,13 @@ public class LeveliconFriendManager : MonoBehaviour
             {
                 UnityEngine.Debug.LogError("[LeveliconFriendManager] [OnPlayerInitialized] SHADER NOT FOUND");
             }
+            avatarHolder.enabled = true;
+            avatar.enabled = true;
+            button.sprite.enabled = true;
         }
         if (avatarCallback != null)
         {
             friendData.RemoveListener(avatarCallback);
         }
-
-        avatarHolder.enabled = true;
-        avatar.enabled = true;
-        button.sprite.enabled = true;
     }
 }

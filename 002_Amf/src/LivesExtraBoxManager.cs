@@ -65,7 +65,7 @@ public class LivesExtraBoxManager : MonoBehaviour {
     void Init()
     {
         // Price is stored in cents, so 199 shows as "$1.99".
-        price.text = "$" + ((float)_extra.price / 100f);
+        price.text = "$" + ((float)_extra.price / 100f).ToString("0.00", System.Globalization.CultureInfo.InvariantCulture);
 
         if (type == "lives")
         {

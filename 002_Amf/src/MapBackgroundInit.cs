@@ -631,6 +631,12 @@ public class MapBackgroundInit : MonoBehaviour
                 pair.Value.Recycle();
             }
         }
+        foreach (UITexture slice in _map_backgrounds.Values)
+        {
+            Destroy(slice.gameObject);
+        }
+        _map_backgrounds.Clear();
+        _map_backgrounds_tr.Clear();
         StartCoroutine(InitPositionsToScreen());
     }
 
@@ -772,6 +778,7 @@ public class MapBackgroundInit : MonoBehaviour
         {
             pic = new Texture2D(256, 256, TextureFormat.DXT1, false);
             WWW www = new WWW("file://" + pathp);
+            while (!www.isDone) { }
             pic = www.textureNonReadable;
         }
         return pic;

@@ -195,6 +195,10 @@ public class Player : MonoBehaviour
         avatar.material = m;
         avatar.material.mainTexture = defTexture;
 
+        if (avatarCallback != null)
+        {
+            friend.friend.RemoveListener(avatarCallback);
+        }
         avatarCallback = null;
         button.SetType("none");
     }

@@ -620,6 +620,7 @@ public class PreLevelTutorialPanelManager : MonoBehaviour {
 		
 		NGUITools.SetActive(background.gameObject, true);
 		
+		this.gameObject.GetComponent<BoxCollider>().enabled = true;
 		NGUITools.SetActive(this.gameObject, false);
 	}
 

@@ -134,10 +134,7 @@ public class SoundEffectsController : MonoBehaviour
 
 			if (isPowerOn)
 			{
-				if (loop)
-				{
-					audioSource.loop = loop ;
-				}
+				audioSource.loop = loop ;
 
 				// The saved "soundVol" volume, 1 when none is saved. Either way it replaces any
 				// per-effect volume set at creation.

@@ -405,10 +405,10 @@ public class StatsController : MonoBehaviour
             timeZoneName = "UTC";
         }
 		
-		String shortDate = currentTime.ToString("yyyyMMdd") ;
+		String shortDate = currentTime.ToString("yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture) ;
 		// "yyy" pads the year to at least three digits, so a four-digit year gives the form
 		// yyyyMMddTHHmmssZ.
-		String longDate = currentTime.ToString("yyyMMdd") + "T" + currentTime.ToString("HHmmss") + "Z" ;
+		String longDate = currentTime.ToString("yyyMMdd", System.Globalization.CultureInfo.InvariantCulture) + "T" + currentTime.ToString("HHmmss", System.Globalization.CultureInfo.InvariantCulture) + "Z" ;
 		UDebug.Log("longDate = " + longDate) ;
 
 		var keyString = "AWS4" + kinesisSecretKey ;
@@ -452,6 +452,7 @@ public class StatsController : MonoBehaviour
 		// among the signed headers.
 		string[] keys = new string[cParams.Keys.Count];
 		cParams.Keys.CopyTo(keys, 0);
+		Array.Sort(keys);
 		cParams.Add("authorization", "AWS4-HMAC-SHA256 Credential=" + kinesisAccessKey + "/" + shortDate + "/" + kinesisRegion + "/kinesis/aws4_request" + ", SignedHeaders=" + string.Join(";", keys) + ", Signature=" + ByteArrayToString(shaSignature)) ;
 		
 		HTTP.Request postReq = new HTTP.Request("post", kinesisEndpoint, body);

@@ -21,6 +21,11 @@ namespace Prime31
 			FacebookService.Instance.Login( permissions );
 		}
 
+		public static void loginWithPublishPermissions( string[] permissions )
+		{
+			FacebookService.Instance.Login( permissions );
+		}
+
 		public static List<object> getSessionPermissions()
 		{
 			return new List<object>( FacebookService.Instance.permissions );

@@ -288,6 +288,24 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ABoosterGiftAtTheLimitIsFullAndStaysInTheInbox()
+		{
+			Inbox(new[] { "100002", "moves" });
+			me.Boosters["addmoves"] = Config.boostersLimit;
+			BootToMap("FacebookButton");
+			Assert.True(Tap(GameController.Instance.giftsIcon));
+			Engine.Run(0.5f);
+			GiftLineManager row = Assert.Single(GiftRows());
+			Assert.Equal(0.5f, row.button.alpha);
+			Assert.Equal("accept_and_send_back", row.description.key);
+			Assert.True(Tap(row.gameObject.GetComponentInChildren<GiftLineButtonManager>()));
+			Engine.Run(1f);
+			Assert.Equal("TitleFullGifts", (DialogsController.Instance.GetDialog("SimpleMessageDialog") as SimpleMessageDialog).title);
+			Assert.Equal("1", GameController.Instance.giftsIcon.num.text);
+			Assert.Single(Requests("100000"));
+		}
+
+		[Fact]
 		public void AGiftTakenOnAnotherDeviceStartsItsRowOnCooldown()
 		{
 			me.Lives = 2;
@@ -314,7 +332,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void AGiftRequestWhoseDataIsNoGiftObjectIsSkipped()
+		public void AGiftRequestWithNoGiftObjectOrNoSenderIsSkipped()
 		{
 			UserController.Instance.fbID = "100000";
 			FacebookController.Instance.FBAPPID = "app";
@@ -324,8 +342,10 @@ namespace Game.Tests
 				Request("1_100000", "gift=lives"),
 				Request("2_100000", "{\"data\": "),
 				Request("3_100000", "{\"data\": {\"id\": 4} }"),
-				Request("4_100000", "{\"data\": {\"gift\": \"destroy\", \"qty\": 1} }")
+				Request("4_100000", "{\"data\": {\"gift\": \"destroy\", \"qty\": 1} }"),
+				Request("5_100000", "{\"data\": {\"gift\": \"lives\", \"qty\": 1} }")
 			};
+			requests.Cast<Dictionary<string, object>>().Last().Remove("from");
 			GiftsController.Instance.UpdateGifts(new Dictionary<string, object> { { "data", requests } });
 			Gift gift = Assert.Single(GiftsController.Instance.gifts);
 			Assert.Equal("4_100000", gift.fullID);
