@@ -15,11 +15,7 @@ namespace Prime31
 	    Everyone
 	}
 	
-	/// <summary>
-	/// Members take implicit values from 0 to 3 in order, so reordering or inserting one changes
-	/// each integer.
-	/// </summary>
-	public enum FacebookGameRequestActionType: int
+	public enum FacebookGameRequestActionType
 	{
 		None,
 		Send,
