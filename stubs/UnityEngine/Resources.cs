@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Resources: text files under 002_Amf/Resources (or GAME_RESOURCES_DIR);
+// Stand-in for UnityEngine.Resources: text files under Resources (or GAME_RESOURCES_DIR);
 // art the project does not ship comes back as blank placeholder objects.
 using System;
 using System.Collections.Generic;
@@ -19,7 +19,7 @@ namespace UnityEngine
 			get
 			{
 				string dir = Environment.GetEnvironmentVariable("GAME_RESOURCES_DIR");
-				return string.IsNullOrEmpty(dir) ? Engine.FindUp(Path.Combine("002_Amf", "Resources")) : dir;
+				return string.IsNullOrEmpty(dir) ? Engine.FindUp("Resources") : dir;
 			}
 		}
 
