@@ -36,24 +36,24 @@ public class AmuletAnimator : MonoBehaviour
 			localPosition.x -= 25f * GameController.Instance.dialogsMulty;
 		}
 		localPosition.y *= 0.5f;
-		int num = 350;
+		int speed = 350;
 		// Slower tween speed only for these iPhone@2x screen widths. iTween speed gives a constant
 		// rate, so the duration depends on distance.
 		if (retinaProAtlasController.realDeviceName == "iPhone@2x")
 		{
 			if (Screen.width == 750 || Screen.width == 640)
 			{
-				num = 250;
+				speed = 250;
 			}
 		}
-		Hashtable hashtable = new Hashtable();
-		hashtable.Add("position", localPosition);
-		hashtable.Add("islocal", true);
-		hashtable.Add("easetype", iTween.EaseType.linear);
-		hashtable.Add("speed", num);
-		hashtable.Add("oncomplete", "AmuletAnimateStep2");
-		hashtable.Add("oncompletetarget", base.gameObject);
-		iTween.MoveTo(this.sprite.gameObject, hashtable);
+		Hashtable args = new Hashtable();
+		args.Add("position", localPosition);
+		args.Add("islocal", true);
+		args.Add("easetype", iTween.EaseType.linear);
+		args.Add("speed", speed);
+		args.Add("oncomplete", "AmuletAnimateStep2");
+		args.Add("oncompletetarget", base.gameObject);
+		iTween.MoveTo(this.sprite.gameObject, args);
 	}
 
 	/// <summary>
@@ -62,22 +62,22 @@ public class AmuletAnimator : MonoBehaviour
 	private void AmuletAnimateStep2()
 	{
 		TweenScale.Begin(this.sprite.gameObject, 1f, this.finalScale);
-		int num = 350;
+		int speed = 350;
 		if (retinaProAtlasController.realDeviceName == "iPhone@2x")
 		{
 			if (Screen.width == 750 || Screen.width == 640)
 			{
-				num = 250;
+				speed = 250;
 			}
 		}
-		Hashtable hashtable = new Hashtable();
-		hashtable.Add("position", Vector3.zero);
-		hashtable.Add("islocal", true);
-		hashtable.Add("easetype", iTween.EaseType.linear);
-		hashtable.Add("speed", num);
-		hashtable.Add("oncomplete", "AmuletAnimateFinished");
-		hashtable.Add("oncompletetarget", base.gameObject);
-		iTween.MoveTo(this.sprite.gameObject, hashtable);
+		Hashtable args = new Hashtable();
+		args.Add("position", Vector3.zero);
+		args.Add("islocal", true);
+		args.Add("easetype", iTween.EaseType.linear);
+		args.Add("speed", speed);
+		args.Add("oncomplete", "AmuletAnimateFinished");
+		args.Add("oncompletetarget", base.gameObject);
+		iTween.MoveTo(this.sprite.gameObject, args);
 	}
 
 	/// <summary>

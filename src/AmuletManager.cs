@@ -30,15 +30,14 @@ public class AmuletManager : MonoBehaviour
 	{
 		this.amuletBack.spriteName = "key" + GameLevelController.Instance.keyType + "_background";
 		this.amuletBack.MakePixelPerfect();
-		// Fits the background into the holder minus 25 scaled units. Example: holder 200, multy 1,
-		// back 175 gives 1.0, and iPhone@2x reduces that by 10%.
-		this.corrector = ((float)this.amuletHolder.height - 25f * GameController.Instance.dialogsMulty) / (float)this.amuletBack.height;
+		// Fits the background into the holder minus 25 scaled units.
+		this.corrector = (this.amuletHolder.height - 25f * GameController.Instance.dialogsMulty) / this.amuletBack.height;
 		if (retinaProAtlasController.realDeviceName == "iPhone@2x")
 		{
 			this.corrector *= 0.9f;
 		}
-		this.amuletBack.width = Mathf.RoundToInt((float)this.amuletBack.width * this.corrector);
-		this.amuletBack.height = Mathf.RoundToInt((float)this.amuletBack.height * this.corrector);
+		this.amuletBack.width = Mathf.RoundToInt(this.amuletBack.width * this.corrector);
+		this.amuletBack.height = Mathf.RoundToInt(this.amuletBack.height * this.corrector);
 	}
 
 	/// <summary>
@@ -50,32 +49,30 @@ public class AmuletManager : MonoBehaviour
 		this.amuletParts[n - 1].spriteName = "key" + GameLevelController.Instance.keyType + "_p" + n;
 		this.amuletParts[n - 1].MakePixelPerfect();
 		this.amuletParts[n - 1].enabled = true;
-		this.amuletParts[n - 1].width = Mathf.RoundToInt((float)this.amuletParts[n - 1].width * this.corrector);
-		this.amuletParts[n - 1].height = Mathf.RoundToInt((float)this.amuletParts[n - 1].height * this.corrector);
+		this.amuletParts[n - 1].width = Mathf.RoundToInt(this.amuletParts[n - 1].width * this.corrector);
+		this.amuletParts[n - 1].height = Mathf.RoundToInt(this.amuletParts[n - 1].height * this.corrector);
 	}
 
 	public void AnimateAmulet(int partN, Vector3 startPosition)
 	{
-		string text = "key" + GameLevelController.Instance.keyType;
+		string spriteName = "key" + GameLevelController.Instance.keyType;
 		// Keys with fewer than two parts show the full key sprite in slot partN.
 		if (GameLevelController.Instance.keyParts < 2)
 		{
-			text += "_full";
+			spriteName += "_full";
 		}
 		else
 		{
-			text = text + "_p" + partN;
+			spriteName = spriteName + "_p" + partN;
 		}
-		UISprite uisprite = this.amuletParts[partN - 1];
-		uisprite.spriteName = text;
-		uisprite.enabled = true;
-		uisprite.MakePixelPerfect();
-		uisprite.width = Mathf.RoundToInt((float)uisprite.width * this.corrector);
-		uisprite.height = Mathf.RoundToInt((float)uisprite.height * this.corrector);
-		// Each call adds a new AmuletAnimator to the part object; nothing in the shown code
-		// removes it.
-		AmuletAnimator animuletAnimator = uisprite.gameObject.AddComponent<AmuletAnimator>();
-		animuletAnimator.sprite = uisprite;
-		animuletAnimator.AnimateAmulet(startPosition);
+		UISprite part = this.amuletParts[partN - 1];
+		part.spriteName = spriteName;
+		part.enabled = true;
+		part.MakePixelPerfect();
+		part.width = Mathf.RoundToInt(part.width * this.corrector);
+		part.height = Mathf.RoundToInt(part.height * this.corrector);
+		AmuletAnimator animator = part.gameObject.AddComponent<AmuletAnimator>();
+		animator.sprite = part;
+		animator.AnimateAmulet(startPosition);
 	}
 }

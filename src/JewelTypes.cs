@@ -1,6 +1,3 @@
-/// <summary>
-/// Values are explicit, so code that stores jewel types as numbers depends on them.
-/// </summary>
 public enum JewelTypes
 {
     standart = 0,

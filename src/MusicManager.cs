@@ -100,8 +100,6 @@ public class MusicManager : MonoBehaviour
         var delta = toVolume / steps;
         for (int i = 0; i < steps; i++)
         {
-            // Starts at zero and reaches 4/5 of the target in the loop; the final assignment sets
-            // the exact target.
             musicSource.volume = i * delta;
             yield return new WaitForSeconds(0.05f);
         }

@@ -113,8 +113,7 @@ public class SoundEffectsController : MonoBehaviour
 			effectCount = effectsMaxCount[effect] ;
 		}
 
-		// A new source is created only when none is idle and the pool is below its cap. For
-		// example, with a cap of 2 and two sources playing, this call plays nothing.
+		// A new source is created only when none is idle and the pool is below its cap.
 		if (id == -1 && effectsInstantiated[effect].Count < effectCount)
 		{
 			id = CreateNewAudioSourceEffect (effect) ;

@@ -58,8 +58,7 @@ public class TutorialPanelManager : MonoBehaviour {
 	/// </summary>
 	private void Start () {
 		transform.localPosition = new Vector3(0, 0, -100);
-		// Screens narrower than 720 pixels use the phone layout. The check for width 768 can never
-		// be true here, because 768 is not below 720.
+		// Screens narrower than 720 pixels use the phone layout.
 		if (Screen.width < 720 && Screen.width != 768) {
 			//phone
 			this.girlPanel = this.girlPanelPhone;
@@ -129,7 +128,6 @@ public class TutorialPanelManager : MonoBehaviour {
 	/// <summary>
 	/// Called by a highlight box when the player drags on it. actionName is the actionStep that the
 	/// current step assigned to that box. targetField is the board field whose jewel gets moved.
-	/// targetType is accepted but never read here.
 	/// </summary>
 	public void BoxDrag(int targetField, string actionName, Vector2 delta, string targetType="box") {
 		switch (actionName) {
@@ -226,11 +224,8 @@ public class TutorialPanelManager : MonoBehaviour {
 	/// </summary>
 	public void BoxClicked(int targetField, string actionName, string targetType="box") {
 		if (targetField != -1 && targetType == "box") {
-			// This coroutine only waits and has no effect, so the switch below runs immediately.
 			StartCoroutine(DoBoxClickPause(targetField));
 		}
-		// Taps on bombs get no special handling here. They fall through to the switch like any
-		// other tap.
 		if (targetField != -1 && targetType == "bomb") {
 		}
 		switch (actionName) {
@@ -307,10 +302,6 @@ public class TutorialPanelManager : MonoBehaviour {
 		}
 	}
 	
-	/// <summary>
-	/// Waits 0.15 seconds and does nothing else. Code after the StartCoroutine call does not wait
-	/// for it.
-	/// </summary>
 	private IEnumerator DoBoxClickPause(int targetField) {
 		yield return new WaitForSeconds(0.15f);
 	}
@@ -355,13 +346,10 @@ public class TutorialPanelManager : MonoBehaviour {
 		tutorial1Boxes.transform.localScale = new Vector3(0.55f, 0.55f, 1f) * GameController.Instance.dialogsMulty;
 		tutorial1Boxes.targetField = field;
 		tutorial1Boxes.actionStep = "Tutorial1Step2";
-		// The arrow sits two field widths right of field 31. For example, with fieldSize 80 it
-		// lands 160 units to the right of the jewel.
+		// The arrow sits two field widths right of field 31.
 		pos1.x += GameController.Instance.fieldSize * 2;
 		arrowBox.localPosition = pos1;
 		girlPanel.transform.localPosition = new Vector3(0f, GameController.Instance.screenHeight * 0.2f, -10);
-		// The phone and tablet branches use the same position, so the layout for this lesson does
-		// not depend on mode.
 		if (this.mode == "phone") {
 			girlPanel.transform.localPosition = new Vector3(0f, GameController.Instance.screenHeight * 0.2f, -10);
 		}
@@ -371,8 +359,7 @@ public class TutorialPanelManager : MonoBehaviour {
 
 	/// <summary>
 	/// A drag counts as "left" only when delta.x is below -5 and horizontal movement outweighs
-	/// vertical. For example, (-6, 3) passes, while (-6, 7) and (-4, 0) are ignored, so the box
-	/// stays armed for another try.
+	/// vertical.
 	/// </summary>
 	private void Tutorial1Step2(int targetField, Vector2 delta) { //31 move left
 		if (delta.x >= -5.0f || Mathf.Abs(delta.x) <= Mathf.Abs(delta.y)) {
@@ -410,8 +397,6 @@ public class TutorialPanelManager : MonoBehaviour {
 		if (delta.x <= 5.0f || Mathf.Abs(delta.x) <= Mathf.Abs(delta.y)) {
 			return;
 		}
-		// Clears tutorial1Boxes even though this path is triggered through tutorial3Boxes. Both
-		// boxes are deactivated just below, so neither can fire again.
 		this.tutorial1Boxes.actionStep = "none";
 		UDebug.Log("do action with field " + targetField);
 		NGUITools.SetActive(arrowBox.gameObject, false);
@@ -539,7 +524,6 @@ public class TutorialPanelManager : MonoBehaviour {
 		// tap anywhere reaches OnClick, which now closes the panel.
 		GetComponent<BoxCollider>().enabled = true;
 		this.background.gameObject.GetComponent<BoxCollider>().enabled = false;
-		// Hands the panel to GameLevelController. Its effect is defined there.
 		GameLevelController.Instance.ResetTutorial(base.gameObject);
 	}
 #endregion Tutorial1
@@ -557,8 +541,7 @@ public class TutorialPanelManager : MonoBehaviour {
 		Vector3 pos1 = new Vector3(- GameController.Instance.screenWidth * 0.5f + 85f * GameController.Instance.dialogsMulty, GameController.Instance.screenHeight * 0.5f - 80f * GameController.Instance.dialogsMulty, -10f);
 		tutorialCircle.transform.localScale = new Vector3(1.55f, 1.55f, 1f) * GameController.Instance.dialogsMulty;
 		// On iPad device names, or any screen with an aspect ratio below 1.4 (such as 4:3 = 1.33),
-		// both position and circle size are enlarged. For example, a position of (-300, 400)
-		// becomes (-348, 464).
+		// both position and circle size are enlarged.
 		if (retinaProAtlasController.realDeviceName == "iPad" || retinaProAtlasController.realDeviceName == "iPad@2x" || (((float)Screen.height / (float)Screen.width) < 1.4f) ) {
 			pos1 *= 1.16f;
 			tutorialCircle.transform.localScale *= 1.19f;
@@ -567,7 +550,6 @@ public class TutorialPanelManager : MonoBehaviour {
 		NGUITools.SetActive(tutorialCircle.gameObject, true);
 		tutorialCircle.targetField = -1;
 		tutorialCircle.actionStep = "close";
-		// The arrow is placed 150 scaled units below the circle and rotated 180°.
 		pos1.y -= 150f * GameController.Instance.dialogsMulty;
 		arrowBox.localPosition = pos1;
 		arrowBox.localRotation = Quaternion.Euler(0f, 0f, 180f);
@@ -707,7 +689,6 @@ public class TutorialPanelManager : MonoBehaviour {
 		if (JewelsController.Instance.allowPlayerSwap == false || GameLevelController.Instance.touchAllowed == false || JewelsController.Instance.inReposition == true) {
 			return;
 		}
-		// The following leftward-swap check mirrors Tutorial1Step3.
 		if (delta.x >= -5.0f || Mathf.Abs(delta.x) <= Mathf.Abs(delta.y)) {
 			return;
 		}
@@ -964,7 +945,6 @@ public class TutorialPanelManager : MonoBehaviour {
 		pos1.y -= 150f * GameController.Instance.dialogsMulty;
 		arrowBox.localPosition = pos1;
 		arrowBox.localRotation = Quaternion.Euler(0f, 0f, 180f);
-		// Multiplying by 0 puts the helper character at the vertical centre in both layouts.
 		girlPanel.transform.localPosition = new Vector3(0f, -GameController.Instance.screenHeight * 0, -10);
 		if (this.mode == "phone") {
 			girlPanel.transform.localPosition = new Vector3(0f, -GameController.Instance.screenHeight * 0, -10);
@@ -1077,8 +1057,7 @@ public class TutorialPanelManager : MonoBehaviour {
 		tutorial3Boxes.targetField = field;
 		tutorial3Boxes.actionStep = "Tutorial7Step3a";
 		
-		// Assumes the field whose id is one higher is the right-hand neighbour in the same row. A
-		// color box in the last column would break this assumption.
+		// Assumes the field whose id is one higher is the right-hand neighbour in the same row.
 		field++; //field of box next to the color box
 		Vector3 pos1 = playAreaPosition + JewelsController.Instance.levelMap.GetFieldPosition(field);
 		tutorial1Boxes.transform.localPosition = pos1;
@@ -1145,8 +1124,6 @@ public class TutorialPanelManager : MonoBehaviour {
 	/// Lesson for level 8: one vertical swap. Either jewel closes the panel right after the swap.
 	/// </summary>
 	public IEnumerator StartTutorial8() {
-		// The log label "StartTutorial1" is reused here, so log lines cannot tell lesson 8 apart
-		// from lesson 1.
 		UDebug.Log("StartTutorial1");
 		NGUITools.SetActive(arrowBoxBooster.gameObject, false);
 		yield return new WaitForSeconds(0.1f);
@@ -1203,8 +1180,6 @@ public class TutorialPanelManager : MonoBehaviour {
 		if (delta.y >= -5.0f || Mathf.Abs(delta.y) <= Mathf.Abs(delta.x)) {
 			return;
 		}
-		// Disarms tutorial3Boxes, the box that triggered this step. The other single-swap lessons
-		// clear tutorial1Boxes instead.
 		this.tutorial3Boxes.actionStep = "none";
 		UDebug.Log("do action with field " + targetField);
 		NGUITools.SetActive(arrowBox.gameObject, false);
@@ -1228,15 +1203,15 @@ public class TutorialPanelManager : MonoBehaviour {
 	/// booster effect.
 	/// </summary>
 	public IEnumerator StartTutorial10() {
-		UnityEngine.Debug.Log("StartTutorial10");
+		Debug.Log("StartTutorial10");
 		NGUITools.SetActive(arrowBoxBooster.gameObject, false);
 		yield return new WaitForSeconds(0.1f);
 		OnClickAction = "none";
 		// Reads booster slot 2 in world space, then converts to local space through the circle's
 		// own transform. The circle must share the panel's parent space for localPosition to be
 		// meaningful.
-		Vector3 stealPos = GameLevelController.Instance.onDemandBoosters.boosters[2].gameObject.transform.position;
-		tutorialCircle.transform.position = stealPos;
+		Vector3 boosterPos = GameLevelController.Instance.onDemandBoosters.boosters[2].gameObject.transform.position;
+		tutorialCircle.transform.position = boosterPos;
 		Vector3 pos1 = tutorialCircle.transform.localPosition;
 		pos1.z = -10f;
 		tutorialCircle.transform.localPosition = pos1;
@@ -1267,8 +1242,7 @@ public class TutorialPanelManager : MonoBehaviour {
 		OnClickAction = "none";
 		iTween itw = tutorialCircle.gameObject.GetComponent<iTween>();
 		// Stops any punch-scale animation still on the circle. The saved tutorialCircleSize is
-		// then restored so the circle does not stay mid-punch. If no Help handler has run, that
-		// saved size is zero until the next line sets the scale.
+		// then restored so the circle does not stay mid-punch.
 		if (itw != null) {
 			Destroy(itw);
 			tutorialCircle.transform.localScale = tutorialCircleSize;
@@ -1284,8 +1258,6 @@ public class TutorialPanelManager : MonoBehaviour {
 		tutorialCircle.targetType = string.Empty;
 		tut1Pos.y -= 100f * GameController.Instance.dialogsMulty;
 		arrowBox.transform.localPosition = tut1Pos;
-		// Uses 179.9° rather than 180°, which changes the arrow's facing by only a tenth of a
-		// degree.
 		arrowBox.localRotation = Quaternion.Euler(0f, 0f, 179.9f);
 		girlPanel.transform.localPosition = new Vector3(0f, GameController.Instance.screenHeight * 0f, -10);
 		if (this.mode == "phone") {
@@ -1395,8 +1367,8 @@ public class TutorialPanelManager : MonoBehaviour {
 		NGUITools.SetActive(arrowBoxBooster.gameObject, false);
 		yield return new WaitForSeconds(0.1f);
 		OnClickAction = "none";
-		Vector3 stealPos = GameLevelController.Instance.onDemandBoosters.boosters[4].gameObject.transform.position;
-		tutorialCircle.transform.position = stealPos;
+		Vector3 boosterPos = GameLevelController.Instance.onDemandBoosters.boosters[4].gameObject.transform.position;
+		tutorialCircle.transform.position = boosterPos;
 		Vector3 pos1 = tutorialCircle.transform.localPosition;
 		pos1.z = -10f;
 		tutorialCircle.transform.localPosition = pos1;
@@ -1427,8 +1399,6 @@ public class TutorialPanelManager : MonoBehaviour {
 		Vector3 tut1Pos = playAreaPosition + JewelsController.Instance.levelMap.GetFieldPosition(fieldId);
 		tut1Pos.z = -10f;
 		tutorialCircle.transform.localPosition = tut1Pos;
-		// Unlike the first circle, this scale is not multiplied by dialogsMulty, so its on-screen
-		// size does not follow the dialog scale.
 		tutorialCircle.transform.localScale = new Vector3(0.65f, 0.65f, 1f);
 		tutorialCircle.actionStep = "Tutorial13Step2Action";
 		tutorialCircle.targetField = -1;
@@ -1552,8 +1522,8 @@ public class TutorialPanelManager : MonoBehaviour {
 		NGUITools.SetActive(arrowBoxBooster.gameObject, false);
 		yield return new WaitForSeconds(0.1f);
 		OnClickAction = "none";
-		Vector3 stealPos = GameLevelController.Instance.onDemandBoosters.boosters[0].gameObject.transform.position;
-		tutorialCircle.transform.position = stealPos;
+		Vector3 boosterPos = GameLevelController.Instance.onDemandBoosters.boosters[0].gameObject.transform.position;
+		tutorialCircle.transform.position = boosterPos;
 		Vector3 pos1 = tutorialCircle.transform.localPosition;
 		pos1.z = -10f;
 		tutorialCircle.transform.localPosition = pos1;
@@ -1697,8 +1667,8 @@ public class TutorialPanelManager : MonoBehaviour {
 		NGUITools.SetActive(arrowBoxBooster.gameObject, false);
 		yield return new WaitForSeconds(0.1f);
 		OnClickAction = "none";
-		Vector3 stealPos = GameLevelController.Instance.onDemandBoosters.boosters[1].gameObject.transform.position;
-		tutorialCircle.transform.position = stealPos;
+		Vector3 boosterPos = GameLevelController.Instance.onDemandBoosters.boosters[1].gameObject.transform.position;
+		tutorialCircle.transform.position = boosterPos;
 		Vector3 pos1 = tutorialCircle.transform.localPosition;
 		pos1.z = -10f;
 		tutorialCircle.transform.localPosition = pos1;
@@ -1801,8 +1771,8 @@ public class TutorialPanelManager : MonoBehaviour {
 		NGUITools.SetActive(arrowBoxBooster.gameObject, false);
 		yield return new WaitForSeconds(0.1f);
 		OnClickAction = "none";
-		Vector3 stealPos = GameLevelController.Instance.onDemandBoosters.boosters[3].gameObject.transform.position;
-		tutorialCircle.transform.position = stealPos;
+		Vector3 boosterPos = GameLevelController.Instance.onDemandBoosters.boosters[3].gameObject.transform.position;
+		tutorialCircle.transform.position = boosterPos;
 		Vector3 pos1 = tutorialCircle.transform.localPosition;
 		pos1.z = -10f;
 		tutorialCircle.transform.localPosition = pos1;
@@ -1945,9 +1915,6 @@ public class TutorialPanelManager : MonoBehaviour {
 		NGUITools.SetActive(arrowBox.gameObject, false);
 		yield return new WaitForSeconds(0.1f);
 		OnClickAction = "Tutorial34Step1Help";
-		// x is half the screen width minus 32 scaled units, and y is the full screen height minus
-		// 51 scaled units. So this assumes an origin where screenHeight lies within the visible
-		// area.
 		Vector3 pos1 = new Vector3(GameController.Instance.screenWidth / 2 - 32f * GameController.Instance.dialogsMulty, GameController.Instance.screenHeight - 51f * GameController.Instance.dialogsMulty, -10f);
 		tutorialCircle.transform.localPosition = pos1;
 		tutorialCircle.transform.localScale = new Vector3(0.95f, 0.95f, 1f) * GameController.Instance.dialogsMulty;
@@ -1976,8 +1943,7 @@ public class TutorialPanelManager : MonoBehaviour {
 			tutorialCircle.transform.localScale = tutorialCircleSize;
 		}
 		tutorialCircleSize = tutorialCircle.transform.localScale;
-		Hashtable args;
-		args = new Hashtable();
+		Hashtable args = new Hashtable();
 		args.Add("amount", tutorialCircle.transform.localScale * 1f);
 		args.Add("islocal", true);
 		args.Add("time", 1f);
@@ -2005,8 +1971,6 @@ public class TutorialPanelManager : MonoBehaviour {
 		OnClickAction = "Tutorial34Step2Action";
 		Vector3 pos1 = Vector3.one;
 		pos1.z = -10f;
-		// Vector3.one plus a 40-unit lift puts the large circle about one unit off the panel
-		// centre.
 		tutorialCircle.transform.localPosition = pos1 + new Vector3(0f, 40f, 0f) * GameController.Instance.dialogsMulty;
 		tutorialCircle.transform.localScale = new Vector3(1.92f, 2.32f, 1f) * GameController.Instance.dialogsMulty;
 		tutorialCircle.actionStep = "Tutorial34Step2Action";
@@ -2067,8 +2031,7 @@ public class TutorialPanelManager : MonoBehaviour {
 			tutorial2Boxes.transform.localScale = tutorial2BoxesSize;
 		}
 		tutorial2BoxesSize = tutorial2Boxes.transform.localScale;
-		Hashtable args;
-		args = new Hashtable();
+		Hashtable args = new Hashtable();
 		// Punches by half the current scale, a gentler pulse than the 1× punch used for the
 		// circle.
 		args.Add("amount", tutorial2Boxes.transform.localScale * 0.5f);
@@ -2161,8 +2124,7 @@ public class TutorialPanelManager : MonoBehaviour {
 			tutorialCircle.transform.localScale = tutorialCircleSize;
 		}
 		tutorialCircleSize = tutorialCircle.transform.localScale;
-		Hashtable args;
-		args = new Hashtable();
+		Hashtable args = new Hashtable();
 		args.Add("amount", tutorialCircle.transform.localScale * 1f);
 		args.Add("islocal", true);
 		args.Add("time", 1f);
@@ -2230,9 +2192,6 @@ public class TutorialPanelManager : MonoBehaviour {
 		StartCoroutine(Tutorial51Step2());
 	}
 	
-	/// <summary>
-	/// Waits 2.5 seconds. Lessons 61, 71, 81, 91 and 101 use 2.5, 1.5, 1.8, 1.8 and 1.8 seconds.
-	/// </summary>
 	private IEnumerator Tutorial51Step2() {
 		yield return new WaitForSeconds(2.5f);
 		background.enabled = true;
