@@ -74,11 +74,11 @@ public class CoinsExtraBoxManager : MonoBehaviour {
 			} else if(type == "cash") {
 			}
 			
-			NumberFormatInfo _nf = new CultureInfo("en-US", false).NumberFormat;
-			_nf.NumberDecimalDigits = 0;
-			_nf.NumberGroupSeparator = ",";
+			NumberFormatInfo numberFormat = new CultureInfo("en-US", false).NumberFormat;
+			numberFormat.NumberDecimalDigits = 0;
+			numberFormat.NumberGroupSeparator = ",";
 			
-			value.text = string.Format(_nf, "{0:N}", _extra.value);
+			value.text = string.Format(numberFormat, "{0:N}", _extra.value);
 		}
 		
 		extraIcon.spriteName = "buy_" + _extra.name + "_" + _extra.id;

@@ -93,11 +93,11 @@ public class ExtraBoxManager : MonoBehaviour {
 				valueIcon.MakePixelPerfect();
 			}
 			
-			NumberFormatInfo _nf = new CultureInfo("en-US", false).NumberFormat;
-			_nf.NumberDecimalDigits = 0;
-			_nf.NumberGroupSeparator = ",";
+			NumberFormatInfo numberFormat = new CultureInfo("en-US", false).NumberFormat;
+			numberFormat.NumberDecimalDigits = 0;
+			numberFormat.NumberGroupSeparator = ",";
 			
-			value.text = string.Format(_nf, "{0:N}", _extra.value);
+			value.text = string.Format(numberFormat, "{0:N}", _extra.value);
 		}
 
 		extraIcon.spriteName = "buy_" + _extra.name + "_" + _extra.id;

@@ -58,7 +58,7 @@ public class FreeCoinsManager : MonoBehaviour
             // The fill is rounded to whole pixels of the full width, so the bar moves in pixel
             // steps.
             int currentSize =  Mathf.RoundToInt(fullSize * GameController.Instance.currentFreeCoinsTimer / Config.free_coins_timer);
-            counterLine.fillAmount = (float)currentSize / (float)fullSize;
+            counterLine.fillAmount = (float)currentSize / fullSize;
         }
 	}
 	

@@ -20,7 +20,6 @@ public class FriendIconButtonManager : MonoBehaviour {
 	
 	public void SetSize() {
 		sprite.MakePixelPerfect();
-		// Native size times 0.7, then times pixelSize, e.g. 100 px at pixelSize 2 gives 140.
 		sprite.width = Mathf.RoundToInt(sprite.width * 0.7f * GameController.Instance.pixelSize);
 		sprite.height = Mathf.RoundToInt(sprite.height * 0.7f * GameController.Instance.pixelSize);
 	}

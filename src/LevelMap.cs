@@ -45,29 +45,29 @@ public class LevelMap
 		this.jewels = new Dictionary<int, Jewel>();
 		this.jewelsManagers = new Dictionary<int, JewelManager>();
 		this.amulets = new List<int>();
-		string[] array = map.Split(new char[]
+		string[] mapLines = map.Split(new char[]
 		{
 			','
 		});
-		if (array == null || array.Length < 1)
+		if (mapLines == null || mapLines.Length < 1)
 		{
 			UDebug.LogError("map layout format error! map = " + map);
 			return;
 		}
-		for (int i = 0; i < array.Length; i++)
+		for (int i = 0; i < mapLines.Length; i++)
 		{
-			string[] array2 = array[i].Trim().Split(new char[]
+			string[] symbols = mapLines[i].Trim().Split(new char[]
 			{
 				' '
 			});
-			if (array2 == null || array2.Length < 1)
+			if (symbols == null || symbols.Length < 1)
 			{
 				UDebug.LogError(string.Concat(new object[]
 				{
 					"map layout format error! mapLines[",
 					i,
 					"] = ",
-					array[i]
+					mapLines[i]
 				}));
 			}
 			else
@@ -76,13 +76,13 @@ public class LevelMap
 				// more cells than that one, or fieldsIds[j, i] throws IndexOutOfRangeException.
 				if (this.fieldsIds == null)
 				{
-					this.mapWidth = array2.Length;
-					this.mapHeight = array.Length;
+					this.mapWidth = symbols.Length;
+					this.mapHeight = mapLines.Length;
 					this.fieldsIds = new int[this.mapWidth, this.mapHeight];
 				}
-				for (int j = 0; j < array2.Length; j++)
+				for (int j = 0; j < symbols.Length; j++)
 				{
-					Field field = Field.InitField(array2[j]);
+					Field field = Field.InitField(symbols[j]);
 					if (field != null)
 					{
 						this.fields.Add(field);
@@ -114,7 +114,7 @@ public class LevelMap
 							"map layout format error! symbols[",
 							j,
 							"] = ",
-							array2[j]
+							symbols[j]
 						}));
 					}
 				}
@@ -141,55 +141,55 @@ public class LevelMap
 			// The flag is cleared before picking so the boost is used up once, even if Init runs
 			// again.
 			GameController.Instance.colorBoxBoost = false;
-			bool flag = false;
+			bool placed = false;
 			// This repeats until it finds a plain standard jewel with no lock, ice, fire, block or
 			// bomb. The board must hold at least one such jewel, or the loop never ends.
 			do
 			{
-				int num = UnityEngine.Random.Range(1, this.jewels.Count + 1);
+				int jewelId = UnityEngine.Random.Range(1, this.jewels.Count + 1);
 				if (GameLevelController.Instance.levelId == 8)
 				{
 					// On this level the pick is pinned to one fixed jewel id instead of a random
 					// one.
-					num = 60;
+					jewelId = 60;
 				}
-				Jewel jewel = this.jewels[num];
-				if (jewel.jewelType == JewelTypes.standart && jewel.locks < 1 && !jewel.frozen && !jewel.fiery && !jewel.blocked && !jewel.bomb && !this.toBoostersList.ContainsKey(num))
+				Jewel jewel = this.jewels[jewelId];
+				if (jewel.jewelType == JewelTypes.standart && jewel.locks < 1 && !jewel.frozen && !jewel.fiery && !jewel.blocked && !jewel.bomb && !this.toBoostersList.ContainsKey(jewelId))
 				{
-					this.toBoostersList.Add(num, JewelTypes.colorbox);
-					flag = true;
+					this.toBoostersList.Add(jewelId, JewelTypes.colorbox);
+					placed = true;
 				}
 			}
-			while (!flag);
+			while (!placed);
 		}
 		if (GameController.Instance.starBombBoost)
 		{
 			GameController.Instance.starBombBoost = false;
-			int num2 = 0;
+			int placedCount = 0;
 			// This counts up to three distinct jewels. The ContainsKey check stops the same jewel
 			// from being counted twice, so the board needs at least three eligible jewels.
 			do
 			{
-				int num3 = UnityEngine.Random.Range(0, this.jewels.Count - 1);
+				int jewelId = UnityEngine.Random.Range(0, this.jewels.Count - 1);
 				if (GameLevelController.Instance.levelId == 26)
 				{
 					// On this level the random pick starts from a fixed lower bound instead of
 					// zero.
-					num3 = UnityEngine.Random.Range(30, this.jewels.Count - 1);
+					jewelId = UnityEngine.Random.Range(30, this.jewels.Count - 1);
 				}
-				Jewel jewelById = this.GetJewelById(num3, false);
-				if (jewelById != null && jewelById.jewelType == JewelTypes.standart && jewelById.locks < 1 && !jewelById.frozen && !jewelById.fiery && !jewelById.blocked && !jewelById.bomb && !this.toBoostersList.ContainsKey(num3))
+				Jewel jewel = this.GetJewelById(jewelId, false);
+				if (jewel != null && jewel.jewelType == JewelTypes.standart && jewel.locks < 1 && !jewel.frozen && !jewel.fiery && !jewel.blocked && !jewel.bomb && !this.toBoostersList.ContainsKey(jewelId))
 				{
-					this.toBoostersList.Add(num3, JewelTypes.standart);
-					num2++;
+					this.toBoostersList.Add(jewelId, JewelTypes.standart);
+					placedCount++;
 				}
 			}
-			while (num2 < 3);
+			while (placedCount < 3);
 		}
 		// This is ten percent of the active cells, rounded. For example, 57 cells gives 5.7, which
 		// rounds to 6. Mathf.RoundToInt rounds halves to even, so 45 cells gives 4.5, which rounds
 		// to 4.
-		this.fieldsForWeapon = Mathf.RoundToInt((float)this.activeFields / 100f * 10f);
+		this.fieldsForWeapon = Mathf.RoundToInt(this.activeFields / 100f * 10f);
 	}
 
 	/// <summary>
@@ -198,43 +198,43 @@ public class LevelMap
 	/// </summary>
 	public void InitTutor(string map)
 	{
-		string[] array = map.Split(new char[]
+		string[] mapLines = map.Split(new char[]
 		{
 			','
 		});
-		if (array == null || array.Length < 1)
+		if (mapLines == null || mapLines.Length < 1)
 		{
 			UDebug.LogError("map layout format error! map = " + map);
 			return;
 		}
-		for (int i = 0; i < array.Length; i++)
+		for (int i = 0; i < mapLines.Length; i++)
 		{
-			string[] array2 = array[i].Trim().Split(new char[]
+			string[] symbols = mapLines[i].Trim().Split(new char[]
 			{
 				' '
 			});
-			if (array2 == null || array2.Length < 1)
+			if (symbols == null || symbols.Length < 1)
 			{
 				UDebug.LogError(string.Concat(new object[]
 				{
 					"map layout format error! mapLines[",
 					i,
 					"] = ",
-					array[i]
+					mapLines[i]
 				}));
 			}
 			else
 			{
-				for (int j = 0; j < array2.Length; j++)
+				for (int j = 0; j < symbols.Length; j++)
 				{
-					Field fieldByCoordinates = this.GetFieldByCoordinates(j, i);
-					if (fieldByCoordinates != null && fieldByCoordinates.JewelId() > -1)
+					Field field = this.GetFieldByCoordinates(j, i);
+					if (field != null && field.JewelId() > -1)
 					{
-						Jewel jewelById = this.GetJewelById(fieldByCoordinates.JewelId(), false);
+						Jewel jewel = this.GetJewelById(field.JewelId(), false);
 						int visualType = -1;
-						if (int.TryParse(array2[j], out visualType) && visualType > 0 && visualType < 7)
+						if (int.TryParse(symbols[j], out visualType) && visualType > 0 && visualType < 7)
 						{
-							jewelById.visualType = visualType;
+							jewel.visualType = visualType;
 						}
 					}
 				}
@@ -256,12 +256,12 @@ public class LevelMap
 		{
 			return null;
 		}
-		int num = this.fieldsIds[x, y];
-		if (!this.fields[num].exists)
+		int fieldId = this.fieldsIds[x, y];
+		if (!this.fields[fieldId].exists)
 		{
 			return null;
 		}
-		return this.fields[num];
+		return this.fields[fieldId];
 	}
 
 	public Field GetFieldById(int fieldId)
@@ -311,21 +311,21 @@ public class LevelMap
 
 	public Field GetFieldByJewelId(int jewelId)
 	{
-		Jewel jewelById = this.GetJewelById(jewelId, false);
-		if (jewelById == null)
+		Jewel jewel = this.GetJewelById(jewelId, false);
+		if (jewel == null)
 		{
 			return null;
 		}
-		return this.GetFieldById(jewelById.fieldId);
+		return this.GetFieldById(jewel.fieldId);
 	}
 
 	public int GetFieldIdWithAmulet()
 	{
-		foreach (KeyValuePair<int, Jewel> keyValuePair in this.jewels)
+		foreach (KeyValuePair<int, Jewel> pair in this.jewels)
 		{
-			if (keyValuePair.Value != null && keyValuePair.Value.jewelType == JewelTypes.amulet)
+			if (pair.Value != null && pair.Value.jewelType == JewelTypes.amulet)
 			{
-				return keyValuePair.Value.fieldId;
+				return pair.Value.fieldId;
 			}
 		}
 		return -1;
@@ -333,11 +333,11 @@ public class LevelMap
 
 	public int GetFieldIdWithColorBox()
 	{
-		foreach (KeyValuePair<int, Jewel> keyValuePair in this.jewels)
+		foreach (KeyValuePair<int, Jewel> pair in this.jewels)
 		{
-			if (keyValuePair.Value != null && keyValuePair.Value.jewelType == JewelTypes.colorbox)
+			if (pair.Value != null && pair.Value.jewelType == JewelTypes.colorbox)
 			{
-				return keyValuePair.Value.fieldId;
+				return pair.Value.fieldId;
 			}
 		}
 		return -1;
@@ -345,11 +345,11 @@ public class LevelMap
 
 	public int GetFieldIdWithLock()
 	{
-		foreach (KeyValuePair<int, Jewel> keyValuePair in this.jewels)
+		foreach (KeyValuePair<int, Jewel> pair in this.jewels)
 		{
-			if (keyValuePair.Value != null && keyValuePair.Value.jewelType == JewelTypes.standart && keyValuePair.Value.locks > 0)
+			if (pair.Value != null && pair.Value.jewelType == JewelTypes.standart && pair.Value.locks > 0)
 			{
-				return keyValuePair.Value.fieldId;
+				return pair.Value.fieldId;
 			}
 		}
 		return -1;
@@ -357,15 +357,15 @@ public class LevelMap
 
 	public List<int> GetFieldIdsWithBomb()
 	{
-		List<int> list = new List<int>();
-		foreach (KeyValuePair<int, Jewel> keyValuePair in this.jewels)
+		List<int> fieldIds = new List<int>();
+		foreach (KeyValuePair<int, Jewel> pair in this.jewels)
 		{
-			if (keyValuePair.Value != null && keyValuePair.Value.jewelType == JewelTypes.standart && keyValuePair.Value.bomb)
+			if (pair.Value != null && pair.Value.jewelType == JewelTypes.standart && pair.Value.bomb)
 			{
-				list.Add(keyValuePair.Value.fieldId);
+				fieldIds.Add(pair.Value.fieldId);
 			}
 		}
-		return list;
+		return fieldIds;
 	}
 
 	/// <summary>
@@ -375,42 +375,42 @@ public class LevelMap
 	/// </summary>
 	public List<Field> CheckMapForHints()
 	{
-		List<List<Field>> list = new List<List<Field>>();
+		List<List<Field>> pairs = new List<List<Field>>();
 		for (int i = 0; i < this.fields.Count; i++)
 		{
 			if (this.fields[i].JewelId() != -1)
 			{
-				List<Field> fieldsByJewelAffected = this.GetFieldsByJewelAffected(this.fields[i].id);
-				if (fieldsByJewelAffected != null)
+				List<Field> group = this.GetFieldsByJewelAffected(this.fields[i].id);
+				if (group != null)
 				{
-					if (fieldsByJewelAffected.Count >= 2)
+					if (group.Count >= 2)
 					{
-						List<Field> matchPair = this.GetMatchPair(fieldsByJewelAffected);
+						List<Field> matchPair = this.GetMatchPair(group);
 						if (matchPair != null)
 						{
 							if (matchPair.Count >= 2)
 							{
-								list.Add(matchPair);
+								pairs.Add(matchPair);
 							}
 						}
 					}
 				}
 			}
 		}
-		UDebug.Log("pairs.Count = " + list.Count);
-		if (list.Count == 0)
+		UDebug.Log("pairs.Count = " + pairs.Count);
+		if (pairs.Count == 0)
 		{
 			return null;
 		}
 		// Shuffle is an extension method. The order only affects which valid hint gets shown.
-		list.Shuffle<List<Field>>();
-		for (int j = 0; j < list.Count; j++)
+		pairs.Shuffle<List<Field>>();
+		for (int j = 0; j < pairs.Count; j++)
 		{
 			UDebug.Log("Shuffled i = " + j);
-			List<Field> list2 = this.CheckPairForMatch(list[j]);
-			if (list2 != null)
+			List<Field> hint = this.CheckPairForMatch(pairs[j]);
+			if (hint != null)
 			{
-				return list2;
+				return hint;
 			}
 		}
 		return null;
@@ -424,9 +424,9 @@ public class LevelMap
 	public bool CheckMapForMatches(Field current = null, Field neighbor = null)
 	{
 		bool result = false;
-		bool flag = false;
-		bool flag2 = false;
-		List<Jewel> list = new List<Jewel>();
+		bool hasFrozen = false;
+		bool hasLocked = false;
+		List<Jewel> amuletsToCollect = new List<Jewel>();
 		for (int i = 0; i < this.fields.Count; i++)
 		{
 			if (this.fields[i].JewelId() != -1)
@@ -443,39 +443,39 @@ public class LevelMap
 					// existing cell below them in their column.
 					if (this.fields[i].finisher)
 					{
-						Jewel jewelById = this.GetJewelById(this.fields[i].JewelId(), false);
-						if (jewelById.jewelType == JewelTypes.amulet)
+						Jewel piece = this.GetJewelById(this.fields[i].JewelId(), false);
+						if (piece.jewelType == JewelTypes.amulet)
 						{
-							list.Add(jewelById);
+							amuletsToCollect.Add(piece);
 						}
 					}
-					Jewel jewelById2 = this.GetJewelById(this.fields[i].JewelId(), false);
-					if (jewelById2 != null)
+					Jewel jewel = this.GetJewelById(this.fields[i].JewelId(), false);
+					if (jewel != null)
 					{
-						if (jewelById2 != null)
+						if (jewel != null)
 						{
-							if (jewelById2.frozen)
+							if (jewel.frozen)
 							{
-								flag = true;
+								hasFrozen = true;
 							}
 						}
-						if (jewelById2 != null)
+						if (jewel != null)
 						{
-							if (jewelById2.locks > 0)
+							if (jewel.locks > 0)
 							{
-								flag2 = true;
+								hasLocked = true;
 							}
 						}
 					}
-					List<Field> fieldsByJewelAffected = this.GetFieldsByJewelAffected(this.fields[i].id);
-					if (fieldsByJewelAffected != null)
+					List<Field> group = this.GetFieldsByJewelAffected(this.fields[i].id);
+					if (group != null)
 					{
-						if (fieldsByJewelAffected.Count >= 3)
+						if (group.Count >= 3)
 						{
-							List<Field> matchValue = this.GetMatchValue(fieldsByJewelAffected);
-							if (matchValue != null)
+							List<Field> match = this.GetMatchValue(group);
+							if (match != null)
 							{
-								if (matchValue.Count >= 3)
+								if (match.Count >= 3)
 								{
 									// currentMatchesStep counts cascade steps, and each step plays
 									// a higher sound. Step 6 and every step after it reuse the
@@ -504,7 +504,7 @@ public class LevelMap
 									{
 										SoundEffectsController.Instance.PlayEffect(soundEffectsTypes.game_match3_p6);
 									}
-									this.KillJewelsOnFields(matchValue, current, neighbor);
+									this.KillJewelsOnFields(match, current, neighbor);
 									result = true;
 								}
 							}
@@ -515,11 +515,11 @@ public class LevelMap
 		}
 		// If no frozen or locked jewel remains, the matching on-demand boosters are turned off.
 		// They are never turned back on here.
-		if (!flag)
+		if (!hasFrozen)
 		{
 			GameLevelController.Instance.onDemandBoosters.SetAvaiableValue(Boosters.breakice, false);
 		}
-		if (!flag2)
+		if (!hasLocked)
 		{
 			GameLevelController.Instance.onDemandBoosters.SetAvaiableValue(Boosters.unlock, false);
 		}
@@ -529,7 +529,7 @@ public class LevelMap
 		// happens.
 		if (result || JewelsController.Instance.inReposition || JewelsController.Instance.boosterSwapMode)
 		{
-			if (list.Count > 0)
+			if (amuletsToCollect.Count > 0)
 			{
 				result = true;
 				// Collecting a key piece counts as player activity, so the hint and idle timers
@@ -537,13 +537,13 @@ public class LevelMap
 				JewelsController.Instance.hintJewelIds = null;
 				JewelsController.Instance.lastActionTime = Time.realtimeSinceStartup;
 				JewelsController.Instance.lastActionCheckTime = Time.realtimeSinceStartup;
-				for (int j = 0; j < list.Count; j++)
+				for (int j = 0; j < amuletsToCollect.Count; j++)
 				{
-					Jewel jewel = list[j];
-					Field fieldById = this.GetFieldById(jewel.fieldId);
+					Jewel jewel = amuletsToCollect[j];
+					Field field = this.GetFieldById(jewel.fieldId);
 					GameLevelController.Instance.keyPartsCollected++;
-					this.FreeAmulet(fieldById, jewel);
-					this.AddScores(fieldById.fManager.tr.localPosition, Config.amulet_piece_getting_score);
+					this.FreeAmulet(field, jewel);
+					this.AddScores(field.fManager.tr.localPosition, Config.amulet_piece_getting_score);
 					// Touch is disabled the moment the last required key part is collected. The
 					// check uses ==, so the counter must not skip past keyParts.
 					if (GameLevelController.Instance.keyPartsCollected == GameLevelController.Instance.keyParts)
@@ -574,17 +574,17 @@ public class LevelMap
 		{
 			if (this.fields[i].JewelId() != -1)
 			{
-				List<Field> fieldsByJewelAffected = this.GetFieldsByJewelAffected(this.fields[i].id);
-				if (fieldsByJewelAffected != null)
+				List<Field> group = this.GetFieldsByJewelAffected(this.fields[i].id);
+				if (group != null)
 				{
-					if (fieldsByJewelAffected.Count >= 3)
+					if (group.Count >= 3)
 					{
-						List<Field> matchValue = this.GetMatchValue(fieldsByJewelAffected);
-						if (matchValue != null)
+						List<Field> match = this.GetMatchValue(group);
+						if (match != null)
 						{
-							if (matchValue.Count >= 3)
+							if (match.Count >= 3)
 							{
-								this.FixJewelsOnFields(matchValue);
+								this.FixJewelsOnFields(match);
 								result = true;
 							}
 						}
@@ -597,11 +597,11 @@ public class LevelMap
 
 	public void ResetJewelsList()
 	{
-		foreach (KeyValuePair<int, Jewel> keyValuePair in this.jewels)
+		foreach (KeyValuePair<int, Jewel> pair in this.jewels)
 		{
-			Jewel value = keyValuePair.Value;
-			value.isNew = false;
-			value.isUsed = false;
+			Jewel jewel = pair.Value;
+			jewel.isNew = false;
+			jewel.isUsed = false;
 		}
 	}
 
@@ -628,9 +628,9 @@ public class LevelMap
 			this.fieldsBackup.Add(field.Clone());
 		}
 		this.jewelsBackup = new Dictionary<int, Jewel>();
-		foreach (KeyValuePair<int, Jewel> keyValuePair in this.jewels)
+		foreach (KeyValuePair<int, Jewel> pair in this.jewels)
 		{
-			this.jewelsBackup.Add(keyValuePair.Key, keyValuePair.Value.Clone());
+			this.jewelsBackup.Add(pair.Key, pair.Value.Clone());
 		}
 	}
 
@@ -646,9 +646,9 @@ public class LevelMap
 			this.fields.Add(field.Clone());
 		}
 		this.jewels = new Dictionary<int, Jewel>();
-		foreach (KeyValuePair<int, Jewel> keyValuePair in this.jewelsBackup)
+		foreach (KeyValuePair<int, Jewel> pair in this.jewelsBackup)
 		{
-			this.jewels.Add(keyValuePair.Key, keyValuePair.Value.Clone());
+			this.jewels.Add(pair.Key, pair.Value.Clone());
 		}
 		this.fieldsBackup = new List<Field>();
 		this.jewelsBackup = new Dictionary<int, Jewel>();
@@ -662,67 +662,65 @@ public class LevelMap
 	{
 		int x = this.fields[id].x;
 		int y = this.fields[id].y;
-		bool flag = true;
 		for (int i = y + 1; i <= this.mapHeight; i++)
 		{
-			Field fieldByCoordinates = this.GetFieldByCoordinates(x, i);
-			if (fieldByCoordinates != null)
+			Field below = this.GetFieldByCoordinates(x, i);
+			if (below != null)
 			{
-				if (fieldByCoordinates.exists)
+				if (below.exists)
 				{
 					return false;
 				}
 			}
 		}
-		return flag;
+		return true;
 	}
 
 	/// <summary>
 	/// For a horizontal or vertical pair, it looks at the cell just past each end. If that cell
 	/// holds a draggable jewel, a same-coloured draggable standard jewel in one of its three other
 	/// neighbours could be swapped in to make three. On success it returns the pair plus that
-	/// jewel. Because list is the same object as pair, the pair passed in is extended in place.
+	/// jewel. The pair passed in is extended in place.
 	/// </summary>
 	private List<Field> CheckPairForMatch(List<Field> pair)
 	{
-		List<Field> list = pair;
-		Jewel jewelById = this.GetJewelById(pair[0].JewelId(), false);
-		List<Field> list2 = new List<Field>();
-		Field fieldByCoordinates;
+		Jewel pairJewel = this.GetJewelById(pair[0].JewelId(), false);
+		List<Field> candidates = new List<Field>();
+		Field pastEnd;
 		// The four blocks handle the pair's orientation in either order. For a horizontal pair
 		// only the x blocks run, and for a vertical pair only the y blocks run.
 		if (pair[0].x > pair[1].x)
 		{
-			fieldByCoordinates = this.GetFieldByCoordinates(pair[0].x + 1, pair[0].y);
-			if (fieldByCoordinates != null)
+			pastEnd = this.GetFieldByCoordinates(pair[0].x + 1, pair[0].y);
+			if (pastEnd != null)
 			{
-				if (fieldByCoordinates.exists)
+				if (pastEnd.exists)
 				{
-					if (fieldByCoordinates.JewelId() != -1)
+					if (pastEnd.JewelId() != -1)
 					{
-						if (JewelsController.Instance.IsJewelDraggable(this.GetJewelById(fieldByCoordinates.JewelId(), false)))
+						if (JewelsController.Instance.IsJewelDraggable(this.GetJewelById(pastEnd.JewelId(), false)))
 						{
 							// These may be null off the grid or on holes. The loop below skips
 							// nulls.
-							list2.Add(this.GetFieldByCoordinates(pair[0].x + 1, pair[0].y - 1));
-							list2.Add(this.GetFieldByCoordinates(pair[0].x + 1, pair[0].y + 1));
-							list2.Add(this.GetFieldByCoordinates(pair[0].x + 2, pair[0].y));
+							candidates.Add(this.GetFieldByCoordinates(pair[0].x + 1, pair[0].y - 1));
+							candidates.Add(this.GetFieldByCoordinates(pair[0].x + 1, pair[0].y + 1));
+							candidates.Add(this.GetFieldByCoordinates(pair[0].x + 2, pair[0].y));
 						}
 					}
 				}
 			}
-			fieldByCoordinates = this.GetFieldByCoordinates(pair[1].x - 1, pair[1].y);
-			if (fieldByCoordinates != null)
+			pastEnd = this.GetFieldByCoordinates(pair[1].x - 1, pair[1].y);
+			if (pastEnd != null)
 			{
-				if (fieldByCoordinates.exists)
+				if (pastEnd.exists)
 				{
-					if (fieldByCoordinates.JewelId() != -1)
+					if (pastEnd.JewelId() != -1)
 					{
-						if (JewelsController.Instance.IsJewelDraggable(this.GetJewelById(fieldByCoordinates.JewelId(), false)))
+						if (JewelsController.Instance.IsJewelDraggable(this.GetJewelById(pastEnd.JewelId(), false)))
 						{
-							list2.Add(this.GetFieldByCoordinates(pair[1].x - 1, pair[1].y - 1));
-							list2.Add(this.GetFieldByCoordinates(pair[1].x - 1, pair[1].y + 1));
-							list2.Add(this.GetFieldByCoordinates(pair[1].x - 2, pair[1].y));
+							candidates.Add(this.GetFieldByCoordinates(pair[1].x - 1, pair[1].y - 1));
+							candidates.Add(this.GetFieldByCoordinates(pair[1].x - 1, pair[1].y + 1));
+							candidates.Add(this.GetFieldByCoordinates(pair[1].x - 2, pair[1].y));
 						}
 					}
 				}
@@ -730,34 +728,34 @@ public class LevelMap
 		}
 		if (pair[0].x < pair[1].x)
 		{
-			fieldByCoordinates = this.GetFieldByCoordinates(pair[1].x + 1, pair[1].y);
-			if (fieldByCoordinates != null)
+			pastEnd = this.GetFieldByCoordinates(pair[1].x + 1, pair[1].y);
+			if (pastEnd != null)
 			{
-				if (fieldByCoordinates.exists)
+				if (pastEnd.exists)
 				{
-					if (fieldByCoordinates.JewelId() != -1)
+					if (pastEnd.JewelId() != -1)
 					{
-						if (JewelsController.Instance.IsJewelDraggable(this.GetJewelById(fieldByCoordinates.JewelId(), false)))
+						if (JewelsController.Instance.IsJewelDraggable(this.GetJewelById(pastEnd.JewelId(), false)))
 						{
-							list2.Add(this.GetFieldByCoordinates(pair[1].x + 1, pair[1].y - 1));
-							list2.Add(this.GetFieldByCoordinates(pair[1].x + 1, pair[1].y + 1));
-							list2.Add(this.GetFieldByCoordinates(pair[1].x + 2, pair[1].y));
+							candidates.Add(this.GetFieldByCoordinates(pair[1].x + 1, pair[1].y - 1));
+							candidates.Add(this.GetFieldByCoordinates(pair[1].x + 1, pair[1].y + 1));
+							candidates.Add(this.GetFieldByCoordinates(pair[1].x + 2, pair[1].y));
 						}
 					}
 				}
 			}
-			fieldByCoordinates = this.GetFieldByCoordinates(pair[0].x - 1, pair[0].y);
-			if (fieldByCoordinates != null)
+			pastEnd = this.GetFieldByCoordinates(pair[0].x - 1, pair[0].y);
+			if (pastEnd != null)
 			{
-				if (fieldByCoordinates.exists)
+				if (pastEnd.exists)
 				{
-					if (fieldByCoordinates.JewelId() != -1)
+					if (pastEnd.JewelId() != -1)
 					{
-						if (JewelsController.Instance.IsJewelDraggable(this.GetJewelById(fieldByCoordinates.JewelId(), false)))
+						if (JewelsController.Instance.IsJewelDraggable(this.GetJewelById(pastEnd.JewelId(), false)))
 						{
-							list2.Add(this.GetFieldByCoordinates(pair[0].x - 1, pair[0].y - 1));
-							list2.Add(this.GetFieldByCoordinates(pair[0].x - 1, pair[0].y + 1));
-							list2.Add(this.GetFieldByCoordinates(pair[0].x - 2, pair[0].y));
+							candidates.Add(this.GetFieldByCoordinates(pair[0].x - 1, pair[0].y - 1));
+							candidates.Add(this.GetFieldByCoordinates(pair[0].x - 1, pair[0].y + 1));
+							candidates.Add(this.GetFieldByCoordinates(pair[0].x - 2, pair[0].y));
 						}
 					}
 				}
@@ -765,34 +763,34 @@ public class LevelMap
 		}
 		if (pair[0].y > pair[1].y)
 		{
-			fieldByCoordinates = this.GetFieldByCoordinates(pair[0].x, pair[0].y + 1);
-			if (fieldByCoordinates != null)
+			pastEnd = this.GetFieldByCoordinates(pair[0].x, pair[0].y + 1);
+			if (pastEnd != null)
 			{
-				if (fieldByCoordinates.exists)
+				if (pastEnd.exists)
 				{
-					if (fieldByCoordinates.JewelId() != -1)
+					if (pastEnd.JewelId() != -1)
 					{
-						if (JewelsController.Instance.IsJewelDraggable(this.GetJewelById(fieldByCoordinates.JewelId(), false)))
+						if (JewelsController.Instance.IsJewelDraggable(this.GetJewelById(pastEnd.JewelId(), false)))
 						{
-							list2.Add(this.GetFieldByCoordinates(pair[0].x + 1, pair[0].y + 1));
-							list2.Add(this.GetFieldByCoordinates(pair[0].x - 1, pair[0].y + 1));
-							list2.Add(this.GetFieldByCoordinates(pair[0].x, pair[0].y + 2));
+							candidates.Add(this.GetFieldByCoordinates(pair[0].x + 1, pair[0].y + 1));
+							candidates.Add(this.GetFieldByCoordinates(pair[0].x - 1, pair[0].y + 1));
+							candidates.Add(this.GetFieldByCoordinates(pair[0].x, pair[0].y + 2));
 						}
 					}
 				}
 			}
-			fieldByCoordinates = this.GetFieldByCoordinates(pair[1].x, pair[1].y - 1);
-			if (fieldByCoordinates != null)
+			pastEnd = this.GetFieldByCoordinates(pair[1].x, pair[1].y - 1);
+			if (pastEnd != null)
 			{
-				if (fieldByCoordinates.exists)
+				if (pastEnd.exists)
 				{
-					if (fieldByCoordinates.JewelId() != -1)
+					if (pastEnd.JewelId() != -1)
 					{
-						if (JewelsController.Instance.IsJewelDraggable(this.GetJewelById(fieldByCoordinates.JewelId(), false)))
+						if (JewelsController.Instance.IsJewelDraggable(this.GetJewelById(pastEnd.JewelId(), false)))
 						{
-							list2.Add(this.GetFieldByCoordinates(pair[1].x + 1, pair[1].y - 1));
-							list2.Add(this.GetFieldByCoordinates(pair[1].x - 1, pair[1].y - 1));
-							list2.Add(this.GetFieldByCoordinates(pair[1].x, pair[1].y - 2));
+							candidates.Add(this.GetFieldByCoordinates(pair[1].x + 1, pair[1].y - 1));
+							candidates.Add(this.GetFieldByCoordinates(pair[1].x - 1, pair[1].y - 1));
+							candidates.Add(this.GetFieldByCoordinates(pair[1].x, pair[1].y - 2));
 						}
 					}
 				}
@@ -800,59 +798,59 @@ public class LevelMap
 		}
 		if (pair[0].y < pair[1].y)
 		{
-			fieldByCoordinates = this.GetFieldByCoordinates(pair[1].x, pair[1].y + 1);
-			if (fieldByCoordinates != null)
+			pastEnd = this.GetFieldByCoordinates(pair[1].x, pair[1].y + 1);
+			if (pastEnd != null)
 			{
-				if (fieldByCoordinates.exists)
+				if (pastEnd.exists)
 				{
-					if (fieldByCoordinates.JewelId() != -1)
+					if (pastEnd.JewelId() != -1)
 					{
-						if (JewelsController.Instance.IsJewelDraggable(this.GetJewelById(fieldByCoordinates.JewelId(), false)))
+						if (JewelsController.Instance.IsJewelDraggable(this.GetJewelById(pastEnd.JewelId(), false)))
 						{
-							list2.Add(this.GetFieldByCoordinates(pair[1].x + 1, pair[1].y + 1));
-							list2.Add(this.GetFieldByCoordinates(pair[1].x - 1, pair[1].y + 1));
-							list2.Add(this.GetFieldByCoordinates(pair[1].x, pair[1].y + 2));
+							candidates.Add(this.GetFieldByCoordinates(pair[1].x + 1, pair[1].y + 1));
+							candidates.Add(this.GetFieldByCoordinates(pair[1].x - 1, pair[1].y + 1));
+							candidates.Add(this.GetFieldByCoordinates(pair[1].x, pair[1].y + 2));
 						}
 					}
 				}
 			}
-			fieldByCoordinates = this.GetFieldByCoordinates(pair[0].x, pair[0].y - 1);
-			if (fieldByCoordinates != null)
+			pastEnd = this.GetFieldByCoordinates(pair[0].x, pair[0].y - 1);
+			if (pastEnd != null)
 			{
-				if (fieldByCoordinates.exists)
+				if (pastEnd.exists)
 				{
-					if (fieldByCoordinates.JewelId() != -1)
+					if (pastEnd.JewelId() != -1)
 					{
-						if (JewelsController.Instance.IsJewelDraggable(this.GetJewelById(fieldByCoordinates.JewelId(), false)))
+						if (JewelsController.Instance.IsJewelDraggable(this.GetJewelById(pastEnd.JewelId(), false)))
 						{
-							list2.Add(this.GetFieldByCoordinates(pair[0].x + 1, pair[0].y - 1));
-							list2.Add(this.GetFieldByCoordinates(pair[0].x - 1, pair[0].y - 1));
-							list2.Add(this.GetFieldByCoordinates(pair[0].x, pair[0].y - 2));
+							candidates.Add(this.GetFieldByCoordinates(pair[0].x + 1, pair[0].y - 1));
+							candidates.Add(this.GetFieldByCoordinates(pair[0].x - 1, pair[0].y - 1));
+							candidates.Add(this.GetFieldByCoordinates(pair[0].x, pair[0].y - 2));
 						}
 					}
 				}
 			}
 		}
 		// The first candidate that fits wins, in the order the candidates were added.
-		for (int i = 0; i < list2.Count; i++)
+		for (int i = 0; i < candidates.Count; i++)
 		{
-			if (list2[i] != null)
+			if (candidates[i] != null)
 			{
-				if (list2[i].JewelId() > -1)
+				if (candidates[i].JewelId() > -1)
 				{
-					Jewel jewelById2 = this.GetJewelById(list2[i].JewelId(), false);
-					if (jewelById2 != null)
+					Jewel jewel = this.GetJewelById(candidates[i].JewelId(), false);
+					if (jewel != null)
 					{
-						if (jewelById2.jManager != null)
+						if (jewel.jManager != null)
 						{
-							if (jewelById2.jewelType == JewelTypes.standart)
+							if (jewel.jewelType == JewelTypes.standart)
 							{
-								if (jewelById2.visualType == jewelById.visualType)
+								if (jewel.visualType == pairJewel.visualType)
 								{
-									if (JewelsController.Instance.IsJewelDraggable(jewelById2))
+									if (JewelsController.Instance.IsJewelDraggable(jewel))
 									{
-										list.Add(list2[i]);
-										return list;
+										pair.Add(candidates[i]);
+										return pair;
 									}
 								}
 							}
@@ -870,35 +868,35 @@ public class LevelMap
 	/// </summary>
 	private List<Field> GetMatchPair(List<Field> matchFields)
 	{
-		List<List<Field>> list = new List<List<Field>>();
+		List<List<Field>> runs = new List<List<Field>>();
 		for (int i = 0; i < matchFields.Count; i++)
 		{
 			Field currentField = matchFields[i];
 			List<Field> matchNeighbors = this.GetMatchNeighbors(currentField, matchFields);
 			for (int j = 0; j < matchNeighbors.Count; j++)
 			{
-				List<Field> list2 = this.CheckMatchedInDirection(currentField, matchNeighbors[j], matchFields);
-				if (list2.Count >= 2)
+				List<Field> run = this.CheckMatchedInDirection(currentField, matchNeighbors[j], matchFields);
+				if (run.Count >= 2)
 				{
-					list.Add(list2);
+					runs.Add(run);
 				}
 			}
 		}
-		if (list.Count == 0)
+		if (runs.Count == 0)
 		{
 			return null;
 		}
-		int num2 = 0;
+		int longest = 0;
 		int index = -1;
-		for (int k = 0; k < list.Count; k++)
+		for (int k = 0; k < runs.Count; k++)
 		{
-			if (list[k].Count > num2)
+			if (runs[k].Count > longest)
 			{
-				num2 = list[k].Count;
+				longest = runs[k].Count;
 				index = k;
 			}
 		}
-		return list[index];
+		return runs[index];
 	}
 
 	/// <summary>
@@ -909,88 +907,88 @@ public class LevelMap
 	/// </summary>
 	private List<Field> GetMatchValue(List<Field> matchFields)
 	{
-		List<List<Field>> list = new List<List<Field>>();
+		List<List<Field>> shapes = new List<List<Field>>();
 		for (int i = 0; i < matchFields.Count; i++)
 		{
 			Field currentField = matchFields[i];
 			List<Field> matchNeighbors = this.GetMatchNeighbors(currentField, matchFields);
-			bool flag = false;
+			bool crossed = false;
 			for (int j = 0; j < matchNeighbors.Count; j++)
 			{
-				List<Field> list2 = this.CheckMatchedInDirection(currentField, matchNeighbors[j], matchFields);
-				if (list2.Count >= 3)
+				List<Field> run = this.CheckMatchedInDirection(currentField, matchNeighbors[j], matchFields);
+				if (run.Count >= 3)
 				{
 					// First it tries a crossing at the far end of the run, which gives an L shape.
-					Field currentField2 = list2[2];
-					List<Field> matchNeighbors2 = this.GetMatchNeighbors(currentField2, matchFields);
-					for (int k = 0; k < matchNeighbors2.Count; k++)
+					Field crossField = run[2];
+					List<Field> crossNeighbors = this.GetMatchNeighbors(crossField, matchFields);
+					for (int k = 0; k < crossNeighbors.Count; k++)
 					{
-						if (!list2.Contains(matchNeighbors2[k]))
+						if (!run.Contains(crossNeighbors[k]))
 						{
-							List<Field> list3 = this.CheckMatchedInDirection(currentField2, matchNeighbors2[k], matchFields);
-							if (list3.Count >= 3)
+							List<Field> crossRun = this.CheckMatchedInDirection(crossField, crossNeighbors[k], matchFields);
+							if (crossRun.Count >= 3)
 							{
-								List<Field> list4 = new List<Field>();
-								list4.Add(list2[0]);
-								list4.Add(list2[1]);
-								list4.Add(list2[2]);
+								List<Field> shape = new List<Field>();
+								shape.Add(run[0]);
+								shape.Add(run[1]);
+								shape.Add(run[2]);
 								// Index 0 of the second run is the shared cell, so only indexes 1
 								// and 2 are added. This avoids a duplicate.
-								list4.Add(list3[1]);
-								list4.Add(list3[2]);
-								list.Add(list4);
-								flag = true;
+								shape.Add(crossRun[1]);
+								shape.Add(crossRun[2]);
+								shapes.Add(shape);
+								crossed = true;
 							}
 						}
 					}
-					if (!flag)
+					if (!crossed)
 					{
 						// Otherwise it tries a crossing at the middle cell, which gives a T shape.
-						// The entries are reordered so the crossing cell, list2[1], still lands at
+						// The entries are reordered so the crossing cell, run[1], still lands at
 						// index 2.
-						currentField2 = list2[1];
-						matchNeighbors2 = this.GetMatchNeighbors(currentField2, matchFields);
-						for (int l = 0; l < matchNeighbors2.Count; l++)
+						crossField = run[1];
+						crossNeighbors = this.GetMatchNeighbors(crossField, matchFields);
+						for (int l = 0; l < crossNeighbors.Count; l++)
 						{
-							if (!list2.Contains(matchNeighbors2[l]))
+							if (!run.Contains(crossNeighbors[l]))
 							{
-								List<Field> list5 = this.CheckMatchedInDirection(currentField2, matchNeighbors2[l], matchFields);
-								if (list5.Count >= 3)
+								List<Field> crossRun = this.CheckMatchedInDirection(crossField, crossNeighbors[l], matchFields);
+								if (crossRun.Count >= 3)
 								{
-									List<Field> list6 = new List<Field>();
-									list6.Add(list2[0]);
-									list6.Add(list2[2]);
-									list6.Add(list2[1]);
-									list6.Add(list5[1]);
-									list6.Add(list5[2]);
-									list.Add(list6);
-									flag = true;
+									List<Field> shape = new List<Field>();
+									shape.Add(run[0]);
+									shape.Add(run[2]);
+									shape.Add(run[1]);
+									shape.Add(crossRun[1]);
+									shape.Add(crossRun[2]);
+									shapes.Add(shape);
+									crossed = true;
 								}
 							}
 						}
 					}
-					if (!flag)
+					if (!crossed)
 					{
-						list.Add(list2);
+						shapes.Add(run);
 					}
 				}
 			}
 		}
-		if (list.Count == 0)
+		if (shapes.Count == 0)
 		{
 			return null;
 		}
-		int num2 = 0;
+		int longest = 0;
 		int index = -1;
-		for (int m = 0; m < list.Count; m++)
+		for (int m = 0; m < shapes.Count; m++)
 		{
-			if (list[m].Count > num2)
+			if (shapes[m].Count > longest)
 			{
-				num2 = list[m].Count;
+				longest = shapes[m].Count;
 				index = m;
 			}
 		}
-		return list[index];
+		return shapes[index];
 	}
 
 	/// <summary>
@@ -1000,31 +998,31 @@ public class LevelMap
 	/// </summary>
 	private List<Field> CheckMatchedInDirection(Field currentField, Field nextField, List<Field> matchFields)
 	{
-		List<Field> list = new List<Field>();
-		list.Add(currentField);
-		list.Add(nextField);
-		int num = nextField.x - currentField.x;
-		int num2 = nextField.y - currentField.y;
-		bool flag = false;
+		List<Field> run = new List<Field>();
+		run.Add(currentField);
+		run.Add(nextField);
+		int dx = nextField.x - currentField.x;
+		int dy = nextField.y - currentField.y;
+		bool found = false;
 		do
 		{
-			flag = false;
+			found = false;
 			for (int i = 0; i < matchFields.Count; i++)
 			{
-				if (matchFields[i].x == nextField.x + num && matchFields[i].y == nextField.y + num2)
+				if (matchFields[i].x == nextField.x + dx && matchFields[i].y == nextField.y + dy)
 				{
-					flag = true;
+					found = true;
 					nextField = matchFields[i];
 					break;
 				}
 			}
-			if (flag)
+			if (found)
 			{
-				list.Add(nextField);
+				run.Add(nextField);
 			}
 		}
-		while (flag);
-		return list;
+		while (found);
+		return run;
 	}
 
 	/// <summary>
@@ -1033,30 +1031,30 @@ public class LevelMap
 	/// </summary>
 	private List<Field> GetMatchNeighbors(Field currentField, List<Field> matchFields)
 	{
-		List<Field> list = new List<Field>();
+		List<Field> neighbors = new List<Field>();
 		for (int i = 0; i < matchFields.Count; i++)
 		{
 			if (matchFields[i].x + 1 == currentField.x && matchFields[i].y == currentField.y)
 			{
-				list.Add(matchFields[i]);
+				neighbors.Add(matchFields[i]);
 			}
 			else if (matchFields[i].x - 1 == currentField.x && matchFields[i].y == currentField.y)
 			{
-				list.Add(matchFields[i]);
+				neighbors.Add(matchFields[i]);
 			}
 			else if (matchFields[i].x == currentField.x && matchFields[i].y + 1 == currentField.y)
 			{
-				list.Add(matchFields[i]);
+				neighbors.Add(matchFields[i]);
 			}
 			else if (matchFields[i].x == currentField.x)
 			{
 				if (matchFields[i].y - 1 == currentField.y)
 				{
-					list.Add(matchFields[i]);
+					neighbors.Add(matchFields[i]);
 				}
 			}
 		}
-		return list;
+		return neighbors;
 	}
 
 	public void AddScores(Vector3 position, int scores)
@@ -1128,28 +1126,28 @@ public class LevelMap
 			{
 				field = this.GetFieldById(matchFields[2].id);
 			}
-			Jewel jewelByFieldId = this.GetJewelByFieldId(field.id);
-			int visualType = jewelByFieldId.visualType;
+			Jewel original = this.GetJewelByFieldId(field.id);
+			int visualType = original.visualType;
 			for (int i = 0; i < matchFields.Count; i++)
 			{
 				UDebug.Log("field id = " + matchFields[i].id);
-				Jewel jewelByFieldId2 = this.GetJewelByFieldId(matchFields[i].id);
-				if (jewelByFieldId2 != null && jewelByFieldId2.jManager != null)
+				Jewel jewel = this.GetJewelByFieldId(matchFields[i].id);
+				if (jewel != null && jewel.jManager != null)
 				{
-					if (jewelByFieldId2.fieldId == field.id)
+					if (jewel.fieldId == field.id)
 					{
-						UDebug.Log("JewelsController.Instance.ConvertJewelToBomb - " + jewelByFieldId2.jManager.gameObject.name);
-						JewelsController.Instance.ConvertJewelToBomb(jewelByFieldId2, matchFields);
+						UDebug.Log("JewelsController.Instance.ConvertJewelToBomb - " + jewel.jManager.gameObject.name);
+						JewelsController.Instance.ConvertJewelToBomb(jewel, matchFields);
 					}
-					else if (!this.JewelLayerKill(jewelByFieldId2, string.Empty, matchFields))
+					else if (!this.JewelLayerKill(jewel, string.Empty, matchFields))
 					{
 						// Jewels created during this cascade are left alone so they are not
 						// consumed before they settle.
-						if (!jewelByFieldId2.isNew)
+						if (!jewel.isNew)
 						{
 							UDebug.Log("move to bomb");
-							JewelsController.Instance.RemoveFromJewels(jewelByFieldId2.jManager.jewelId);
-							jewelByFieldId2.jManager.MoveToBomb(field);
+							JewelsController.Instance.RemoveFromJewels(jewel.jManager.jewelId);
+							jewel.jManager.MoveToBomb(field);
 							this.fields[matchFields[i].id].SetJewelId(-1);
 						}
 					}
@@ -1158,9 +1156,9 @@ public class LevelMap
 						UDebug.Log(string.Concat(new object[]
 						{
 							"field ",
-							jewelByFieldId2.fieldId,
+							jewel.fieldId,
 							" - one layer removed | locks = ",
-							jewelByFieldId2.locks
+							jewel.locks
 						}));
 					}
 				}
@@ -1170,19 +1168,19 @@ public class LevelMap
 					this.fields[matchFields[i].id].SetJewelId(-1);
 				}
 			}
-			Jewel jewelByFieldId3 = this.GetJewelByFieldId(field.id);
+			Jewel bomb = this.GetJewelByFieldId(field.id);
 			// If the chosen jewel was consumed, a fresh jewel of the same colour is spawned there
 			// and converted, so the special piece is always created.
-			if (jewelByFieldId3 == null)
+			if (bomb == null)
 			{
 				UDebug.LogWarning("bomb is killed. Have to create new jewel");
-				jewelByFieldId3 = JewelsController.Instance.AddNewJewel(field.x, field.y);
+				bomb = JewelsController.Instance.AddNewJewel(field.x, field.y);
 				// The colour is read before the loop because the original jewel may already be
 				// gone at this point.
-				jewelByFieldId3.visualType = visualType;
-				jewelByFieldId3.fieldId = field.id;
-				this.fields[field.id].SetJewelId(jewelByFieldId3.jManager.jewelId);
-				JewelsController.Instance.ConvertJewelToBomb(jewelByFieldId3, null);
+				bomb.visualType = visualType;
+				bomb.fieldId = field.id;
+				this.fields[field.id].SetJewelId(bomb.jManager.jewelId);
+				JewelsController.Instance.ConvertJewelToBomb(bomb, null);
 			}
 			GameLevelController.Instance.playArea.weaponManager.Charge(field);
 			this.AddScores(field.fManager.tr.localPosition, Config.score_powerGem);
@@ -1193,23 +1191,23 @@ public class LevelMap
 			if (matchFields[0].x != matchFields[index].x && matchFields[0].y != matchFields[index].y)
 			{
 				SoundEffectsController.Instance.PlayEffect(soundEffectsTypes.game_create_star_bomb);
-				Field field2 = this.GetFieldById(matchFields[2].id);
-				Jewel jewelByFieldId4 = this.GetJewelByFieldId(field2.id);
-				int visualType2 = jewelByFieldId4.visualType;
+				Field starField = this.GetFieldById(matchFields[2].id);
+				Jewel original = this.GetJewelByFieldId(starField.id);
+				int visualType = original.visualType;
 				for (int j = 0; j < matchFields.Count; j++)
 				{
-					Jewel jewelByFieldId5 = this.GetJewelByFieldId(matchFields[j].id);
-					if (jewelByFieldId5 != null && jewelByFieldId5.jManager != null)
+					Jewel jewel = this.GetJewelByFieldId(matchFields[j].id);
+					if (jewel != null && jewel.jManager != null)
 					{
-						if (jewelByFieldId5.fieldId == field2.id)
+						if (jewel.fieldId == starField.id)
 						{
-							JewelsController.Instance.ConvertJewelToFiery(jewelByFieldId5, matchFields);
+							JewelsController.Instance.ConvertJewelToFiery(jewel, matchFields);
 						}
-						else if (!this.JewelLayerKill(jewelByFieldId5, string.Empty, matchFields))
+						else if (!this.JewelLayerKill(jewel, string.Empty, matchFields))
 						{
-							if (!jewelByFieldId5.isNew)
+							if (!jewel.isNew)
 							{
-								jewelByFieldId5.jManager.Kill(null);
+								jewel.jManager.Kill(null);
 								this.fields[matchFields[j].id].SetJewelId(-1);
 							}
 						}
@@ -1220,36 +1218,36 @@ public class LevelMap
 						this.fields[matchFields[j].id].SetJewelId(-1);
 					}
 				}
-				Jewel jewelByFieldId6 = this.GetJewelByFieldId(field2.id);
-				if (jewelByFieldId6 == null)
+				Jewel star = this.GetJewelByFieldId(starField.id);
+				if (star == null)
 				{
-					jewelByFieldId6 = JewelsController.Instance.AddNewJewel(field2.x, field2.y);
-					jewelByFieldId6.visualType = visualType2;
-					jewelByFieldId6.fieldId = field2.id;
-					this.fields[field2.id].SetJewelId(jewelByFieldId6.jManager.jewelId);
-					JewelsController.Instance.ConvertJewelToFiery(jewelByFieldId6, null);
+					star = JewelsController.Instance.AddNewJewel(starField.x, starField.y);
+					star.visualType = visualType;
+					star.fieldId = starField.id;
+					this.fields[starField.id].SetJewelId(star.jManager.jewelId);
+					JewelsController.Instance.ConvertJewelToFiery(star, null);
 				}
-				this.AddScores(field2.fManager.tr.localPosition, Config.score_starGem);
-				GameLevelController.Instance.playArea.weaponManager.Charge(field2);
+				this.AddScores(starField.fManager.tr.localPosition, Config.score_starGem);
+				GameLevelController.Instance.playArea.weaponManager.Charge(starField);
 			}
 			else
 			{
 				SoundEffectsController.Instance.PlayEffect(soundEffectsTypes.game_create_hypercube);
-				Field field3 = this.GetFieldById(matchFields[2].id);
+				Field boxField = this.GetFieldById(matchFields[2].id);
 				for (int k = 0; k < matchFields.Count; k++)
 				{
-					Jewel jewelByFieldId7 = this.GetJewelByFieldId(matchFields[k].id);
-					if (jewelByFieldId7 != null && jewelByFieldId7.jManager != null)
+					Jewel jewel = this.GetJewelByFieldId(matchFields[k].id);
+					if (jewel != null && jewel.jManager != null)
 					{
-						if (jewelByFieldId7.fieldId == field3.id)
+						if (jewel.fieldId == boxField.id)
 						{
-							JewelsController.Instance.ConvertJewelToColorbox(jewelByFieldId7, matchFields);
+							JewelsController.Instance.ConvertJewelToColorbox(jewel, matchFields);
 						}
-						else if (!this.JewelLayerKill(jewelByFieldId7, string.Empty, matchFields))
+						else if (!this.JewelLayerKill(jewel, string.Empty, matchFields))
 						{
-							if (!jewelByFieldId7.isNew)
+							if (!jewel.isNew)
 							{
-								jewelByFieldId7.jManager.Kill(null);
+								jewel.jManager.Kill(null);
 								this.fields[matchFields[k].id].SetJewelId(-1);
 							}
 						}
@@ -1260,18 +1258,18 @@ public class LevelMap
 						this.fields[matchFields[k].id].SetJewelId(-1);
 					}
 				}
-				this.AddScores(field3.fManager.tr.localPosition, Config.score_hiperGem);
-				Jewel jewelByFieldId8 = this.GetJewelByFieldId(field3.id);
-				if (jewelByFieldId8 == null)
+				this.AddScores(boxField.fManager.tr.localPosition, Config.score_hiperGem);
+				Jewel box = this.GetJewelByFieldId(boxField.id);
+				if (box == null)
 				{
-					jewelByFieldId8 = JewelsController.Instance.AddNewJewel(field3.x, field3.y);
+					box = JewelsController.Instance.AddNewJewel(boxField.x, boxField.y);
 					// No colour is copied here, so a colorbox does not take on the colour of the
 					// match.
-					jewelByFieldId8.fieldId = field3.id;
-					this.fields[field3.id].SetJewelId(jewelByFieldId8.jManager.jewelId);
-					JewelsController.Instance.ConvertJewelToColorbox(jewelByFieldId8, null);
+					box.fieldId = boxField.id;
+					this.fields[boxField.id].SetJewelId(box.jManager.jewelId);
+					JewelsController.Instance.ConvertJewelToColorbox(box, null);
 				}
-				GameLevelController.Instance.playArea.weaponManager.Charge(field3);
+				GameLevelController.Instance.playArea.weaponManager.Charge(boxField);
 			}
 		}
 		else
@@ -1279,22 +1277,22 @@ public class LevelMap
 			this.AddScores(matchFields[1].fManager.tr.localPosition, Config.score_threeGems);
 			for (int l = 0; l < matchFields.Count; l++)
 			{
-				Jewel jewelByFieldId9 = this.GetJewelByFieldId(matchFields[l].id);
-				if (jewelByFieldId9 != null && jewelByFieldId9.jManager != null)
+				Jewel jewel = this.GetJewelByFieldId(matchFields[l].id);
+				if (jewel != null && jewel.jManager != null)
 				{
 					// For three-matches, a lock is removed first, then ice. The jewel is destroyed
 					// only when it has neither.
-					if (jewelByFieldId9.locks > 0)
+					if (jewel.locks > 0)
 					{
-						jewelByFieldId9.jManager.Unlock();
+						jewel.jManager.Unlock();
 					}
-					else if (jewelByFieldId9.frozen)
+					else if (jewel.frozen)
 					{
-						jewelByFieldId9.jManager.Unfroze();
+						jewel.jManager.Unfroze();
 					}
-					else if (!jewelByFieldId9.isNew)
+					else if (!jewel.isNew)
 					{
-						jewelByFieldId9.jManager.Kill(null);
+						jewel.jManager.Kill(null);
 						this.fields[matchFields[l].id].SetJewelId(-1);
 					}
 				}
@@ -1393,24 +1391,24 @@ public class LevelMap
 			UDebug.LogError("matchFields is less than 3");
 			return;
 		}
-		Jewel jewelByFieldId = this.GetJewelByFieldId(matchFields[1].id);
-		int visualType = jewelByFieldId.visualType;
-		int visualType2 = -1;
+		Jewel jewel = this.GetJewelByFieldId(matchFields[1].id);
+		int oldType = jewel.visualType;
+		int newType = -1;
 		do
 		{
-			visualType2 = Jewel.GetColor(GameLevelController.Instance.gems);
+			newType = Jewel.GetColor(GameLevelController.Instance.gems);
 		}
-		while (visualType2 == visualType);
-		jewelByFieldId.visualType = visualType2;
-		jewelByFieldId = this.GetJewelByFieldId(matchFields[2].id);
-		visualType = jewelByFieldId.visualType;
-		visualType2 = -1;
+		while (newType == oldType);
+		jewel.visualType = newType;
+		jewel = this.GetJewelByFieldId(matchFields[2].id);
+		oldType = jewel.visualType;
+		newType = -1;
 		do
 		{
-			visualType2 = Jewel.GetColor(GameLevelController.Instance.gems);
+			newType = Jewel.GetColor(GameLevelController.Instance.gems);
 		}
-		while (visualType2 == visualType);
-		jewelByFieldId.visualType = visualType2;
+		while (newType == oldType);
+		jewel.visualType = newType;
 	}
 
 	/// <summary>
@@ -1420,33 +1418,33 @@ public class LevelMap
 	/// </summary>
 	private List<Field> GetFieldsByJewelAffected(int fieldId)
 	{
-		Jewel jewelByFieldId = this.GetJewelByFieldId(fieldId);
-		if (jewelByFieldId == null)
+		Jewel jewel = this.GetJewelByFieldId(fieldId);
+		if (jewel == null)
 		{
 			return null;
 		}
-		if (jewelByFieldId.jewelType == JewelTypes.amulet)
+		if (jewel.jewelType == JewelTypes.amulet)
 		{
 			return null;
 		}
-		if (jewelByFieldId.jewelType == JewelTypes.colorbox)
+		if (jewel.jewelType == JewelTypes.colorbox)
 		{
 			return null;
 		}
-		if (jewelByFieldId.isNew)
+		if (jewel.isNew)
 		{
 			return null;
 		}
-		if (jewelByFieldId.isUsed)
+		if (jewel.isUsed)
 		{
 			return null;
 		}
 		List<Field> result = null;
-		if (jewelByFieldId.jewelType == JewelTypes.standart)
+		if (jewel.jewelType == JewelTypes.standart)
 		{
-			if (!jewelByFieldId.fiery)
+			if (!jewel.fiery)
 			{
-				result = this.FindNeigborsByType(fieldId, jewelByFieldId.visualType);
+				result = this.FindNeigborsByType(fieldId, jewel.visualType);
 			}
 		}
 		return result;
@@ -1458,35 +1456,34 @@ public class LevelMap
 	/// </summary>
 	private List<Field> FindNeigborsByType(int fieldId, int visualType)
 	{
-		List<Field> list = new List<Field>();
+		List<Field> group = new List<Field>();
 		Queue<int> queue = new Queue<int>();
-		List<int> list2 = new List<int>();
+		List<int> visited = new List<int>();
 		queue.Enqueue(fieldId);
 		do
 		{
-			int num = queue.Dequeue();
-			if (!list2.Contains(num))
+			int currentId = queue.Dequeue();
+			if (!visited.Contains(currentId))
 			{
-				Jewel jewelByFieldId = this.GetJewelByFieldId(num);
-				if (jewelByFieldId != null)
+				Jewel jewel = this.GetJewelByFieldId(currentId);
+				if (jewel != null)
 				{
-					if (!jewelByFieldId.isUsed)
+					if (!jewel.isUsed)
 					{
-						if (!jewelByFieldId.isNew)
+						if (!jewel.isNew)
 						{
-							if (jewelByFieldId.jewelType == JewelTypes.standart)
+							if (jewel.jewelType == JewelTypes.standart)
 							{
-								if (jewelByFieldId.visualType == visualType)
+								if (jewel.visualType == visualType)
 								{
-									Field item = null;
-									item = this.fields[num];
-									list.Add(item);
-									List<int> allowedNeigbors = this.GetAllowedNeigbors(item);
-									if (allowedNeigbors.Count > 0)
+									Field field = this.fields[currentId];
+									group.Add(field);
+									List<int> neighbors = this.GetAllowedNeigbors(field);
+									if (neighbors.Count > 0)
 									{
-										for (int i = 0; i < allowedNeigbors.Count; i++)
+										for (int i = 0; i < neighbors.Count; i++)
 										{
-											queue.Enqueue(allowedNeigbors[i]);
+											queue.Enqueue(neighbors[i]);
 										}
 									}
 								}
@@ -1494,14 +1491,14 @@ public class LevelMap
 							// A cell is marked visited only when it holds a settled, unused jewel,
 							// so an empty blocked cell can be dequeued more than once without
 							// being added.
-							list2.Add(num);
+							visited.Add(currentId);
 						}
 					}
 				}
 			}
 		}
 		while (queue.Count > 0);
-		return list;
+		return group;
 	}
 
 	/// <summary>
@@ -1510,54 +1507,54 @@ public class LevelMap
 	/// </summary>
 	public List<int> GetAllowedNeigbors(Field field)
 	{
-		List<int> list = new List<int>();
+		List<int> ids = new List<int>();
 		int x = field.x;
 		int y = field.y;
-		Field fieldByCoordinates = this.GetFieldByCoordinates(x, y - 1);
-		if (fieldByCoordinates != null)
+		Field neighbor = this.GetFieldByCoordinates(x, y - 1);
+		if (neighbor != null)
 		{
-			if (fieldByCoordinates.exists)
+			if (neighbor.exists)
 			{
-				if (fieldByCoordinates.JewelId() >= 0 || fieldByCoordinates.blocked)
+				if (neighbor.JewelId() >= 0 || neighbor.blocked)
 				{
-					list.Add(fieldByCoordinates.id);
+					ids.Add(neighbor.id);
 				}
 			}
 		}
-		fieldByCoordinates = this.GetFieldByCoordinates(x, y + 1);
-		if (fieldByCoordinates != null)
+		neighbor = this.GetFieldByCoordinates(x, y + 1);
+		if (neighbor != null)
 		{
-			if (fieldByCoordinates.exists)
+			if (neighbor.exists)
 			{
-				if (fieldByCoordinates.JewelId() >= 0 || fieldByCoordinates.blocked)
+				if (neighbor.JewelId() >= 0 || neighbor.blocked)
 				{
-					list.Add(fieldByCoordinates.id);
+					ids.Add(neighbor.id);
 				}
 			}
 		}
-		fieldByCoordinates = this.GetFieldByCoordinates(x - 1, y);
-		if (fieldByCoordinates != null)
+		neighbor = this.GetFieldByCoordinates(x - 1, y);
+		if (neighbor != null)
 		{
-			if (fieldByCoordinates.exists)
+			if (neighbor.exists)
 			{
-				if (fieldByCoordinates.JewelId() >= 0 || fieldByCoordinates.blocked)
+				if (neighbor.JewelId() >= 0 || neighbor.blocked)
 				{
-					list.Add(fieldByCoordinates.id);
+					ids.Add(neighbor.id);
 				}
 			}
 		}
-		fieldByCoordinates = this.GetFieldByCoordinates(x + 1, y);
-		if (fieldByCoordinates != null)
+		neighbor = this.GetFieldByCoordinates(x + 1, y);
+		if (neighbor != null)
 		{
-			if (fieldByCoordinates.exists)
+			if (neighbor.exists)
 			{
-				if (fieldByCoordinates.JewelId() >= 0 || fieldByCoordinates.blocked)
+				if (neighbor.JewelId() >= 0 || neighbor.blocked)
 				{
-					list.Add(fieldByCoordinates.id);
+					ids.Add(neighbor.id);
 				}
 			}
 		}
-		return list;
+		return ids;
 	}
 
 	/// <summary>
@@ -1566,98 +1563,98 @@ public class LevelMap
 	/// </summary>
 	public List<int> GetAllowedNeigborsBomb(Field field)
 	{
-		List<int> list = new List<int>();
+		List<int> ids = new List<int>();
 		int x = field.x;
 		int y = field.y;
-		Field fieldByCoordinates = this.GetFieldByCoordinates(x, y - 1);
-		if (fieldByCoordinates != null)
+		Field neighbor = this.GetFieldByCoordinates(x, y - 1);
+		if (neighbor != null)
 		{
-			if (fieldByCoordinates.exists)
+			if (neighbor.exists)
 			{
-				if (fieldByCoordinates.JewelId() >= 0)
+				if (neighbor.JewelId() >= 0)
 				{
-					list.Add(fieldByCoordinates.id);
+					ids.Add(neighbor.id);
 				}
 			}
 		}
-		fieldByCoordinates = this.GetFieldByCoordinates(x + 1, y - 1);
-		if (fieldByCoordinates != null)
+		neighbor = this.GetFieldByCoordinates(x + 1, y - 1);
+		if (neighbor != null)
 		{
-			if (fieldByCoordinates.exists)
+			if (neighbor.exists)
 			{
-				if (fieldByCoordinates.JewelId() >= 0)
+				if (neighbor.JewelId() >= 0)
 				{
-					list.Add(fieldByCoordinates.id);
+					ids.Add(neighbor.id);
 				}
 			}
 		}
-		fieldByCoordinates = this.GetFieldByCoordinates(x - 1, y - 1);
-		if (fieldByCoordinates != null)
+		neighbor = this.GetFieldByCoordinates(x - 1, y - 1);
+		if (neighbor != null)
 		{
-			if (fieldByCoordinates.exists)
+			if (neighbor.exists)
 			{
-				if (fieldByCoordinates.JewelId() >= 0)
+				if (neighbor.JewelId() >= 0)
 				{
-					list.Add(fieldByCoordinates.id);
+					ids.Add(neighbor.id);
 				}
 			}
 		}
-		fieldByCoordinates = this.GetFieldByCoordinates(x, y + 1);
-		if (fieldByCoordinates != null)
+		neighbor = this.GetFieldByCoordinates(x, y + 1);
+		if (neighbor != null)
 		{
-			if (fieldByCoordinates.exists)
+			if (neighbor.exists)
 			{
-				if (fieldByCoordinates.JewelId() >= 0)
+				if (neighbor.JewelId() >= 0)
 				{
-					list.Add(fieldByCoordinates.id);
+					ids.Add(neighbor.id);
 				}
 			}
 		}
-		fieldByCoordinates = this.GetFieldByCoordinates(x + 1, y + 1);
-		if (fieldByCoordinates != null)
+		neighbor = this.GetFieldByCoordinates(x + 1, y + 1);
+		if (neighbor != null)
 		{
-			if (fieldByCoordinates.exists)
+			if (neighbor.exists)
 			{
-				if (fieldByCoordinates.JewelId() >= 0)
+				if (neighbor.JewelId() >= 0)
 				{
-					list.Add(fieldByCoordinates.id);
+					ids.Add(neighbor.id);
 				}
 			}
 		}
-		fieldByCoordinates = this.GetFieldByCoordinates(x - 1, y + 1);
-		if (fieldByCoordinates != null)
+		neighbor = this.GetFieldByCoordinates(x - 1, y + 1);
+		if (neighbor != null)
 		{
-			if (fieldByCoordinates.exists)
+			if (neighbor.exists)
 			{
-				if (fieldByCoordinates.JewelId() >= 0)
+				if (neighbor.JewelId() >= 0)
 				{
-					list.Add(fieldByCoordinates.id);
+					ids.Add(neighbor.id);
 				}
 			}
 		}
-		fieldByCoordinates = this.GetFieldByCoordinates(x - 1, y);
-		if (fieldByCoordinates != null)
+		neighbor = this.GetFieldByCoordinates(x - 1, y);
+		if (neighbor != null)
 		{
-			if (fieldByCoordinates.exists)
+			if (neighbor.exists)
 			{
-				if (fieldByCoordinates.JewelId() >= 0)
+				if (neighbor.JewelId() >= 0)
 				{
-					list.Add(fieldByCoordinates.id);
+					ids.Add(neighbor.id);
 				}
 			}
 		}
-		fieldByCoordinates = this.GetFieldByCoordinates(x + 1, y);
-		if (fieldByCoordinates != null)
+		neighbor = this.GetFieldByCoordinates(x + 1, y);
+		if (neighbor != null)
 		{
-			if (fieldByCoordinates.exists)
+			if (neighbor.exists)
 			{
-				if (fieldByCoordinates.JewelId() >= 0)
+				if (neighbor.JewelId() >= 0)
 				{
-					list.Add(fieldByCoordinates.id);
+					ids.Add(neighbor.id);
 				}
 			}
 		}
-		return list;
+		return ids;
 	}
 
 	/// <summary>
@@ -1666,12 +1663,12 @@ public class LevelMap
 	/// </summary>
 	private void InitFieldBorders(int fieldId)
 	{
-		List<int> allowedNeigbors = this.GetAllowedNeigbors(this.fields[fieldId]);
-		if (allowedNeigbors != null)
+		List<int> neighbors = this.GetAllowedNeigbors(this.fields[fieldId]);
+		if (neighbors != null)
 		{
-			if (allowedNeigbors.Count >= 1)
+			if (neighbors.Count >= 1)
 			{
-				if (allowedNeigbors.Count == 4)
+				if (neighbors.Count == 4)
 				{
 					this.fields[fieldId].openTop = true;
 					this.fields[fieldId].openBottom = true;
@@ -1680,21 +1677,21 @@ public class LevelMap
 				}
 				else
 				{
-					for (int i = 0; i < allowedNeigbors.Count; i++)
+					for (int i = 0; i < neighbors.Count; i++)
 					{
-						if (this.fields[allowedNeigbors[i]].x > this.fields[fieldId].x)
+						if (this.fields[neighbors[i]].x > this.fields[fieldId].x)
 						{
 							this.fields[fieldId].openRight = true;
 						}
-						if (this.fields[allowedNeigbors[i]].x < this.fields[fieldId].x)
+						if (this.fields[neighbors[i]].x < this.fields[fieldId].x)
 						{
 							this.fields[fieldId].openLeft = true;
 						}
-						if (this.fields[allowedNeigbors[i]].y > this.fields[fieldId].y)
+						if (this.fields[neighbors[i]].y > this.fields[fieldId].y)
 						{
 							this.fields[fieldId].openBottom = true;
 						}
-						if (this.fields[allowedNeigbors[i]].y < this.fields[fieldId].y)
+						if (this.fields[neighbors[i]].y < this.fields[fieldId].y)
 						{
 							this.fields[fieldId].openTop = true;
 						}

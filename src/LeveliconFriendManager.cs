@@ -21,8 +21,6 @@ public class LeveliconFriendManager : MonoBehaviour
     // Use this for initialization
 	void Start()
     {
-        // A 33-unit avatar is scaled by the dialog multiplier, and the holder is 1.9 times as
-        // wide.
         avatarSize = new Vector3( 33f, 33f, 1f ) * GameController.Instance.dialogsMulty;
         avatarHolder.width = Mathf.RoundToInt( avatarSize.x * 1.9f );
 
@@ -32,7 +30,6 @@ public class LeveliconFriendManager : MonoBehaviour
         this.avatar.width = Mathf.RoundToInt( avatarSize.x );
         this.avatar.height = Mathf.RoundToInt( avatarSize.x );
 
-        // An icon with no friend data is hidden and does no further setup.
         if( this.friendData == null ) {
 
             UnityEngine.Debug.LogWarning( "[LeveliconFriendManager] [Start] this.friendData IS NULL" );
@@ -78,7 +75,7 @@ public class LeveliconFriendManager : MonoBehaviour
     }
 
 
-    private void OnPlayerInitialized(Friend fr)
+    private void OnPlayerInitialized(Friend friend)
     {
 
         // The Unity object may already be destroyed when the callback arrives, so the bool cast
@@ -86,7 +83,7 @@ public class LeveliconFriendManager : MonoBehaviour
         if ((bool) avatar)
         {
             avatar.material = null;
-            avatar.mainTexture = fr.GetFriendsTexture(PicSize.Normal);
+            avatar.mainTexture = friend.GetFriendsTexture(PicSize.Normal);
             avatar.shader = Shader.Find("Unlit/Transparent Colored");
             avatar.width = Mathf.RoundToInt(this.avatarSize.x);
             avatar.height = Mathf.RoundToInt(this.avatarSize.x);

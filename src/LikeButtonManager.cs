@@ -28,8 +28,7 @@ public class LikeButtonManager : MonoBehaviour
     /// </summary>
     void OnClick()
     {
-        string link = Config.FACEBOOK_PAGE_ID;
-        Application.OpenURL("https://www.facebook.com/" + link);
+        Application.OpenURL("https://www.facebook.com/" + Config.FACEBOOK_PAGE_ID);
     }
 
 }

@@ -46,26 +46,26 @@ public class TrophiesHolder : MonoBehaviour
 			this.background.width = Mathf.RoundToInt(174f * GameController.Instance.dialogsMulty);
 			this.background.height = Mathf.RoundToInt(168f * GameController.Instance.dialogsMulty);
 		}
-		float num = 0f;
+		float yRotation = 0f;
 		if (mirror)
 		{
-			num = 180f;
+			yRotation = 180f;
 		}
 		if (backrotation == "none")
 		{
-			this.background.transform.localRotation = Quaternion.Euler(0f, num, 0f);
+			this.background.transform.localRotation = Quaternion.Euler(0f, yRotation, 0f);
 			this.icon.transform.localRotation = Quaternion.identity;
 			this.backgroundDescription.transform.localRotation = Quaternion.identity;
 		}
 		else if (backrotation == "left")
 		{
-			this.background.transform.localRotation = Quaternion.Euler(0f, num, 0f);
+			this.background.transform.localRotation = Quaternion.Euler(0f, yRotation, 0f);
 			this.icon.transform.localRotation = Quaternion.Euler(0f, 0f, -8f);
 			this.backgroundDescription.transform.localRotation = Quaternion.Euler(0f, 0f, -8f);
 		}
 		else if (backrotation == "right")
 		{
-			this.background.transform.localRotation = Quaternion.Euler(0f, num, 0f);
+			this.background.transform.localRotation = Quaternion.Euler(0f, yRotation, 0f);
 			this.icon.transform.localRotation = Quaternion.Euler(0f, 0f, 8f);
 			this.backgroundDescription.transform.localRotation = Quaternion.Euler(0f, 0f, 8f);
 		}
@@ -88,8 +88,6 @@ public class TrophiesHolder : MonoBehaviour
 
 	public void Show()
 	{
-		// Starts at 1.3 scale; the shown code never sets it back, so anything that animates it
-		// down lives elsewhere.
 		base.transform.localScale = new Vector3(1.3f, 1.3f, 1f);
 		NGUITools.SetActive(base.gameObject, true);
 		base.StartCoroutine(this.InitCollider());
@@ -164,14 +162,14 @@ public class TrophiesHolder : MonoBehaviour
 		this.icon.enabled = true;
 		this.icon.spriteName = "trophies_" + item;
 		this.icon.MakePixelPerfect();
-		float num = (float)this.background.width * 0.55f;
-		float num2 = (float)this.background.height * 0.55f;
-		float num3 = (float)this.icon.width;
-		float num4 = (float)this.icon.height;
-		float num5 = Mathf.Max(num, num2);
-		float num6 = Mathf.Max(num3, num4);
-		float num7 = num5 / num6;
-		this.icon.width = Mathf.RoundToInt((float)this.icon.width * num7);
-		this.icon.height = Mathf.RoundToInt((float)this.icon.height * num7);
+		float maxWidth = this.background.width * 0.55f;
+		float maxHeight = this.background.height * 0.55f;
+		float iconWidth = this.icon.width;
+		float iconHeight = this.icon.height;
+		float frameSide = Mathf.Max(maxWidth, maxHeight);
+		float iconSide = Mathf.Max(iconWidth, iconHeight);
+		float scale = frameSide / iconSide;
+		this.icon.width = Mathf.RoundToInt(this.icon.width * scale);
+		this.icon.height = Mathf.RoundToInt(this.icon.height * scale);
 	}
 }

@@ -22,7 +22,6 @@ public class TutorialGirlPanelManager : MonoBehaviour
 	private void Start()
 	{
 		DialogsController.Instance.InitDialogToScreen(base.gameObject);
-		// Phone mode shrinks the text to 70%; Start runs once, so the scale is not applied twice.
 		if (this.mode == "phone")
 		{
 			this.description.transform.localScale *= 0.7f;
