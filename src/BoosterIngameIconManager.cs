@@ -88,10 +88,10 @@ public class BoosterIngameIconManager : MonoBehaviour
 		// A corrector of 0 means unset, and 1 changes nothing; both skip resizing.
 		if (this.corrector != 0f && this.corrector != 1f)
 		{
-			this.sprite.width = Mathf.RoundToInt((float)this.sprite.width * this.corrector);
-			this.sprite.height = Mathf.RoundToInt((float)this.sprite.height * this.corrector);
-			this.spriteAnimBack.width = Mathf.RoundToInt((float)this.spriteAnimBack.width * this.corrector);
-			this.spriteAnimBack.height = Mathf.RoundToInt((float)this.spriteAnimBack.height * this.corrector);
+			this.sprite.width = Mathf.RoundToInt(this.sprite.width * this.corrector);
+			this.sprite.height = Mathf.RoundToInt(this.sprite.height * this.corrector);
+			this.spriteAnimBack.width = Mathf.RoundToInt(this.spriteAnimBack.width * this.corrector);
+			this.spriteAnimBack.height = Mathf.RoundToInt(this.spriteAnimBack.height * this.corrector);
 		}
 		// Taps are ignored for the first 2 s after setup.
 		base.Invoke("AllowClick", 2f);
@@ -196,15 +196,15 @@ public class BoosterIngameIconManager : MonoBehaviour
 
 	private void UseBooster(bool removeFromGifts = true)
 	{
-		string text = this.boosterName.ToString();
+		string serverName = this.boosterName.ToString();
 		// The server names the breakice booster "destroy".
-		if (text == "breakice")
+		if (serverName == "breakice")
 		{
-			text = "destroy";
+			serverName = "destroy";
 		}
 		if (removeFromGifts)
 		{
-			ServerController.Instance.UseBooster(text);
+			ServerController.Instance.UseBooster(serverName);
 			GameController.Instance.boosters[this.boosterName.ToString()].userCount--;
 			this.infoManager.Count = GameController.Instance.boosters[this.boosterName.ToString()].userCount;
 			StatsController.Instance.log_ondemand_booster(GameLevelController.Instance.levelId, 0, GameController.Instance.boosters[this.boosterName.ToString()]);
@@ -253,8 +253,7 @@ public class BoosterIngameIconManager : MonoBehaviour
 			Debug.Log("Some booster is already in use");
 			return;
 		}
-		string text = this.boosterName.ToString();
-		switch (text)
+		switch (this.boosterName.ToString())
 		{
 		case "bomb":
 			SoundEffectsController.Instance.PlayEffect(soundEffectsTypes.game_select_booster);
@@ -334,17 +333,17 @@ public class BoosterIngameIconManager : MonoBehaviour
 			this.specialTooltipShowed = true;
 			this.tooltipHover.boosterName = this.boosterName;
 			this.tooltipHover.Init();
-			Vector3 zero = Vector3.zero;
+			Vector3 offset = Vector3.zero;
 			// Bomb and steal tooltips are shifted left by a fixed amount.
 			if (this.boosterName == Boosters.bomb)
 			{
-				zero.x = -90f * GameController.Instance.dialogsMulty;
+				offset.x = -90f * GameController.Instance.dialogsMulty;
 			}
 			if (this.boosterName == Boosters.steal)
 			{
-				zero.x = -25f * GameController.Instance.dialogsMulty;
+				offset.x = -25f * GameController.Instance.dialogsMulty;
 			}
-			this.tooltipHover.Show(base.transform.localPosition + zero + new Vector3(0f, 30f, 0f) * GameController.Instance.dialogsMulty, "top", 2.5f);
+			this.tooltipHover.Show(base.transform.localPosition + offset + new Vector3(0f, 30f, 0f) * GameController.Instance.dialogsMulty, "top", 2.5f);
 			this.tooltip.Hide();
 			NGUITools.SetActive(this.tooltip.gameObject, false);
 		}

@@ -48,9 +48,9 @@ public class DailyBonusDialog : DialogsParent
 			}
 		}
 		
-		string[] _strings = Config.dailyBonus_returnDays.Split(new char[] { ',' });
+		string[] dayAmounts = Config.dailyBonus_returnDays.Split(new char[] { ',' });
 		for(int i = 0; i < this.daysValues.Length; i++) {
-			daysValues[i].text = _strings[i];
+			daysValues[i].text = dayAmounts[i];
 			daysValues[i].MakePixelPerfect();
 		}
 		

@@ -47,7 +47,7 @@ public class Field : MyNullable
 	public static Field InitField(string symbol)
 	{
 		Field field = new Field();
-		int num = JewelsController.Instance.lastIdAdded + 1;
+		int jewelId = JewelsController.Instance.lastIdAdded + 1;
 		if (symbol == "-")
 		{
 			field.exists = false;
@@ -56,25 +56,25 @@ public class Field : MyNullable
 		if (symbol == "o" || symbol == "O")
 		{
 			field.exists = true;
-			JewelsController.Instance.lastIdAdded = num;
-			JewelsController.Instance.levelMap.jewels.Add(num, Jewel.InitStandartJewel(0, false, false, false, false));
-			field.SetJewelId(num);
+			JewelsController.Instance.lastIdAdded = jewelId;
+			JewelsController.Instance.levelMap.jewels.Add(jewelId, Jewel.InitStandartJewel(0, false, false, false, false));
+			field.SetJewelId(jewelId);
 			return field;
 		}
 		if (symbol == "/")
 		{
 			field.exists = true;
-			JewelsController.Instance.lastIdAdded = num;
-			JewelsController.Instance.levelMap.jewels.Add(num, Jewel.InitStandartJewel(1, false, false, false, false));
-			field.SetJewelId(num);
+			JewelsController.Instance.lastIdAdded = jewelId;
+			JewelsController.Instance.levelMap.jewels.Add(jewelId, Jewel.InitStandartJewel(1, false, false, false, false));
+			field.SetJewelId(jewelId);
 			return field;
 		}
 		if (symbol == "x" || symbol == "X")
 		{
 			field.exists = true;
-			JewelsController.Instance.lastIdAdded = num;
-			JewelsController.Instance.levelMap.jewels.Add(num, Jewel.InitStandartJewel(2, false, false, false, false));
-			field.SetJewelId(num);
+			JewelsController.Instance.lastIdAdded = jewelId;
+			JewelsController.Instance.levelMap.jewels.Add(jewelId, Jewel.InitStandartJewel(2, false, false, false, false));
+			field.SetJewelId(jewelId);
 			return field;
 		}
 		if (symbol == "#")
@@ -87,17 +87,17 @@ public class Field : MyNullable
 		if (symbol == "*")
 		{
 			field.exists = true;
-			JewelsController.Instance.lastIdAdded = num;
-			JewelsController.Instance.levelMap.jewels.Add(num, Jewel.InitStandartJewel(0, false, false, true, false));
-			field.SetJewelId(num);
+			JewelsController.Instance.lastIdAdded = jewelId;
+			JewelsController.Instance.levelMap.jewels.Add(jewelId, Jewel.InitStandartJewel(0, false, false, true, false));
+			field.SetJewelId(jewelId);
 			return field;
 		}
 		if (symbol == "k" || symbol == "K")
 		{
 			field.exists = true;
-			JewelsController.Instance.lastIdAdded = num;
-			JewelsController.Instance.levelMap.jewels.Add(num, Jewel.InitAmuletJewel());
-			field.SetJewelId(num);
+			JewelsController.Instance.lastIdAdded = jewelId;
+			JewelsController.Instance.levelMap.jewels.Add(jewelId, Jewel.InitAmuletJewel());
+			field.SetJewelId(jewelId);
 			return field;
 		}
 		Debug.LogError("[Field] [InitField] init error. Symbol [" + symbol + "] is not allowed");

@@ -25,10 +25,10 @@ public class GameController : MonoBehaviour
         {
             if(instance == null)
             {
-                GameObject gameObject = new GameObject();
-                instance = gameObject.AddComponent<GameController>();
-                gameObject.name = "GameController";
-                gameObject.transform.parent = Common.GetControllerHolder();
+                GameObject controllerObject = new GameObject();
+                instance = controllerObject.AddComponent<GameController>();
+                controllerObject.name = "GameController";
+                controllerObject.transform.parent = Common.GetControllerHolder();
                 isAlive = true;
                 Init();
             }
@@ -310,7 +310,7 @@ public class GameController : MonoBehaviour
 
     public IEnumerator Initialize()
     {
-        Screen.sleepTimeout = -1;
+        Screen.sleepTimeout = SleepTimeout.NeverSleep;
 
         Screen.autorotateToPortrait = true;
         Screen.autorotateToPortraitUpsideDown = true;
@@ -1276,7 +1276,7 @@ public class GameController : MonoBehaviour
         }
         isAlive = false;
 
-        Screen.sleepTimeout = (int)SleepTimeout.SystemSetting;
+        Screen.sleepTimeout = SleepTimeout.SystemSetting;
     }
 
     void OnApplicationPause(bool pauseStatus)
@@ -1284,7 +1284,7 @@ public class GameController : MonoBehaviour
         Debug.Log("OnApplicationPause | pauseStatus = " + pauseStatus);
         if (pauseStatus == true)
         {
-            Screen.sleepTimeout = (int)SleepTimeout.SystemSetting;
+            Screen.sleepTimeout = SleepTimeout.SystemSetting;
 
             SetNotifications();
 
@@ -1298,7 +1298,7 @@ public class GameController : MonoBehaviour
         }
         else
         {
-            Screen.sleepTimeout = (int)SleepTimeout.NeverSleep;
+            Screen.sleepTimeout = SleepTimeout.NeverSleep;
 
             StatsController.Instance.log_online_users_initial_sent = false;
             StartCoroutine(FacebookController.Instance.CheckAppStatus());

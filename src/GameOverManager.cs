@@ -65,7 +65,6 @@ public class GameOverManager : MonoBehaviour {
         iTweenSettings.Add("easetype", iTween.EaseType.linear);
         iTween.MoveTo(this.hunter.gameObject, iTweenSettings);
         
-		// The music stops 3.5 s in, and the level load follows 0.5 s later.
 		yield return new WaitForSeconds(3.5f);
 		
         GameController.Instance.currentMusic.Stop();

@@ -38,18 +38,18 @@ public class LevelBackgroundInit : MonoBehaviour
     }
 
     /// <summary>
-    /// c is the attempt number: 1 uses the current group, 2 the previous one, 3 group 1.
+    /// attempt: 1 uses the current group, 2 the previous one, 3 group 1.
     /// </summary>
-    private void InitPositionsToScreen(int c = 1) {
+    private void InitPositionsToScreen(int attempt = 1) {
 
         string device = retinaProAtlasController.realDeviceName;
 
         // Levels 1-20 give group 1, 21-40 group 2; for example level 41 gives ceil(41 / 20) = 3.
         int zone = Mathf.CeilToInt( GameController.Instance.startLevel / 20f );
-        if ( c == 2 ) {
+        if ( attempt == 2 ) {
             zone -= 1;
         }
-        if (c == 3) {
+        if (attempt == 3) {
             zone = 1;
         }
 
@@ -90,18 +90,18 @@ public class LevelBackgroundInit : MonoBehaviour
 
         // A bundled texture takes priority; the cached file under persistentDataPath is read only
         // when none is bundled.
-        Texture2D r = Resources.Load( "level_backgrounds/" + device+ "/" + zone.ToString() ) as Texture2D;
+        Texture2D texture = Resources.Load( "level_backgrounds/" + device+ "/" + zone.ToString() ) as Texture2D;
         string strDataPath = Application.persistentDataPath;
         string fileLoadPath = System.IO.Path.Combine( strDataPath, "level_backgrounds" );
         fileLoadPath = System.IO.Path.Combine( fileLoadPath, device );
         fileLoadPath = System.IO.Path.Combine( fileLoadPath, zone.ToString() + ".jpg" );
-        if( r == null ) {
+        if( texture == null ) {
             UDebug.LogWarning( "Warning. Cannot load level background from resources" );
             if( File.Exists( fileLoadPath ) ) {
-                r = new Texture2D( 256, 256, TextureFormat.DXT1, false );
+                texture = new Texture2D( 256, 256, TextureFormat.DXT1, false );
                 WWW www = new WWW( "file://" + fileLoadPath );
                 while( !www.isDone ) { }
-                r = www.textureNonReadable;
+                texture = www.textureNonReadable;
             }
             else {
                 UnityEngine.Debug.LogWarning( "[BackgroundImg] [SetBackground] Error. Cannot load level background from persistent data by link [" + fileLoadPath + "]" );
@@ -117,17 +117,17 @@ public class LevelBackgroundInit : MonoBehaviour
 
         // Retries with the next fallback group; after the third attempt without a texture the board
         // shows with no backdrop.
-        if( r == null && c < 3 ) {
-            c ++;
-            InitPositionsToScreen( c );
+        if( texture == null && attempt < 3 ) {
+            attempt ++;
+            InitPositionsToScreen( attempt );
             return;
         }
-        if( r == null ) {
+        if( texture == null ) {
             GameLevelController.Instance.backgroundInited = true;
             return;
         }
 
-        spr.mainTexture = r;
+        spr.mainTexture = texture;
 
         float scale = 1f;
 

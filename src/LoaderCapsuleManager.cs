@@ -40,7 +40,7 @@ public class LoaderCapsuleManager : MonoBehaviour
     {
         yield return new WaitForEndOfFrame();
 
-        float capsuleSize = (float)activeBackSprite.width;
+        float capsuleSize = activeBackSprite.width;
         // One percent equals 0.01 of fill, so the fill and the percent text advance together.
         scoreToFillAmount = 0.01f;
         allowUpdate = true;
