@@ -17,7 +17,6 @@ public class BuyExtraDialog : DialogsParent {
 	
 	public override void InitDialog() {
 		base.InitDialog();
-		// All boxes are cleared first. Coins and lives then check box 0.
 		ResetCheckboxes();
 		if(buyType == "coins") {
 			InitCoins();
@@ -58,7 +57,6 @@ public class BuyExtraDialog : DialogsParent {
 	private void InitCoins() {
 		title.key = "Dialogs.BuyExtra.TitleCoins";
 		foreach(System.Collections.Generic.KeyValuePair<string, Extra> extra in GameController.Instance.extraCoins) {
-			// Coin ids 1 to 14 go to extraBoxes[id - 1].
 			if(extra.Value.id >= 1 && extra.Value.id <= 14) {
 				extraBoxes[extra.Value.id - 1].type = buyType;
 				extraBoxes[extra.Value.id - 1].Extra = extra.Value;
@@ -71,8 +69,6 @@ public class BuyExtraDialog : DialogsParent {
 	private void InitCash() {
 		title.key = "Dialogs.BuyExtra.TitleCash";
 		foreach(System.Collections.Generic.KeyValuePair<string, Extra> extra in GameController.Instance.extraCash) {
-			// Cash ids 7 to 14 go to extraBoxes[id - 7]. Box 4 is then overwritten with cash16,
-			// replacing whatever id 11 put there.
 			if(extra.Value.id >= 7 && extra.Value.id <= 14) {
 				extraBoxes[extra.Value.id - 7].type = buyType;
 				extraBoxes[extra.Value.id - 7].Extra = extra.Value;

@@ -52,8 +52,6 @@ public class BuyMovesDialog : DialogsParent
 			purchaseTitle.Localize();
 		}
 		
-		// Fills the localized description with the number of moves granted, taken from
-		// Config.extra_moves.
 		description.values = new string[]{Config.extra_moves.ToString()};
 		description.Localize();
 		

@@ -106,8 +106,8 @@ public class CoinsButtonManager : MonoBehaviour {
 		 	UDebug.LogWarning("new dialog is not allowed now");
 		 	return;
 		}
-		var obj = DialogsController.Instance.GetBuyExtraDialog();
-		DialogsController.Instance.Show(obj.gameObject);
+		var dialog = DialogsController.Instance.GetBuyExtraDialog();
+		DialogsController.Instance.Show(dialog.gameObject);
 	}
 	
 	private void Update() {

@@ -26,10 +26,10 @@ public class ConnectionProblemDialog : DialogsParent
 	public override void DialogOpened()
 	{
 		base.DialogOpened();
-		Vector3 _local = gameObject.transform.localPosition;
+		Vector3 position = gameObject.transform.localPosition;
 		// Moves the dialog to z -90 so it draws in front of other open dialogs.
-		_local.z = -90f;
-		gameObject.transform.localPosition = _local;
+		position.z = -90f;
+		gameObject.transform.localPosition = position;
 	}
 	
 	public override void DoAction(string actionType = "")

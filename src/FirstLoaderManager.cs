@@ -44,7 +44,7 @@ public class FirstLoaderManager : MonoBehaviour {
 	void SetBackground () {
 		// The -1 default is only overwritten in the Android branches; the iOS branches scale from
 		// the screen size and ignore it.
-		float texture_fix = -1;
+		float scale = -1;
 		switch (retinaProAtlasController.realDeviceName) {
 		
 			case "iPhone@2x":
@@ -71,23 +71,23 @@ public class FirstLoaderManager : MonoBehaviour {
 				background.mainTexture = android640;
 				// Scales to match the screen width while keeping the aspect ratio, e.g. a 640-wide
 				// texture on a 720 screen gives 1.125, so a 1136 height becomes 1278.
-				texture_fix = GameController.Instance.screenWidth / (float) background.mainTexture.width;
-				background.width = Mathf.RoundToInt(background.mainTexture.width * texture_fix);
-				background.height = Mathf.RoundToInt(background.mainTexture.height * texture_fix);
+				scale = GameController.Instance.screenWidth / (float) background.mainTexture.width;
+				background.width = Mathf.RoundToInt(background.mainTexture.width * scale);
+				background.height = Mathf.RoundToInt(background.mainTexture.height * scale);
 				break;
 				
 			case "android800":
 				background.mainTexture = android800;
-				texture_fix = GameController.Instance.screenWidth / (float) background.mainTexture.width;
-				background.width = Mathf.RoundToInt(background.mainTexture.width * texture_fix);
-				background.height = Mathf.RoundToInt(background.mainTexture.height * texture_fix);
+				scale = GameController.Instance.screenWidth / (float) background.mainTexture.width;
+				background.width = Mathf.RoundToInt(background.mainTexture.width * scale);
+				background.height = Mathf.RoundToInt(background.mainTexture.height * scale);
 				break;
 				
 			case "android1200":
 				background.mainTexture = android1200;
-				texture_fix = GameController.Instance.screenWidth / (float) background.mainTexture.width;
-				background.width = Mathf.RoundToInt(background.mainTexture.width * texture_fix);
-				background.height = Mathf.RoundToInt(background.mainTexture.height * texture_fix);
+				scale = GameController.Instance.screenWidth / (float) background.mainTexture.width;
+				background.width = Mathf.RoundToInt(background.mainTexture.width * scale);
+				background.height = Mathf.RoundToInt(background.mainTexture.height * scale);
 				break;
 				
 	        // Unknown devices fall back to the iPad art stretched to the screen, and a warning is

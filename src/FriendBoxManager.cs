@@ -60,11 +60,11 @@ public class FriendBoxManager : MonoBehaviour {
 		
 	}
 	
-	void OnPlayerInitialized(Friend fr) {
+	void OnPlayerInitialized(Friend friend) {
 		if (avatar) { 
 			// The widget is toggled off and back on so NGUI rebuilds it with the new texture.
 			avatar.enabled = false;
-            avatar.mainTexture = fr.GetFriendsTexture(PicSize.Normal);           
+            avatar.mainTexture = friend.GetFriendsTexture(PicSize.Normal);           
 			avatar.enabled = true;
 		}
 		

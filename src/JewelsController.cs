@@ -142,15 +142,15 @@ public class JewelsController : MonoBehaviour
 	
 	public void SwapJewelWithAnim(int jewelId, int toFieldId)
 	{
-		Jewel j = levelMap.GetJewelById(jewelId);
-		Field f = levelMap.GetFieldById(toFieldId);
-		if ((j != null) && (f != null))
+		Jewel jewel = levelMap.GetJewelById(jewelId);
+		Field field = levelMap.GetFieldById(toFieldId);
+		if ((jewel != null) && (field != null))
 		{
-			j.jManager.AnimateTo(f.fManager.tr.localPosition, 0.2f);
+			jewel.jManager.AnimateTo(field.fManager.tr.localPosition, 0.2f);
 		}
 		else
 		{
-			UDebug.LogError("Error! j = [" + j + "] | f = [" + f + "]");
+			UDebug.LogError("Error! j = [" + jewel + "] | f = [" + field + "]");
 		}
 	}
 	
@@ -160,14 +160,14 @@ public class JewelsController : MonoBehaviour
 	/// </summary>
 	public void ApplyJewelDrop(int jewelId, int toFieldId)
 	{
-		Jewel j = levelMap.GetJewelById(jewelId);
-		Field toF = levelMap.GetFieldById(toFieldId);
+		Jewel jewel = levelMap.GetJewelById(jewelId);
+		Field toField = levelMap.GetFieldById(toFieldId);
 		
-		int oldToJewelId = toF.JewelId();
-		int oldFromFieldId = j.fieldId;
+		int oldToJewelId = toField.JewelId();
+		int oldFromFieldId = jewel.fieldId;
 		
-		toF.SetJewelId(jewelId);
-		j.fieldId = toFieldId;
+		toField.SetJewelId(jewelId);
+		jewel.fieldId = toFieldId;
 		
 		Jewel oldToJewel = levelMap.GetJewelById(oldToJewelId);
 		Field oldFromField = levelMap.GetFieldById(oldFromFieldId);
@@ -178,14 +178,14 @@ public class JewelsController : MonoBehaviour
 	
 	public void ResetJewelDrop(int jewelId, int toFieldId)
 	{
-		Jewel j = levelMap.GetJewelById(jewelId);
-		Field toF = levelMap.GetFieldById(toFieldId);
+		Jewel jewel = levelMap.GetJewelById(jewelId);
+		Field toField = levelMap.GetFieldById(toFieldId);
 		
-		int oldJewelId = toF.JewelId();
-		int oldFromFieldId = j.fieldId;
+		int oldJewelId = toField.JewelId();
+		int oldFromFieldId = jewel.fieldId;
 		
 		// smart swap fields :) 
-		toF.SetJewelId(oldJewelId);
+		toField.SetJewelId(oldJewelId);
 		
 		Jewel oldToJewel = levelMap.GetJewelById(oldJewelId);
 		Field oldFromField = levelMap.GetFieldById(oldFromFieldId);
@@ -204,17 +204,17 @@ public class JewelsController : MonoBehaviour
 		fromField.SetJewelId(-1);  
 		toField.SetJewelId(movingJewelId);
 		
-		Jewel j = levelMap.GetJewelById(movingJewelId);
-		if (j != null)
+		Jewel jewel = levelMap.GetJewelById(movingJewelId);
+		if (jewel != null)
 		{
-			j.fieldId = toField.id;
+			jewel.fieldId = toField.id;
 			
 			try
 			{
-				Vector3 pos = j.jManager.tr.localPosition;
+				Vector3 pos = jewel.jManager.tr.localPosition;
 				pos.y = toField.fManager.tr.localPosition.y + GameLevelController.Instance.fieldSize;
-				j.jManager.tr.localPosition = pos;
-				j.jManager.AnimateTo(toField.fManager.tr.localPosition, 0.2f);
+				jewel.jManager.tr.localPosition = pos;
+				jewel.jManager.AnimateTo(toField.fManager.tr.localPosition, 0.2f);
 			}
 			catch (Exception e)
 			{
@@ -231,10 +231,10 @@ public class JewelsController : MonoBehaviour
 	
 	public JewelManager CreateJewel()
 	{
-		JewelManager prefab = ObjectPoolExtensions.Spawn(GameLevelController.Instance.playArea.jewelPrefab);
-		prefab.tr.parent = GameLevelController.Instance.playArea.transform;
-		prefab.tr.localScale = Vector3.one;
-		return prefab;
+		JewelManager manager = ObjectPoolExtensions.Spawn(GameLevelController.Instance.playArea.jewelPrefab);
+		manager.tr.parent = GameLevelController.Instance.playArea.transform;
+		manager.tr.localScale = Vector3.one;
+		return manager;
 	}
 	
 	/// <summary>
@@ -246,20 +246,20 @@ public class JewelsController : MonoBehaviour
 		int jewelId = lastIdAdded + 1;
 		lastIdAdded = jewelId;
 		
-		Jewel j = Jewel.InitStandartJewel(); 
-		j.isNew = true;
+		Jewel jewel = Jewel.InitStandartJewel(); 
+		jewel.isNew = true;
 		
-		j.jManager = CreateJewel();
+		jewel.jManager = CreateJewel();
 		// Rows go downwards on screen (negative y). A y of -1 therefore spawns the jewel one cell
 		// above the top row.
-		j.jManager.tr.localPosition = new Vector3(x * GameLevelController.Instance.fieldSize, -y * GameLevelController.Instance.fieldSize, -1);
-		j.jManager.jewelId = jewelId;
-		j.jManager.gameObject.name = "Jewel" + jewelId.ToString();
+		jewel.jManager.tr.localPosition = new Vector3(x * GameLevelController.Instance.fieldSize, -y * GameLevelController.Instance.fieldSize, -1);
+		jewel.jManager.jewelId = jewelId;
+		jewel.jManager.gameObject.name = "Jewel" + jewelId.ToString();
 		
-		levelMap.jewels.Add(jewelId, j);
-		j.jManager.Init();
+		levelMap.jewels.Add(jewelId, jewel);
+		jewel.jManager.Init();
 		
-		return j;
+		return jewel;
 	}
 	
 	/// <summary>
@@ -343,22 +343,22 @@ public class JewelsController : MonoBehaviour
 			{
 				for (int i=0;i<neighbors.Count;i++)
 				{
-					Field f = levelMap.GetFieldById(neighbors[i]);
-					if (f != null && doNotAffectField != null 
-						&& doNotAffectField.Contains(f))
+					Field neighborField = levelMap.GetFieldById(neighbors[i]);
+					if (neighborField != null && doNotAffectField != null 
+						&& doNotAffectField.Contains(neighborField))
 					{
 						continue; // не задевать поля из списка!
 					}
 					
-					Jewel j = levelMap.GetJewelByFieldId(neighbors[i]);
-					if ((j != null) && (j.jewelType == JewelTypes.none) && (j.jManager != null) && !j.isNew && !j.isUsed)
+					Jewel neighbor = levelMap.GetJewelByFieldId(neighbors[i]);
+					if ((neighbor != null) && (neighbor.jewelType == JewelTypes.none) && (neighbor.jManager != null) && !neighbor.isNew && !neighbor.isUsed)
 					{
-						if (!levelMap.JewelLayerKill(j))
+						if (!levelMap.JewelLayerKill(neighbor))
 						{
-							if (!j.isNew && !j.isUsed)
+							if (!neighbor.isNew && !neighbor.isUsed)
 							{
 								levelMap.fields[neighbors[i]].SetJewelId(-1);
-								j.jManager.KillByBomb();
+								neighbor.jManager.KillByBomb();
 							}
 						}
 					}
@@ -368,8 +368,8 @@ public class JewelsController : MonoBehaviour
 		
 		if (doNotAffectField != null)
 		{
-			Field f = levelMap.GetFieldById(jewel.fieldId);
-			if (f != null && doNotAffectField.Contains(f))
+			Field bombField = levelMap.GetFieldById(jewel.fieldId);
+			if (bombField != null && doNotAffectField.Contains(bombField))
 			{
 				return; // не задевать поля из списка!
 			}
@@ -384,9 +384,9 @@ public class JewelsController : MonoBehaviour
 	/// </summary>
 	public void DoStarBombOnJewels(int fieldId, List<Field> doNotAffectFields = null)
 	{
-		Field f = levelMap.GetFieldById(fieldId);
-		int curX = f.x;
-		int curY = f.y;
+		Field centerField = levelMap.GetFieldById(fieldId);
+		int curX = centerField.x;
+		int curY = centerField.y;
 		
 		List<int> allNeighborsToKill = new List<int>();
 		
@@ -402,42 +402,42 @@ public class JewelsController : MonoBehaviour
 		{
 			anyHasTile = false;
 			
-			Field fC = levelMap.GetFieldByCoordinates(curX + deltaCoord, curY);
-			if (fC != null && fC.JewelId() > -1)
+			Field candidate = levelMap.GetFieldByCoordinates(curX + deltaCoord, curY);
+			if (candidate != null && candidate.JewelId() > -1)
 			{
-				if ((doNotAffectFields == null) || !doNotAffectFields.Contains(fC)) // ингибиторы не трогаем
+				if ((doNotAffectFields == null) || !doNotAffectFields.Contains(candidate)) // ингибиторы не трогаем
 				{
-					allNeighborsToKill.Add(fC.id);
+					allNeighborsToKill.Add(candidate.id);
 					anyHasTile = true;
 				}
 			}
 			
-			fC = levelMap.GetFieldByCoordinates(curX - deltaCoord, curY);
-			if (fC != null && fC.JewelId() > -1)
+			candidate = levelMap.GetFieldByCoordinates(curX - deltaCoord, curY);
+			if (candidate != null && candidate.JewelId() > -1)
 			{
-				if ((doNotAffectFields == null) || !doNotAffectFields.Contains(fC)) // ингибиторы не трогаем
+				if ((doNotAffectFields == null) || !doNotAffectFields.Contains(candidate)) // ингибиторы не трогаем
 				{
-					allNeighborsToKill.Add(fC.id);
+					allNeighborsToKill.Add(candidate.id);
 					anyHasTile = true;
 				}
 			}
 			
-			fC = levelMap.GetFieldByCoordinates(curX, curY - deltaCoord);
-			if (fC != null && fC.JewelId() > -1)
+			candidate = levelMap.GetFieldByCoordinates(curX, curY - deltaCoord);
+			if (candidate != null && candidate.JewelId() > -1)
 			{
-				if ((doNotAffectFields == null) || !doNotAffectFields.Contains(fC)) // ингибиторы не трогаем
+				if ((doNotAffectFields == null) || !doNotAffectFields.Contains(candidate)) // ингибиторы не трогаем
 				{
-					allNeighborsToKill.Add(fC.id);
+					allNeighborsToKill.Add(candidate.id);
 					anyHasTile = true;
 				}
 			}
 			
-			fC = levelMap.GetFieldByCoordinates(curX, curY + deltaCoord);
-			if (fC != null && fC.JewelId() > -1)
+			candidate = levelMap.GetFieldByCoordinates(curX, curY + deltaCoord);
+			if (candidate != null && candidate.JewelId() > -1)
 			{
-				if ((doNotAffectFields == null) || !doNotAffectFields.Contains(fC)) // ингибиторы не трогаем
+				if ((doNotAffectFields == null) || !doNotAffectFields.Contains(candidate)) // ингибиторы не трогаем
 				{
-					allNeighborsToKill.Add(fC.id);
+					allNeighborsToKill.Add(candidate.id);
 					anyHasTile = true;
 				}
 			}
@@ -470,21 +470,21 @@ public class JewelsController : MonoBehaviour
 		
 		for (int i=0;i<neighbors.Count;i++)
 		{
-			Jewel j =  levelMap.GetJewelByFieldId(neighbors[i]);
-			if ((j != null) && (j.jewelType == JewelTypes.none) && (j.jManager != null) && !j.isNew)
+			Jewel jewel =  levelMap.GetJewelByFieldId(neighbors[i]);
+			if ((jewel != null) && (jewel.jewelType == JewelTypes.none) && (jewel.jManager != null) && !jewel.isNew)
 			{
 				// опля — просто убили
-				if (!levelMap.JewelLayerKill(j))
+				if (!levelMap.JewelLayerKill(jewel))
 				{
-					if (!j.isNew)
+					if (!jewel.isNew)
 					{
 							levelMap.fields[neighbors[i]].SetJewelId(-1);
 							
-							Instance.RemoveFromJewels(j.jManager.jewelId);
-							j.jManager.TempJewel = j;
-							j.jManager.jewelId = -1;
+							Instance.RemoveFromJewels(jewel.jManager.jewelId);
+							jewel.jManager.TempJewel = jewel;
+							jewel.jManager.jewelId = -1;
 							
-							toKill.Add(j);
+							toKill.Add(jewel);
 					}
 				}
 			}
@@ -495,13 +495,13 @@ public class JewelsController : MonoBehaviour
 		// frame.
 		for(int k=0;k<toKill.Count;k++)
 		{
-			Jewel j = toKill[k];
+			Jewel jewel = toKill[k];
 			
-			if ((j != null) && (j.jewelType == JewelTypes.none) && (j.jManager != null))
+			if ((jewel != null) && (jewel.jewelType == JewelTypes.none) && (jewel.jManager != null))
 			{
-				if (!j.isNew)
+				if (!jewel.isNew)
 				{
-					j.jManager.KillByBomb();
+					jewel.jManager.KillByBomb();
 				}
 			}
 			
@@ -533,27 +533,26 @@ public class JewelsController : MonoBehaviour
 	/// </summary>
 	public void DoColorbox(Jewel jewel, Jewel jColorBox)
 	{
-		Jewel j = jewel;
-		int s = -1;
+		int color = -1;
 		
-		if ((j != null) && (j.jewelType == JewelTypes.none))
+		if ((jewel != null) && (jewel.jewelType == JewelTypes.none))
 		{
-			s = j.visualType;
+			color = jewel.visualType;
 		}
 		
-		if (s == -1)
+		if (color == -1)
 		{ // st не определился — проверим другого
 			if ((jColorBox != null) && (jColorBox.jewelType == JewelTypes.none))
 			{
-				s = jColorBox.visualType;
+				color = jColorBox.visualType;
 			}
 		}
 		
-		if ((j != null) && (j.jewelType == JewelTypes.colorbox))
+		if ((jewel != null) && (jewel.jewelType == JewelTypes.colorbox))
 		{
-			levelMap.fields[j.fieldId].SetJewelId(-1);
-			j.jManager.TempJewel = j; 
-			j.jManager.Kill();
+			levelMap.fields[jewel.fieldId].SetJewelId(-1);
+			jewel.jManager.TempJewel = jewel; 
+			jewel.jManager.Kill();
 		}
 		
 		if ((jColorBox != null) && (jColorBox.jewelType == JewelTypes.colorbox))
@@ -563,7 +562,7 @@ public class JewelsController : MonoBehaviour
 			jColorBox.jManager.Kill();
 		}
 		
-		StartCoroutine(KillByColor(s));
+		StartCoroutine(KillByColor(color));
 	}
 	
 	/// <summary>
@@ -589,18 +588,18 @@ public class JewelsController : MonoBehaviour
 			GameLevelController.Instance.movesLeftForStats = GameLevelController.Instance.movesLeft;
 		}
 		
-		totalJewelsToKill = Math.Min(totalJewelsToKill, levelMap.fields.FindAll(pf => pf.exists && levelMap.GetJewelById(pf.JewelId(), true) != null && levelMap.GetJewelById(pf.JewelId(), true).jewelType == JewelTypes.none).Count);
+		totalJewelsToKill = Math.Min(totalJewelsToKill, levelMap.fields.FindAll(field => field.exists && levelMap.GetJewelById(field.JewelId(), true) != null && levelMap.GetJewelById(field.JewelId(), true).jewelType == JewelTypes.none).Count);
 		List<int> selectedFields = new List<int>();
 		while(selectedFields.Count < totalJewelsToKill)
 		{
-			Field f = levelMap.GetFieldById(UnityEngine.Random.Range(0, levelMap.fields.Count));
-			if (f != null && f.exists && (f.JewelId() > -1))
+			Field field = levelMap.GetFieldById(UnityEngine.Random.Range(0, levelMap.fields.Count));
+			if (field != null && field.exists && (field.JewelId() > -1))
 			{
-				Jewel j = levelMap.GetJewelById(f.JewelId());
-				if ((j != null) && (j.jewelType == JewelTypes.none))
+				Jewel jewel = levelMap.GetJewelById(field.JewelId());
+				if ((jewel != null) && (jewel.jewelType == JewelTypes.none))
 				{
-					if (!selectedFields.Contains(f.id))
-						selectedFields.Add(f.id);
+					if (!selectedFields.Contains(field.id))
+						selectedFields.Add(field.id);
 				}
 			}
 		}
@@ -639,21 +638,21 @@ public class JewelsController : MonoBehaviour
 	private void KillJewelOnFieldByWeapon(int fieldId, bool finishWeapon, bool doRepositionAfter = false)
 	{
 		// выпустим эффект 
-		WeaponBombManager w = ObjectPoolExtensions.Spawn(GameLevelController.Instance.playArea.weaponBombPrefab);
+		WeaponBombManager projectile = ObjectPoolExtensions.Spawn(GameLevelController.Instance.playArea.weaponBombPrefab);
 		// The projectile is kept inactive while it is configured, so it never shows at a stale
 		// pooled position.
-		NGUITools.SetActive(w.gameObject, false);
-		w.transform.parent = GameLevelController.Instance.playArea.transform;
-		w.transform.localPosition = GameLevelController.Instance.playArea.areaCenter;
-		w.transform.localScale = Vector3.one * 0.4f;
-		w.toFieldId = fieldId;
+		NGUITools.SetActive(projectile.gameObject, false);
+		projectile.transform.parent = GameLevelController.Instance.playArea.transform;
+		projectile.transform.localPosition = GameLevelController.Instance.playArea.areaCenter;
+		projectile.transform.localScale = Vector3.one * 0.4f;
+		projectile.toFieldId = fieldId;
 		
-		w.finishWeapon = finishWeapon;
+		projectile.finishWeapon = finishWeapon;
 		
-		w.doRepositionAfter = doRepositionAfter;
+		projectile.doRepositionAfter = doRepositionAfter;
 		lockers.Add("weapon");
 		
-		NGUITools.SetActive(w.gameObject, true);
+		NGUITools.SetActive(projectile.gameObject, true);
 		
 		Vector3 toPos = levelMap.GetFieldById(fieldId).fManager.tr.localPosition;
 		
@@ -666,46 +665,46 @@ public class JewelsController : MonoBehaviour
 		// WeaponBombAnimFinished can read its target field and flags.
 		args.Add("oncomplete", "WeaponBombAnimFinished");
 		args.Add("oncompletetarget", this.gameObject);
-		args.Add("oncompleteparams", w);
+		args.Add("oncompleteparams", projectile);
 		
-		iTween.MoveTo(w.gameObject, args);
+		iTween.MoveTo(projectile.gameObject, args);
 	}
 	
-	private void WeaponBombAnimFinished(WeaponBombManager wbm)
+	private void WeaponBombAnimFinished(WeaponBombManager projectile)
 	{
 		// анимация бомбы оружия закончилась
-		wbm.Kill();
+		projectile.Kill();
 		lockers.Remove("weapon");
 		
-		int toFieldId = wbm.toFieldId;
-		Jewel j = levelMap.GetJewelByFieldId(toFieldId);
+		int toFieldId = projectile.toFieldId;
+		Jewel jewel = levelMap.GetJewelByFieldId(toFieldId);
 		
-		if (j != null && j.jManager != null)
+		if (jewel != null && jewel.jManager != null)
 		{
 			// The finishing weapon always kills and ignores layers. A normal hit may only strip a
 			// layer, in which case the field keeps its jewel.
-			if (wbm.finishWeapon)
+			if (projectile.finishWeapon)
 			{
 				GameLevelController.Instance.movesCounter.MinusMoveVisual();
 				
-				j.jManager.KillByFinishWeapon();
+				jewel.jManager.KillByFinishWeapon();
 				
-				Field f = levelMap.GetFieldById(toFieldId);
-				if (f != null)
-					f.SetJewelId(-1);
+				Field field = levelMap.GetFieldById(toFieldId);
+				if (field != null)
+					field.SetJewelId(-1);
 			}else{
-				if (!levelMap.JewelLayerKill(j))
+				if (!levelMap.JewelLayerKill(jewel))
 				{
-					j.jManager.KillByBomb();
+					jewel.jManager.KillByBomb();
 					
-					Field f = levelMap.GetFieldById(toFieldId);
-					if (f != null)
-						f.SetJewelId(-1);
+					Field field = levelMap.GetFieldById(toFieldId);
+					if (field != null)
+						field.SetJewelId(-1);
 				}
 			}
 		}
 		
-		if (wbm.doRepositionAfter)
+		if (projectile.doRepositionAfter)
 		{
 			WaitAndRepositionJewels(0f);
 		}
@@ -718,14 +717,14 @@ public class JewelsController : MonoBehaviour
 			if (levelMap.fields[i].JewelId() < 0)
 				continue;
 			
-			Jewel j = levelMap.GetJewelById(levelMap.fields[i].JewelId());
-			if ((j != null) && (j.jewelType == JewelTypes.none) && (j.visualType == color) && (j.jManager != null))
+			Jewel jewel = levelMap.GetJewelById(levelMap.fields[i].JewelId());
+			if ((jewel != null) && (jewel.jewelType == JewelTypes.none) && (jewel.visualType == color) && (jewel.jManager != null))
 			{
-				if (!levelMap.JewelLayerKill(j, "bycolorbox"))
+				if (!levelMap.JewelLayerKill(jewel, "bycolorbox"))
 				{
-					j.jManager.KillByColorBox();
+					jewel.jManager.KillByColorBox();
 					
-					levelMap.fields[j.fieldId].SetJewelId(-1);
+					levelMap.fields[jewel.fieldId].SetJewelId(-1);
 				}
 				// The pause of 0.08 s between kills applies even when only a layer was removed.
 				yield return new WaitForSeconds(.08f);
@@ -827,16 +826,16 @@ public class JewelsController : MonoBehaviour
 			listOfManagers.Add(pair.Key, pair.Value);
 		}
 		
-		bool sinitized = false;
+		bool sanitized = false;
 		foreach(KeyValuePair<int, JewelManager> pair in listOfManagers)
 		{
 			if (pair.Value.Sanitize(pair.Key))
-				sinitized = true;
+				sanitized = true;
 		}
 		
 		// Any sanitize change restarts the refill directly with inReposition still set, so no
 		// outside request can get in between.
-		if (sinitized)
+		if (sanitized)
 		{
 			RepositionJewels(0f);
 			yield break;
@@ -1020,11 +1019,11 @@ public class JewelsController : MonoBehaviour
 			// reach its jewel. A colour box also plays its sound after 1 s.
 			foreach(KeyValuePair<int, JewelTypes> pair in levelMap.toBoostersList)
 			{
-				Jewel jew = levelMap.GetJewelById(pair.Key);
+				Jewel targetJewel = levelMap.GetJewelById(pair.Key);
 				
 				Vector3 startPosition = Vector3.zero;
 				
-				Jewel j = Jewel.InitStandartJewel();
+				Jewel flyingJewel = Jewel.InitStandartJewel();
 				
 				if (pair.Value == JewelTypes.colorbox)
 				{
@@ -1032,34 +1031,34 @@ public class JewelsController : MonoBehaviour
 					
 					startPosition = new Vector3(-Screen.width * .5f * GameController.Instance.pixelSize, -Screen.height * .8f * GameController.Instance.pixelSize, 0);
 					
-					j.jewelType = JewelTypes.colorbox;
+					flyingJewel.jewelType = JewelTypes.colorbox;
 				}
 				
 				if (pair.Value == JewelTypes.none)
 				{
 					startPosition = new Vector3(-Screen.width * .5f * GameController.Instance.pixelSize, Screen.height * .3f * GameController.Instance.pixelSize, 0);
 					
-					j.bomb = true;
-					j.visualType = jew.visualType;
+					flyingJewel.bomb = true;
+					flyingJewel.visualType = targetJewel.visualType;
 				}
 				
-				j.jManager = CreateJewel(); 
-				j.jManager.jewelId = -1;
+				flyingJewel.jManager = CreateJewel(); 
+				flyingJewel.jManager.jewelId = -1;
 				
-				j.jManager.tr.localPosition = startPosition;
-				j.jManager.Init(j, 5000);
+				flyingJewel.jManager.tr.localPosition = startPosition;
+				flyingJewel.jManager.Init(flyingJewel, 5000);
 				
 				Hashtable args = new Hashtable();
-				args.Add("position", jew.jManager.tr.localPosition);
+				args.Add("position", targetJewel.jManager.tr.localPosition);
 				args.Add("islocal", true);
 				args.Add("easetype", iTween.EaseType.linear);
 				args.Add("time", 1.1f);
 				args.Add("delay", 1.8f);
 				args.Add("oncomplete", "BoosterCreationFinish");
-				args.Add("oncompletetarget", j.jManager.gameObject);
+				args.Add("oncompletetarget", flyingJewel.jManager.gameObject);
 				args.Add("oncompleteparams", pair.Key);
 				
-				iTween.MoveTo(j.jManager.gameObject, args);
+				iTween.MoveTo(flyingJewel.jManager.gameObject, args);
 			}
 			
 			yield return new WaitForSeconds(1f);
@@ -1218,25 +1217,25 @@ public class JewelsController : MonoBehaviour
 		
 		for (int i=0;i < fieldsToShuffle.Count - 1;i++)
 		{
-			Field fTo = fieldsToShuffle[i];
-			Field fFrom = fieldsToShuffle[i+1];
+			Field toField = fieldsToShuffle[i];
+			Field fromField = fieldsToShuffle[i+1];
 			
 			lastFieldId = fieldsToShuffle[i+1].id;
 			
-			Instance.MoveFieldToFieldReshuffle(fFrom, fTo);
+			Instance.MoveFieldToFieldReshuffle(fromField, toField);
 		}
 		
-		Field f = levelMap.GetFieldById(lastFieldId);
-		f.SetJewelId(firstJewel);
+		Field lastField = levelMap.GetFieldById(lastFieldId);
+		lastField.SetJewelId(firstJewel);
 		
-		Jewel j = levelMap.GetJewelById(firstJewel);
-		if (j != null)
+		Jewel jewel = levelMap.GetJewelById(firstJewel);
+		if (jewel != null)
 		{
-			j.fieldId = f.id;
+			jewel.fieldId = lastField.id;
 			
 			try
 			{
-				j.jManager.AnimateTo(f.fManager.tr.localPosition, 0.5f);
+				jewel.jManager.AnimateTo(lastField.fManager.tr.localPosition, 0.5f);
 			}
 			catch (Exception e)
 			{
@@ -1260,14 +1259,14 @@ public class JewelsController : MonoBehaviour
 		fromField.SetJewelId(-1);  
 		toField.SetJewelId(movingJewelId);
 		
-		Jewel j = levelMap.GetJewelById(movingJewelId);
-		if (j != null)
+		Jewel jewel = levelMap.GetJewelById(movingJewelId);
+		if (jewel != null)
 		{
-			j.fieldId = toField.id;
+			jewel.fieldId = toField.id;
 			
 			try
 			{
-				j.jManager.AnimateTo(toField.fManager.tr.localPosition, UnityEngine.Random.Range(0.25f, 0.75f));
+				jewel.jManager.AnimateTo(toField.fManager.tr.localPosition, UnityEngine.Random.Range(0.25f, 0.75f));
 			}
 			catch (Exception e)
 			{

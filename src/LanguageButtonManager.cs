@@ -38,16 +38,16 @@ public class LanguageButtonManager : MonoBehaviour {
 	}
 	
 	public void UpdateFlag () {
-		Material mat = null;
+		Material flagMaterial = null;
 		for (int i = 0; i < flagMaterials.Length; i++) {
 			// The flag is found by material name matching the current language; with no match the
 			// material is set to null.
 			if (flagMaterials[i].name == GameController.languages[GameController.localeLang]) {
-				mat = this.flagMaterials[i];
+				flagMaterial = this.flagMaterials[i];
 				break;
 			}
 		}
-		this.flag.material = mat;
+		this.flag.material = flagMaterial;
 		
 		// The size fix runs only once per instance, even though UpdateFlag runs each time the
 		// language changes.
@@ -74,13 +74,13 @@ public class LanguageButtonManager : MonoBehaviour {
 		this.flag.allowCorrection = false;
 		this.flag.enabled = true;
 		
-		float fix = 1f;
+		float scale = 1f;
 		if (retinaProAtlasController.realDeviceName == "iPhone@2x") {
-			fix = GameController.Instance.pixelSize;
+			scale = GameController.Instance.pixelSize;
 		}
 		
-		this.flag.width = Mathf.RoundToInt(width * fix);
-		this.flag.height = Mathf.RoundToInt(height * fix);
+		this.flag.width = Mathf.RoundToInt(width * scale);
+		this.flag.height = Mathf.RoundToInt(height * scale);
 	}
 		
 }

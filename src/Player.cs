@@ -184,15 +184,15 @@ public class Player : MonoBehaviour
     /// </summary>
     public void ResetLine()
     {
-        Shader s = Shader.Find("Unlit/Transparent Colored");
-        if (s == null)
+        Shader shader = Shader.Find("Unlit/Transparent Colored");
+        if (shader == null)
         {
             Debug.LogError("[Player] [Reset] Shader not found");
             avatar.enabled = false;
         }
-        Material m = new Material(s);
-        m.name = "DefAvatar";
-        avatar.material = m;
+        Material material = new Material(shader);
+        material.name = "DefAvatar";
+        avatar.material = material;
         avatar.material.mainTexture = defTexture;
 
         if (avatarCallback != null)
@@ -213,9 +213,9 @@ public class Player : MonoBehaviour
         {
             if (type == "invite")
             {
-                SelectFriendsDialog sfd=DialogsController.Instance.GetSelectFriendsDialog();
-                sfd.forGift = "invite";
-                DialogsController.Instance.Show(sfd.gameObject, true, true);
+                SelectFriendsDialog selectDialog=DialogsController.Instance.GetSelectFriendsDialog();
+                selectDialog.forGift = "invite";
+                DialogsController.Instance.Show(selectDialog.gameObject, true, true);
             }
             else if (type == "life")
             {
@@ -237,7 +237,7 @@ public class Player : MonoBehaviour
     /// <summary>
     /// Activates the row if needed; if a parent is inactive, the avatar is not applied.
     /// </summary>
-    void OnPlayerInitialized(Friend fr)
+    void OnPlayerInitialized(Friend loadedFriend)
     {
         if (!gameObject.activeInHierarchy)
         {
@@ -251,7 +251,7 @@ public class Player : MonoBehaviour
 
         if (avatar)
         {
-            StartCoroutine(InitAvatar(fr));
+            StartCoroutine(InitAvatar(loadedFriend));
         }
         // Stops listening once the texture arrives, so later refreshes do not reapply it.
         if (avatarCallback != null)
@@ -260,21 +260,21 @@ public class Player : MonoBehaviour
         }
     }
 
-    IEnumerator InitAvatar(Friend fr)
+    IEnumerator InitAvatar(Friend loadedFriend)
     {
-        Shader s = Shader.Find("Unlit/Transparent Colored");
-        if (s == null)
+        Shader shader = Shader.Find("Unlit/Transparent Colored");
+        if (shader == null)
         {
             Debug.LogError("[Player] [InitAvatar] Shader not found");
             avatar.enabled = false;
         }
         // A new material per friend so rows do not share one texture.
-        Material m = new Material(s);
-        m.name = "ForAvatar" + fr.fid;
+        Material material = new Material(shader);
+        material.name = "ForAvatar" + loadedFriend.fid;
         avatar.enabled = false;
-        avatar.material = m;
+        avatar.material = material;
       
-        avatar.mainTexture = fr.GetFriendsTexture(PictureSize);
+        avatar.mainTexture = loadedFriend.GetFriendsTexture(PictureSize);
         
         avatar.enabled = true;
         yield break;

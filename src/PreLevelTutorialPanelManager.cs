@@ -35,8 +35,6 @@ public class PreLevelTutorialPanelManager : MonoBehaviour {
 
 		transform.localPosition = new Vector3(0, 0, -100);
 
-		// The phone panel is used only when the screen height is under 720. The 768 test can never
-		// be true inside this branch, so 768-high screens fall to the tablet panel anyway.
 		if(Screen.height<720 && Screen.height!=768)
 		{
 			girlPanel = girlPanelPhone;
@@ -204,9 +202,9 @@ public class PreLevelTutorialPanelManager : MonoBehaviour {
 		// Any punch still running is removed and the stored scale is restored first. Otherwise the
 		// scale captured on the next line would be a mid-punch value, and each rapid tap would
 		// make the box bigger.
-		iTween tw = (iTween)tutorial1Boxes.gameObject.GetComponent<iTween> ();
-		if (tw != null) {
-			Destroy(tw);
+		iTween tween = tutorial1Boxes.gameObject.GetComponent<iTween> ();
+		if (tween != null) {
+			Destroy(tween);
 			tutorial1Boxes.transform.localScale = tutorial1BoxesSize;
 		}
 		
@@ -232,9 +230,9 @@ public class PreLevelTutorialPanelManager : MonoBehaviour {
 		
 		// If a punch tween is still running on the box, it is destroyed and one more short wait
 		// follows, so the scale is no longer being driven when it is set below.
-		iTween tw = (iTween)tutorial1Boxes.gameObject.GetComponent<iTween> ();
-		if (tw != null) {
-			Destroy (tw);
+		iTween tween = tutorial1Boxes.gameObject.GetComponent<iTween> ();
+		if (tween != null) {
+			Destroy (tween);
 			
 			yield return new WaitForSeconds(0.1f);
 		}
@@ -245,8 +243,6 @@ public class PreLevelTutorialPanelManager : MonoBehaviour {
 
 		Vector3 position = new Vector3 (0, -132, -10) * GameController.Instance.dialogsMulty;
 
-		// Narrow screens, under 500 pixels wide, place the play-button highlight 6 units higher,
-		// at -126 instead of -132.
 		if (Screen.width < 500) {
 			position = new Vector3 (0, -126, -10) * GameController.Instance.dialogsMulty;
 		}
@@ -341,9 +337,9 @@ public class PreLevelTutorialPanelManager : MonoBehaviour {
 	
 	void Tutorial17Step1Help(){
 		
-		iTween tw = (iTween)tutorial1Boxes.gameObject.GetComponent<iTween> ();
-		if (tw != null) {
-			Destroy(tw);
+		iTween tween = tutorial1Boxes.gameObject.GetComponent<iTween> ();
+		if (tween != null) {
+			Destroy(tween);
 			tutorial1Boxes.transform.localScale = tutorial1BoxesSize;
 		}
 		
@@ -365,9 +361,9 @@ public class PreLevelTutorialPanelManager : MonoBehaviour {
 		
 		yield return new WaitForSeconds(0.2f);
 		
-		iTween tw = (iTween)tutorial1Boxes.gameObject.GetComponent<iTween> ();
-		if (tw != null) {
-			Destroy (tw);
+		iTween tween = tutorial1Boxes.gameObject.GetComponent<iTween> ();
+		if (tween != null) {
+			Destroy (tween);
 			
 			yield return new WaitForSeconds(0.1f);
 		}
@@ -465,9 +461,9 @@ public class PreLevelTutorialPanelManager : MonoBehaviour {
 	
 	void Tutorial26Step1Help(){
 		
-		iTween tw = (iTween)tutorial1Boxes.gameObject.GetComponent<iTween> ();
-		if (tw != null) {
-			Destroy(tw);
+		iTween tween = tutorial1Boxes.gameObject.GetComponent<iTween> ();
+		if (tween != null) {
+			Destroy(tween);
 			tutorial1Boxes.transform.localScale = tutorial1BoxesSize;
 		}
 		
@@ -489,9 +485,9 @@ public class PreLevelTutorialPanelManager : MonoBehaviour {
 		
 		yield return new WaitForSeconds(0.2f);
 		
-		iTween tw = (iTween)tutorial1Boxes.gameObject.GetComponent<iTween> ();
-		if (tw != null) {
-			Destroy (tw);
+		iTween tween = tutorial1Boxes.gameObject.GetComponent<iTween> ();
+		if (tween != null) {
+			Destroy (tween);
 			
 			yield return new WaitForSeconds(0.1f);
 		}
@@ -598,15 +594,15 @@ public class PreLevelTutorialPanelManager : MonoBehaviour {
 		
 		// The level dialog for level 2 is opened directly, in prelevel mode. The icon link is set
 		// only if level2 is assigned, and otherwise it keeps its previous value.
-		LevelDialog levelD = DialogsController.Instance.GetLevelDialog ();
+		LevelDialog dialog = DialogsController.Instance.GetLevelDialog ();
 		
-		levelD.levelID = 2;
-		levelD.mode = "prelevel";
+		dialog.levelID = 2;
+		dialog.mode = "prelevel";
 		if (level2 != null) {
-			levelD.levelIcon = level2.gameObject.GetComponent<LevelIconManager> ();
+			dialog.levelIcon = level2.gameObject.GetComponent<LevelIconManager> ();
 		}
 		
-		DialogsController.Instance.Show(levelD.gameObject, false, true);
+		DialogsController.Instance.Show(dialog.gameObject, false, true);
 		
 		girlPanel.transform.localPosition = new Vector3(0, -2000, - 10);
 		

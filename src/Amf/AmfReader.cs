@@ -82,11 +82,11 @@ namespace Amf {
 
         private object ReadProperties(object target) {
             objects.Add(target);
-            Amf3Object obj = target as Amf3Object;
+            Amf3Object amfObject = target as Amf3Object;
             for (string key = ReadUtf8(ReadU16()); key.Length > 0; key = ReadUtf8(ReadU16())) {
                 object value = ReadValue();
-                if (obj != null) {
-                    obj[key] = value;
+                if (amfObject != null) {
+                    amfObject[key] = value;
                 } else {
                     ((Amf3Array)target).Add(key, value);
                 }
