@@ -38,19 +38,19 @@ public class CampManager : MonoBehaviour
 		{
 			// For example, a 1080 screen height gives a multiplier of 0.5, so background1 becomes
 			// 1173x1080.
-			float multy = GameController.Instance.screenHeight / (float)originalHeight;
+			float backgroundScale = GameController.Instance.screenHeight / (float)originalHeight;
 
-			background1.width = Mathf.RoundToInt(originalWidth * multy);
-			background1.height = Mathf.RoundToInt(originalHeight * multy);
+			background1.width = Mathf.RoundToInt(originalWidth * backgroundScale);
+			background1.height = Mathf.RoundToInt(originalHeight * backgroundScale);
 
-			background2.width = Mathf.RoundToInt(originalWidth2 * multy);
-			background2.height = Mathf.RoundToInt(originalHeight * multy);
+			background2.width = Mathf.RoundToInt(originalWidth2 * backgroundScale);
+			background2.height = Mathf.RoundToInt(originalHeight * backgroundScale);
 
-            BoxCollider updateableCollider = background1.gameObject.GetComponent<BoxCollider>();
-            updateableCollider.size = new Vector3(background1.width, background1.height, 0);
+            BoxCollider boxCollider = background1.gameObject.GetComponent<BoxCollider>();
+            boxCollider.size = new Vector3(background1.width, background1.height, 0);
             
-            updateableCollider = background2.gameObject.GetComponent<BoxCollider>();
-            updateableCollider.size = new Vector3(background2.width, background2.height, 0);
+            boxCollider = background2.gameObject.GetComponent<BoxCollider>();
+            boxCollider.size = new Vector3(background2.width, background2.height, 0);
             
 			// The second background sits right of the first, overlapping by 1 px to hide a seam.
 			background2.transform.localPosition = new Vector3((background1.width + background2.width) * 0.5f - 1, 0, 0);
@@ -69,24 +69,24 @@ public class CampManager : MonoBehaviour
         // screen.
         transform.localPosition = new Vector3((background1.width - GameController.Instance.screenWidth) * -0.5f, 0, 0);
 		
-		Vector4 o = panel.clipRange;
-		o.x = (background1.width - GameController.Instance.screenWidth) * 0.5f;
-		o.y = 0;
-		o.z = GameController.Instance.screenWidth;
-		o.w = GameController.Instance.screenHeight;
-		panel.clipRange = o;
+		Vector4 clipRange = panel.clipRange;
+		clipRange.x = (background1.width - GameController.Instance.screenWidth) * 0.5f;
+		clipRange.y = 0;
+		clipRange.z = GameController.Instance.screenWidth;
+		clipRange.w = GameController.Instance.screenHeight;
+		panel.clipRange = clipRange;
 		
-		Vector2 c = panel.clipOffset;
-		c.x = 0;
-		panel.clipOffset = c;
+		Vector2 clipOffset = panel.clipOffset;
+		clipOffset.x = 0;
+		panel.clipOffset = clipOffset;
 
 		
 		// Item layout is authored for a height of 1000, so a 1080 background scales items by 1.08.
-		float multy1 = background1.height / 1000f;
+		float itemScale = background1.height / 1000f;
 
 		if (!positionsInited)
 		{
-			woodenTitle.transform.localPosition *= multy1;
+			woodenTitle.transform.localPosition *= itemScale;
 		}
 		
 		// One item opens per 10 levels. For maxLevel 25, opened is 3, and items 1 and 2 are shown
@@ -98,10 +98,10 @@ public class CampManager : MonoBehaviour
 
 			if (!positionsInited)
 			{
-				items[i].transform.localPosition *= multy1;
-				items[i].sprite.width = Mathf.RoundToInt(items[i].sprite.width * multy1);
-				items[i].sprite.height = Mathf.RoundToInt(items[i].sprite.height * multy1);
-                items[i].collider.size *= multy1;
+				items[i].transform.localPosition *= itemScale;
+				items[i].sprite.width = Mathf.RoundToInt(items[i].sprite.width * itemScale);
+				items[i].sprite.height = Mathf.RoundToInt(items[i].sprite.height * itemScale);
+                items[i].collider.size *= itemScale;
 			}
 			if (i + 1 < opened)
 			{
@@ -126,24 +126,22 @@ public class CampManager : MonoBehaviour
 	{
 		GameController.Instance.UserActive();
 
-		int mid1 = background1.width / 2;
-		int mid2 = background1.height / 2;
+		int halfWidth = background1.width / 2;
+		int halfHeight = background1.height / 2;
 
 		// The tooltip sits 30 units above the item and is clamped so it stays inside the camp
 		// horizontally and below the top edge.
 		Vector3 newPos = items[id - 1].transform.localPosition + new Vector3(0, 30, 0) * GameController.Instance.dialogsMulty;
-		if (newPos.x < mid1 * (-1) + 140 * GameController.Instance.dialogsMulty)
-			newPos.x = mid1 * (-1) + 140 * GameController.Instance.dialogsMulty;
+		if (newPos.x < halfWidth * (-1) + 140 * GameController.Instance.dialogsMulty)
+			newPos.x = halfWidth * (-1) + 140 * GameController.Instance.dialogsMulty;
 
 		if (newPos.x > (background1.width + background2.width) * 0.75f - 140 * GameController.Instance.dialogsMulty)
 			newPos.x = (background1.width + background2.width) * 0.75f- 140 * GameController.Instance.dialogsMulty;
 		
-		if (newPos.y > mid2 - 170 * GameController.Instance.dialogsMulty)
-			newPos.y = mid2 - 170 * GameController.Instance.dialogsMulty;
+		if (newPos.y > halfHeight - 170 * GameController.Instance.dialogsMulty)
+			newPos.y = halfHeight - 170 * GameController.Instance.dialogsMulty;
 
-		string[] t = new string[] {};
-		
-		tooltip.SetText("item_" + id + "_name", t, string.Empty, string.Empty);
+		tooltip.SetText("item_" + id + "_name", new string[] {}, string.Empty, string.Empty);
 		tooltip.Show(newPos, "top", 2.5f);
 	}
 
@@ -156,7 +154,7 @@ public class CampManager : MonoBehaviour
 		
 		Debug.Log("[InitTextures] rootUrl = " + rootUrl);
 
-		Texture2D Texture = null;
+		Texture2D texture = null;
 
 		// Only backgrounds already cached under persistentDataPath are loaded. Nothing is
 		// downloaded here, and rootUrl is only logged.
@@ -166,22 +164,22 @@ public class CampManager : MonoBehaviour
             string localFile = "camp_background" + i + ".jpg";
 
 			string path = Application.persistentDataPath;
-			string directory = System.IO.Path.Combine(path, localFolder);
-			directory = System.IO.Path.Combine(directory, device);
-			directory = System.IO.Path.Combine(directory, localFile);
+			string filePath = System.IO.Path.Combine(path, localFolder);
+			filePath = System.IO.Path.Combine(filePath, device);
+			filePath = System.IO.Path.Combine(filePath, localFile);
 
-			if (System.IO.File.Exists(directory))
+			if (System.IO.File.Exists(filePath))
 			{
-				Texture = new Texture2D(256, 256, TextureFormat.DXT1, false);
-				WWW www = new WWW("file://" + directory);
+				texture = new Texture2D(256, 256, TextureFormat.DXT1, false);
+				WWW www = new WWW("file://" + filePath);
 				// The local file WWW is waited for here, without yielding.
 				while (!www.isDone) { }
-				Texture = www.textureNonReadable;
+				texture = www.textureNonReadable;
 				if (i == 1)
-					background1.mainTexture = Texture;
+					background1.mainTexture = texture;
 				if (i == 2)
 				{
-					background2.mainTexture = Texture;
+					background2.mainTexture = texture;
 					// The textures count as loaded only when the second file exists.
 					texturesInited = true;
 				}

@@ -17,8 +17,8 @@ public class EndLevelButtonManager : MonoBehaviour {
 		// The exit dialog opens only when nothing else is open and the level has finished setting
 		// up.
 		if(DialogsController.Instance.OpenedDialogs < 1 && GameLevelController.Instance.inited) {
-			var obj = DialogsController.Instance.GetDialog("ExitDialog") as ExitDialog;
-			DialogsController.Instance.Show(obj.gameObject, false);
+			var exitDialog = DialogsController.Instance.GetDialog("ExitDialog") as ExitDialog;
+			DialogsController.Instance.Show(exitDialog.gameObject, false);
 		}
 	}
 }

@@ -20,10 +20,10 @@ public class FinishLevelBoardManager : MonoBehaviour {
 
 		// Starts 300 units (scaled) above the vertical reference point and slides down to 380
 		// below it.
-		Vector3 center   = new Vector3(0f, (Screen.height * 0.5f * GameController.Instance.pixelSize) + 300f * GameController.Instance.dialogsMulty, 0f);
+		Vector3 startPosition = new Vector3(0f, (Screen.height * 0.5f * GameController.Instance.pixelSize) + 300f * GameController.Instance.dialogsMulty, 0f);
 		Vector3 position = new Vector3(0f, (Screen.height * 0.5f * GameController.Instance.pixelSize) - 380f * GameController.Instance.dialogsMulty, 0f);
 		
-		transform.localPosition = center;
+		transform.localPosition = startPosition;
 		
 		Hashtable iTweenSettings;
 		

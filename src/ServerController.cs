@@ -1003,8 +1003,7 @@ public class ServerController : MonoBehaviour
 			content = ((Amf3Wrapper)content).Content;
 		}
 		
-		Amf3Array friendsRawData = (Amf3Array)content;
-		GameController.Instance.friendsRawData = friendsRawData;
+		GameController.Instance.friendsRawData = (Amf3Array)content;
 		FacebookController.Instance.GetFBFriends();
 	}
 	
@@ -1134,14 +1133,14 @@ public class ServerController : MonoBehaviour
 			Directory.CreateDirectory(filePath);
 		}
 
-        string downloadSourceNameAdd = string.Empty;
+        string fileName = string.Empty;
         if(backgroundsDownload.ContainsKey(transactionId)) {
-            downloadSourceNameAdd = backgroundsDownload[transactionId];
+            fileName = backgroundsDownload[transactionId];
         } else {
             Debug.LogError("Cannot find transaction ["+ transactionId +"] in this.backgroundsDownload");
             return;
         }
-        filePath = Path.Combine(filePath, downloadSourceNameAdd);
+        filePath = Path.Combine(filePath, fileName);
 
         File.WriteAllBytes(filePath, bytes);
         if (downloadSourceType == "MapBackgrounds")

@@ -439,9 +439,9 @@ public class StatsController : MonoBehaviour
 		cParams.Add("user-agent", "LDP") ;
 		cParams.Add("connection", "keep-alive") ;
 		
-		var debug = CreateCanonicalRequest(cParams, data);
+		var canonicalRequest = CreateCanonicalRequest(cParams, data);
 		
-		var stringToSignHash = getHashSha256(debug);
+		var stringToSignHash = getHashSha256(canonicalRequest);
 		
 		var stringToSign = "AWS4-HMAC-SHA256\n" + longDate + "\n" + shortDate + "/" + kinesisRegion + "/kinesis/aws4_request\n" + stringToSignHash;
 		
@@ -563,8 +563,8 @@ public class StatsController : MonoBehaviour
 	public static string getHashSha256(string text)
 	{
 	    byte[] bytes = GetBytes(text);
-	    System.Security.Cryptography.SHA256Managed hashstring = new System.Security.Cryptography.SHA256Managed();
-        byte[] hash = hashstring.ComputeHash(bytes);
+	    System.Security.Cryptography.SHA256Managed sha256 = new System.Security.Cryptography.SHA256Managed();
+        byte[] hash = sha256.ComputeHash(bytes);
 	    string hashString = string.Empty;
 	    foreach (byte x in hash)
 	    {
@@ -625,7 +625,7 @@ public class StatsController : MonoBehaviour
 	/// </summary>
 	private void GetAccessKeys()
 	{
-		HTTPRequest actReal = new HTTPRequest() ;
+		HTTPRequest request = new HTTPRequest() ;
 		
 		WWWForm	form = new WWWForm() ;
 		String token = string.Empty ;
@@ -648,15 +648,15 @@ public class StatsController : MonoBehaviour
 		form.AddField("userId", userId) ;
 		form.AddField("hash", Common.Md5Sum(token + userId)) ;
 		
-		actReal.url = awsInitEndpoint ; 
-		actReal.formData = form ;
-		actReal.stringCallback = new EventHandlerHTTPString(ReadAccessKeys);
-		actReal.timeOut = 60 ;
-		actReal.onTimeOut = new EventHandlerServiceTimeOut(GetAccessKeysTimeout) ;
-		actReal.onError = new EventHandlerServiceError(GetAccessKeysError) ;
+		request.url = awsInitEndpoint ; 
+		request.formData = form ;
+		request.stringCallback = new EventHandlerHTTPString(ReadAccessKeys);
+		request.timeOut = 60 ;
+		request.onTimeOut = new EventHandlerServiceTimeOut(GetAccessKeysTimeout) ;
+		request.onError = new EventHandlerServiceError(GetAccessKeysError) ;
 		
 		// send request
-		UCSS.HTTP.PostForm(actReal);
+		UCSS.HTTP.PostForm(request);
 	}
 			
 	private void ReadAccessKeys(string data, string transactionId)
