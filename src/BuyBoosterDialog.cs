@@ -29,13 +29,13 @@ public class BuyBoosterDialog : DialogsParent {
 		priceText.text = GameController.Instance.boosters[boosterName.ToString()].coinsPrice.ToString();
 		boosterSprite.width = Mathf.RoundToInt(boosterSprite.width * 1.2f);
 		boosterSprite.height = Mathf.RoundToInt(boosterSprite.height * 1.2f);
-		string temp = boosterName.ToString();
+		string descriptionName = boosterName.ToString();
 		// The breakice booster uses the description text of destroy.
-		if(temp =="breakice")
+		if(descriptionName =="breakice")
 		{
-						temp = "destroy";
+						descriptionName = "destroy";
 				}
-				boosterDescription.key = temp + "_description";
+				boosterDescription.key = descriptionName + "_description";
 				if (boosterName == Boosters.extra_moves_ingame)
 		{
 			boosterDescription.key = "alert_movesout_body";

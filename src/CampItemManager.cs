@@ -42,29 +42,29 @@ public class CampItemManager : MonoBehaviour {
 	{
         UDebug.Log(string.Empty);
         
-		GameObject newSprite = NGUITools.AddChild(transform.parent.gameObject, manager.newSprite.gameObject);
-		newSprite.transform.localPosition = transform.localPosition;
+		GameObject outline = NGUITools.AddChild(transform.parent.gameObject, manager.newSprite.gameObject);
+		outline.transform.localPosition = transform.localPosition;
 		// The outline copy is 3% larger and one depth below the item, so only a yellow rim shows
 		// around it.
-		newSprite.transform.localScale = transform.localScale * 1.03f;
-		UISprite newSpriteS = newSprite.GetComponent<UISprite>();
-		newSpriteS.spriteName = sprite.spriteName;
-		newSpriteS.depth = sprite.depth - 1;
-		newSpriteS.color = new Color32(255, 255, 0, 255);
-		newSpriteS.MakePixelPerfect();
-		newSpriteS.width = sprite.width;
-		newSpriteS.height = sprite.height;
-		newSpriteS.enabled = true;
+		outline.transform.localScale = transform.localScale * 1.03f;
+		UISprite outlineSprite = outline.GetComponent<UISprite>();
+		outlineSprite.spriteName = sprite.spriteName;
+		outlineSprite.depth = sprite.depth - 1;
+		outlineSprite.color = new Color32(255, 255, 0, 255);
+		outlineSprite.MakePixelPerfect();
+		outlineSprite.width = sprite.width;
+		outlineSprite.height = sprite.height;
+		outlineSprite.enabled = true;
 
 		do
 		{
 			yield return new WaitForEndOfFrame();
 			// Alpha drops by 1.2 per second, so the outline fades out in about 0.83 s.
-			newSpriteS.alpha -= Time.deltaTime * 1.2f;
+			outlineSprite.alpha -= Time.deltaTime * 1.2f;
 		}
-		while (newSpriteS.alpha > 0);
+		while (outlineSprite.alpha > 0);
 
-		Destroy(newSprite);
+		Destroy(outline);
 		inOutlineMode = false;
 	}
 }

@@ -12,15 +12,15 @@ public class FacebookController:MonoBehaviour
 		{
 			if(instance == null)
 			{
-				GameObject gameObject = new GameObject();
-				instance = gameObject.AddComponent< FacebookController >();
-				gameObject.name = "FacebookController";
+				GameObject holder = new GameObject();
+				instance = holder.AddComponent< FacebookController >();
+				holder.name = "FacebookController";
 				
 				GameObject parent = GameObject.Find( "Controllers" );
 
 				if( parent != null )
 				{
-					gameObject.transform.parent = parent.transform;
+					holder.transform.parent = parent.transform;
 				}
 			}
 			return instance;
@@ -83,11 +83,11 @@ public class FacebookController:MonoBehaviour
 			objectId	= "1485699698313029";
 		}
 		/*****************************************************************************************************/
-		List<string> l = new List<string>( fbUserId.Split( ',' ) );
+		List<string> recipients = new List<string>( fbUserId.Split( ',' ) );
 		
 		FacebookGameRequestContent content = new FacebookGameRequestContent();
 		content.requestActionType = FacebookGameRequestActionType.Send;
-		content.recipients        = l;
+		content.recipients        = recipients;
 		content.title             = "Send Gift to Friend!";
 		content.message           = message;
 		content.data              = "{\"data\": {\"gift\": \"" + gift + "\", \"qty\": " + qnt + "} }";
@@ -319,8 +319,8 @@ public class FacebookController:MonoBehaviour
 					}
 					if(valid == false)
 					{
-						string[] p = { "publish_actions" };
-						FacebookAndroid.loginWithPublishPermissions( p );
+						string[] permissions = { "publish_actions" };
+						FacebookAndroid.loginWithPublishPermissions( permissions );
 					}
 					UserController.Instance.isFB = true;
 					UserController.Instance.fbPASS = Common.Md5Sum( UserController.Instance.fbID + ServerController.Instance.gameSecret );
@@ -526,8 +526,8 @@ public class FacebookController:MonoBehaviour
 		DialogsController.Instance.HideLoading();
 		if( GameController.Instance.sceneName == "start" )
 		{
-			GametypeDialog d = DialogsController.Instance.GetDialog( "GametypeDialog" ) as GametypeDialog;
-			DialogsController.Instance.Show( d.gameObject, false, true );
+			GametypeDialog dialog = DialogsController.Instance.GetDialog( "GametypeDialog" ) as GametypeDialog;
+			DialogsController.Instance.Show( dialog.gameObject, false, true );
 		}
 	}
 	
@@ -705,11 +705,10 @@ public class Friend : MyNullable
 			return null;
 		}
 		
-		List< string > exclude = excludeList;
 		List< string > listInvite = new List< string >();
 		foreach( KeyValuePair< string, Friend > row in GameController.Instance.friends )
 		{
-			if( !exclude.Contains( row.Key ) && !row.Value.installed )
+			if( !excludeList.Contains( row.Key ) && !row.Value.installed )
 			{
 				listInvite.Add( row.Key );
 			}

@@ -161,21 +161,21 @@ public class FinishSuccessManager : MonoBehaviour {
 	
 	private void Update() {
 		if(animateFire) {
-			Vector3 v = fire.transform.localScale;
+			Vector3 scale = fire.transform.localScale;
 			// Scale y swings at 30 units per second between 95% and 105% of the base, reversing at
 			// each limit.
-			v.y = v.y - animateFireDir * Time.deltaTime;
+			scale.y = scale.y - animateFireDir * Time.deltaTime;
 
-			if(v.y < animateFireY *  0.95f) {
-				v.y = animateFireY *  0.95f;
+			if(scale.y < animateFireY *  0.95f) {
+				scale.y = animateFireY *  0.95f;
 				animateFireDir *= -1f;
 			}
-			if(v.y > animateFireY *  1.05f) {
-				v.y = animateFireY *  1.05f;
+			if(scale.y > animateFireY *  1.05f) {
+				scale.y = animateFireY *  1.05f;
 				animateFireDir *= -1f;
 			}
 			
-			fire.transform.localScale = v;
+			fire.transform.localScale = scale;
 		}
 	}
 }

@@ -374,20 +374,20 @@ public class GiftLineManager : MonoBehaviour {
 			
 			// Remaining cooldown in seconds, e.g. 3725 becomes "1:02:05". Hours are not
 			// zero-padded.
-			int timeInt = GiftsController.Instance.giftsTimer[this.gift.name] - GameController.Instance.GetTime();
+			int secondsLeft = GiftsController.Instance.giftsTimer[this.gift.name] - GameController.Instance.GetTime();
 			
 			 // Once the cooldown ends, the postfix is cleared and the row switches back to its
 			 // normal mode.
-			 if (timeInt <= 0) {
+			 if (secondsLeft <= 0) {
 			 	buttonTitle.postFixValue = String.Empty;
 			 	this.InitMode();
 		        this.InitLineByMode();
 			 	return;
 			 }
 			
-			int min = timeInt / 60;
+			int min = secondsLeft / 60;
             int hours = min / 60;
-            int sec = timeInt - (min * 60);
+            int sec = secondsLeft - (min * 60);
             min = min - (hours * 60);
 			
 			string minStr = min.ToString();

@@ -59,41 +59,41 @@ public class GiftsController : MonoBehaviour
     public void AddDebugGift()
     {
         gifts = new List<Gift>();
-        Gift g = new Gift();
-        g.fullID = "123_456";
-        g.fromFBID = "100000000000001";
-        g.fromFBNAME = "Tester";
-        g.name = "lives";
-        g.fromFriend = GameController.Instance.GetFriend("400000000000001");
-        gifts.Add(g);
-        g = new Gift();
-        g.fullID = "123_456";
-        g.fromFBID = "100000000000001";
-        g.fromFBNAME = "Tester";
-        g.name = "breakice";
-        g.fromFriend = GameController.Instance.GetFriend("400000000000001");
-        gifts.Add(g);
-        g = new Gift();
-        g.fullID = "123_456";
-        g.fromFBID = "100000000000001";
-        g.fromFBNAME = "Tester";
-        g.name = "unlock";
-        g.fromFriend = GameController.Instance.GetFriend("400000000000001");
-        gifts.Add(g);
-        g = new Gift();
-        g.fullID = "123_456";
-        g.fromFBID = "100000000000001";
-        g.fromFBNAME = "Tester";
-        g.name = "lives";
-        g.fromFriend = GameController.Instance.GetFriend("400000000000001");
-        gifts.Add(g);
-        g = new Gift();
-        g.fullID = "123_456";
-        g.fromFBID = "100000000000001";
-        g.fromFBNAME = "Tester";
-        g.name = "lives";
-        g.fromFriend = GameController.Instance.GetFriend("400000000000001");
-        gifts.Add(g);
+        Gift gift = new Gift();
+        gift.fullID = "123_456";
+        gift.fromFBID = "100000000000001";
+        gift.fromFBNAME = "Tester";
+        gift.name = "lives";
+        gift.fromFriend = GameController.Instance.GetFriend("400000000000001");
+        gifts.Add(gift);
+        gift = new Gift();
+        gift.fullID = "123_456";
+        gift.fromFBID = "100000000000001";
+        gift.fromFBNAME = "Tester";
+        gift.name = "breakice";
+        gift.fromFriend = GameController.Instance.GetFriend("400000000000001");
+        gifts.Add(gift);
+        gift = new Gift();
+        gift.fullID = "123_456";
+        gift.fromFBID = "100000000000001";
+        gift.fromFBNAME = "Tester";
+        gift.name = "unlock";
+        gift.fromFriend = GameController.Instance.GetFriend("400000000000001");
+        gifts.Add(gift);
+        gift = new Gift();
+        gift.fullID = "123_456";
+        gift.fromFBID = "100000000000001";
+        gift.fromFBNAME = "Tester";
+        gift.name = "lives";
+        gift.fromFriend = GameController.Instance.GetFriend("400000000000001");
+        gifts.Add(gift);
+        gift = new Gift();
+        gift.fullID = "123_456";
+        gift.fromFBID = "100000000000001";
+        gift.fromFBNAME = "Tester";
+        gift.name = "lives";
+        gift.fromFriend = GameController.Instance.GetFriend("400000000000001");
+        gifts.Add(gift);
 
     }
     /// <summary>
@@ -108,10 +108,10 @@ public class GiftsController : MonoBehaviour
             Debug.LogWarning("[GiftsController] [UpdateGifts] answer does NOT have 'data' key");
             return;
         }
-        var dt = answer["data"] as IList;
-        foreach (var f in dt)
+        var requests = answer["data"] as IList;
+        foreach (var request in requests)
         {
-            Dictionary<string, object> requestData = f as Dictionary<string, object>;
+            Dictionary<string, object> requestData = request as Dictionary<string, object>;
             // Requests without a recipient are skipped instead of aborting the whole batch.
             if (!requestData.ContainsKey("to"))
             {
@@ -136,9 +136,8 @@ public class GiftsController : MonoBehaviour
                 Debug.LogWarning("[GiftsController] [UpdateGifts] requestData does NOT have 'data' key");
                 continue;
             }
-            string requestDataStr = requestData["data"].ToString();
             // The request's data field is itself a JSON string and needs a second parse.
-            JSONObject giftData = new JSONObject(requestDataStr);
+            JSONObject giftData = new JSONObject(requestData["data"].ToString());
             if (giftData.type != JSONObject.Type.OBJECT)
             {
                 continue;
@@ -178,14 +177,14 @@ public class GiftsController : MonoBehaviour
                 continue;
             }
             Dictionary<string, object> from = requestData["from"] as Dictionary<string, object>;
-            Gift g = new Gift();
-            g.fullID = requestData["id"].ToString();
-            g.fromFBID = from["id"].ToString();
-            g.fromFBNAME = from["name"].ToString();
-            g.name = giftID;
-            g.fromFriend = GameController.Instance.GetFriend(g.fromFBID);
+            Gift gift = new Gift();
+            gift.fullID = requestData["id"].ToString();
+            gift.fromFBID = from["id"].ToString();
+            gift.fromFBNAME = from["name"].ToString();
+            gift.name = giftID;
+            gift.fromFriend = GameController.Instance.GetFriend(gift.fromFBID);
 
-            gifts.Add(g);
+            gifts.Add(gift);
         }
         // The icon may not exist in the current scene, so the count is only pushed when it does.
         if (GameController.Instance.giftsIcon != null)
@@ -213,51 +212,51 @@ public class GiftsController : MonoBehaviour
             int count = gifts.DenseArray.Count;
             for (int i = 0; i < count; i++)
             {
-                Amf.Amf3Object o = (Amf.Amf3Object)gifts.DenseArray[i];
-                double timestamp = Convert.ToDouble(o["timestamp"]);
-                string label = (string)o["label"];
+                Amf.Amf3Object row = (Amf.Amf3Object)gifts.DenseArray[i];
+                double timestamp = Convert.ToDouble(row["timestamp"]);
+                string label = (string)row["label"];
                 // Labels are lowercased before comparison, so casing from the server does not
                 // matter.
                 label = label.ToLower();
-                Gift g = new Gift();
-                g.name = label;
-                this.gifts.Add(g);
+                Gift gift = new Gift();
+                gift.name = label;
+                this.gifts.Add(gift);
                 // Lives use their own limit; every other label uses the booster limit.
                 int limit = Config.boosterTimeLimit;
                 if (label == "lives")
                 {
                     limit = Config.livesTimeLimit;
                 }
-                float passed = 0;
+                float remaining = 0;
 
                 // A zero or negative timestamp leaves the remaining time at zero, meaning the
                 // timer expires now.
                 if (timestamp > 0)
                 {
                     // Remaining seconds: with limit 3600, server time 10000 and timestamp 9000,
-                    // passed is 3600 - 1000 = 2600.
-                    passed = (float)(limit - (serverTime - timestamp));
+                    // remaining is 3600 - 1000 = 2600.
+                    remaining = (float)(limit - (serverTime - timestamp));
                 }
                 // The stored value is an absolute local time (remaining plus the current game
                 // time), also persisted to PlayerPrefs so it survives restarts.
                 if (label == "moves")
                 {
-                    giftsTimer["addmoves"] = (int)passed + GameController.Instance.GetTime();
+                    giftsTimer["addmoves"] = (int)remaining + GameController.Instance.GetTime();
                     PlayerPrefs.SetInt("addmoves_gift_timer", giftsTimer["addmoves"]);
                 }
                 if (label == "destroy")
                 {
-                    giftsTimer["breakice"] = (int)passed + GameController.Instance.GetTime();
+                    giftsTimer["breakice"] = (int)remaining + GameController.Instance.GetTime();
                     PlayerPrefs.SetInt("breakice_gift_timer", giftsTimer["breakice"]);
                 }
                 if (label == "unlock")
                 {
-                    giftsTimer["unlock"] = (int)passed + GameController.Instance.GetTime();
+                    giftsTimer["unlock"] = (int)remaining + GameController.Instance.GetTime();
                     PlayerPrefs.SetInt("unlock_gift_timer", giftsTimer["unlock"]);
                 }
                 if (label == "lives")
                 {
-                    giftsTimer["lives"] = (int)passed + GameController.Instance.GetTime();
+                    giftsTimer["lives"] = (int)remaining + GameController.Instance.GetTime();
                     PlayerPrefs.SetInt("lives_gift_timer", giftsTimer["lives"]);
                 }
 

@@ -184,7 +184,7 @@ public class LevelIconManager : MonoBehaviour
 	
 	void InitPositionsToScreen()
 	{ 
-		Vector3 oldScreen = new Vector3(0, 0, 0);
+		Vector3 origin = new Vector3(0, 0, 0);
 		
 		Transform[] transforms = gameObject.GetComponentsInChildren<Transform>();
 		foreach (Transform curTransform in transforms)
@@ -193,7 +193,7 @@ public class LevelIconManager : MonoBehaviour
 			// skipped.
 			if (curTransform.gameObject.name != "Levelicon(Clone)")
 			{
-				if (curTransform.transform.localPosition.magnitude != oldScreen.magnitude)
+				if (curTransform.transform.localPosition.magnitude != origin.magnitude)
 				{
 					Vector3 newPos = curTransform.transform.localPosition;
                     newPos.x = Mathf.Round(newPos.x * GameController.Instance.dialogsMulty);

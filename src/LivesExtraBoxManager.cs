@@ -40,13 +40,13 @@ public class LivesExtraBoxManager : MonoBehaviour {
     public void Disable()
     {
         // Greys out the offer and disables its collider so it can no longer be clicked.
-        float a = 0.4f;
-        this.price.alpha = a;
-        this.value.alpha = a;
-        extraIcon.alpha = a;
-        background.alpha = a;
-        buttonTitle.alpha = a;
-        buttonBackground.alpha = a;
+        float dimmedAlpha = 0.4f;
+        this.price.alpha = dimmedAlpha;
+        this.value.alpha = dimmedAlpha;
+        extraIcon.alpha = dimmedAlpha;
+        background.alpha = dimmedAlpha;
+        buttonTitle.alpha = dimmedAlpha;
+        buttonBackground.alpha = dimmedAlpha;
         this.GetComponent<BoxCollider>().enabled = false;
 
     }
@@ -82,15 +82,15 @@ public class LivesExtraBoxManager : MonoBehaviour {
 
             // Lives offers have ids offset by 10; ids 11 to 14 map to the four text keys, and
             // other ids leave the key unchanged.
-            int valueInt = _extra.id - 10;
+            int offerNumber = _extra.id - 10;
 
-            if (valueInt == 1)
+            if (offerNumber == 1)
                 valueLocalize.key = "info_livesForWeek";
-            if (valueInt == 2)
+            if (offerNumber == 2)
                 valueLocalize.key = "info_livesForDay";
-            if (valueInt == 3)
+            if (offerNumber == 3)
                 valueLocalize.key = "info_additionalSlot";
-            if (valueInt == 4)
+            if (offerNumber == 4)
                 valueLocalize.key = "info_refill";
         }
         else
@@ -126,25 +126,25 @@ public class LivesExtraBoxManager : MonoBehaviour {
         
         // Picks the icon index: lives ids lose the 10 offset, and the indexes 15 and 16 reuse the
         // icons 5 and 10.
-        int testExtraID = _extra.id;
+        int iconIndex = _extra.id;
 
 
         if (type == "lives")
         {
-            testExtraID -= 10;
+            iconIndex -= 10;
         }
 
-        if (testExtraID == 15)
+        if (iconIndex == 15)
         {
-            testExtraID = 5;
+            iconIndex = 5;
         }
 
-        if (testExtraID == 16)
+        if (iconIndex == 16)
         {
-            testExtraID = 10;
+            iconIndex = 10;
         }
 
-        extraIcon.spriteName = "buy_" + _extra.name + "_" + testExtraID.ToString();
+        extraIcon.spriteName = "buy_" + _extra.name + "_" + iconIndex.ToString();
 
         extraIcon.MakePixelPerfect();
 

@@ -331,9 +331,9 @@ public class MapBackgroundInit : MonoBehaviour
         start_slices_loaded_index = Mathf.RoundToInt((GameController.Instance.activeZone + 1) / 2) - 1;
         if (start_slices_loaded_index < 1)
             start_slices_loaded_index = 1;
-        int endi = start_slices_loaded_index + 4;
-        if (fullMode) endi = _background_parts_quantity;
-        if (endi > _background_parts_quantity) endi = _background_parts_quantity;
+        int lastSlice = start_slices_loaded_index + 4;
+        if (fullMode) lastSlice = _background_parts_quantity;
+        if (lastSlice > _background_parts_quantity) lastSlice = _background_parts_quantity;
 
         topPanelHeight = 70 * GameController.Instance.dialogsMulty;
         levelsHolder.localPosition = new Vector3(0f, topPanelHeight * 0.5f, 0f);
@@ -375,7 +375,7 @@ public class MapBackgroundInit : MonoBehaviour
 
         // Slices from the current one onward are added first so the visible area appears before
         // the loading screen hides. Earlier slices are added a frame later.
-        for (int i = start_slices_loaded_index; i <= endi; i++)
+        for (int i = start_slices_loaded_index; i <= lastSlice; i++)
         {
             if (i <= _background_parts_inresourses)
             {
@@ -439,27 +439,27 @@ public class MapBackgroundInit : MonoBehaviour
                 pos.x -= (num) * picsOverlappingCorrector;
             }
 
-            int cleanForRounding1 = Mathf.RoundToInt(pos.x * 10);
+            int xTenths = Mathf.RoundToInt(pos.x * 10);
             // The integer division truncates, so x is floored to a whole unit, e.g. 123.47 becomes
             // 1235 and then 123.
-            int cleanForRounding2 = Mathf.RoundToInt(cleanForRounding1 / 10);
-            int cleanForRoundingDelta = cleanForRounding1 % 10;
+            int xWhole = Mathf.RoundToInt(xTenths / 10);
+            int xTenthsRemainder = xTenths % 10;
 
-            pos.x = cleanForRounding2;
+            pos.x = xWhole;
 
-            UITexture wig = NGUITools.AddWidget<UITexture>(mapBackgroundHolder);
-            wig.material = new Material(mapShader);
-            wig.material.mainTexture = asset;
+            UITexture slice = NGUITools.AddWidget<UITexture>(mapBackgroundHolder);
+            slice.material = new Material(mapShader);
+            slice.material.mainTexture = asset;
             // Depth cycles through 1 to 10.
-            wig.depth = (num % 10) + 1;
-            wig.pivot = UIWidget.Pivot.Left;
-            wig.transform.localScale = new Vector3(1f, 1f, 0f);
-            wig.transform.localPosition = pos;
-            wig.width = Mathf.RoundToInt(tex_width);
-            wig.height = Mathf.RoundToInt(tex_height);
-            wig.name = "Background" + num;
-            _map_backgrounds.Add(num, wig);
-            _map_backgrounds_tr.Add(wig.transform);
+            slice.depth = (num % 10) + 1;
+            slice.pivot = UIWidget.Pivot.Left;
+            slice.transform.localScale = new Vector3(1f, 1f, 0f);
+            slice.transform.localPosition = pos;
+            slice.width = Mathf.RoundToInt(tex_width);
+            slice.height = Mathf.RoundToInt(tex_height);
+            slice.name = "Background" + num;
+            _map_backgrounds.Add(num, slice);
+            _map_backgrounds_tr.Add(slice.transform);
         }
     }
 
@@ -566,17 +566,17 @@ public class MapBackgroundInit : MonoBehaviour
         int num = (int)level["num"].n;
         float x = (float)level["x"].n;
         float y = (float)level["y"].n;
-        string avaTyp = "b";
+        string avatarPosition = "b";
         if (level.HasField("a") && level["a"].type == JSONObject.Type.STRING)
         {
-            avaTyp = level["a"].str;
+            avatarPosition = level["a"].str;
         }
         Vector3 position = Vector3.zero;
         // Only unlocked levels get an icon.
         if (num <= UserController.Instance.maxLevel)
         {
-            LevelIconManager lmi = levelIconPrefab.Spawn();
-            Transform levelIcon = lmi.transform;
+            LevelIconManager iconManager = levelIconPrefab.Spawn();
+            Transform levelIcon = iconManager.transform;
             // Each 20-level block goes to its own area, e.g. level 41 goes to area 2.
             int roundZone = Mathf.RoundToInt(Mathf.Ceil(num / 20f)) - 1;
             levelIcon.parent = levelsAreas[roundZone].transform;
@@ -607,11 +607,11 @@ public class MapBackgroundInit : MonoBehaviour
 
             levelIcon.localPosition += positionStart;
             // A location is 10 levels, e.g. level 21 is location 3.
-            lmi.locationID = Mathf.RoundToInt(Mathf.Ceil(num / 10f));
-            lmi.levelID = num;
-            lmi.avatarPosition = avaTyp;
-            lmi.StartNow();
-            iconsManagers.Add(num, lmi);
+            iconManager.locationID = Mathf.RoundToInt(Mathf.Ceil(num / 10f));
+            iconManager.levelID = num;
+            iconManager.avatarPosition = avatarPosition;
+            iconManager.StartNow();
+            iconsManagers.Add(num, iconManager);
 
             // From level 1800 on, the more-levels marker is placed above that icon.
             if (num >= 1800)
@@ -660,7 +660,7 @@ public class MapBackgroundInit : MonoBehaviour
         }
         yield return new WaitForSeconds(0.2f);
         Vector3 icon = levelIcon.transform.localPosition;
-        // Centres the map horizontally on the icon. deltaY is computed but only x is applied.
+        // Centres the map horizontally on the icon.
         float deltaX = icon.x - GameController.Instance.screenWidth * GameController.Instance.pixelSize * 0.5f;
         float deltaY = GameController.Instance.screenHeight * GameController.Instance.pixelSize * 0.5f - icon.y;
         Vector3 map_pos = tr.localPosition;
@@ -722,7 +722,6 @@ public class MapBackgroundInit : MonoBehaviour
                 }
             }
         }
-        // slicesAdded never exceeds 2 here, so this shift does not happen.
         if (slicesAdded >= 4)
         {
             start_slices_loaded_index = start_slices_loaded_index + 2;
@@ -763,21 +762,21 @@ public class MapBackgroundInit : MonoBehaviour
 
         string devName = retinaProAtlasController.realDeviceName;
         string dataPath = Application.persistentDataPath;//path to persistentDataDirectory data
-        string pathp = Path.Combine(dataPath, "MapBackgrounds");
-        pathp = Path.Combine(pathp, devName);
-        pathp = Path.Combine(pathp, "map_" + pic_id + ".jpg");
+        string filePath = Path.Combine(dataPath, "MapBackgrounds");
+        filePath = Path.Combine(filePath, devName);
+        filePath = Path.Combine(filePath, "map_" + pic_id + ".jpg");
 
         // Returns null when the slice has not been downloaded yet. Callers treat null as not yet
         // loaded.
-        if (!File.Exists(pathp))
+        if (!File.Exists(filePath))
         {
-            UDebug.LogWarning("Warning. Cannot load map background from persistent data by link [" + pathp + "]");
+            UDebug.LogWarning("Warning. Cannot load map background from persistent data by link [" + filePath + "]");
             return pic;
         }
         else
         {
             pic = new Texture2D(256, 256, TextureFormat.DXT1, false);
-            WWW www = new WWW("file://" + pathp);
+            WWW www = new WWW("file://" + filePath);
             while (!www.isDone) { }
             pic = www.textureNonReadable;
         }
